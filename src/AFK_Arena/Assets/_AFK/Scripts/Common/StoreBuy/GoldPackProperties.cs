@@ -1,0 +1,5 @@
+using System;
+using UnityEngine;
+using deVoid.UIFramework;
+[Serializable]
+public class GoldPackProperties : WindowProperties { }

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace Game.Core
+{
+    public class DontDestroyOnLoad : MonoBehaviour
+    {
+        private void Awake()
+        {
+            DontDestroyOnLoad(gameObject);
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace CombatSystem.Core
+{
+    public interface IData
+    {
+        int ID { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace CombatSystem.Core
+{
+    public interface IFixedUpdate
+    {
+        void OnFixedUpdate(float deltaTime);
+    }
+}

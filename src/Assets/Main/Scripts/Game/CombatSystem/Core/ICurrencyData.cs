@@ -1,0 +1,7 @@
+namespace CombatSystem.Core
+{
+    public interface ICurrencyData : IData
+    {
+        string Name { get; }
+    }
+}

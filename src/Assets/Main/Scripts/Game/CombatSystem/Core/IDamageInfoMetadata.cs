@@ -1,0 +1,7 @@
+namespace CombatSystem.Core
+{
+    public interface IDamageInfoMetadata
+    {
+        bool IsBlockedFromBodyShield { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace CombatSystem.Core
+{
+    public interface IEquiqInventorySavedData : ISavedData
+    {
+        List<EquipmentDataModel> SaveEquips { get; }
+    }
+}

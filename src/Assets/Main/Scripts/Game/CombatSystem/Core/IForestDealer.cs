@@ -1,0 +1,11 @@
+using System;
+
+namespace CombatSystem.Core
+{
+    public interface IForestDealer : IDataWrapper<IForestDealderData>
+    {
+        Action<DealerItem> OnGetDealer { get; set; }
+
+        DealerItem GetDealer();
+    }
+}

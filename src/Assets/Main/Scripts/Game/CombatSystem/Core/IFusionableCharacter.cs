@@ -1,0 +1,8 @@
+namespace CombatSystem.Core
+{
+    public interface IFusionableCharacter
+    {
+        IFusionController FusionController { get; }
+        void ApplyFusionData(ICharacterFusionData data);
+    }
+}

@@ -1,0 +1,8 @@
+namespace CombatSystem.Core
+{
+    public interface IGameBarrier : IObstacle, IGameObject
+    {
+        void OnGameBegin();
+        void OnGameFinish();
+    }
+}

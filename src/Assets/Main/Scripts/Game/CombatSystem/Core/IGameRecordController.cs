@@ -1,0 +1,9 @@
+namespace CombatSystem.Core
+{
+    public interface IGameRecordController
+    {
+        float CharacterDamageDeal { get; }
+        float TimeFinish { get; }
+        void Clear();
+    }
+}

@@ -1,0 +1,10 @@
+namespace CombatSystem.Core
+{
+    public interface IGameplayTracking
+    {
+        IGameplayTrackingData Data { get; }
+        
+        
+        void Record();
+    }
+}

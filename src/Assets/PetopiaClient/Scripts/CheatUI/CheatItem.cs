@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class CheatItem : MonoBehaviour
+{
+    public void Cheat()
+    {
+
+    }
+}

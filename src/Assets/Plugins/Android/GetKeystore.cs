@@ -1,0 +1,7 @@
+public static class GetKeystore
+{
+    public static string GetCertificateSHA1Fingerprint()
+    {
+        return "";
+    }
+}

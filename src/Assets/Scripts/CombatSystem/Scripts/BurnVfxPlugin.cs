@@ -1,0 +1,45 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using CombatSystem.Core;
+
+namespace CombatSystem.Scripts
+{
+    public class BurnVfxPlugin : IVfxHandlerPlugin
+    {
+        private IEnumerable<Material> mainMaterials;
+
+        public void LoadData(IVfxData data)
+        {
+
+        }
+
+        public void OnVfxAttachToObject(IVfxHandler vfxHandler, IGraphicObject actor, IGraphicObject target)
+        {
+            if (target == null)
+            {
+                return;
+            }
+
+             mainMaterials = target.GraphicPartManager.Parts.Values.Where(part => part.Graphic)
+                                                                  .Select(part => part.Graphic.material);
+        }
+
+        public void OnVfxRelease(IVfxHandler vfxHandler)
+        {
+            foreach(var mat in mainMaterials)
+            {
+                mat.SetInt("_Burn_Active", 0);
+            }
+        }
+
+        public void OnVfxUpdate()
+        {
+            foreach(var mat in mainMaterials)
+            {
+                mat.SetInt("_Burn_Active", 1);
+            }
+        }
+    }
+}

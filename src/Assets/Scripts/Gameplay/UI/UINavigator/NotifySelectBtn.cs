@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class NotifySelectBtn : NotifyHeroIcon
+{
+    protected override bool isNotify => CanUpgradeHero();
+}

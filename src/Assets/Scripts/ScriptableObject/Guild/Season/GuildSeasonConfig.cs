@@ -1,0 +1,4 @@
+using UnityEngine;
+
+[CreateAssetMenu(fileName = "GuildSeasonConfig", menuName = "ScriptableContent/GuildSeasonConfig")]
+public class ScriptableGuildSeasonConfig : ScriptableObject { }

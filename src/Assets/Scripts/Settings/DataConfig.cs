@@ -1,0 +1,4 @@
+public class DeveloperModeConfig
+{
+    public string password;
+}

@@ -1,0 +1,6 @@
+using Mirai;
+
+public interface IHashable
+{
+    string ToString();
+}

@@ -1,0 +1,12 @@
+using Min_Max_Slider;
+
+namespace Game.UI
+{
+    public class RentingFilterHeroLevel : RentingFilterMinMax
+    {
+        protected override string OnChange(MinMaxSlider.HandleType handle, float value)
+        {
+            return $"Level {value}";
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace CombatSystem.Core
+{
+
+    public class AchivementCollectionData : ScriptableObject
+    {
+        [field: SerializeField] public List<AchivementData> AchivementDatas { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace CombatSystem.Core
+{
+    public interface IGraphicPartData
+    {
+        string Name { get; }
+        Renderer Graphic { get; }
+    }
+
+}

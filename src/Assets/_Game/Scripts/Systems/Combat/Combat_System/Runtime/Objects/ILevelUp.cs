@@ -1,0 +1,8 @@
+namespace CombatSystem.Core
+{
+    public interface ILevelUp : IUpgradeable, IDataWrapper<IUpgradeableData>
+    {
+        ILevelUpData LevelUpData { get; }
+       
+    }
+}

@@ -1,0 +1,9 @@
+namespace CombatSystem.Core
+{
+    public interface ILevelUpData : IUpgradeableData, IData
+    {
+        int objUpgradeId { get; }
+
+        int level { get; set; }
+    }
+}

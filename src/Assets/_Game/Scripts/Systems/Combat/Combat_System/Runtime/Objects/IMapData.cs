@@ -1,0 +1,8 @@
+namespace CombatSystem.Core
+{
+    public interface IMapData
+    {
+        ISpawnPoint[] GetSpawnPoints();
+    }
+
+}

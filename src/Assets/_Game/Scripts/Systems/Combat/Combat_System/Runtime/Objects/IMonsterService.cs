@@ -1,0 +1,9 @@
+using LevelEditor.Core;
+
+namespace CombatSystem.Core
+{
+    public interface IMonsterService : IService
+    {
+        int GetMonsterIdByNpcTypes(ILevelSpawningAreaConfig spawnConfig, int themeId);
+    }
+}

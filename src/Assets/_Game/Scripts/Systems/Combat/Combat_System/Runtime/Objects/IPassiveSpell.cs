@@ -1,0 +1,7 @@
+namespace CombatSystem.Core
+{
+    public interface IPassiveSpell
+    {
+        bool Enabled { get; }
+    }
+}

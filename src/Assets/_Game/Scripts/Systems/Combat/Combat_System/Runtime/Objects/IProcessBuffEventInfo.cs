@@ -1,0 +1,8 @@
+namespace CombatSystem.Core
+{
+    public interface IProcessBuffEventInfo
+    {
+        IAttackableUnit Target { get; }
+        BuffEventType EventType { get; }
+    }
+}

@@ -1,0 +1,17 @@
+namespace CombatSystem.Core
+{
+    public interface ISfxHandler : IUpdate
+    {
+        ISfxData Data { get; }
+
+        float CurrentTime { get; }
+
+        void PlaySfx(ISfxData sfxData, ISfxPlayParameters parameters);
+
+        void PlaySfxAsync(ISfxData sfxData, ISfxPlayParameters parameters);
+
+        void StopSfx();
+
+        void Remove();
+    }
+}

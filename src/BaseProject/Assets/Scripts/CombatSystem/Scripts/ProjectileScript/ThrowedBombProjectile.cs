@@ -1,0 +1,42 @@
+using CombatSystem.Core;
+using UnityEngine;
+
+namespace CombatSystem.Scripts
+{
+    public class ThrowedBombProjectile : ProjectileScript
+    {
+        private float maxHeight = 2;
+
+        private float animationTime;
+        private float calculatedMaxHeight;
+        
+        public ThrowedBombProjectile(ISpellProjectile projectile) : base(projectile)
+        {
+            calculatedMaxHeight =  projectile.StartPosition.y + maxHeight;
+        }
+
+        public override void OnUpdate(float deltaTime)
+        {
+            if (!Enabled)
+            {
+                return;
+            }
+
+            if (Projectile == null || Projectile.IsAlive() == false)
+            {
+                return;
+            }
+
+            if ((Projectile.TargetPosition - Projectile.Position).sqrMagnitude <= 0.2f)
+            {
+                Projectile.OriginSpell?.OnSpellProjectileReachedDestination(false, Projectile);
+                Projectile.SetDie();
+                return;
+            }
+
+            animationTime += deltaTime;
+            animationTime %= calculatedMaxHeight;
+            Projectile.TeleportTo(MathParabola.Parabola(Projectile.StartPosition, Projectile.TargetPosition, calculatedMaxHeight, animationTime));
+        }
+    }
+}

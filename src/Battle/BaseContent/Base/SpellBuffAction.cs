@@ -1,0 +1,6 @@
+using CombatSystem.Core;
+
+namespace CombatSystem.Content {
+    public class SpellBuffAction : BaseSpellAction {
+    }
+}

@@ -1,0 +1,11 @@
+using CombatSystem.Core;
+
+namespace CombatSystem.GamePlay
+{
+    public class EquipmentStatus : IEquipmentStatus
+    {
+        public EquipmentStatus()
+        {
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace CombatSystem.Content
+{
+    public struct DaggerNftDame
+    {
+        public bool IsDaggerNft;
+
+        public float percentIncreaseDamage;
+
+        public float hpCatch;
+    }
+}

@@ -1,0 +1,9 @@
+namespace CombatSystem.Core
+{
+    public enum AdventureTimeLoopType
+    {
+        None,
+        Daily,
+        Weekly
+    }
+}

@@ -1,0 +1,7 @@
+namespace CombatSystem.Core
+{
+    public enum AttackType
+    {
+        None, Range, Melee
+    }
+}

@@ -1,0 +1,11 @@
+namespace CombatSystem.Core
+{
+    public enum BuffAddType
+    {
+        ReplaceExisting,
+        RenewExisting,
+        StackAndRenew,
+        StackAndContinue,
+        StackAndOverlaps
+    }
+}

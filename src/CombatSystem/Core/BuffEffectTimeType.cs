@@ -1,0 +1,8 @@
+namespace CombatSystem.Core
+{
+    public enum BuffEffectTimeType
+    {
+        Moment = 1,
+        Continued,
+    }
+}

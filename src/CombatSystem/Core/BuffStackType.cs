@@ -1,0 +1,7 @@
+namespace CombatSystem.Core
+{
+    public enum BuffStackType
+    {
+        UnStackable, Overwrite, Independent, Stackable
+    }
+}

@@ -1,0 +1,8 @@
+namespace CombatSystem.Core
+{
+    public enum DamageType
+    {
+        Physic,
+        Magic
+    }
+}

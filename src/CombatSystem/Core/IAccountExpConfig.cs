@@ -1,0 +1,8 @@
+namespace CombatSystem.Core
+{
+    public interface IAccountExpConfig
+    {
+        int Level { get; }
+        int Exp { get; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace CombatSystem.Core
+{
+    public interface IAdventureGameplayController : ICampaignGameplayController
+    {
+        IAdventureSession AdventureSession { get; }
+        IAdventureSessionState AdventureSessionState { get; }
+    }
+}

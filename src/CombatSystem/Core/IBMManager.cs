@@ -1,0 +1,9 @@
+namespace CombatSystem.Core
+{
+    public interface IBMManager
+    {
+        public IBGMManagerHelper BgmManagerHelper{get;}
+        public void PlayBGMusic(int configID);       
+        public void StopPlayingBGMusic(); 
+    }
+}

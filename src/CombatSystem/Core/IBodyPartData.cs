@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace CombatSystem.Core
+{
+    public interface IBodyPartData
+    {
+        string Name { get; }
+        GameObject Part { get; }
+    }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace CombatSystem.Core
+{
+    public interface IBoneData
+    {
+        string Name { get; }
+        Transform Bone { get; }
+    }
+}

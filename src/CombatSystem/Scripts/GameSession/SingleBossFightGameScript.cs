@@ -1,0 +1,21 @@
+using CombatSystem.Core;
+using CombatSystem.Gameplay;
+using CombatSystem.Inventory;
+using CombatSystem.Manager;
+using UnityEngine;
+
+namespace CombatSystem.Scripts
+{
+    public class SingleBossFightGameScript : NormalGameScript
+    {
+        public SingleBossFightGameScript(IGamePlayController gameController, IDungeonPlayerSession dungeonPlayerSession,
+            IGameControllerStates gameControllerStates, IDungeonSession dungeonSession)
+            : base(gameController, dungeonPlayerSession, gameControllerStates, dungeonSession)
+        {
+        }
+
+        public override void OnLevelCleared()
+        {
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Game.UI
+{
+    public interface IESItem<TModel>
+    {
+        void SetData(TModel data);
+    }
+}

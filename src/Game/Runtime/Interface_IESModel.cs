@@ -1,0 +1,9 @@
+using System;
+
+namespace Game.UI
+{
+    public interface IESModel<TType> where TType : Enum
+    {
+        TType Type { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class MainMenuReviewCancel : MonoBehaviour
+{
+    private void OnEnable()
+    {
+        MainMenuReviewHandler.Disable();
+    }
+}

@@ -1,0 +1,30 @@
+using UnityEngine;
+
+public class TextVersion : MonoBehaviour
+{
+    protected void Awake()
+    {
+        DontDestroyOnLoad(this.gameObject);
+        style = new GUIStyle
+        {
+            alignment = TextAnchor.LowerRight,
+            fontSize = 50,
+            richText = true
+        };
+        style.normal.textColor = Color.white;
+        textRect = new Rect(Screen.width - 500, Screen.height - 100, 500, 100);
+    }
+
+    private GUIStyle style;
+    private Rect textRect;
+    
+    private bool showed;
+    private void OnGUI()
+    {
+        if(this.showed)
+            return;
+        
+        this.showed = true;
+        GUI.Label(textRect,"v. "+Application.version,style);
+    }
+}

@@ -1,0 +1,20 @@
+using System;
+
+namespace Tracking
+{
+    [Serializable]
+    public enum Action
+    {
+        openApp,
+        resumeApp,
+        quitApp,
+        runInBackground
+    }
+
+    [Serializable]
+    public enum Status
+    {
+        failed,
+        success
+    }
+}

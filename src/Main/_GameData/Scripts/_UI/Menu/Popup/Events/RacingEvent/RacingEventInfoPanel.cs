@@ -1,0 +1,7 @@
+using LevelEditor.Core;
+using UI;
+using UnityEngine;
+
+public class RacingEventInfoPanel : BaseEventInfoPanel
+{
+}

@@ -1,0 +1,9 @@
+public class MailBoxItemData
+{
+    public int selectedIndex;
+    public MailData mailData;
+
+    public MailBoxItemData()
+    {
+    }
+}

@@ -1,0 +1,10 @@
+using deVoid.UIFramework;
+using System;
+
+[Serializable]
+public class MailBoxPopupProperties : WindowProperties
+{
+    public MailBoxPopupProperties()
+    {
+    }
+}

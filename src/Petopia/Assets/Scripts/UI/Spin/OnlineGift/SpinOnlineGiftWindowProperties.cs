@@ -1,0 +1,8 @@
+using deVoid.UIFramework;
+
+
+[System.Serializable]
+public class SpinOnlineGiftWindowProperties : WindowProperties
+{
+  public OnlineGiftData onlineGiftData;
+}

@@ -1,0 +1,8 @@
+namespace CombatSystem.Core
+{
+    public interface ITargetFilterParameter
+    {
+        IAttackableUnit SourceUnit { get; }
+        TargetFilter Filter { get; }
+    }
+}

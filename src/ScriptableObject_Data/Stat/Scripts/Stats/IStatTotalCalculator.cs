@@ -1,0 +1,7 @@
+namespace CombatSystem.Core
+{
+    public interface IStatTotalCalculator
+    {
+        float CalculateTotal(IStat stat);
+    }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+using BehaviorDesigner.Runtime.Tasks;
+
+namespace CombatSystem.Core.AI
+{
+    public interface IBotTask
+    {
+        IBotController BotCharacter { get; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace CombatSystem.Core
+{
+    public interface ICharacterDieParameter
+    {
+        IAttackableUnit Killer { get; }
+        IAttackableUnit Victim { get; }
+    }
+}

@@ -1,0 +1,8 @@
+using System.Collections.Generic;
+namespace CombatSystem.Core
+{
+	public interface ICharacterStatModifier
+	{
+		List<IStatModifier> Modifiers { get; }
+	}
+}

@@ -1,0 +1,8 @@
+namespace CombatSystem.Core
+{
+	public interface ICoinDropable : ILevelDropable,IDataWrapper<ICoinDropableData>
+	{
+		int TotalCoin { get; set; }
+		void InitTotalMob(int totalMob);
+	}
+}

@@ -1,0 +1,9 @@
+namespace CombatSystem.Core
+{
+	public interface IColliderController
+	{
+		void SetColliderRadius(float value);
+
+		void SetAllColliderActive(bool value);
+	}
+}

@@ -1,0 +1,8 @@
+namespace CombatSystem.Core
+{
+    public interface IConsumable
+    {
+        void Consume(int amount);
+        bool CanConsume(int amount);
+    }
+}

@@ -1,0 +1,11 @@
+using System.Threading.Tasks;
+using UnityEngine;
+
+namespace CombatSystem.Core
+{
+    public interface ISpriteLoaderHelper
+    {
+        Task<Sprite> LoadSpriteAsync(string path);
+        void UnloadObject();
+    }
+}

@@ -1,0 +1,11 @@
+using System.Threading.Tasks;
+using UnityEngine;
+
+namespace CombatSystem.Core
+{
+    public interface ITextureLoaderHelper
+    {
+        Task<Texture> LoadTextureAsync(string path);
+        void UnloadObject();
+    }
+}

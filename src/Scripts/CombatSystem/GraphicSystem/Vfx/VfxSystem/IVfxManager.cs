@@ -1,0 +1,12 @@
+using System.Threading.Tasks;
+using UnityEngine;
+
+namespace CombatSystem.Core
+{
+    public interface IVfxManager
+    {
+        void VisualizeVfx(int vfxID, Vector3 position, Quaternion rotation, IGraphicObject actor, IGraphicObject projectile, IGraphicObject attachObject, float? overrideLifeTime = null);
+        Task<IVfxHandler> VisualizeAVfx(int vfxID, Vector3 position, Quaternion rotation, IGraphicObject actor, IGraphicObject projectile,IGraphicObject attachObject, float? overrideLifeTime = null);
+
+    }
+}

@@ -1,0 +1,7 @@
+namespace CombatSystem.Core
+{
+    public interface ISpellScript : IUpdate, ISpellBehavior
+    {
+        ISpell Spell { get; }
+    }
+}

@@ -1,0 +1,121 @@
+using System;
+using System.Threading.Tasks;
+using CombatSystem.Content;
+using CombatSystem.Core;
+using CombatSystem.GamePlay;
+using CombatSystem.Helper;
+using Cysharp.Threading.Tasks;
+using GAME;
+using UnityEngine;
+namespace CombatSystem.Scripts
+{
+    public class EliteOrangeSpell02 : Spell
+    {
+        private float distance;
+        private int timeBound;
+        private Vector3 lastPos;
+        private IProjectileData extraProjectileData;
+        private float originRadius;
+        private int idExtraProjectile = 53;
+
+        public EliteOrangeSpell02(IAttackableUnit owner, ISpellData data, IEquipment equipment = null) : base(owner,
+            data, equipment)
+        {
+        }
+        protected override void LoadAdditionalData(ISpellData data)
+        {
+            base.LoadAdditionalData(data);
+            extraProjectileData = ContentManager.Instance.GetProjectileData(idExtraProjectile);
+            distance = Convert.ToInt32(GameHelper.GetDataValueByName("distance_bounce", data.AdditionalDatas)) / 1000f;
+        }
+        public override void LaunchProjectiles()
+        {
+            projectileData = ContentManager.Instance.GetProjectileData(SpellData.ProjectileDataID);
+            base.LaunchProjectiles();
+            timeBound = 0;
+            originRadius = SpellData.AoeCircleRadius;
+        }
+
+        public override void OnSpellProjectileReachedDestination(bool isInterrupted, ISpellProjectile projectile)
+        {
+            base.OnSpellProjectileReachedDestination(isInterrupted, projectile);
+            if (isInterrupted) return;
+            
+            lastPos = projectile.TargetPosition;
+            lastPos.y = 0;
+            if (timeBound < 1)
+            {
+                LaunchExtraProjectile();
+                timeBound++;
+            }
+        }
+        
+        private async void LaunchExtraProjectile()
+        {
+            foreach (var script in SpellScripts)
+            {
+                script.LaunchProjectiles();
+            }
+
+            if (extraProjectileData == null) return;
+            var delayTimeSpan = TimeSpan.FromSeconds(GetLaunchProjectileDelayEmission());
+
+            IsProjectileMiss = true;
+            for (var i = 0; i < 2; i++)
+            {
+                var projectile = await CreateExtraProjectile(extraProjectileData, i);
+                ApplyVfxForProjectile(projectile, ProjectileVfxIds.ToArray());
+                if (delayTimeSpan.TotalMilliseconds > 0)
+                    await UniTask.Delay(delayTimeSpan);
+            }
+        }
+        
+        
+        private async Task<ISpellProjectile> CreateExtraProjectile(IProjectileData data, int id)
+        {
+            var originCastYaw = Owner.Rotation.eulerAngles.y;
+            var angleDir = id == 0 ? 90 : -90;
+            var startDirection = Quaternion.AngleAxis(angleDir, Vector3.up) * castInfo.CastDirection.normalized;
+            var initPosition = lastPos;
+            var targetPosition = lastPos + (startDirection * distance);
+            var evt = new TriggerSpellIndicatorEventData(SpellData.RangeIndicatorConfig[0], castInfo, SpellData, Owner);
+            evt.SetForPosition(targetPosition);
+            APIEventManager.Dispatcher.PostEvent(EventID.TriggerShowSpellIndicator, evt);
+            
+            var bulletSpeedAddition = Owner.Stats.GetAdditionalStat(AdditionalStatDefinitions.bullet_speed);
+            var bulletLifeTimeAddition = Owner.Stats.GetAdditionalStat(AdditionalStatDefinitions.bullet_lifetime);
+            var createProjectileData = new CreateProjectileData
+            {
+                Data = data,
+                LifeTime = data.LifeTime + bulletLifeTimeAddition.Total,
+                Speed = data.Speed + bulletSpeedAddition.Total,
+                TurnRate = data.TurnRate
+            };
+            var spellProjectile = await GameSpawnManager.Instance.CreateSpellProjectile(createProjectileData, initPosition.x,
+                initPosition.y, initPosition.z, originCastYaw);
+            spellProjectile.CastInfo = castInfo;
+            spellProjectile.StartDirection = startDirection;
+            spellProjectile.Target = castInfo.Target;
+            spellProjectile.TargetPosition = targetPosition;
+            spellProjectile.StartPosition = initPosition;
+            spellProjectile.OriginSpell = this;
+            spellProjectile.RicochetTime = 0;
+            spellProjectile.AllowHitSameTarget = data.AllowHitSameTarget;
+            spellProjectile.AllowBounce = data.CanBounce;
+            spellProjectile.AllowPierceWall = data.CanPierceWall;
+            spellProjectile.LoadProjectileScript(data.ProjectileScript, data.FlyType);
+
+            if (SpellHelper.HasLaunchVfxIds(this))
+                PlayVfxs(LaunchProjectileVfxIds, initPosition, Quaternion.identity, Owner, spellProjectile, castInfo.Target);
+            if (SpellHelper.HasLaunchSfxId(SpellData))
+                PlaySfx(SpellData.LaunchProjectileSfxID, initPosition, null);
+
+            return spellProjectile;
+        }
+
+        protected override float GetSpellAoeCircleRadius()
+        {
+            return originRadius * (1 - timeBound * 0.1f);
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace CombatSystem.Core
+{
+    public interface ITakeBuffParameters
+    {
+        int BuffID { get; }
+        IAttackableUnit From { get; }
+        IAttackableUnit Target { get; }
+        ISpell SpellSource { get; }
+        float? OverrideDuration { get; }
+        bool IsEventBuff { get; }
+    }
+}

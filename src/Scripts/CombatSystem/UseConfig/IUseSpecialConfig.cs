@@ -1,0 +1,10 @@
+namespace CombatSystem.Core
+{
+    #region For Testing
+
+    public interface IUseSpecialConfig
+    {
+        bool IsUseSpecialConfig();
+    }
+    #endregion
+}

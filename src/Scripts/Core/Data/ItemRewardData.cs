@@ -1,0 +1,7 @@
+[System.Serializable]
+public class ItemRewardData
+{
+    public int ItemID;
+    public int ItemValue;
+    public int ItemRarity;
+}

@@ -1,0 +1,19 @@
+namespace Game.Defines
+{
+    public enum RentingCardType {
+        Rent,
+        Rented,
+        Offer,
+        Lease,
+        Leased,
+        LeaseForInvididual,
+        LeaseOnMarket,
+    }
+    public enum RentingCardState {
+        Available,
+        Listing,
+        Offer,
+        Rented,
+        Cancel,
+    }
+}

@@ -1,0 +1,9 @@
+namespace Game.Defines
+{
+    public enum RentingCellViewType
+    {
+        Header,
+        Content,
+        ContentWithProfit
+    }    
+}

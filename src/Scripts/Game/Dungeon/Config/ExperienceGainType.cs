@@ -1,0 +1,9 @@
+namespace LevelEditor.Core
+{
+    public enum ExperienceGainType
+    {
+        Undefined,
+        Flat,
+        Percent
+    }
+}

@@ -1,0 +1,144 @@
+using Core.Optional;
+using Cysharp.Threading.Tasks;
+using System;
+using CombatSystem.Content;
+using CombatSystem.Core;
+using CombatSystem.GamePlay;
+using DG.Tweening;
+using TMPro;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+public class ShopGoldItem : AShopItem
+{
+    [SerializeField] private TMP_Text textItemValue;
+    [SerializeField] private RawImage imgItemIcon;
+    [SerializeField] private TMP_Text textItemPrice;
+    [SerializeField] private RawImage imgPriceType;
+    [SerializeField] private HorizontalLayoutGroup priceTextGroup;
+    [SerializeField] private Texture2D adIcon;
+    [SerializeField] private Image imageAdTag;
+
+    [SerializeField] private RectTransform vfxBackHolder;
+    [SerializeField] private RectTransform vfxFrontHolder;
+
+    [SerializeField] private Button button;
+    [SerializeField] private GameObject disabledObject;
+    [SerializeField] private TMP_Text textLimitation;
+    [SerializeField] private Color normalTextLimitationColor;
+    [SerializeField] private Color outOfStockTextLimitationColor;
+
+    [SerializeField] private string freeText = "FREE";
+    [SerializeField] private string textLimitationFormat = "{0}/{1}";
+
+    private void Start()
+    {
+        button.onClick.AddListener(OnItemClicked);
+    }
+
+    private void OnDestroy()
+    {
+        button.onClick.RemoveListener(OnItemClicked);
+    }
+
+    private void OnItemClicked()
+    {
+        onSelect?.Invoke(this, ShopItemData);
+    }
+
+    private async void ApplyPriceTypeIcon(string iconPath)
+    {
+        imgPriceType.texture = await GraphicLoader.Instance.LoadTextureAsync(iconPath);
+        imgPriceType.SetNativeSize();
+    }
+
+    private async void LoadVfxBack(string vfxPath)
+    {
+        if (string.IsNullOrEmpty(vfxPath)) return;
+        var gameObject = await GraphicLoader.Instance.LoadVfxAsync(vfxPath);
+        if (gameObject == null) return;
+        Instantiate(gameObject, vfxBackHolder);
+    }
+
+    private async void LoadVfxFront(string vfxPath)
+    {
+        if (string.IsNullOrEmpty(vfxPath)) return;
+        var gameObject = await GraphicLoader.Instance.LoadVfxAsync(vfxPath);
+        if (gameObject == null) return;
+        Instantiate(gameObject, vfxFrontHolder);
+    }
+
+    private async void ApplyImageIcon(string path)
+    {
+        imgItemIcon.texture = await GraphicLoader.Instance.LoadTextureAsync(path);
+        imgItemIcon.SetNativeSize();
+    }
+
+    public override async void SetData(IShopItemData itemData, Func<IShopItemData, string> getLocalItemPrice,
+        Predicate<IShopItemData> isPurchased)
+    {
+        if (itemData == null)
+        {
+            Debug.LogError("gold item data == null");
+            return;
+        }
+
+        ShopItemData = itemData;
+        ShopItemId = itemData.Id;
+        textItemValue.text = itemData.ItemAmount[0].ToString();
+
+        priceTextGroup.enabled = false;
+        textItemPrice.text = itemData.Price == 0
+            ? freeText
+            : string.Format(textPriceFormat, itemData.Price, getLocalItemPrice(itemData).ToUpper());
+
+        if (itemData.Limit > 0)
+        {
+            disabledObject.gameObject.SetActive(itemData.TodayPurchasedCount >= itemData.Limit);
+            textLimitation.text = string.Format(textLimitationFormat, itemData.Limit - itemData.TodayPurchasedCount,
+                itemData.Limit);
+            textLimitation.color = itemData.TodayPurchasedCount < itemData.Limit
+                ? normalTextLimitationColor
+                : outOfStockTextLimitationColor;
+            textLimitation.gameObject.SetActive(true);
+        }
+        else
+        {
+            button.interactable = true;
+            disabledObject.gameObject.SetActive(false);
+            textLimitation.gameObject.SetActive(false);
+        }
+
+        if (imageAdTag != null) imageAdTag.gameObject.SetActive(itemData.UseAd);
+        if (itemData.UseAd)
+        {
+            imgPriceType.texture = adIcon;
+            imgPriceType.SetNativeSize();
+        }
+        else
+        {
+            IGameItem item = ContentManager.Instance.GetGameItem(itemData.ItemTypePrice);
+            ApplyPriceTypeIcon(item.IconPath);
+        }
+
+        ApplyImageIcon(itemData.IconPath);
+        LoadVfxBack(itemData.VfxBackPath);
+        LoadVfxFront(itemData.VfxFrontPath);
+
+        await UniTask.Yield(PlayerLoopTiming.LastUpdate);
+        priceTextGroup.enabled = true;
+        LayoutRebuilder.ForceRebuildLayoutImmediate(priceTextGroup.transform as RectTransform);
+    }
+}
+
+
+public class ShopGoldItemData
+{
+    public string itemId;
+    public uint itemValue;
+    public long itemPrice;
+    public bool useAd;
+    public string itemIconPath;
+    public int priceType;
+}

@@ -1,0 +1,5 @@
+namespace Game.Core {
+    public interface ICollection { 
+        public void Init();
+    }
+}

@@ -1,0 +1,7 @@
+using CombatSystem.Core;
+
+public class AchievementItemData
+{
+    public IAchivementData AchivementData { get; set; }
+    public AchievementDataModel DataModel { get; set; }
+}

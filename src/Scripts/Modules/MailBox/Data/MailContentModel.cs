@@ -1,0 +1,6 @@
+public class MailContentModel
+{
+    public MailContentDataModel data;
+
+    public long created_time;
+}

@@ -1,0 +1,4 @@
+public class MailDetailModel : MailDataModel
+{
+    public MailContentModel mail;
+}

@@ -1,0 +1,10 @@
+public class MailExtraDataModel
+{
+    public string title;
+
+    public string from;
+
+    public System.Collections.Generic.List<MailItemData> items;
+
+    public int trophy;
+}

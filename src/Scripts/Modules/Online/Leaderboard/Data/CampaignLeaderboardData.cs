@@ -1,0 +1,7 @@
+using System.Collections.Generic;
+
+public class CampaignLeaderboardData
+{
+    public List<CampaignLeaderboardRecordData> listRanks;
+    public CampaignLeaderboardRecordData userRank;
+}

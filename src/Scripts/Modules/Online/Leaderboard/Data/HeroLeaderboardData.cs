@@ -1,0 +1,7 @@
+using System.Collections.Generic;
+
+public class HeroLeaderboardData : BaseLeaderboardData
+{
+    public List<HeroLeaderboardRecordData> listRanks;
+    public HeroLeaderboardRecordData userRank;
+}

@@ -1,0 +1,5 @@
+public class HeroLeaderboardRecordData : BaseLeaderboardData
+{
+    public int owner_id;
+    public int level;
+}

@@ -1,0 +1,55 @@
+using CombatSystem.Content;
+using CombatSystem.Core;
+using CombatSystem.GamePlay;
+using DataAccess.RuntimeData.Scripts;
+using Helper;
+using UnityEngine;
+
+namespace CombatSystem.Scripts
+{
+    public class BounceAdjustBuff : ABuffEffect
+    {
+        public BounceAdjustBuff(IBuff buff, IAttackableUnit fromUnit, IAttackableUnit targetUnit, IBuffEffectData buffEffectData) : base(buff, fromUnit, targetUnit, buffEffectData)
+        {
+        }
+
+
+        private int? previousBounceLimit;
+        private bool? previousBounce;
+
+        public override BuffEffectType GetType()
+        {
+            return BuffEffectType.StatAdjust;
+        }
+
+        public override void OnAdd()
+        {
+            base.OnAdd();
+            previousBounce = TargetUnit.Stats.overrideBounce;
+            previousBounceLimit = TargetUnit.Stats.overrideBounceLimit;
+            
+        }
+        
+
+        public override void OnTrigger()
+        {
+            base.OnTrigger();
+            var overrideBounceValue = (int)BuffEffectData.Cookie1;
+
+            var overrideBounce = (overrideBounceValue > 0) ? true : false;
+
+            var overrideBounceLimit = (int)BuffEffectData.Cookie2;
+
+            TargetUnit.Stats.overrideBounce = overrideBounce;
+            TargetUnit.Stats.overrideBounceLimit = overrideBounceLimit;
+        }
+
+        public override void OnEnd()
+        {
+            base.OnEnd();
+
+            TargetUnit.Stats.overrideBounce = previousBounce;
+            TargetUnit.Stats.overrideBounceLimit = previousBounceLimit;
+        }
+    }
+}

@@ -1,0 +1,43 @@
+using Cysharp.Threading.Tasks;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using CombatSystem.GamePlay;
+using Logger = CombatSystem.Core.Logger;
+
+public class ItemUIRowReferral : MonoBehaviour
+{
+    [SerializeField] private Image imgAvatar;
+    [SerializeField] private TMP_Text txtUserName;
+    [SerializeField] private TMP_Text txtUserID;
+    [SerializeField] private TMP_Text txtProfit;
+
+    public void LoadData(ReferralChildrenData data)
+    {
+        LoadUserInfo(data.miraiId).Forget();
+        double totalRewardAmount = 0;
+        
+        if (data.data != null)
+        {
+            totalRewardAmount = data.data.totalReferralPrice;
+        }
+        
+        txtProfit.text = SdkGuildHelper.GetPriceString(totalRewardAmount, 9);
+        txtUserName.text = data.name;
+    }
+
+    private async UniTask LoadUserInfo(string miraiId)
+    {
+        try
+        {
+            var userData = await API.APIGame.GetUserInfoBasedMiraiId(miraiId);
+            
+            imgAvatar.sprite = await GraphicLoader.Instance.LoadSpriteAsync(SdkGuildHelper.GetUserAvatarUrl(userData.extra_data.avatar_code));
+            txtUserID.text = SdkGuildHelper.GetUserName(userData);
+        }
+        catch (System.Exception)
+        {
+            txtUserID.text = $"{miraiId}";
+        }
+    }
+}

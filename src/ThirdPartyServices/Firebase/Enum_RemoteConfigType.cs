@@ -1,0 +1,7 @@
+namespace ThirdPartyServices.Firebase
+{
+    public enum RemoteConfigType
+    {
+        CoreFeatureStatus, Environment, GuildSeasonPoolReward, InAppPurchaseProduct, KeyStoreConfig, MaintainingMode, Version
+    }
+}

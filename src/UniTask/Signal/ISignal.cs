@@ -1,0 +1,7 @@
+namespace deVoid.Utils
+{
+    public interface ISignal
+    {
+        string Hash { get; }
+    }
+}
