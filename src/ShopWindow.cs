@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using API.Data.DataModel;
-using API.Data.ViewModel.LotteryData;
 using Cysharp.Threading.Tasks;
 using deVoid.UIFramework;
 using Helper.Singleton;

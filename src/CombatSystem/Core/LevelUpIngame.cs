@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using CombatSystem.Helper;
+using Helper;
 using UnityEngine;
 
 namespace CombatSystem.Core

@@ -4,7 +4,7 @@ using CombatSystem.Content;
 using CombatSystem.Core;
 using UnityEngine;
 using CombatSystem.GamePlay;
-using CombatSystem.Helper;
+using Helper;
 
 namespace CombatSystem.Core
 {

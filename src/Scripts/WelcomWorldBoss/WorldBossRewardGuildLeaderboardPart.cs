@@ -3,7 +3,6 @@ using Briterix.AwesomeList;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using static Resistant.Common.CommonModels;
 
 public class WorldBossRewardGuildLeaderboardPart : WorldBossGuildLeaderboardPart
 {

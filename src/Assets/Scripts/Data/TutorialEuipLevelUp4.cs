@@ -1,4 +1,3 @@
-using APIEventManager;
 using CombatSystem.Content;
 using CombatSystem.Core;
 using Cysharp.Threading.Tasks;

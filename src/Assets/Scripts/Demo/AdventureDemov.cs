@@ -1,4 +1,3 @@
-using APIManager.Data;
 using CombatSystem.Content;
 using CombatSystem.Core;
 using LevelEditor.Content.Scriptable;

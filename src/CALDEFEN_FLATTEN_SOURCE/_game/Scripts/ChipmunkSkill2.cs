@@ -2,7 +2,7 @@ using System;
 using System.Threading.Tasks;
 using CombatSystem.Core;
 using CombatSystem.Content;
-using CombatSystem.Helper;
+using Helper;
 using CombatSystem.GamePlay;
 using Cysharp.Threading.Tasks;
 using UnityEngine;

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using CombatSystem.Core;
 using CombatSystem.GamePlay;
-using CombatSystem.Helper;
+using Helper;
 using Cysharp.Threading.Tasks;
 using DG.Tweening;
 using UnityEngine;

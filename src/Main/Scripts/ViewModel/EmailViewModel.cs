@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
-using API;
-using APIManager;
 using UnityEngine;
 
 public class MailBoxViewModel : ViewModel

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using APIManager;
-using API;
 using System;
 using Cysharp.Threading.Tasks;
 using UnityEngine;

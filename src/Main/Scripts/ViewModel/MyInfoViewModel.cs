@@ -1,8 +1,6 @@
 using System;
 using System.Threading;
 using System.Threading.Tasks;
-using API;
-using APIManager;
 using Cysharp.Threading.Tasks;
 using Game.Core;
 using Game.Runtime;

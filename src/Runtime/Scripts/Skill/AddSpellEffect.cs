@@ -1,5 +1,5 @@
 using CombatSystem.Core;
-using CombatSystem.Helper;
+using Helper;
 
 namespace CombatSystem.Scripts
 {

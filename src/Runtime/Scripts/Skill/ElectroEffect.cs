@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 using CombatSystem.Content;
 using CombatSystem.Core;
 using CombatSystem.GamePlay;
-using CombatSystem.Helper;
+using Helper;
 using Cysharp.Threading.Tasks;
 using UnityEngine;
 

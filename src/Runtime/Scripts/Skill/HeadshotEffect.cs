@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using CombatSystem.Content;
 using CombatSystem.Core;
-using CombatSystem.Helper;
+using Helper;
 using UnityEngine;
 
 namespace CombatSystem.Scripts

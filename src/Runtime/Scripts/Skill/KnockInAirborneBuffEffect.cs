@@ -2,7 +2,7 @@ using System;
 using CombatSystem.Content;
 using CombatSystem.Core;
 using CombatSystem.GamePlay;
-using CombatSystem.Helper;
+using Helper;
 using DG.Tweening;
 using UnityEngine;
 

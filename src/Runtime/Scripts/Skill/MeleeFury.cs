@@ -4,7 +4,7 @@ using System.Linq;
 using CombatSystem.Content;
 using CombatSystem.Core;
 using CombatSystem.GamePlay;
-using CombatSystem.Helper;
+using Helper;
 using UnityEngine;
 
 namespace CombatSystem.Scripts

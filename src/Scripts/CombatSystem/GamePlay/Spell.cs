@@ -7,7 +7,7 @@ using Cysharp.Threading.Tasks;
 using CombatSystem.Content;
 using CombatSystem.Core;
 using CombatSystem.GamePlay;
-using CombatSystem.Helper;
+using Helper;
 using Med.SafeValue;
 using UnityEngine;
 

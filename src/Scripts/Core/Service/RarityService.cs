@@ -116,24 +116,4 @@ namespace CombatSystem.Core
     }
 
 
-    public class Rarity : IRarity
-    {
-        public Rarity(IRarityData data)
-        {
-            RarityData = data;
-        }
-
-        private IRarityData rarityData;
-
-        public IRarityData RarityData
-        {
-            get => rarityData;
-            set => rarityData = value;
-        }
-
-        public bool IsMaxlevel(int level)
-        {
-            return level >= RarityData.MaxLevelUnlock;
-        }
-    }
 }

@@ -158,7 +158,7 @@ public class LoginMiraiIDPanel : APanel
         try
         {
             APIEventManager.TrackingDispatcher.PostEvent(TrackingEventID.AirBridgeEvent, new BaseAirBridgeEventData("all_registration", 0));
-            var res = await SdkGuildHelper.RegisterAccount(cts.Token);
+            await SdkGuildHelper.RegisterAccount(cts.Token);
             UIPetopiaExtionsion.HideApiLoadingScreen(this);
         }
         catch (Exception ex)
@@ -193,7 +193,7 @@ public class LoginMiraiIDPanel : APanel
 
         try
         {
-            var res = await SdkGuildHelper.ForgotAccount(cts.Token);
+            await SdkGuildHelper.ForgotAccount(cts.Token);
             UIPetopiaExtionsion.HideApiLoadingScreen(this);
         }
         catch (Exception ex)

@@ -6,7 +6,6 @@ using DG.Tweening;
 using deVoid.UIFramework;
 using ObraVex;
 using UnityEngine;
-using API;
 using AirBridge;
 using Mirai.Runtime;
 

@@ -1004,9 +1004,9 @@ public static class SdkGuildHelper
         return data.user.extraData.avatar_code;
     }
 
-    public static async Task<List<GuildHistory>> GetMyGuildHistory(int page = 1, int limit = 100)
+    public static async Task<List<Mirai.GuildHistory>> GetMyGuildHistory(int page = 1, int limit = 100)
     {
-        List<GuildHistory> result = await GetMyGuild().GetGuildHistories(page, limit);
+        List<Mirai.GuildHistory> result = await GetMyGuild().GetGuildHistories(page, limit);
         return result;
     }
 

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Threading;
-using API;
-using APIManager;
 using Cysharp.Threading.Tasks;
 using CombatSystem.Core;
 using DBM.Config;

@@ -1,8 +1,6 @@
 using System;
 using System.Threading;
 using System.Threading.Tasks;
-using API;
-using APIManager;
 using CombatSystem.Core;
 using Cysharp.Threading.Tasks;
 using Game.Context;

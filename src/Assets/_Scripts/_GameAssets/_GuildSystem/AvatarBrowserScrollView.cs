@@ -5,14 +5,6 @@ using Cysharp.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.UI;
 
-public interface IAvatarBrowserDatasource
-{
-	AvatarModel GetDataAt(int index);
-
-	bool IsIndexSelected(int index);
-	
-	int GetDataCount();
-}
 
 public interface IAvatarBrowserDelegate
 {

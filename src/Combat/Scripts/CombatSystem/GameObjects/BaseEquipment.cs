@@ -1,7 +1,7 @@
 using System;
 using CombatSystem.Content;
 using CombatSystem.Core;
-using CombatSystem.Helper;
+using Helper;
 using UnityEngine;
 
 namespace CombatSystem.GamePlay

@@ -1,6 +1,6 @@
 using Ez.Pooly;
 using CombatSystem.Core;
-using CombatSystem.Helper;
+using Helper;
 using CombatSystem.Content;
 using CombatSystem.EntityDefinitions.Models;
 using CombatSystem.Scripts;

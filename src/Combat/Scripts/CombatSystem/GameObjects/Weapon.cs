@@ -1,6 +1,6 @@
 using CombatSystem.Content;
 using CombatSystem.Core;
-using CombatSystem.Helper;
+using Helper;
 using UnityEngine;
 
 namespace CombatSystem.GamePlay

@@ -7,7 +7,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using CombatSystem.Scripts.Content.SkillContents;
-using CombatSystem.Scripts.Helper;
+using Helper;
 using UnityEngine;
 
 namespace CombatSystem.Scripts

@@ -6,7 +6,7 @@ using Cysharp.Threading.Tasks;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using CombatSystem.Scripts.Content.SkillContents;
-using CombatSystem.Scripts.Helper;
+using Helper;
 using UnityEngine;
 
 namespace CombatSystem.Scripts

@@ -1,5 +1,5 @@
 using CombatSystem.Core;
-using Med;
+using SafeValue = Med.SafeValue;
 using UnityEngine;
 
 namespace CombatSystem.Content

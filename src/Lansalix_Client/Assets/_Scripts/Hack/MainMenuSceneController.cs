@@ -8,7 +8,6 @@ using deVoid.UIFramework;
 using Mirai;
 using ThirdPartyServices.Firebase;
 using UnityEngine;
-using Page = Com.Mirai.SoccerLegend.Page;
 
 public class MainMenuSceneController : MonoBehaviour
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using API;
 using Cysharp.Threading.Tasks;
 using Lean.Gui;
 using TMPro;

@@ -7,7 +7,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
-using API;
 
 public class LunarCheckInPopup : AWindowController
 {

@@ -3,7 +3,6 @@ using UnityEngine;
 using deVoid.UIFramework;
 using deVoid.Utils;
 using TMPro;
-using API;
 using Cysharp.Threading.Tasks;
 using System;
 using System.Collections;

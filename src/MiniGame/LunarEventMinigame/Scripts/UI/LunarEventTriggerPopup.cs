@@ -2,7 +2,6 @@ using UnityEngine;
 using deVoid.UIFramework;
 using deVoid.Utils;
 using TMPro;
-using API;
 using Cysharp.Threading.Tasks;
 using MiniGame.EventHalloween.Scripts;
 

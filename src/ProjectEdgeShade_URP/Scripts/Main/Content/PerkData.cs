@@ -1,5 +1,4 @@
 using CombatSystem.Core;
-using CombatSystem.Stat;
 using ScriptableObjectArchitecture;
 using UnityEngine;
 

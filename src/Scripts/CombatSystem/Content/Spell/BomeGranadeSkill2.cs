@@ -3,7 +3,7 @@ using Cysharp.Threading.Tasks;
 using CombatSystem.Core;
 using CombatSystem.GamePlay;
 using System.Threading.Tasks;
-using CombatSystem.Helper;
+using Helper;
 using DG.Tweening;
 using UnityEngine;
 using System.Threading;

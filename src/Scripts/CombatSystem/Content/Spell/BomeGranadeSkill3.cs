@@ -2,7 +2,7 @@ using System;
 using Cysharp.Threading.Tasks;
 using CombatSystem.Core;
 using CombatSystem.GamePlay.UI;
-using CombatSystem.Helper;
+using Helper;
 using CombatSystem.GamePlay;
 
 namespace CombatSystem.Scripts

@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 using CombatSystem.Content;
 using CombatSystem.Core;
 using CombatSystem.GamePlay;
-using CombatSystem.Helper;
+using Helper;
 using Cysharp.Threading.Tasks;
 using GAME;
 using UnityEngine;

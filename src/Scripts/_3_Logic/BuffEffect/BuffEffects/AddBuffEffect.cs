@@ -1,6 +1,6 @@
 using CombatSystem.Core;
 using System;
-using CombatSystem.Helper;
+using Helper;
 using CombatSystem.Utilities;
 using UnityEngine;
 using Random = UnityEngine.Random;

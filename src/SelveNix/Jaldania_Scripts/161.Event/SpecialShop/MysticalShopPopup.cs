@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using API;
 using deVoid.UIFramework;
 using UnityEngine;
 using TMPro;

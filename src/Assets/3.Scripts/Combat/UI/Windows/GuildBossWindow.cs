@@ -14,7 +14,6 @@ using Spine.Unity;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using LoadingScreenEventData = deVoid.UIFramework.LoadingScreenEventData;
 
 public class GuildBossWindow : BaseMainMenuWindow<GuildBossWindowProperties>, IGuildBossBrowserDatasource, IGuildBossBrowserDelegate
 {

@@ -1,7 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using API;
-using APIManager;
 
 public class PersonalLeaderboardViewModel : ViewModel
 {

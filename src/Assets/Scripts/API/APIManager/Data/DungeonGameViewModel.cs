@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using API;
 using LevelEditor.Content.Scriptable;
 using LevelEditor.Core;
 

@@ -1,7 +1,7 @@
 using System;
 using CombatSystem.Core;
 using CombatSystem.GamePlay;
-using CombatSystem.Helper;
+using Helper;
 using UnityEngine;
 
 namespace CombatSystem.Scripts

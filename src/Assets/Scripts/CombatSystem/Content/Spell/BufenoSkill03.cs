@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using CombatSystem.Content;
 using CombatSystem.Core;
 using CombatSystem.GamePlay;
-using CombatSystem.Helper;
+using Helper;
 using UnityEngine;
 
 namespace CombatSystem.Scripts

@@ -4,7 +4,7 @@ using CombatSystem.Core;
 using CombatSystem.GamePlay;
 using UnityEngine;
 using System.Threading;
-using CombatSystem.Helper;
+using Helper;
 
 
 namespace CombatSystem.Scripts

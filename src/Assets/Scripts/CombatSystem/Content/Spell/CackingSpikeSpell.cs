@@ -4,7 +4,7 @@ using CombatSystem.Content;
 using Cysharp.Threading.Tasks;
 using CombatSystem.Core;
 using CombatSystem.GamePlay;
-using CombatSystem.Helper;
+using Helper;
 using UnityEngine;
 
 namespace CombatSystem.Scripts

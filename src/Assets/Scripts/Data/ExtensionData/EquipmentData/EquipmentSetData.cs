@@ -3,7 +3,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using CombatSystem.Content.ModuleContent;
 using System;
-using CombatSystem.Core.Helper;
+using Helper;
 
 namespace CombatSystem.Core
 {

@@ -21,7 +21,7 @@ using Net.Res.User;
 using Scripts.Script.API;
 using ScriptableObjectArchitecture;
 using UnityEngine;
-using Logger = MyGame.Scripts.Common.Optimize.Logger;
+using Logger = global::Logger;
 using Object = UnityEngine.Object;
 using Random = UnityEngine.Random;
 

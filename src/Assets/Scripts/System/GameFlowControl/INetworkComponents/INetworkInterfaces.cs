@@ -515,29 +515,9 @@ public interface ITabBar
 #endregion
 
 #region Leaderboard
-public interface ILeaderboardHeroBrowserScrollViewDatasource
-{
-    public LeaderboardHeroItemData GetDataAt(int index);
 
-    public int GetDataCount();
-}
 
-public interface ILeaderboardCampaignBrowserScrollViewDatasource
-{
-    public LeaderboardCampaignItemData GetDataAt(int index);
 
-    public int GetDataCount();
-}
-
-public interface LeaderboardCampaignBrowserScrollViewDelegate
-{
-    void OnItemSelect(int index, PersonalLeaderBoardItem item);
-}
-
-public interface ILeaderboardHeroBrowserScrollViewDelegate
-{
-    void OnItemSelect(int index, PersonalLeaderBoardItem item);
-}
 
 public enum LayoutType
 {
@@ -550,10 +530,6 @@ public enum LayoutType
 #endregion
 
 #region Hero Upgrade
-public interface IHeroInventoryTrayDataSource
-{
-    bool IsItemEquipped(int id);
-}
 
 public interface IItemView<T>
 {
@@ -600,10 +576,6 @@ public interface IAvatarBrowserDatasource
     int GetDataCount();
 }
 
-public interface IAvatarBrowserDelegate
-{
-    void OnItemClicked(int index);
-}
 
 #endregion
 
@@ -667,12 +639,6 @@ public interface IGuildMemberBrowserDelegate
     void OnKickUser(int index, GuildMemberModel item);
 }
 
-public interface IGuildChatDatasource
-{
-    GuildMessageModel GetDataAt(int index);
-
-    int GetDataCount();
-}
 
 public interface IGuildQuestBrowserDatasource
 {
@@ -693,33 +659,11 @@ public interface IGuildHistoryBrowserDatasource
     int GetDataCount();
 }
 
-public interface IGuildOfficeJoinRequestBrowserDatasource
-{
-    JoinRequestModel GetDataAt(int index);
 
-    int GetDataCount();
-}
-
-public interface IGuildOfficeJoinRequestBrowserDelegate
-{
-    void OnRejectRequest(int index);
-
-    void OnApproveRequest(int index);
-}
 #endregion
 
 #region Guild Rent Nft
-public interface IGuildRentNftBrowserDatasource
-{
-	GuildRentNftModel GetDataAt(int index);
 
-	int GetDataCount();
-}
-
-public interface IGuildRentNftBrowserDelegate
-{
-	public void OnItemSelect(int index);
-}
 #endregion
 
 
@@ -741,12 +685,6 @@ public interface IGuildUserHistoryBrowserDelegate
 
 #region Guild Boss
 
-public interface IGuildBossBrowserDatasource
-{
-	GuildBossItemModel GetDataAt(int index);
-
-	int GetDataCount();
-}
 
 public interface IGuildBossBrowserDelegate
 {
@@ -759,12 +697,6 @@ public interface IGuildBossBrowserDelegate
 	void OnSelect(int index);
 }
 
-public interface IGuildBossRankingBrowserDatasource
-{
-	GuildBossRankingItemModel GetDataAt(int index);
-
-	int GetDataCount();
-}
 
 #endregion
 
@@ -805,12 +737,6 @@ public interface IWorldBossPersonalLeaderBoardDatasource
 	int GetDataCount();
 }
 
-public interface IWorldBossGuildLeaderBoardDatasource
-{
-	WorldBossGuildLeadboardDataModel GetDataAt(int index);
-
-	int GetDataCount();
-}
 
 #endregion
 

@@ -1,7 +1,6 @@
 #region
 
 using Cysharp.Threading.Tasks;
-using API;
 using System;
 using System.Collections;
 using System.Collections.Generic;

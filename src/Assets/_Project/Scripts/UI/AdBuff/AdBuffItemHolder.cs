@@ -1,7 +1,5 @@
 using CombatSystem.Content;
 using CombatSystem.GamePlay;
-using API.Cores.RESTful;
-using API.Cores;
 using Code.UserData;
 using Cysharp.Threading.Tasks;
 using deVoid.UIFramework;

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using API.Cores;
-using API.Game.Models;
 using CombatSystem.Content;
 using CombatSystem.GamePlay;
 using Code.UserData;

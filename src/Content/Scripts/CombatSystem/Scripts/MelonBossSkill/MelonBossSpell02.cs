@@ -2,7 +2,7 @@ using CombatSystem.Content;
 using CombatSystem.Core;
 using CombatSystem.GamePlay;
 using CombatSystem.GamePlay.Weapon;
-using CombatSystem.Helper;
+using Helper;
 using UnityEngine;
 
 namespace CombatSystem.Scripts

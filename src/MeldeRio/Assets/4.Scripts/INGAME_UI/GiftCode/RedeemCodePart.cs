@@ -1,4 +1,3 @@
-using APIManager.GiftCode;
 using UnityEngine;
 using UnityEngine.Events;
 using Cysharp.Threading.Tasks;

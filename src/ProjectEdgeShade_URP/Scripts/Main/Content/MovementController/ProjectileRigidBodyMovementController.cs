@@ -1,7 +1,6 @@
 using CombatSystem.Component;
 using CombatSystem.Core;
 using CombatSystem.GamePlay.Statistic;
-using CombatSystem.Stat;
 using UnityEngine;
 
 namespace CombatSystem.GamePlay

@@ -1,7 +1,7 @@
 using CombatSystem.Content;
 using CombatSystem.Core;
 using CombatSystem.GamePlay;
-using CombatSystem.Helper;
+using Helper;
 using Cysharp.Threading.Tasks;
 using RecycleScrollRect;
 using System;

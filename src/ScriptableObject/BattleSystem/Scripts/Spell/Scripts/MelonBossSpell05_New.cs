@@ -1,6 +1,6 @@
 using CombatSystem.Content;
 using CombatSystem.GamePlay;
-using CombatSystem.Helper;
+using Helper;
 using Cysharp.Threading.Tasks;
 using System;
 using System.Collections.Generic;

@@ -2,10 +2,6 @@ using Com.TheFallenGames.OSA.DataHelpers;
 using UnityEngine;
 using UnityEngine.UI;
 
-public interface IMonsterDefeatPersonalLeaderboardDataSource : IClassicAntiRecyclingAdapter<MonsterDefeatPersonalLeaderboardDataModel>
-{
-
-}
 
 public class MonsterDefeatPersonalLeaderboardDataModel
 {

@@ -1,5 +1,4 @@
 using System.Threading.Tasks;
-using API;
 
 public class ArenaViewModel : ViewModel
 {

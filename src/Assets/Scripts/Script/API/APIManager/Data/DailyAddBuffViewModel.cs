@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using API;
-using API.Api;
 
 public class DailyAddBuffViewModel: ViewModel
 {

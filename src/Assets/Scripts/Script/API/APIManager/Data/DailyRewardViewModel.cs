@@ -1,7 +1,6 @@
 using System;
 using System.Threading;
 using System.Threading.Tasks;
-using API;
 
 [Serializable]
 public class DailyRewardViewModel: ViewModel

@@ -1,4 +1,3 @@
-using APIManager.GameServerRequest;
 using UnityEngine;
 public class WorldBossGuildLeadboardDataModel
 {

@@ -1,4 +1,3 @@
-using APIManager;
 using APIManagerOutGame.APIManager_BE.DataAPI_Battle;
 using Pipeline.GamePlay.LevelLoopSteps;
 

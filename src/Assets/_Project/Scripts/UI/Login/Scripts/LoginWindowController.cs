@@ -1,10 +1,7 @@
 using System;
 using System.Threading.Tasks;
-using API;
-using API.Cores;
 using Behavior.UI.Text_Template;
 using UnityEngine;
-using APIManager = API.Cores.RESTful.APIManager;
 using CombatSystem.GamePlay;
 using Code.GamePlay;
 using Coffee.Softmask;

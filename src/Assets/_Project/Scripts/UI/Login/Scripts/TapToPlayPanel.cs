@@ -1,7 +1,7 @@
 using UnityEngine.UI;
 using UnityEngine;
 using DG.Tweening;
-using CombatSystem.Helper;
+using Helper;
 using TMPro;
 
 public class TapToPlayPanel : APanel

@@ -1,5 +1,5 @@
 using CombatSystem.Core;
-using CombatSystem.Helper;
+using Helper;
 using UnityEngine;
 
 namespace CombatSystem.Scripts

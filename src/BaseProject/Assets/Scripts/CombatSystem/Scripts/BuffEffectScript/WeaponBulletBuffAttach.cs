@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using CombatSystem.Core;
-using CombatSystem.Helper;
+using Helper;
 using UnityEngine;
 
 namespace CombatSystem.Scripts

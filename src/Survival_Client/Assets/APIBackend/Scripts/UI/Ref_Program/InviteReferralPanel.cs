@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using API;
 using APIBackend.Scripts.Data;
 using CombatSystem.Core;
 using CombatSystem.Database;
@@ -14,7 +13,7 @@ using Mirai;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using Logger = CombatSystem.Core.Logger;
+using Logger = global::Logger;
 
 public class InviteReferralPanel : ScrollRowBasePanel<QuestRecordData, ItemUIReferralQuest>
 {

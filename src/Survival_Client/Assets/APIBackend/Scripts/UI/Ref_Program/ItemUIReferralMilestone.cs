@@ -1,12 +1,11 @@
 using System.Collections.Generic;
-using API;
 using APIBackend.Scripts.Data;
 using CombatSystem.Content;
 using CombatSystem.Core;
 using CombatSystem.Database;
 using UnityEngine;
 using UnityEngine.UI;
-using Logger = CombatSystem.Core.Logger;
+using Logger = global::Logger;
 
 public class ItemUIReferralMilestone : MonoBehaviour
 {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using API;
 using APIBackend.Scripts.Data;
 using CombatSystem.Content;
 using CombatSystem.Core;
@@ -9,7 +8,7 @@ using Lean.Gui;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using Logger = CombatSystem.Core.Logger;
+using Logger = global::Logger;
 
 public class ItemUIReferralReward : MonoBehaviour
 {

@@ -3,7 +3,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using CombatSystem.GamePlay;
-using Logger = CombatSystem.Core.Logger;
+using Logger = global::Logger;
 
 public class ItemUIRowReferral : MonoBehaviour
 {

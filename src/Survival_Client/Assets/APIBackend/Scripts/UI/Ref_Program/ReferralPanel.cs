@@ -1,4 +1,3 @@
-using API;
 using Cysharp.Threading.Tasks;
 using EnhancedUI.EnhancedScroller;
 using Lean.Gui;

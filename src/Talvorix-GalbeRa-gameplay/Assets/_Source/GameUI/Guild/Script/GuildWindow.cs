@@ -6,7 +6,7 @@ using Cysharp.Threading.Tasks;
 using Doozy.Runtime.Signals;
 using Mirai;
 using Mirai.Exceptions;
-using Mirai.GuildTech;
+using static Mirai.GuildTech;
 using UnityEngine;
 using UnityEngine.Events;
 

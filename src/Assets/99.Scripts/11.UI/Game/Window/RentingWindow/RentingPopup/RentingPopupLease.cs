@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using API;
 using Cysharp.Threading.Tasks;
 using Doozy.Runtime.UIManager.Components;
 using Doozy.Runtime.UIManager.Containers;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using API;
 using Com.TheFallenGames.OSA.Util.PullToRefresh;
 using Cysharp.Threading.Tasks;
 using EnhancedUI.EnhancedScroller;

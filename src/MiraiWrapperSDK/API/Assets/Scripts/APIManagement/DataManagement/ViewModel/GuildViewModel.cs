@@ -1,4 +1,3 @@
-using API;
 using Cysharp.Threading.Tasks;
 using System.Collections.Generic;
 using System.Threading;

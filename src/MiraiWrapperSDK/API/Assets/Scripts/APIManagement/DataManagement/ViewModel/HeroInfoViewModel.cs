@@ -1,4 +1,3 @@
-using API;
 using Cysharp.Threading.Tasks;
 using CombatSystem.Content;
 using CombatSystem.Content.Data;

@@ -3,10 +3,10 @@ using System.Linq;
 using BehaviorDesigner.Runtime;
 using CombatSystem.Content;
 using CombatSystem.Core;
-using CombatSystem.Helper;
+using Helper;
 using Cysharp.Threading.Tasks;
 using DG.Tweening;
-using GameHelper = CombatSystem.Helper.GameHelper;
+using GameHelper = CombatSystem.GameHelper;
 using UnityEngine;
 using Sequence = DG.Tweening.Sequence;
 

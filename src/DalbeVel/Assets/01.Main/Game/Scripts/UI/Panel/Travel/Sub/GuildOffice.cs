@@ -5,7 +5,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Mirai;
-using Mirai.GuildTech;
+using static Mirai.GuildTech;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 

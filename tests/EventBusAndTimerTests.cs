@@ -1,0 +1,50 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// D4: the event bus (APIEventManager) and the timers (TimerService / NormalTimeListener) driven by the loop.
+public class EventBusAndTimerTests
+{
+    public EventBusAndTimerTests() => EngineLoop.Reset();
+
+    [Fact]
+    public void PostedEventReachesListenersUntilRemoved()
+    {
+        var received = new List<object>();
+        System.Action<object> listener = received.Add;
+        APIEventManager.Dispatcher.RegisterListener(EventID.OpenWindow, listener);
+        var data = new OpenWindowEventData(UINameType.ShopWindow);
+        APIEventManager.Dispatcher.PostEvent(EventID.OpenWindow, data);
+        APIEventManager.Dispatcher.RemoveListener(EventID.OpenWindow, listener);
+        APIEventManager.Dispatcher.PostEvent(EventID.OpenWindow, data);
+        Assert.Equal(new object[] { data }, received);
+    }
+
+    [Fact]
+    public void ListenerThatThrowsDoesNotStopTheOthers()
+    {
+        int calls = 0;
+        System.Action<object> bad = _ => throw new System.InvalidOperationException("listener failed");
+        System.Action<object> good = _ => calls++;
+        APIEventManager.TrackingDispatcher.RegisterListener(TrackingEventID.ButtonClick, bad);
+        APIEventManager.TrackingDispatcher.RegisterListener(TrackingEventID.ButtonClick, good);
+        APIEventManager.TrackingDispatcher.PostEvent(TrackingEventID.ButtonClick, null);
+        APIEventManager.TrackingDispatcher.RemoveListener(TrackingEventID.ButtonClick, bad);
+        APIEventManager.TrackingDispatcher.RemoveListener(TrackingEventID.ButtonClick, good);
+        Assert.Equal(1, calls);
+    }
+
+    [Fact]
+    public void TimerListenerEndsAfterItsDuration()
+    {
+        new GameObject("Timer").AddComponent<TimerService>();
+        bool ended = false;
+        var progress = new List<float>();
+        var timer = new NormalTimeListener { EndListener = () => ended = true, UpdateProgressListener = (p, _) => progress.Add(p) };
+        timer.StartSub(30); // milliseconds of game time (TimerService reads the clock)
+        Assert.True(EngineLoop.RunUntil(() => ended, 1000000));
+        Assert.Empty(TimerService.Instance._listeners);
+    }
+}
