@@ -139,9 +139,10 @@ public static class UIPetopiaExtionsion
     /// <summary>
     /// Use when we need to show exception's message from other objects without involving the Service Locator.
     /// </summary>
-    public static void ShowException(this object source, Exception e, Action confirmCallback = null,
+    public static void ShowException(this object source, Exception ex, Action confirmCallback = null,
         bool isShowCancel = false, string customMessage = "", string title = "Notice")
     {
+        var e = ex;
         Logger.LogException(e);
 
         var message = "";
@@ -222,6 +223,13 @@ public static class UIPetopiaExtionsion
         ShowConfirm(e, string.IsNullOrEmpty(customMessage) ? message : customMessage,
             confirmCallback: confirmCallback,
             isShowConfirm: true, isShowCancel: isShowCancel, title: title);
+    }
+
+    // Shows the exception's message; a cancelled call shows nothing when isIgnoreCancelException is set.
+    public static void ShowException(this Exception e, Action confirmCallback = null, bool isIgnoreCancelException = false)
+    {
+        if (isIgnoreCancelException && e is OperationCanceledException) return;
+        ShowException(e, e, confirmCallback);
     }
 
     private static void GoToInitSource()

@@ -35,7 +35,7 @@ public class OtherUserProfilePopup : deVoid.UIFramework.AWindowController<OtherU
 		this.ShowApiLoadingScreen();
 		try
 		{
-			ListHeroDataModel listHero = await API.APIGame.GetUserDetailInfo(Properties.userID);
+			ListHeroDataModel listHero = await APIGame.GetUserDetailInfo(Properties.userID);
 			var lstData = listHero.data;
 			HeroDataModel currentHero = lstData.Find(x => x.shown == true);
 			await charVisual.ShowCharacter(currentHero.ingame_id, currentHero.equipped);

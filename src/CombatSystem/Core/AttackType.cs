@@ -2,6 +2,6 @@ namespace CombatSystem.Core
 {
     public enum AttackType
     {
-        None, Range, Melee
+        None, Range, Melee, Mixed
     }
 }

@@ -15,5 +15,6 @@ namespace CombatSystem.Core
         hero_skill_cd_rate = 11,
         crit_dmg_rate = 12,
         weapon_skill_cd_rate = 13,
+        maxmana = 14,
     }
 }

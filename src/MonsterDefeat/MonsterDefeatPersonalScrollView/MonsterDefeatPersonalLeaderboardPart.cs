@@ -36,7 +36,7 @@ public class MonsterDefeatPersonalLeaderboardPart : ScrollRowBasePanel<MonsterDe
             //get ranking
             //find myranking 
             var myInfo = APIManager.Data.VmMyInfo.MyInfo;
-            var leaderboardModel = await API.APIGame.ListLeaderboardBasedEvent(data.EventID);
+            var leaderboardModel = await APIGame.ListLeaderboardBasedEvent(data.EventID);
             int totalLeaderboard = leaderboardModel.leaderboard.Count;
             for (int i = 0; i < totalLeaderboard; i++)
             {

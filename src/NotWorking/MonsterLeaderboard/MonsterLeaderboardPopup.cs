@@ -72,7 +72,7 @@ public class MonsterLeaderboardPopup : ScrollRowBaseWindow<MonsterDefeatRankingM
         var myInfo = APIManager.Data.VmMyInfo.MyInfo;
 
 
-        var leaderboardModel = await API.APIGame.ListLeaderboardBasedEvent(data.EventID);
+        var leaderboardModel = await APIGame.ListLeaderboardBasedEvent(data.EventID);
         int totalLeaderboard = leaderboardModel.leaderboard.Count;
         for (int i = 0; i < totalLeaderboard; i++)
         {
@@ -157,7 +157,7 @@ public class MonsterLeaderboardPopup : ScrollRowBaseWindow<MonsterDefeatRankingM
         try
         {
             claimRewardToken = new CancellationTokenSource();
-            var rank = await API.APIGame.PostClaimEventReward(MyProperties.data.EventID);
+            var rank = await APIGame.PostClaimEventReward(MyProperties.data.EventID);
             if (rank != null)
             {
                 ClaimReward();

@@ -8,6 +8,8 @@ namespace Game.Defines
         Leased,
         LeaseForInvididual,
         LeaseOnMarket,
+        Market = Rent, // another player's hero on the market: rent it
+        Mine = LeaseOnMarket, // the player's own hero on the market: cancel the listing
     }
     public enum RentingCardState {
         Available,

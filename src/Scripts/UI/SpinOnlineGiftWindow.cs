@@ -367,17 +367,17 @@ public class SpinOnlineGiftWindow : AWindowController<SpinOnlineGiftWindowProper
 
     private IEnumerable<OnlineGiftResultItemData> GetItemRewardFrom(IEnumerable<OnlineGiftResultItemData> allReward)
     {
-        return allReward.Where(reward => GameItemHelper.CheckIfItemId(reward.id));
+        return allReward.Where(reward => GameItemIDHelper.IsGameItemId(reward.id));
     }
 
     private IEnumerable<OnlineGiftResultItemData> GetEquipmentRewardFrom(IEnumerable<OnlineGiftResultItemData> allReward)
     {
-        return allReward.Where(reward => GameItemHelper.CheckIfEquipmentId(reward.id));
+        return allReward.Where(reward => GameItemIDHelper.IsEquipmentId(reward.id));
     }
 
     private IEnumerable<OnlineGiftResultItemData> GetHeroRewardFrom(IEnumerable<OnlineGiftResultItemData> allReward)
     {
-        return allReward.Where(reward => GameItemHelper.CheckIfCharacterId(reward.id));
+        return allReward.Where(reward => GameItemIDHelper.IsCharacterId(reward.id));
     }
 
     private void OnBackClicked()

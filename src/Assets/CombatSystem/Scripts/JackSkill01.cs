@@ -76,7 +76,7 @@ namespace CombatSystem.Scripts
 			if (SpellData.SpellType != SpellType.Active)
 				return false;
 
-            if (Status != SpellStatus.Enabled)
+            if (Status != SpellStatus.Activated)
                 return false;
 
 			switch (State)
@@ -353,6 +353,11 @@ namespace CombatSystem.Scripts
 
 			currentStack++;
         }
+
+		void PlaySkillVfx()
+		{
+			PlayVfxs(CastingVfxIds, Owner.Position, Owner.Rotation, Owner, null, Owner);
+		}
 
 		public async override void Interrupt()
 		{

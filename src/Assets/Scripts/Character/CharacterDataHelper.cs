@@ -22,7 +22,7 @@ namespace Helper
             }
         }
 
-        public static string GetCharacterDataModelName(ICharacterData characterData)
+        public static string GetCharacterDataModelName(this ICharacterData characterData)
         {
             return $"{characterData.ModelCode}_{GetCharacterSkinID(characterData):00}";
         }
@@ -111,7 +111,7 @@ namespace Helper
 
         public static IStatModifier CreateStatModifier(IStatAddedConfig config, float value)
         {
-            var modifier = new StatModifier(config.BaseStatID, baseBonus: 0, percentBaseBonus: 0, flatBonus: 0, percentBonus: 0, baseValueBonus: 0);
+            var modifier = new StatModifier(config.BaseStatID, baseBonus: 0, percentBaseBonus: 0, flatBonus: 0, percentBonus: 0, baseValue: 0);
             var value2 = FormatValue(value, config.ValueFormat);
             switch (config.AddMethod)
             {
@@ -137,7 +137,7 @@ namespace Helper
 
         public static IStatModifier CreateStatModifierLevelUp(IStatAddedConfig config, float value)
         {
-            var modifier = new StatModifier(config.BaseStatID, baseBonus: 0, percentBaseBonus: 0, flatBonus: 0, percentBonus: 0, baseValueBonus: 0);
+            var modifier = new StatModifier(config.BaseStatID, baseBonus: 0, percentBaseBonus: 0, flatBonus: 0, percentBonus: 0, baseValue: 0);
             var value2 = FormatValue(value, config.ValueFormat);
             switch (config.AddMethod)
             {

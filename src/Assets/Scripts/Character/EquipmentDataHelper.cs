@@ -18,7 +18,7 @@ namespace Helper
             return weaponData.PrimarySpellID != -1;
         }
 
-        public static string GetEquipmentRarityVfx(EquipmentSize size, EquipmentRarity rarity)
+        public static string GetEquipmentRarityVfx(this EquipmentSize size, EquipmentRarity rarity)
         {
             return $"VFX_Equipment_{size}_{rarity}";
         }

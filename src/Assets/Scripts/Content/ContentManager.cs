@@ -38,6 +38,7 @@ namespace CombatSystem.Content
         {
             Initialized = false;
             await Provider.Initialize();
+            await new CsvDataProvider(Storage).Initialize();
             Initialized = true;
         }
 

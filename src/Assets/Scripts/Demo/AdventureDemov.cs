@@ -14,7 +14,7 @@ public class AdventureDemov : MonoBehaviour
         btnPlayGame.onClick.AddListener(() =>
         {
             IContentDataStorage storage = ContentManager.Instance.Storage;
-            GameViewModel.SelectedDungeon = storage.DungeonConfigs[2001];
+            APIManager.Data.GameViewModel.SelectedDungeon = storage.DungeonConfigs[2001];
             APIEventManager.Dispatcher.PostEvent(EventID.PlayGame, new PlayGameEventData(GameplayModes.RacingEvent, SceneNameType.Gameplay_Survival));
         });
     }

@@ -49,7 +49,7 @@ public class TutorialSystem : MonoBehaviour,ITutorialSystem,ISavedDataWrapper<Us
             Destroy(gameObject);
         }
     }
-    public void ActiveTut(E_Tutorial tutId, int step)
+    public void ActiveTut(E_Tutorial tutId, int step = 0)
     {
         if (IsCompleteTut(tutId))
         {
@@ -63,6 +63,24 @@ public class TutorialSystem : MonoBehaviour,ITutorialSystem,ISavedDataWrapper<Us
             {
                 tutorials[tutId].Active(step);
             }
+        }
+    }
+    // A wave of the tutorial campaign spawned: run the step that teaches this target when it is the one due
+    // (Controller: move, Character_Enemies: shoot, Ability: the next of the three skills once the last one was used).
+    public void ActiveTut(E_Tutorial tutId, CombatSystem.GamePlay.E_TutorialTarget target)
+    {
+        if (!tutorials.TryGetValue(tutId, out var tut)) return;
+        switch (target)
+        {
+            case CombatSystem.GamePlay.E_TutorialTarget.Controller:
+                ActiveTut(tutId, 2);
+                break;
+            case CombatSystem.GamePlay.E_TutorialTarget.Character_Enemies:
+                ActiveTut(tutId, 3);
+                break;
+            case CombatSystem.GamePlay.E_TutorialTarget.Ability:
+                if (CurTutActive == null && tut.CurStep >= 4 && tut.CurStep <= 6) ActiveTut(tutId, tut.CurStep);
+                break;
         }
     }
     void Update()

@@ -15,7 +15,7 @@ public class UITutorial : MonoBehaviour
     public GameObject adventureFeatureTut;
     public RectTransform circleHighlight;
     public GameObject hand;
-    public HandAnim handAnim;
+    public HandTutAnim handAnim;
     public Sprite icnHero;
     public Sprite icnCampaign;
     public Sprite icnAdventure;
@@ -79,14 +79,14 @@ public class UITutorial : MonoBehaviour
         ActiveBgr(isActive, onClick);
     }
 
-    public void ActiveHeroInfoFeatureTut(bool isActive, Action onClick)
+    public void ActiveHeroInfoFeatureTut(bool isActive, Action onClick = null)
     {
         heroIconFeatureTut.SetActive(isActive);
 
         ActiveBgr(isActive, onClick);
     }
 
-    public void ActiveAdventureFeatureTut(bool isActive, Action onClick)
+    public void ActiveAdventureFeatureTut(bool isActive, Action onClick = null)
     {
         adventureFeatureTut.SetActive(isActive);
 

@@ -37,11 +37,11 @@ public class APIData
 
     [field: UnityEngine.SerializeField]
     public ViewModelFetch<List<ReferralQuestModel>> VmListReferralQuest { get; set; }
-        = new ViewModelFetch<List<ReferralQuestModel>>(() => API.APIGame.GetReferralQuestList(), null);
+        = new ViewModelFetch<List<ReferralQuestModel>>(() => APIGame.GetReferralQuestList(), null);
 
     [field: UnityEngine.SerializeField]
     public ViewModelFetch<List<GuildSeasonDataModel>> VmListGuildSeason { get; set; }
-        = new ViewModelFetch<List<GuildSeasonDataModel>>(() => API.APIGame.GetListGuildSeason("abc"), null);
+        = new ViewModelFetch<List<GuildSeasonDataModel>>(() => APIGame.GetListGuildSeason("abc"), null);
 
     [field: UnityEngine.SerializeField]
     public DailyAddBuffViewModel DailyAdBuffViewModel { get; set; } = new DailyAddBuffViewModel();
@@ -54,15 +54,15 @@ public class APIData
 
     [field: UnityEngine.SerializeField]
     public ViewModelFetch<List<MysticalShopData>> VmListMysticalShop { get; set; }
-    = new ViewModelFetch<List<MysticalShopData>>(() => API.APIGame.GetMysticalShop(), null);
+    = new ViewModelFetch<List<MysticalShopData>>(() => APIGame.GetMysticalShop(), null);
 
     [field: UnityEngine.SerializeField]
     public ViewModelFetch<List<LunarEventData>> VmListLunarEvent { get; set; }
-     = new ViewModelFetch<List<LunarEventData>>(() => API.APIGame.GetLunarEventData(), null);
+     = new ViewModelFetch<List<LunarEventData>>(() => APIGame.GetLunarEventData(), null);
 
     [field: UnityEngine.SerializeField]
     public ViewModelFetch<List<LunarCheckInData>> VmListLunarCheckIn { get; set; }
-       = new ViewModelFetch<List<LunarCheckInData>>(() => API.APIGame.GetCheckInLunarVentData(), null);
+       = new ViewModelFetch<List<LunarCheckInData>>(() => APIGame.GetCheckInLunarVentData(), null);
 
     [field: UnityEngine.SerializeField]
     public WorldBossViewModel WorldBossViewMovel { get; set; } = new WorldBossViewModel();
@@ -84,7 +84,7 @@ public class APIData
     {
         try
         {
-            return await API.APIGame.CheckHealthy();
+            return await APIGame.CheckHealthy();
 
         }
         catch (System.Exception ex)
@@ -97,7 +97,7 @@ public class APIData
     {
         try
         {
-            return await API.APIGame.RequestMiraiShopTokenUri(uri);
+            return await APIGame.RequestMiraiShopTokenUri(uri);
 
         }
         catch (System.Exception ex)

@@ -15,7 +15,7 @@ namespace CombatSystem.Content {
         public bool UseNormalAttackDamageLogic { get; set; }
         
         public DaggerNftDame DaggerNftDame { get; set; }
-        public SpellActionParameter(ICastInfo castInfo, ISpell spell, bool useNormalAttackLogic, ISpellProjectile projectile, IAttackableUnit owner, IAttackableUnit target, Action<IEnumerable<ISpellActionCallbackParameters>> callback) {
+        public SpellActionParameter(ICastInfo castInfo, ISpell spell, bool useNormalAttackLogic, ISpellProjectile projectile, IAttackableUnit owner, IAttackableUnit target, Action<IEnumerable<ISpellActionCallbackParameters>> callback = null) {
             CastInfo = castInfo;
             Spell = spell;
             Projectile = projectile;

@@ -9,7 +9,7 @@ namespace CombatSystem.Content {
         public float? OverrideDuration { get; set; }
         public bool IsEventBuff { get; set; }
 
-        public TakeBuffParameters(int buffID, IAttackableUnit from, IAttackableUnit target, ISpell spellSource, bool isEventBuff = false, float? overrideDuration = null) {
+        public TakeBuffParameters(int buffID, IAttackableUnit from, IAttackableUnit target, ISpell spellSource = null, bool isEventBuff = false, float? overrideDuration = null) {
             BuffID = buffID;
             From = from;
             Target = target;

@@ -62,7 +62,7 @@ namespace CombatSystem.Scripts
             base.ApplyAoeEffect(castInfo, targets, projectile, applyEffectType);
             if (!IsAoeMiss)
             {
-                ApplyBuff(new IBuffAddData[] { GetBuffByPhase(isPhase2) }, Owner);
+                ApplyBuff(new IBuffAddData[] { GetBuffByPhase(isPhase2) }, Owner, Owner);
             }
         }
 

@@ -31,7 +31,7 @@ public class Character3dVisualComponent : MonoBehaviour
         Destroy(OutputTexture);
     }
 
-    public async void ShowCharacter(int charId, IEnumerable<ShowHeroEquipmentData> equipments)
+    public async void ShowCharacter(int charId, IEnumerable<ShowHeroEquipmentData> equipments = null)
     {
         if(charId == 0)
             return;

@@ -27,7 +27,7 @@ public class EventRaceGameController : CampaignGameController
     public override void OpenGameResultWindow(bool isGameWon, int floorPassed, float time, float damageGain, CombatSystem.Content.RewardGameItemData[] rewards, CombatSystem.Content.RewardEquipmentData[] rewardEquipments)
     {
       
-        var growthDataChange = new RacingEventGameResultWindowProperties(CharacterSessionState.CharacterID, isGameWon, floorPassed, damageGain, time);
+        var growthDataChange = new RacingEventGameResultWindowProperties(CharacterSessionState.CharacterID, isGameWon, floorPassed, damageGain, time, rewards, rewardEquipments);
         APIEventManager.Dispatcher.PostEvent(EventID.OpenWindow, new OpenWindowEventData(UINameType.RacingEventGameResultWindow, growthDataChange));
     }
 

@@ -1,5 +1,5 @@
 using CombatSystem.Core;
-using CombatSystem.Gameplay;
+using CombatSystem.GamePlay;
 using CombatSystem.Inventory;
 using CombatSystem.Manager;
 using UnityEngine;

@@ -145,7 +145,7 @@ public class MainMenuReviewHandler : MonoBehaviour
         lastCheckAppReviewed = DateTimeOffset.Now.ToUnixTimeMilliseconds();
         currentCheckReviewTime++;
         await UniTask.Delay(250);
-        this.ShowPopup(UINameType.AppRatingWindow, toast: false);
+        this.ShowPopup(UINameType.AppRatingWindow);
         CheckReview();
     }
 

@@ -383,7 +383,7 @@ namespace CombatSystem.Core
 
 		private void ResetCoolDownSkill()
 		{
-			ICampaignGameController s = GameController.Instance as CampaignGameController;
+			ICampaignGameplayController s = GameController.Instance as CampaignGameController;
 			foreach (var spell in s.GameControllerStates.LocalPlayer.Spells.Values)
 			{
 				spell.ResetSpell();
@@ -392,7 +392,7 @@ namespace CombatSystem.Core
 
 		private void DisableInteraction()
 		{
-			ICampaignGameController s = GameController.Instance as CampaignGameController;
+			ICampaignGameplayController s = GameController.Instance as CampaignGameController;
 			s.GameControllerStates.LocalPlayer.StopMovement();
 			this.ingameWindow.MoveJoystick.OnPointerUpEvent.Invoke(this.ingameWindow.MoveJoystick);
 			this.ingameWindow.MoveJoystick.Clear();

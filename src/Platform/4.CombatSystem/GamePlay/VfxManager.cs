@@ -39,7 +39,7 @@ namespace CombatSystem.GamePlay
             gameSpawnManager = GameSpawnManager.Instance;
         }
 
-        public async void VisualizeVfx(int vfxID, Vector3 position, Quaternion rotation, IGraphicObject actor, IGraphicObject projectile, IGraphicObject attachObject, float? overrideLifeTime = null)
+        public async void VisualizeVfx(int vfxID, Vector3 position, Quaternion rotation, IGraphicObject actor = null, IGraphicObject projectile = null, IGraphicObject attachObject = null, float? overrideLifeTime = null)
         {
             if (!contentManager.HasVfxData(vfxID))
             {
@@ -59,7 +59,7 @@ namespace CombatSystem.GamePlay
             AttachVfxToTarget(vfxHandler, vfxData, actor, projectile, attachObject);
         }
 
-        public async Task<IVfxHandler> VisualizeAVfx(int vfxID, Vector3 position, Quaternion rotation, IGraphicObject actor, IGraphicObject projectile, IGraphicObject attachObject, float? overrideLifeTime = null)
+        public async Task<IVfxHandler> VisualizeAVfx(int vfxID, Vector3 position, Quaternion rotation, IGraphicObject actor = null, IGraphicObject projectile = null, IGraphicObject attachObject = null, float? overrideLifeTime = null)
         {
             if (!contentManager.HasVfxData(vfxID))
             {

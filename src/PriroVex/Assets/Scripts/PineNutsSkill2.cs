@@ -1,4 +1,5 @@
 using System;
+using CombatSystem.Content;
 using CombatSystem.Core;
 using CombatSystem.GamePlay;
 using Cysharp.Threading.Tasks;

@@ -35,8 +35,8 @@ namespace CombatSystem.Scripts
         {
             if (shockTime >= ShockTargets) return;
             IAttackableUnit target = spell.FindNearestTarget(startTarget.Position,
-                spell.SpellData.TargetFilterFlags,
-                ShockRange, false, exceptions: hitObjects);
+                ShockRange, false,
+                spell.SpellData.TargetFilterFlags, exceptions: hitObjects);
             if (target == null) return;
             float damage = spell.GetSpellPhysicDamage() * ShockDamagePercent;
             if (ShockDelay > 0)

@@ -9,7 +9,7 @@ namespace CombatSystem.Core
         List<IBuff> Buffs { get; }
         List<IGroupStackBuff> GroupStackBuffs { get; }
         List<IGroupCooldownBuff> GroupCooldownBuffs { get; }
-        void AddBuff(int buffID, IAttackableUnit fromUnit, IAttackableUnit targetUnit, ISpell spell, bool isEventBuff = false, float? overrideDuration = null);
+        void AddBuff(int buffID, IAttackableUnit fromUnit, IAttackableUnit targetUnit, ISpell spell = null, bool isEventBuff = false, float? overrideDuration = null);
         void EndBuff(int buffID);
         bool HasBuff(IBuff buff);
         bool HasBuff(int ID);

@@ -2011,13 +2011,13 @@ namespace CombatSystem.GamePlay
 
         #region Vfx
         public virtual void PlayVfx(int vfxID, Vector3 position, Quaternion rotation,
-            IGraphicObject from, IGraphicObject projectile, IGraphicObject target)
+            IGraphicObject from, IGraphicObject projectile = null, IGraphicObject target = null)
         {
             VfxManager.Instance.VisualizeVfx(vfxID, position, rotation, from, projectile, target);
         }
 
         public virtual void PlayVfxs(IEnumerable<int> vfxIDs, Vector3 position, Quaternion rotation,
-            IGraphicObject from, IGraphicObject projectile, IGraphicObject target)
+            IGraphicObject from, IGraphicObject projectile = null, IGraphicObject target = null)
         {
             foreach (var vfxID in vfxIDs)
             {

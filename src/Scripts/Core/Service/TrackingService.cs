@@ -39,7 +39,7 @@ namespace CombatSystem.Core
             
         }
 
-        public void TrackingEnemy(int enemy)
+        public void TrackingEnemy(int enemy = 1)
         {
             this.Tracking.Data.MonsterCount += enemy;
         }

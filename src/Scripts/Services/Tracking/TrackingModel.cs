@@ -46,7 +46,7 @@ public class ButtonClickTrackingData : BaseTrackingData
     public string targetScreen;
 
     public ButtonClickTrackingData(string targetScreen, string eventId, string eventType, string eventName, long createdAt,
-        string extraJson) : base(eventId, eventType,
+        string extraJson = "") : base(eventId, eventType,
         eventName, createdAt, extraJson)
     {
         this.targetScreen = targetScreen;

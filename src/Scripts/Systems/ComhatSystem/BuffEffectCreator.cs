@@ -6,7 +6,6 @@ using Content.Resource.Scripts.GamePlay;
 using DataAccess.RuntimeData.Scripts;
 using Helper;
 using UnityEngine;
-using static Content.Resource.Scripts.Core.Enums;
 using static CombatSystem.Core.BaseStatDefinitions;
 
 namespace CombatSystem.Scripts

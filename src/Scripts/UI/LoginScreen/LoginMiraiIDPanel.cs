@@ -98,7 +98,7 @@ public class LoginMiraiIDPanel : APanel
         bool serverHealth;
         try
         {
-            serverHealth = await API.APIManager.Data.CheckServerHealthy();
+            serverHealth = await APIManager.Data.CheckServerHealthy();
         }
         catch (Exception e)
         {
@@ -141,7 +141,7 @@ public class LoginMiraiIDPanel : APanel
         bool serverHealth;
         try
         {
-            serverHealth = await API.APIManager.Data.CheckServerHealthy();
+            serverHealth = await APIManager.Data.CheckServerHealthy();
         }
         catch (Exception e)
         {
@@ -177,7 +177,7 @@ public class LoginMiraiIDPanel : APanel
         bool serverHealth;
         try
         {
-            serverHealth = await API.APIManager.Data.CheckServerHealthy();
+            serverHealth = await APIManager.Data.CheckServerHealthy();
         }
         catch (Exception e)
         {
@@ -257,7 +257,7 @@ public class LoginMiraiIDPanel : APanel
         try
         {
             UIPetopiaExtionsion.ShowApiLoadingScreen(this);
-            isHealthy = await API.APIManager.Data.CheckServerHealthy();
+            isHealthy = await APIManager.Data.CheckServerHealthy();
             UIPetopiaExtionsion.HideApiLoadingScreen(this);
         }
         catch

@@ -318,7 +318,7 @@ public class MainMenuWindow : BaseMainMenuWindow<MainMenuWindowProperties> {
     }
 
     private void OnOpenReferral() {
-        var profile = SdkGuildHelper.GetUserDalsarioProfile();
+        var profile = SdkGuildHelper.GetUserGasofiProfile();
         var haveAssetAdress = string.IsNullOrEmpty(profile?.address);
         if (string.IsNullOrEmpty(VmMyInfo.MyInfo.mirai_id) | haveAssetAdress) {
             this.ShowConfirm("Please connect your Mirai Wallet and Mirai ID to using this feature", "", OnUserInfoClicked, true, true, null, "Connect", "Cancel");

@@ -1,6 +1,6 @@
 using CombatSystem.Core;
 using deVoid.UIFramework;
-using ModifiedGridListView;
+using static ModifiedGridListView;
 using System;
 using UnityEngine;
 using UnityEngine.UI;

@@ -686,7 +686,7 @@ public static class SdkGuildHelper
             string message = "You don't have the Mirai app installed. Please install the app, use Mirai wallet to perform this action.";
             UIPetopiaExtionsion.ShowConfirm(null, message, "Notice", delegate
             {
-            }, destroyOnClose: true, handleCloseButton: true, null, "Ok", "Cancel", true);
+            }, isShowConfirm: true, isShowCancel: true, null, "Ok", "Cancel", true);
             return true;
         }
         return false;
@@ -849,7 +849,7 @@ public static class SdkGuildHelper
         }
     }
 
-    public static async Task<SharePriceData> GetGuildSharePrice(string guildId, long amount, bool isBuy)
+    public static async Task<SharePriceData> GetGuildSharePrice(string guildId, long amount, bool isBuy = false)
     {
         if (isBuy)
         {
@@ -946,7 +946,7 @@ public static class SdkGuildHelper
         return info.Name;
     }
 
-    public static string GetUserName(SearchedUserData searchedUserData)
+    public static string GetUserName(this SearchedUserData searchedUserData)
     {
         if (!string.IsNullOrEmpty(searchedUserData.name))
         {
@@ -1054,7 +1054,7 @@ public static class SdkGuildHelper
         }
     }
 
-    public static string GetGuildIconPath(string guildIconPath)
+    public static string GetGuildIconPath(this string guildIconPath)
     {
         if (string.IsNullOrEmpty(guildIconPath))
         {

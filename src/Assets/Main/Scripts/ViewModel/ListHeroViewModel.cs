@@ -5,7 +5,7 @@ using System.Linq;
 using System.Threading;
 using Cysharp.Threading.Tasks;
 using CombatSystem.Core;
-using DBM.Config;
+using static DBM.Config;
 using Game.Core;
 using Game.Context;
 using Game.Model;

@@ -111,7 +111,7 @@ public class APICheatUI : MonoBehaviour
         try
         {
             this.ShowApiLoadingScreen(true);
-            await API.APIGame.PostCheat(cheater);
+            await APIGame.PostCheat(cheater);
             this.HideApiLoadingScreen();
 
             ToastNew.Show("Cheat success", 1.5f);

@@ -4,7 +4,6 @@ using CombatSystem.Content;
 using CombatSystem.GamePlay;
 using UnityEngine;
 using UnityEngine.UI;
-using CharacterController = CombatSystem.GamePlay.CharacterController;
 
 public class CreepCheatPanel : MonoBehaviour
 {

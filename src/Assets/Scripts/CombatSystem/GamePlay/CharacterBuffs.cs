@@ -21,7 +21,7 @@ namespace CombatSystem.GamePlay
             GroupCooldownBuffs = new List<IGroupCooldownBuff>();
         }
 
-        public void AddBuff(int buffID, IAttackableUnit fromUnit, IAttackableUnit targetUnit, ISpell spell, bool isEventbuff = false, float? overrideDuration = null)
+        public void AddBuff(int buffID, IAttackableUnit fromUnit, IAttackableUnit targetUnit, ISpell spell = null, bool isEventbuff = false, float? overrideDuration = null)
         {
             IBuffData buffData = ContentManager.Instance.GetBuffData(buffID);
 
@@ -62,7 +62,7 @@ namespace CombatSystem.GamePlay
                 var fromUnitBuffs = buffHave.StackSource.Keys.ToArray();
 
                 //Nếu loại buff cùng nguồn là unstackable và có nguồn từ unit khi thêm => do nothing
-                if (buffData.StackTypeSameSource == BuffStackType.Unstackable && fromUnitBuffs.Contains(fromUnit))
+                if (buffData.StackTypeSameSource == BuffStackType.UnStackable && fromUnitBuffs.Contains(fromUnit))
                 {
                     Debug.Log("Add buff fail Unstackable from same source");
                     return;
@@ -77,7 +77,7 @@ namespace CombatSystem.GamePlay
                      return;
                 }
                 //Nếu loại buff tác dụng khác nguồn là unstackable và không có nguồn từ unit khi thêm => do nothing
-                if (buffData.StackTypeDiffSource == BuffStackType.Unstackable && !fromUnitBuffs.Contains(fromUnit))
+                if (buffData.StackTypeDiffSource == BuffStackType.UnStackable && !fromUnitBuffs.Contains(fromUnit))
                 {
                     Debug.Log("Add buff fail Unstackable from dif source");
                     return;

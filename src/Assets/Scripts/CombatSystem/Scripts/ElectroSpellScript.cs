@@ -138,7 +138,7 @@ namespace CombatSystem.Scripts
                                                                   nextTarget,
                                                                   default);
 
-            var electroVisualizeVfx = await VfxManager.Instance.VisualizeAVfx(ElectroConnectVfxID, nextTarget.Position);
+            var electroVisualizeVfx = await VfxManager.Instance.VisualizeAVfx(ElectroConnectVfxID, nextTarget.Position, Quaternion.identity);
 
             if (electroVisualizeVfx.CurrentModel.TryGetComponent<IElectroLinkVfxController>(out var electroConnectVfx))
             {

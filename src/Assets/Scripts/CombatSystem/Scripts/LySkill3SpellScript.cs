@@ -15,7 +15,7 @@ namespace CombatSystem.Scripts
         public LySkill3SpellScript(Core.ISpell spell, int projectileId)
         {
             this.Spell = spell;
-            projectileData = Content.ContentManager.Instance.GetProjectileData(projectileId);
+            projectileData = CombatSystem.Content.ContentManager.Instance.GetProjectileData(projectileId);
         }
 
         public void SetNormalSpell(Core.ISpell spell)

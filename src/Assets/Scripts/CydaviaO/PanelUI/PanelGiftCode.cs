@@ -69,7 +69,7 @@ public class PanelGiftCode : APanel
         try
         {
             this.ShowApiLoadingScreen();
-            var data = await API.APIGame.ClaimGiftCode(ipfCode.text);
+            var data = await APIGame.ClaimGiftCode(ipfCode.text);
             await APIManager.Data.VmMyInfo.FetchMyInfo();
             this.HideApiLoadingScreen();
             List<KeyValuePair<int, int>> itemIdAmounts = new List<KeyValuePair<int, int>>();

@@ -31,13 +31,13 @@ public class PanelLinkMiraiId : APanel
         try
         {
             this.ShowApiLoadingScreen();
-            var used = await API.APIGame.CheckLinkedMiraiID(token);
+            var used = await APIGame.CheckLinkedMiraiID(token);
             if (used)
             {
                 throw new Exception($"This MiraiID already linked to another account!");
             }
 
-            var success = await API.APIGame.LinkGuestByMiraiID(token, PetopiaExtentions.DeviceID);
+            var success = await APIGame.LinkGuestByMiraiID(token, PetopiaExtentions.DeviceID);
 
             if (success)
             {

@@ -134,7 +134,7 @@ namespace CombatSystem.GamePlay
 
         void InitCoinDic(int dungeon)
         {
-            GameModel gameModel = APIManager.Data.GameViewModel.GetNewGameModelByFloor(dungeon);
+            DungeonGameModel gameModel = APIManager.Data.GameViewModel.GetNewGameModelByFloor(dungeon);
             List<CoinDrop> coin_drops = gameModel?.data.coin_drop;
             if (coin_drops == null)
             {

@@ -1,6 +1,6 @@
 using CombatSystem.Content;
 using CombatSystem.Core;
-using CombatSystem.Gameplay;
+using CombatSystem.GamePlay;
 using CombatSystem.Level;
 using Cysharp.Threading.Tasks;
 using Game.UI;

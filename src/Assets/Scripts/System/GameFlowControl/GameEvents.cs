@@ -420,7 +420,9 @@ public enum TypeModeGame
 
     GUILD_BOSS,
 
-    WORLD_BOSS
+    WORLD_BOSS,
+
+    BOSS_RUSH
 }
 
 public enum TypeColorRow

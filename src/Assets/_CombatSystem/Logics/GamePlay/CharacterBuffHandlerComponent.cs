@@ -42,7 +42,7 @@ namespace CombatSystem.GamePlay
             Active = true;
         }
 
-        public void AddBuff(int buffID, IAttackableUnit fromUnit, IAttackableUnit targetUnit, ISpell spell,
+        public void AddBuff(int buffID, IAttackableUnit fromUnit, IAttackableUnit targetUnit, ISpell spell = null,
             bool isEventBuff = false, float? overrideDuration = null)
         {
             // check group
@@ -82,7 +82,7 @@ namespace CombatSystem.GamePlay
             {
                 IBuff buffCheck = GetBuffWithID(data.ID);
                 IAttackableUnit[] keys = buffCheck.StackSource.Keys.ToArray();
-                if (data.StackTypeSameSource == BuffStackType.Unstackable && keys.Contains(fromUnit))
+                if (data.StackTypeSameSource == BuffStackType.UnStackable && keys.Contains(fromUnit))
                 {
                     Debug.Log("Add buff fail Unstackable from same source");
                     return;
@@ -97,7 +97,7 @@ namespace CombatSystem.GamePlay
                     return;
                 }
 
-                if (data.StackTypeDiffSource == BuffStackType.Unstackable && !keys.Contains(fromUnit))
+                if (data.StackTypeDiffSource == BuffStackType.UnStackable && !keys.Contains(fromUnit))
                 {
                     Debug.Log("Add buff fail Unstackable from dif source");
                     return;

@@ -16,7 +16,7 @@ public class LoadingScreenProperties : WindowProperties
     public bool showImage;
     public bool showWithButtonCancel;
     public CancellationTokenSource cts;
-    public LoadingScreenProperties(bool showLoadingText, string loadingText, bool isShowImage = false,
+    public LoadingScreenProperties(bool showLoadingText, string loadingText = "", bool isShowImage = false,
         bool isShowWithButtonCancel = false, CancellationTokenSource cts = null)
     {
         this.showLoadingText = showLoadingText;

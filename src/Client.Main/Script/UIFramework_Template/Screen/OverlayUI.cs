@@ -224,7 +224,7 @@ public class OverlayUI : BaseUIManager
 
     private async void ShowItemDetail(ItemDetailPopupProperties properties)
     {
-        var data = await API.APIGame.GetItemDetailData(properties.itemID);
+        var data = await APIGame.GetItemDetailData(properties.itemID);
         if (data == null)
         {
             ToastNew.Show("Can not see info of this item", 1.5f);

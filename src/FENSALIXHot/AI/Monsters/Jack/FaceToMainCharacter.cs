@@ -27,7 +27,7 @@ namespace CombatSystem.GamePlay.AI
             direct = mainCharacter.Position - BotCharacter.ControllingUnit.Position;
             angle  = GameHelper.Angle(direct);
             
-            BotCharacter.ControllingUnit.RotateTo(angleY: angle);
+            BotCharacter.ControllingUnit.RotateTo(0, angle, 0);
             
             return TaskStatus.Success;
         }

@@ -86,7 +86,7 @@ public class LoadingResourceSceneController : MonoBehaviour
                 }
                 retryCount++;
                 Start();
-            }, buttonName: rightButtonName, closeButtonName: "Cancel");
+            }, textConfirm: rightButtonName, textCancel: "Cancel");
         }
     }
 

@@ -46,7 +46,7 @@ public class PanelLunarDailyCheckIn : APanel
     {
         try
         {
-            _utcTime = await API.APIGame.GetUtcTime();
+            _utcTime = await APIGame.GetUtcTime();
             var utc = System.TimeSpan.FromSeconds(_utcTime);
 
             var dayStart = System.TimeSpan.FromSeconds(data.DateTimeStart);

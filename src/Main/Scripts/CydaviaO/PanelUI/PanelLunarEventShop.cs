@@ -67,7 +67,7 @@ public class PanelLunarEventShop : APanel
     
       async void LoadTimeEnd(long timeEnd)
     {
-        var utcTime = await API.APIGame.GetUtcTime();
+        var utcTime = await APIGame.GetUtcTime();
 
         _currentTime = timeEnd - utcTime;
 

@@ -47,7 +47,7 @@ public class PanelMysticalShop : APanel
     
     async void LoadTimeEnd(long timeEnd)
     {
-        var utcTime = await API.APIGame.GetUtcTime();
+        var utcTime = await APIGame.GetUtcTime();
 
         _currentTime = timeEnd - utcTime;
 

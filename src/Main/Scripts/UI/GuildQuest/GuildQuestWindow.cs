@@ -90,7 +90,7 @@ public class GuildQuestWindow : BaseMainMenuWindow<GuildQuestWindowProperties>, 
             bool kicked = await APIManager.Data.VmMyInfo.CheckIfGotGuildKicked();
             if (kicked)
             {
-                this.ShowConfirm("You have been kicked from this guild", "Notice", DoShowKickedGuildUI, printStackTrace: true);
+                this.ShowConfirm("You have been kicked from this guild", "Notice", DoShowKickedGuildUI);
                 return true;
             }
             return false;

@@ -202,12 +202,12 @@ public class HeroInventorySheet : BasePanel
         {
             if (_dicEquipItemById.ContainsKey(data.equipmentId))
             {
-                _dicEquipItemById[data.equipmentId].ProcessChangeEquip(isEquip: true);
+                _dicEquipItemById[data.equipmentId].ProcessChangeEquip(isEquipped: true);
             }
 
             if (_dicEquipItemById.ContainsKey(data.oldId))
             {
-                _dicEquipItemById[data.oldId].ProcessChangeEquip(isEquip: false);
+                _dicEquipItemById[data.oldId].ProcessChangeEquip(isEquipped: false);
             }
         }
     }

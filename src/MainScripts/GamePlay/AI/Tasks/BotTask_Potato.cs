@@ -79,7 +79,7 @@ namespace CombatSystem.GamePlay.AI
         {
             isComplete = false;
             SetRisePos();
-            await VfxManager.Instance.VisualizeAVfx(156, owner.Position);
+            await VfxManager.Instance.VisualizeAVfx(156, owner.Position, Quaternion.identity);
             await UniTask.Delay(500);
             owner.ColliderController.SetAllColliderActive(true);
             owner.GraphicHolder.gameObject.SetActive(true);

@@ -230,17 +230,17 @@ public class QuestWindow : AWindowController<QuestWindowProperties>, ITimerListe
 
     IEnumerable<ClaimedDailyRewardData> GetItemRewardFrom(IEnumerable<ClaimedDailyRewardData> allReward)
     {
-        return allReward.Where(reward => GameItemHelper.CheckIfItemId(reward.id));
+        return allReward.Where(reward => GameItemIDHelper.IsGameItemId(reward.id));
     }
 
     IEnumerable<ClaimedDailyRewardData> GetEquipmentRewardFrom(IEnumerable<ClaimedDailyRewardData> allReward)
     {
-        return allReward.Where(reward => GameItemHelper.CheckIfEquipmentId(reward.id));
+        return allReward.Where(reward => GameItemIDHelper.IsEquipmentId(reward.id));
     }
 
     IEnumerable<ClaimedDailyRewardData> GetHeroRewardFrom(IEnumerable<ClaimedDailyRewardData> allReward)
     {
-        return allReward.Where(reward => GameItemHelper.CheckIfCharacterId(reward.id));
+        return allReward.Where(reward => GameItemIDHelper.IsCharacterId(reward.id));
     }
 
     IEnumerable<DayRewardData> GetDailyLoginData(DailyRewardData dailyReward)

@@ -40,7 +40,7 @@ namespace CombatSystem.Scripts
             castInfo.TargetPosition = new Vector3(castInfo.Target.Position.x, 0.1f, castInfo.Target.Position.z);
             curPos = graphicTrf.position;
 
-            PlayVfxs(new (){157}, GetCastPosition(castInfo),
+            PlayVfxs(new[] { 157 }, GetCastPosition(castInfo),
                 Quaternion.identity, Owner, null, castInfo.Target);
             await UniTask.Delay(400);
         

@@ -14,8 +14,8 @@ namespace CombatSystem.Core
         LogicalOperation Operation { get; }
         bool GetValue();
         IEnumerable<bool> Modifiers { get; }
-        void AddModifier(bool value);
-        void RemoveModifier(bool value);
+        void AddModifier(bool value = true);
+        void RemoveModifier(bool value = true);
         void SetBaseValue(bool value, LogicalOperation operation);
     }
 }

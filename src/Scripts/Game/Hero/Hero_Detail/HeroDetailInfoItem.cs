@@ -1,4 +1,4 @@
-using ModifiedGridListView;
+using static ModifiedGridListView;
 using TMPro;
 using UnityEngine;
 

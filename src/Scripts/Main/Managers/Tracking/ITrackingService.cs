@@ -9,7 +9,7 @@ namespace CombatSystem.Core {
         void BeginTracking();
         void FinishTracking();
         void TrackingDamage(IDamageInfo damageInfo, IAttackableUnit localPlayer);
-        void TrackingEnemy(int enemy);
+        void TrackingEnemy(int enemy = 1);
         void TrackingFloorConfig(IDungeonFloorConfig config, bool isCampaign);
         void TrackingFloor(int floor);
         void TrackingLevelHero(int levelHero);

@@ -701,9 +701,9 @@ public class GuildBrowser : MonoBehaviour, IGuildBrowserDatasource, IGuildBrowse
         {
             var gameGuildData = await GetGameServerGuildInfo(guildData.guildId, forcedFetch: true);
             var joinRequestStatus = await APIManager.Data.GuildViewModel.GetJoinGuildRequestStatus(guildData.guildId, default);
-            await SdkGuildHelper.GetGuildSharePrice(guildData.guildId, 1, forceFetch: true);
+            await SdkGuildHelper.GetGuildSharePrice(guildData.guildId, 1, isBuy: true);
             var totalShareOfGuild = await SdkGuildHelper.GetTotalSharesOfGuild(guildData.guildId);
-            var sharePrice = await SdkGuildHelper.GetGuildSharePrice(guildData.guildId, 1, forceFetch: true);
+            var sharePrice = await SdkGuildHelper.GetGuildSharePrice(guildData.guildId, 1, isBuy: true);
             var slotPrice = await SdkGuildHelper.GetGuildBuySlotPrice(guildData.guildId, guildData.slotPrice, false);
 
             var detailData = new GuildBrowserDetailData

@@ -29,7 +29,7 @@ public class MysticalShopPopup : AWindowController
 			data.Data = lstOrder;
 
 			this._eventID = data.EventID;
-			posContainItem.FillData(data.Data, (dataItem, view, index) =>
+			posContainItem.FillData<MysticalItemShopData, ItemUISpecialShopEvent>(data.Data, (dataItem, view, index) =>
 			{
 				view.LoadData(true, dataItem, index);
 				view.OnBuyItem = (itemBuyData, itemBuyId) =>

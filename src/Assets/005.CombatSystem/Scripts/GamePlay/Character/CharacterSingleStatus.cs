@@ -28,12 +28,12 @@ namespace CombatSystem.GamePlay
             modifiers = new List<bool>();
         }
 
-        public void AddModifier(bool value)
+        public void AddModifier(bool value = true)
         {
             modifiers.Add(value);
         }
 
-        public void RemoveModifier(bool value)
+        public void RemoveModifier(bool value = true)
         {
             modifiers.Remove(value);
         }

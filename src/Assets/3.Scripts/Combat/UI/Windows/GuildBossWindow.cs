@@ -253,7 +253,7 @@ public class GuildBossWindow : BaseMainMenuWindow<GuildBossWindowProperties>, IG
    {
       APIEventManager.Dispatcher.PostEvent(EventID.CloseWindow, new CloseWindowEventData(UINameType.GuildBossWindow));
       await UniTask.Yield(PlayerLoopTiming.PreUpdate);
-      this.ShowWindow(UINameType.GuildWindow, includeToHistory: false);
+      this.ShowWindow(UINameType.GuildWindow);
    }
 
    public async void OnPlayAsync(int index)

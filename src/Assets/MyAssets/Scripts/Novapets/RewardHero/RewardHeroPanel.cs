@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Cysharp.Threading.Tasks;
 using Lean.Gui;
-using ShinyEffectForUGUI;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -108,8 +108,8 @@ public class DungeonGameViewModel : ViewModel
             var monsterDefeats = new List<MonsterDefeatExtraData>();
             switch (modeGame)
             {
-                case TypeModeGame.Campaign:
-                case TypeModeGame.Adventure:
+                case TypeModeGame.CAMPAIGN:
+                case TypeModeGame.ADVENTURE:
                     var DictMonsterDefeated = MonsterDefeatViewModel.DictMonsterDefeated;
                     if (DictMonsterDefeated != null)
                     {

@@ -14,9 +14,9 @@ namespace CombatSystem.Core
         public EquipmentSet(IEquipmentSetData data)
         {
             this.Data = data;
-            Upgrade2Stats = Core.Helper.GameDataHelper.GetStatByString(data.Stats, data.Set2Value);
-            Upgrade4Stats = Core.Helper.GameDataHelper.GetStatByString(data.Stats, data.Set4Value);
-            Upgrade6Stats = Core.Helper.GameDataHelper.GetStatByString(data.Stats, data.Set6Value);
+            Upgrade2Stats = Helper.GameDataHelper.GetStatByString(data.Stats, data.Set2Value);
+            Upgrade4Stats = Helper.GameDataHelper.GetStatByString(data.Stats, data.Set4Value);
+            Upgrade6Stats = Helper.GameDataHelper.GetStatByString(data.Stats, data.Set6Value);
         }
         public (int, List<UpStatFLoat>) UpgradeStats(int set)
         {

@@ -311,7 +311,7 @@ public class GameSpawnManager : AObjectManager
     {
         switch (type)
         {
-            case EquipmentType.None:
+            case EquipmentType.Undefined:
                 return null;
             case EquipmentType.Weapon:
                 return new Weapon();

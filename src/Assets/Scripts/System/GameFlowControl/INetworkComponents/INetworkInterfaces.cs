@@ -482,7 +482,7 @@ public interface IPoolableObject
 
     bool Released { get; }
 
-    void Init(Vector3 position, Quaternion rotation, object additionalData);
+    void Init(Vector3 position, Quaternion rotation, object additionalData = null);
 
     void Release(bool shouldDestroy = false);
 

@@ -20,7 +20,9 @@ public enum QuestStatus
 
     Complete,
 
-    RewardClaimed
+    RewardClaimed,
+
+    Dormant
 }
 
 public interface IQuestItemData

@@ -78,4 +78,8 @@ public partial class ModifiedGridListView : MonoBehaviour
         int GetItemCount();
         void SetCellData(IModifiedGridListViewItem cell, int index);
     }
+
+    public interface IModifiedGridListViewItem
+    {
+    }
 }

@@ -4,7 +4,7 @@ namespace Helper
 {
     public static class ArrayDataHelper
     {
-        public static Vector3 GetVector3(float[] array)
+        public static Vector3 GetVector3(this float[] array)
         {
             if (array == null || array.Length == 0)
                 return Vector3.zero;

@@ -6,9 +6,7 @@ using CombatSystem.GamePlay;
 using Code.UserData;
 using Cysharp.Threading.Tasks;
 using deVoid.UIFramework;
-using ScriptableObject_Architecture.Event;
 using UnityEngine;
-using DailyAddBuffConstants = CombatSystem.Core.DailyAddBuffConstants;
 
 [Serializable]
 public class AdBuffPopupProperties : WindowProperties

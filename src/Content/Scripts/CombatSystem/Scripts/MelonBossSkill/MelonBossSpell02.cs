@@ -1,7 +1,6 @@
 using CombatSystem.Content;
 using CombatSystem.Core;
 using CombatSystem.GamePlay;
-using CombatSystem.GamePlay.Weapon;
 using Helper;
 using UnityEngine;
 

@@ -75,7 +75,7 @@ namespace CombatSystem.GamePlay.AI
                 return TaskStatus.Success;
             }
 
-            BotCharacter.ControllingUnit.RotateTo(angleY: angle);
+            BotCharacter.ControllingUnit.RotateTo(0, angle, 0);
             BotCharacter.CurrentDestination =  centerPos;
             BotCharacter.ControllingUnit.MoveToPosition(BotCharacter.CurrentDestination, moveSpeedStat.Total);
             return TaskStatus.Running;

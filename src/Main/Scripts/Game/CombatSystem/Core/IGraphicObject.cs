@@ -2,7 +2,7 @@ using UnityEngine;
 
 namespace CombatSystem.Core
 {
-    public interface IGraphicObject : IUpdate, IFixedUpdate
+    public interface IGraphicObject : IUpdate, IFixedUpdate, IPoolableObject
     {
         GameObject GameObject { get; }
         Vector3 Position { get; set; }

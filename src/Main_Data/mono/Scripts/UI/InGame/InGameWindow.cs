@@ -202,8 +202,8 @@ public class InGameWindow : AWindowController<InGameWindowProperties>
     {
         switch (Properties.typeMode)
         {
-            case TypeModeGame.Racing:
-            case TypeModeGame.Adventure:
+            case TypeModeGame.PETO_RACE:
+            case TypeModeGame.ADVENTURE:
                 var items = new List<MonsterDefeatSendServer>();
                 foreach (var item in MonsterDefeatViewModel.DictMonsterDefeated)
                 {
@@ -223,7 +223,7 @@ public class InGameWindow : AWindowController<InGameWindowProperties>
                     });
                 }
                 break;
-            case TypeModeGame.BossRush:
+            case TypeModeGame.BOSS_RUSH:
                 break;
         }
         

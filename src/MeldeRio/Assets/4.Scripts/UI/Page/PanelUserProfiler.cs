@@ -60,7 +60,7 @@ public class PanelUserProfiler : APanel
         btnClose.onClick.AddListener(Close);
         btnRestorePurchase.onClick.AddListener(OnRestorePurchase);
         btnDeleteAccount.onClick.AddListener(OnDeleteAccount);
-        btnDeleteAccount.gameObject.SetActive(APIManager.Config.Environment != Helper.VersionEnvironment.Env.Production);
+        btnDeleteAccount.gameObject.SetActive(APIManager.Config.Environment != VersionEnvironment.Env.Production);
         btnLogout.onClick.AddListener(OnLogOut);
         btnConnectMiraiId.onClick.AddListener(ConnectMiraiIdClick);
         btnConnectWallet.onClick.AddListener(() => ConnectWalletClick().Forget());
@@ -119,7 +119,7 @@ public class PanelUserProfiler : APanel
     {
         try
         {
-            var cts = Helper.PetopiaExtentions.CreateCancellationTokenSource();
+            var cts = PetopiaExtentions.CreateCancellationTokenSource();
             this.ShowApiLoadingScreenWithCancel(cts);
             await SdkGuildHelper.LinkAddress(cts.Token);
             SetUpWallet();
@@ -171,7 +171,7 @@ public class PanelUserProfiler : APanel
         try
         {
             this.ShowApiLoadingScreen();
-            var rs = await API.APIGame.DeleteAccount(VmMyInfo.MyInfo.id.ToString(), "1234");
+            var rs = await APIGame.DeleteAccount(VmMyInfo.MyInfo.id.ToString(), "1234");
             if (rs)
             {
                 this.HideApiLoadingScreen();

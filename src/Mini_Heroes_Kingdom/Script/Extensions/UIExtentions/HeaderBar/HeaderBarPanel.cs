@@ -120,7 +120,7 @@ using UnityEngine;
                 highlightTabIndex = ShopTabIndex.Gem,
                 openFromHeaderBar = true
             };
-            UIQuabeviaExtionsion.ShowWindow(this, UINameType.ShopWindow,properties);
+            UIPetopiaExtionsion.ShowWindow(this, UINameType.ShopWindow,properties);
         }
 
         public void OnCoinClicked()
@@ -138,7 +138,7 @@ using UnityEngine;
                 highlightTabIndex = ShopTabIndex.Gold,
                 openFromHeaderBar = true
             };
-            UIQuabeviaExtionsion.ShowWindow(this, UINameType.ShopWindow,properties);
+            UIPetopiaExtionsion.ShowWindow(this, UINameType.ShopWindow,properties);
         }
 
         public void OnEnergyClicked()

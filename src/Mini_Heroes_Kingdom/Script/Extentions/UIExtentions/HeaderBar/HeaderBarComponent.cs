@@ -158,7 +158,7 @@ using UnityEngine.UI;
 
         private void OnMailClicked()
         {
-            UIQuabeviaExtionsion.ShowPopup(this, UINameType.MailBoxPopup);
+            UIPetopiaExtionsion.ShowPopup(this, UINameType.MailBoxPopup);
         }
 
         public void ShowMailNotification(bool value)
@@ -171,7 +171,7 @@ using UnityEngine.UI;
 
         private void OnSettingsClicked()
         {
-            UIQuabeviaExtionsion.ShowPopup(this, UINameType.SettingWindow);
+            UIPetopiaExtionsion.ShowPopup(this, UINameType.SettingWindow);
         }
 
         public void SetWindowName(string windowName)

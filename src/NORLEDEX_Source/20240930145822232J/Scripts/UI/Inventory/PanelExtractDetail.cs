@@ -114,7 +114,7 @@ public class PanelExtractDetail : MonoBehaviour
     private void ExtractClick()
     {
         this.ShowConfirm("Items when Extract will not be recoverable, do you agree?", "Notice",
-            ExtractSuccess, confirmButtonStr: "Confirm", cancelButtonStr: "Cancel");
+            ExtractSuccess, textConfirm: "Confirm", textCancel: "Cancel");
     }
     
     private async void ExtractSuccess()

@@ -38,7 +38,7 @@ namespace CombatSystem.GamePlay
 		protected override async void ChangeStateToInitialize()
         {
             APIEventManager.Dispatcher.PostEvent(EventID.CloseWindow, new CloseWindowEventData(UINameType.SceneLoadingScreen));
-            APIEventManager.Dispatcher.PostEvent(EventID.OpenWindow, new OpenWindowEventData(UINameType.LoadingScreen, new LoadingScreenProperties(showProgressBar: true), false));
+            APIEventManager.Dispatcher.PostEvent(EventID.OpenWindow, new OpenWindowEventData(UINameType.LoadingScreen, new LoadingScreenProperties(showLoadingText: true), false));
 
 
             await GameMapHandler.InitializeMapAsync(DungeonSession.DungeonConfig.ID, DungeonPlayerSession.CurrentDungeonFloor);
@@ -118,7 +118,7 @@ namespace CombatSystem.GamePlay
             DungeonSession.RemoveBuffAvailable(buff);
             APIEventManager.Dispatcher.PostEvent(EventID.AddDungeonBuff, buff);
 
-            ILocalPlayer localPlayer = GameControllerStates.LocalPlayer;
+            IAttackableUnit localPlayer = GameControllerStates.LocalPlayer;
             if (parentBuff != null)
             {
                 APIEventManager.Dispatcher.PostEvent(EventID.RemoveDungeonBuff, parentBuff);
@@ -154,7 +154,7 @@ namespace CombatSystem.GamePlay
                     OnReqestWatchAd = OnRequestWatchAdReroll
                 };
             }
-            BuffSelectingWindowProperties props = new BuffSelectingWindowProperties(buffs, collectedBuffs, currentLevel, currentLevelProgress, currentMaxLevelProgress, isReceivedAutoStatusRefund: false, selectBuffCallback);
+            BuffSelectingWindowProperties props = new BuffSelectingWindowProperties(buffs, collectedBuffs, currentLevel, currentLevelProgress, currentMaxLevelProgress, showExp: false, selectBuffCallback);
             props.playingCharacterId = GameControllerStates.LocalPlayer.CharData.CharID;
             props.rerollPaymentConfig = rerollPaymentConfig;
 
@@ -210,7 +210,7 @@ namespace CombatSystem.GamePlay
                 {
                     Singleton<GameSceneManager>.Instance.LoadScene(new SceneLoadParameters
                     {
-                        SceneType = CombatSystem.Content.SceneNameType.MainMenu,
+                        SceneType = SceneNameType.MainMenu,
                         ShowLoadingScreen = true,
                         AutoHideLoadingScreen = true,
                     });

@@ -101,7 +101,7 @@ namespace CombatSystem.Scripts
             {
                 spellActionResult = new SpellActionParameter(castInfo, this, false, projectile, Owner, target);
                 ISpellAction action = new SpellDamageAction();
-                var result = action.ExecuteAction(spellActionResult);
+                action.ExecuteAction(spellActionResult);
             }
 
             if (SpellData.ActionFlags.HasFlag(SpellActionFlag.Heal))

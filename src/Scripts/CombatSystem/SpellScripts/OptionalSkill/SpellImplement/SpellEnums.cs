@@ -64,7 +64,8 @@ namespace CombatSystem.Core
     {
         NormalAttackSlot = 255,
         PassiveSlot = 0,
-        ActiveSlot = 64
+        ActiveSlot = 64,
+        None = 254
     }
 
     public enum SpellState

@@ -45,7 +45,7 @@ namespace CombatSystem.Scripts
             {
                 ApplyAoe(projectile.Position, projectile.FaceDirection, (targets) =>
                 {
-                    ApplyAoeEffect(castInfo, targets);
+                    ApplyAoeEffect(castInfo, targets, projectile, ApplyEffectType.OnAOE | ApplyEffectType.OnProjectileHit);
                     PlayVfxs(ProjectileHitVfxIds, projectile.Position, projectile.Rotation, Owner, projectile, Owner);
                 });
                 await CreateBombFieldProjectileData(clockBombField, projectile.Position);
@@ -69,7 +69,7 @@ namespace CombatSystem.Scripts
                 this,
                 UseNormalAttackDamageLogic,
                 null,
-                source: Owner,
+                owner: Owner,
                 target: character,
                 OnSpellActionCallback
             );

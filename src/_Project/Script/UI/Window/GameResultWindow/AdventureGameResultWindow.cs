@@ -5,7 +5,6 @@ using deVoid.UIFramework;
 using Doozy.Runtime.UIManager.Containers;
 using EnhancedUI.EnhancedScroller;
 using Helper.Singleton;
-using LeanGUI;
 using LevelEditor.Core;
 using TMPro;
 using UnityEngine;

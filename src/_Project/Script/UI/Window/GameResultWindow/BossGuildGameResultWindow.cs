@@ -7,7 +7,6 @@ using Doozy.Runtime.UIManager.Containers;
 using EnhancedUI.EnhancedScroller;
 using Gameplay.V2_Adventure;
 using Helper.Singleton;
-using LeanGUI;
 using LevelEditor.Core;
 using TMPro;
 using UnityEngine;

@@ -9,7 +9,6 @@ using Doozy.Runtime.UIManager.Containers;
 using EnhancedUI.EnhancedScroller;
 using Firebase.Analytics;
 using Helper.Singleton;
-using LeanGUI;
 using LevelEditor.Core;
 using TMPro;
 using UnityEngine;

@@ -6,7 +6,6 @@ using deVoid.UIFramework;
 using Doozy.Runtime.UIManager.Containers;
 using EnhancedUI.EnhancedScroller;
 using Helper.Singleton;
-using LeanGUI;
 using LevelEditor.Core;
 using RacingEvent;
 using TMPro;

@@ -37,7 +37,7 @@ namespace CombatSystem.GamePlay
         {
             APIEventManager.Dispatcher.PostEvent(EventID.CloseWindow, new CloseWindowEventData(UINameType.SceneLoadingScreen));
             APIEventManager.Dispatcher.PostEvent(EventID.OpenWindow, new OpenWindowEventData(UINameType.LoadingScreen,
-                new LoadingScreenProperties(true, showBackgroundCover: true)));
+                new LoadingScreenProperties(true, isShowImage: true)));
             
             await GameMapHandler.InitializeMapAsync(DungeonSession.DungeonConfig.ID, DungeonPlayerSession.CurrentDungeonFloor);
             
@@ -70,7 +70,7 @@ namespace CombatSystem.GamePlay
                 return;
             }
 
-            List<IGameObject> listBosses = GameSpawnManager.Instance.FindAllGameObjects(TeamId.TeamMonster);
+            List<IGameObject> listBosses = GameSpawnManager.Instance.FindAllGameObjects(TeamId.TeamMonster).ToList();
 
             foreach (var boss1 in listBosses)
             {
@@ -226,7 +226,7 @@ namespace CombatSystem.GamePlay
 
         public override void OpenGameResultWindow(bool isGameWon, int floorPassed, float time, float damageGain, RewardGameItemData[] rewards, RewardEquipmentData[] rewardEquipments)
         {
-            var properties = new BossGuildGameResultWindowProperties(CharacterSessionState.CharacterID, true, floorPassed, damageGain, time);
+            var properties = new BossGuildGameResultWindowProperties(CharacterSessionState.CharacterID, true, floorPassed, damageGain, time, rewards, rewardEquipments);
             APIEventManager.Dispatcher.PostEvent(EventID.OpenWindow, new OpenWindowEventData(UINameType.GameResultWindow, properties));
         }
         

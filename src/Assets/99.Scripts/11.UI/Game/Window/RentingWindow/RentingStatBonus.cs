@@ -1,4 +1,5 @@
 using Game.Core;
+using Helper.Singleton;
 using Game.Defines;
 using Game.Model;
 using Game.Runtime;

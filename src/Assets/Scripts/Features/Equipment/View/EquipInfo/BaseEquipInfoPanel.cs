@@ -1,7 +1,7 @@
 using System;
 using Cysharp.Threading.Tasks;
 using CombatSystem.Core;
-using CombatSystem.Core.ServiceManager;
+using CombatSystem.Content;
 using Helper;
 using Lean.Gui;
 using TMPro;

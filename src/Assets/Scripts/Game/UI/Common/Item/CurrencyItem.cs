@@ -1,6 +1,7 @@
 using System;
 using Doozy.Runtime.UIManager.Components;
 using Game.Core;
+using Helper.Singleton;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;

@@ -27,7 +27,7 @@ namespace Game.UI {
 
         protected override void OnSetData () {
             var cardData = _data.Card;
-            if (cardData.state == ContractState.CREATED) {
+            if (cardData.state == RentingCardState.Available) {
                 textLease.text = Localization.Get (TextId.Common_Lease);
             }else{
                 textLease.text = Localization.Get (TextId.Common_Offer);

@@ -163,7 +163,7 @@ namespace CombatSystem.Scripts
             float initRotation = Owner.Rotation.eulerAngles.y + recoil;
             var bulletSpeedBoost = Owner.Stats.GetAdditionalStat(AdditionalStatDefinitions.bullet_speed);
             var bulletLifetimeBoost = Owner.Stats.GetAdditionalStat(AdditionalStatDefinitions.bullet_lifetime);
-            var bullet = await GameSpawnManager.Instance.CreateSpellProjectile(new Content.CreateProjectileData
+            var bullet = await GameSpawnManager.Instance.CreateSpellProjectile(new CombatSystem.Content.CreateProjectileData
             {
                 Data = data,
                 LifeTime = data.LifeTime + bulletLifetimeBoost.Total,

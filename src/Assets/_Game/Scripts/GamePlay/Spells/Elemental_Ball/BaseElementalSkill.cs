@@ -68,7 +68,7 @@ namespace CombatSystem.Scripts
             float initRotation = 0;
             var bulletSpeedBoost = Owner.Stats.GetAdditionalStat(AdditionalStatDefinitions.bullet_speed);
             var bulletLifetimeBoost = Owner.Stats.GetAdditionalStat(AdditionalStatDefinitions.bullet_lifetime);
-            var bullet = await GameSpawnManager.Instance.CreateSpellProjectile(new Content.CreateProjectileData
+            var bullet = await GameSpawnManager.Instance.CreateSpellProjectile(new CombatSystem.Content.CreateProjectileData
             {
                 Data = data,
                 LifeTime = data.LifeTime + bulletLifetimeBoost.Total,
@@ -127,7 +127,7 @@ namespace CombatSystem.Scripts
             var bulletSpeedBoost = Owner.Stats.GetAdditionalStat(AdditionalStatDefinitions.bullet_speed);
             var bulletLifetimeBoost = Owner.Stats.GetAdditionalStat(AdditionalStatDefinitions.bullet_lifetime);
             
-            var bullet = await GameSpawnManager.Instance.CreateSpellProjectile(new Content.CreateProjectileData
+            var bullet = await GameSpawnManager.Instance.CreateSpellProjectile(new CombatSystem.Content.CreateProjectileData
             {
                 Data = data,
                 LifeTime = data.LifeTime + bulletLifetimeBoost.Total,

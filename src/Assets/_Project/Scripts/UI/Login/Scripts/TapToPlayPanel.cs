@@ -25,9 +25,9 @@ public class TapToPlayPanel : APanel
     public override void Open()
     {
         base.Open();
-        if (API.APIManager.Data.VmMyInfo != null && API.APIManager.Data.VmMyInfo.MyInfo != null)
+        if (APIManager.Data.VmMyInfo != null && APIManager.Data.VmMyInfo.MyInfo != null)
         {
-            txtAccountId.text = "<color=#C66028>" +API.APIManager.Data.VmMyInfo.MyInfo.name+ "</color>";
+            txtAccountId.text = "<color=#C66028>" +APIManager.Data.VmMyInfo.MyInfo.name+ "</color>";
         }
         else
         {

@@ -65,7 +65,7 @@ namespace CombatSystem.Content.Scriptable
         
         public string GetHash()
         {
-            return API.Sha256Hash(ToString());
+            return global::API.Sha256Hash(ToString());
         }
 
         public float GetBuffTimeUnderDebuffTime(float decreaseDebuff)

@@ -125,7 +125,7 @@ public class WorldBossPersonalLeaderboardBrowserItem : MonoBehaviour
             string iconPath = GetItemIconPath(rewards[i].itemId);
             string rarityIconPath = GetRarityIconPath(rewards[i].itemId, rewards[i].rarity);
             rewardItems[i]
-                .SetData(rarityIconPath, iconPath, rewards[i].itemCount, 0, RewardUnlockStatus.Unlocked);
+                .SetData(rarityIconPath, iconPath, rewards[i].itemCount, null, RewardUnlockStatus.Unlocked);
         }
     }
 

@@ -19,7 +19,7 @@ public class RerollConfigViewModel : ViewModel
     {
         try
         {
-            var configs = await API.APIGame.FetchRerollConfigs();
+            var configs = await APIGame.FetchRerollConfigs();
             RerollConfigs = configs;
             return RerollConfigs;
         }
@@ -64,7 +64,7 @@ public class RerollConfigViewModel : ViewModel
     {
         try
         {
-            return await API.APIGame.PostReroll(idConfig);
+            return await APIGame.PostReroll(idConfig);
         }
         catch (Exception e)
         {

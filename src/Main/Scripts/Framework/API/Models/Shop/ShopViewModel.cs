@@ -26,7 +26,7 @@ public class ShopViewModel : ViewModel
         try
         {
             purchaseIApTokenSource = new CancellationTokenSource();
-            var response = await API.APIGame.VerifyIAP(receipt, source, purchaseIApTokenSource.Token);
+            var response = await APIGame.VerifyIAP(receipt, source, purchaseIApTokenSource.Token);
             return response;
         }
         catch (Exception e)
@@ -42,7 +42,7 @@ public class ShopViewModel : ViewModel
         try
         {
             purchaseNonIApTokenSource = new CancellationTokenSource();
-            var response = await API.APIGame.PurchaseNonIap(bundleId, default(CancellationToken));
+            var response = await APIGame.PurchaseNonIap(bundleId, default(CancellationToken));
             return response;
         }
         catch (Exception e)
@@ -58,7 +58,7 @@ public class ShopViewModel : ViewModel
         try
         {
             purchaseNonIApTokenSource = new CancellationTokenSource();
-            var response = await API.APIGame.BuyTest(bundleId, default(CancellationToken));
+            var response = await APIGame.BuyTest(bundleId, default(CancellationToken));
             return response;
         }
         catch (Exception e)
@@ -74,7 +74,7 @@ public class ShopViewModel : ViewModel
         try
         {
             fetchShopListTokenSource = new CancellationTokenSource();
-            shopModel = await API.APIGame.GetShopList(fetchShopListTokenSource.Token);
+            shopModel = await APIGame.GetShopList(fetchShopListTokenSource.Token);
             DicShopItemById.Clear();
             foreach (var bundleData in shopModel.BundleDatas)
             {
@@ -94,7 +94,7 @@ public class ShopViewModel : ViewModel
     {
         try
         {
-            var info = await API.APIGame.GetShopInfo(bundleId);
+            var info = await APIGame.GetShopInfo(bundleId);
             FirstPurchaseShopItemData = info;
             return FirstPurchaseShopItemData;
         }
@@ -108,7 +108,7 @@ public class ShopViewModel : ViewModel
     {
         try
         {
-            return await API.APIGame.PostOpenPost(boxId, amount);
+            return await APIGame.PostOpenPost(boxId, amount);
         }
         catch (Exception e)
         {

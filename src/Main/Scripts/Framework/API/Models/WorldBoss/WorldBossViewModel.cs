@@ -30,7 +30,7 @@ public class WorldBossViewModel : ViewModel
     {
         try
         {
-            ListWorldBosses = await API.APIGame.GetListWorldBosses(code, cancellationToken);
+            ListWorldBosses = await APIGame.GetListWorldBosses(code, cancellationToken);
             return ListWorldBosses;
         }
         catch (Exception e)
@@ -50,7 +50,7 @@ public class WorldBossViewModel : ViewModel
     {
         try
         {
-            return await API.APIGame.GetWorldBossSeason(cancellationToken);
+            return await APIGame.GetWorldBossSeason(cancellationToken);
         }
         catch (Exception e)
         {
@@ -64,7 +64,7 @@ public class WorldBossViewModel : ViewModel
         try
         {
             await FarmStatusHelper.PlantApple();
-            return await API.APIGame.PostNewWorldBossGame(seasonCode, bossId, cancellationToken);
+            return await APIGame.PostNewWorldBossGame(seasonCode, bossId, cancellationToken);
         }
         catch (Exception e)
         {
@@ -77,7 +77,7 @@ public class WorldBossViewModel : ViewModel
     {
         try
         {
-            return await API.APIGame.PostEndWorldBossGame(gameId, damage, heroId, cancellationToken);
+            return await APIGame.PostEndWorldBossGame(gameId, damage, heroId, cancellationToken);
         }
         catch (Exception e)
         {
@@ -90,7 +90,7 @@ public class WorldBossViewModel : ViewModel
     {
         try
         {
-            return await API.APIGame.GetWorldbossPersonalLeaderboard(bossId, cancellationToken);
+            return await APIGame.GetWorldbossPersonalLeaderboard(bossId, cancellationToken);
         }
         catch (Exception e)
         {
@@ -103,7 +103,7 @@ public class WorldBossViewModel : ViewModel
     {
         try
         {
-            return await API.APIGame.GetWorldbossGuildLeaderboard(bossId, cancellationToken);
+            return await APIGame.GetWorldbossGuildLeaderboard(bossId, cancellationToken);
         }
         catch (Exception e)
         {
@@ -116,7 +116,7 @@ public class WorldBossViewModel : ViewModel
     {
         try
         {
-            return await API.APIGame.GetWorldbossPersonalReward(bossId, cancellationToken);
+            return await APIGame.GetWorldbossPersonalReward(bossId, cancellationToken);
         }
         catch (Exception e)
         {
@@ -128,7 +128,7 @@ public class WorldBossViewModel : ViewModel
     {
         try
         {
-            await API.APIGame.ClaimPersonalWorldBossReward(bossId, cancellationToken);
+            await APIGame.ClaimPersonalWorldBossReward(bossId, cancellationToken);
         }
         catch (Exception e)
         {
@@ -141,7 +141,7 @@ public class WorldBossViewModel : ViewModel
     {
         try
         {
-            return await API.APIGame.GetWorldBossGuildReward(bossId, cancellationToken);
+            return await APIGame.GetWorldBossGuildReward(bossId, cancellationToken);
         }
         catch (Exception e)
         {
@@ -154,7 +154,7 @@ public class WorldBossViewModel : ViewModel
     {
         try
         {
-            await API.APIGame.ClaimGuildWorldBossReward(bossId, cancellationToken);
+            await APIGame.ClaimGuildWorldBossReward(bossId, cancellationToken);
         }
         catch (Exception e)
         {

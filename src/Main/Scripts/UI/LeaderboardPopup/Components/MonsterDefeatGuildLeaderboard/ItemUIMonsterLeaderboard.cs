@@ -37,7 +37,7 @@ public class ItemUIMonsterLeaderboard : MonoBehaviour
 
     private async void LoadGuildInfo(string userId)
     {
-        var info = await API.APIGame.GetUserInfoBasedId(userId);
+        var info = await APIGame.GetUserInfoBasedId(userId);
         if (info == null)
         {
             return;

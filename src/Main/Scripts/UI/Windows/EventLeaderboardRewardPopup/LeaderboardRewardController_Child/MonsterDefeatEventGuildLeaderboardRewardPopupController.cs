@@ -63,7 +63,7 @@ public class MonsterDefeatEventGuildLeaderboardRewardPopupController : IEventLea
         var myInfo = APIManager.Data.VmMyInfo.MyInfo;
         var data = properties.data;
         //get your ranking 
-        var leaderboardModel = await api.ListLeaderboardBasedEvent(data.EventID);
+        var leaderboardModel = await APIGame.ListLeaderboardBasedEvent(data.EventID);
         int totalLeaderboard = leaderboardModel.leaderboard.Count;
         // get info 
         var rank = leaderboardModel.leaderboard.Find(x => x.user_id.Equals(myInfo.id));
@@ -148,7 +148,7 @@ public class MonsterDefeatEventGuildLeaderboardRewardPopupController : IEventLea
 
         try
         {
-            var rank = await API.APIGame.PostClaimEventReward(properties.data.EventID);
+            var rank = await APIGame.PostClaimEventReward(properties.data.EventID);
             if (rank != null)
             {
                 //show UI

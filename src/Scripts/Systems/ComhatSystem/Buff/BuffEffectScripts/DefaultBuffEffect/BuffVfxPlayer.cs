@@ -23,9 +23,9 @@ namespace CombatSystem.Scripts
                 vfxID: vfxID,
                 position: TargetUnit.Position,
                 rotation: Quaternion.identity,
-                attacker: FromUnit,
-                receiver: null,
-                target: TargetUnit
+                actor: FromUnit,
+                projectile: null,
+                attachObject: TargetUnit
             );
         }
     }

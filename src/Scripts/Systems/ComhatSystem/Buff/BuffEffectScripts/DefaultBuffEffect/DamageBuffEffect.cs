@@ -32,7 +32,7 @@ namespace CombatSystem.Scripts
             base.OnTrigger();
 
             var targetUnit = TargetUnit;
-            var amount = BuffEffectData.Cookie1 + BuffEffectData.Cookie2 * FromUnit.Stats.GetBaseStatByID((int)EnumBaseStatID.atk).Total + BuffEffectData.Cookie3 * targetUnit.Stats.GetBaseStatByID((int)EnumBaseStatID.hp).Total;
+            var amount = BuffEffectData.Cookie1 + BuffEffectData.Cookie2 * FromUnit.Stats.GetBaseStatByID((int)BaseStatDefinitions.atk).Total + BuffEffectData.Cookie3 * targetUnit.Stats.GetBaseStatByID((int)BaseStatDefinitions.hp).Total;
             parameters.Damage = amount;
             GameplayHelper.TriggerTakeDamageAction(parameters);
         }

@@ -16,7 +16,7 @@ namespace CombatSystem.Scripts
             base.OnTrigger();
 
             var targetUnit = TargetUnit;
-            var amount = BuffEffectData.Cookie1 + BuffEffectData.Cookie2 * FromUnit.Stats.GetBaseStatByID((int)BaseStatDefinitions.EnumBaseStatID.maxmana).Total + BuffEffectData.Cookie3 * targetUnit.Stats.GetBaseStatByID((int)BaseStatDefinitions.EnumBaseStatID.hp).Total;
+            var amount = BuffEffectData.Cookie1 + BuffEffectData.Cookie2 * FromUnit.Stats.GetBaseStatByID((int)BaseStatDefinitions.maxmana).Total + BuffEffectData.Cookie3 * targetUnit.Stats.GetBaseStatByID((int)BaseStatDefinitions.hp).Total;
             Helper.GameplayHelper.TriggerTakeHealAction(new HealEventParameters()
             {
                 From = FromUnit,

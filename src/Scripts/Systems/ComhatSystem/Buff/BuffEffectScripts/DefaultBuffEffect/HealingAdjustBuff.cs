@@ -19,9 +19,9 @@ namespace CombatSystem.Scripts
             base.OnTrigger();
             _triggered = true;
 
-            if (TargetUnit.Stats.CurrentHealthPoint >= TargetUnit.Stats.GetBaseStatByID((int)BaseStatDefinitions.EnumBaseStatID.hp).Total) return;
+            if (TargetUnit.Stats.CurrentHealthPoint >= TargetUnit.Stats.GetBaseStatByID((int)BaseStatDefinitions.hp).Total) return;
 
-            var healAmount = UnityEngine.Random.Range(BuffEffectData.Cookie1,BuffEffectData.Cookie2) / 100 * TargetUnit.Stats.GetBaseStatByID((int)BaseStatDefinitions.EnumBaseStatID.hp).Total;
+            var healAmount = UnityEngine.Random.Range(BuffEffectData.Cookie1,BuffEffectData.Cookie2) / 100 * TargetUnit.Stats.GetBaseStatByID((int)BaseStatDefinitions.hp).Total;
             Helper.GameplayHelper.TriggerTakeHealAction(new HealEventParameters()
             {
                 From = FromUnit,

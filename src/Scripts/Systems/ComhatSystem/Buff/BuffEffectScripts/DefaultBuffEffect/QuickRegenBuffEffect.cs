@@ -30,7 +30,7 @@ namespace CombatSystem.Scripts
 
             if (TargetUnit == null)
                 return;
-            var healAmount = percentHealPerTick/100f * TargetUnit.Stats.GetBaseStatByID((int)BaseStatDefinitions.EnumBaseStatID.hp).Total + flatHealPerTick;
+            var healAmount = percentHealPerTick/100f * TargetUnit.Stats.GetBaseStatByID((int)BaseStatDefinitions.hp).Total + flatHealPerTick;
 
             Helper.GameplayHelper.TriggerTakeHealAction(new HealEventParameters()
             {

@@ -20,7 +20,7 @@ namespace CombatSystem.Scripts
         {
             base.OnTrigger();
 
-            var healAmount = UnityEngine.Random.Range(BuffEffectData.Cookie1, BuffEffectData.Cookie2) / 100 * TargetUnit.Stats.GetBaseStatByID((int)BaseStatDefinitions.EnumBaseStatID.hp).Total;
+            var healAmount = UnityEngine.Random.Range(BuffEffectData.Cookie1, BuffEffectData.Cookie2) / 100 * TargetUnit.Stats.GetBaseStatByID((int)BaseStatDefinitions.hp).Total;
             Helper.GameplayHelper.TriggerTakeHealAction(new HealEventParameters()
             {
                 From = FromUnit,

@@ -28,7 +28,7 @@ namespace CombatSystem.Scripts
             cachedStat.ApplyStatModifier(newStatModifier);
             _triggered = true;
             UnityEngine.Debug.Log(
-                $"Trigger Adjust stat {(EnumBaseStatID)(int)BuffEffectData.Cookie1}, value = {cachedStat.Total}");
+                $"Trigger Adjust stat {(BaseStatDefinitions)(int)BuffEffectData.Cookie1}, value = {cachedStat.Total}");
         }
 
         public override void OnEnd()

@@ -24,7 +24,7 @@ namespace CombatSystem.GamePlay
         public override void Initialize()
         {
             base.Initialize();
-            ((Component)(object)this.GraphicHolder).gameObject.SetActive(false);
+            ((UnityEngine.Component)(object)this.GraphicHolder).gameObject.SetActive(false);
             (this.HeadUI as CharacterHeadUI).gameObject.SetActive(false);
             this.ColliderController.SetAllColliderActive(false);
         }

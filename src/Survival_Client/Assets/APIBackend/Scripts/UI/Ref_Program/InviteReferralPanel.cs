@@ -254,7 +254,7 @@ public class InviteReferralPanel : ScrollRowBasePanel<QuestRecordData, ItemUIRef
             
             RewardCollectedPopupProperties rewardCollectedPopupProperties = new RewardCollectedPopupProperties(listResourceReceive, listEquipmentReceive, listCharacterReceive);
 
-            APIEventManager.Dispatcher.PostEvent(APIBackend.Scripts.Data.EventID.OpenWindow, new OpenWindowEventData(UINameType.RewardCollectedPopup,
+            APIEventManager.Dispatcher.PostEvent(EventID.OpenWindow, new OpenWindowEventData(UINameType.RewardCollectedPopup,
                 rewardCollectedPopupProperties));
 
             ListData = new List<QuestRecordData>();

@@ -30,7 +30,7 @@ public class ItemUIRowReferral : MonoBehaviour
     {
         try
         {
-            var userData = await API.APIGame.GetUserInfoBasedMiraiId(miraiId);
+            var userData = await APIGame.GetUserInfoBasedMiraiId(miraiId);
             
             imgAvatar.sprite = await GraphicLoader.Instance.LoadSpriteAsync(SdkGuildHelper.GetUserAvatarUrl(userData.extra_data.avatar_code));
             txtUserID.text = SdkGuildHelper.GetUserName(userData);

@@ -188,7 +188,7 @@ public class GuildWindow : BaseMainMenuWindow<GuildWindowProperties>, IGuildData
             if (await APIManager.Data.VmMyInfo.CheckIfGotGuildKicked())
             {
                 this.ShowConfirm("You have been kicked from this guild", "Notice", DoShowKickedGuildUI,
-                    true, customYesTitle: "Ok", customNoTitle: "Cancel");
+                    true, textConfirm: "Ok", textCancel: "Cancel");
                 return true;
             }
 

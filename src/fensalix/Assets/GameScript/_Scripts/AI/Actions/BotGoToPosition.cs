@@ -41,7 +41,7 @@ namespace CombatSystem.GamePlay.AI
                 return TaskStatus.Success;
             }
             
-            BotCharacter.ControllingUnit.RotateTo(angleY: angle);
+            BotCharacter.ControllingUnit.RotateTo(0, angle, 0);
             BotCharacter.CurrentDestination = position.Value;
             BotCharacter.ControllingUnit.MoveToPosition(BotCharacter.CurrentDestination, moveSpeedStat.Total);
             return TaskStatus.Running;

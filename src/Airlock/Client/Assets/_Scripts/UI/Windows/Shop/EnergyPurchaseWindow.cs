@@ -58,7 +58,7 @@ public class EnergyPurchaseWindow : AWindowController<EnergyPurchaseWindowProper
                 items.Add(purchaseItem);
             }
 
-            purchaseItem.SetData(itemDataList[i]);
+            purchaseItem.SetData(itemDataList[i], null, null);
             purchaseItem.onSelect = OnShopItemSelect;
         }
 
@@ -121,7 +121,7 @@ public class EnergyPurchaseWindow : AWindowController<EnergyPurchaseWindowProper
     {
         if (!GoogleAdService.Instance.CanShowAd(AdType.Rewarded, item.AdItemName))
         {
-            this.ShowConfirm("Cannot watch ads for now!\nPlease try again later", confirmLabel: "Ok");
+            this.ShowConfirm("Cannot watch ads for now!\nPlease try again later", textConfirm: "Ok");
             return;
         }
         
@@ -141,7 +141,7 @@ public class EnergyPurchaseWindow : AWindowController<EnergyPurchaseWindowProper
     {
         if (!reward.isRewarded)
         {
-            this.ShowConfirm("You didn't finish the reward ads", title: "Notice", confirmLabel: "Ok");
+            this.ShowConfirm("You didn't finish the reward ads", title: "Notice", textConfirm: "Ok");
             return;
         }
 
@@ -207,7 +207,7 @@ public class EnergyPurchaseWindow : AWindowController<EnergyPurchaseWindowProper
 
         if (exception is ProcessingIAPTooLong)
         {
-            this.ShowConfirm(exception.Message, title: "Notice", confirmLabel: "Ok");
+            this.ShowConfirm(exception.Message, title: "Notice", textConfirm: "Ok");
             return;
         }
 
@@ -232,7 +232,7 @@ public class EnergyPurchaseWindow : AWindowController<EnergyPurchaseWindowProper
         };
 
         this.ShowConfirm("An error has occurred when processing purchase!", title: "Error",
-            cancelAction: userFeedBack, confirmLabel: "Ok");
+            cancelCallback: userFeedBack, textConfirm: "Ok");
     }
 
     private void OnPurchaseIAPFailureDescription(Product product, PurchaseFailureDescription description)
@@ -242,7 +242,7 @@ public class EnergyPurchaseWindow : AWindowController<EnergyPurchaseWindowProper
         this.HideApiLoadingScreen();
 
         var reason = InAppPurchaseInstance.GetPurchaseFailReason(description.reason);
-        this.ShowConfirm(reason, title: "Purchase Error", confirmLabel: "OK");
+        this.ShowConfirm(reason, title: "Purchase Error", textConfirm: "OK");
     }
 
     private void OnPurchaseIAPFailureReason(Product product, PurchaseFailureReason reason)
@@ -251,7 +251,7 @@ public class EnergyPurchaseWindow : AWindowController<EnergyPurchaseWindowProper
         this.HideApiLoadingScreen();
 
         var reasonText = InAppPurchaseInstance.GetPurchaseFailReason(reason);
-        this.ShowConfirm(reasonText, title: "Purchase Error", confirmLabel: "OK");
+        this.ShowConfirm(reasonText, title: "Purchase Error", textConfirm: "OK");
     }
 
     private void OnPurchaseIAPSuccess(IShopItemData item, PurchaseEventArgs args)

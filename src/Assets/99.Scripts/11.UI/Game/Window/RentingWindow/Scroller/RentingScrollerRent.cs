@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Cysharp.Threading.Tasks;
+using Game.Core;
 using Game.Defines;
 using Game.Model;
 using Game.Runtime;

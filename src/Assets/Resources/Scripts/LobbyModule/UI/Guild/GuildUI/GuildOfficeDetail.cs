@@ -68,7 +68,7 @@ public class GuildOfficeDetail : MonoBehaviour
                     {
                         DoShowKickedGuildUI();
                         return;
-                    }, isHideCancel: true, cancelText: "Ok");
+                    }, isShowCancel: false, textConfirm: "Ok");
                 return true;
             }
 

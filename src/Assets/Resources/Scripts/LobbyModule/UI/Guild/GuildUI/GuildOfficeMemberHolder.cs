@@ -147,7 +147,7 @@ public class GuildOfficeMemberHolder : MonoBehaviour, IGuildMemberBrowserDatasou
         };
         var showEvent =
             new OpenWindowEventData(UINameType.GuildKickMemberConfirmPopup,
-                kickMemberPopupProperties, isBlock: true);
+                kickMemberPopupProperties, isPopup: true);
         APIEventManager.Dispatcher.PostEvent(EventID.OpenWindow, showEvent);
     }
 

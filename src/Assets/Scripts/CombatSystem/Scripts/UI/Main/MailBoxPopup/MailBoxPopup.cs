@@ -340,7 +340,7 @@ public class MailBoxPopup : AWindowController<MailBoxPopupProperties>, IMailBrow
             APIEventManager.Dispatcher.PostEvent(
                 EventID.OpenWindow, (object)new OpenWindowEventData(
                     UINameType.RewardCollectedPopup,
-                    (object)rewardCollectedPopupProperties)
+                    rewardCollectedPopupProperties)
             );
         }
     }

@@ -24,6 +24,7 @@ namespace Tracking
         [RuntimeInitializeOnLoadMethod]
         public static void InitAfterSceneLoad()
         {
+            _ = Instance;
         }
 
         private static TrackingMobileDto TrackingDto => _trackingDto ??= new TrackingMobileDto();

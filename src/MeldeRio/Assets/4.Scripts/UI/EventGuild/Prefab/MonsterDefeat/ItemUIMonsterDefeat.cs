@@ -60,7 +60,7 @@ public class ItemUIMonsterDefeat : MonoBehaviour
         txtGuideInfo.text = data.LongDescription;
         Clear();
         CheckTurnOnIconGuild();
-        var result = await Helper.PetopiaExtentions.CheckEventCanStart(data.DateTimeStart);
+        var result = await PetopiaExtentions.CheckEventCanStart(data.DateTimeStart);
         TurnOnEvent(result);
         if (!result)
         {
@@ -68,7 +68,7 @@ public class ItemUIMonsterDefeat : MonoBehaviour
             return;
         }
         TimeSpan timeStart = TimeSpan.FromSeconds(data.DateTimeEnd);
-        TimeSpan utcTime = TimeSpan.FromSeconds(await API.APIGame.GetUtcTime());
+        TimeSpan utcTime = TimeSpan.FromSeconds(await APIGame.GetUtcTime());
         _isEndEvent = (int)TimeSpan.Compare(utcTime, timeStart) > 0;
         lbTime.transform.parent.gameObject.SetActive(!_isEndEvent);
         _isRegisteredEvent = data.extra_data != null;
@@ -131,7 +131,7 @@ public class ItemUIMonsterDefeat : MonoBehaviour
 
     private async void LoadTimeStart()
     {
-        var utcTime = await API.APIGame.GetUtcTime();
+        var utcTime = await APIGame.GetUtcTime();
         _currentTime = _data.DateTimeStart - utcTime;
         StopAllCoroutines();
         StartCoroutine(CrCountDownTime());
@@ -139,7 +139,7 @@ public class ItemUIMonsterDefeat : MonoBehaviour
 
     private async void LoadTimeEnd()
     {
-        var utcTime = await API.APIGame.GetUtcTime();
+        var utcTime = await APIGame.GetUtcTime();
         _currentTime = _data.DateTimeEnd - utcTime;
         StopAllCoroutines();
         StartCoroutine(CrCountDownTime());
@@ -149,7 +149,7 @@ public class ItemUIMonsterDefeat : MonoBehaviour
     {
         while (_currentTime > 0)
         {
-            txtTime.text = Helper.PetopiaExtentions.CalculateRefreshTime(_currentTime);
+            txtTime.text = PetopiaExtentions.CalculateRefreshTime(_currentTime);
             _currentTime--;
             yield return new WaitForSeconds(1f);
         }
@@ -165,7 +165,7 @@ public class ItemUIMonsterDefeat : MonoBehaviour
 
     private async UniTask LoadLeaderboard()
     {
-        var leaderBoard = await API.APIGame.ListLeaderboardBasedEvent(_data.EventID);
+        var leaderBoard = await APIGame.ListLeaderboardBasedEvent(_data.EventID);
         var myData = APIManager.Data.VmMyInfo.MyInfo;
         var myRank = leaderBoard.leaderboard.Find(x => x.user_id.Equals(myData.id));
         if (myRank != null)
@@ -191,7 +191,7 @@ public class ItemUIMonsterDefeat : MonoBehaviour
         this.ShowApiLoadingScreen();
         try
         {
-            var isSuccess = await API.APIGame.RegisterMonsterDefeatEvent(_data.EventID);
+            var isSuccess = await APIGame.RegisterMonsterDefeatEvent(_data.EventID);
             if (isSuccess)
             {
                 ToastNew.Show("You have successfully accepted the Jungle Defeat mission", 1.5f);
@@ -210,7 +210,7 @@ public class ItemUIMonsterDefeat : MonoBehaviour
 
     public void OnClickJoin()
     {
-        if (Helper.PetopiaExtentions.IsGuest(this)) return;
+        if (PetopiaExtentions.IsGuest(this)) return;
         UIPetopiaExtionsion.ShowConfirm(this, $"Are you sure you want to join the {_data.EventName} mission", "Notice", () =>
         {
             ProcessRegisterEvent().Forget();

@@ -12,7 +12,7 @@ namespace CombatSystem.GamePlay
 
         public abstract void AddGameUnit(IAttackableUnit unit);
         public abstract void AddObject(IGameObject o);
-        public abstract void ClearAll(List<IGameObject> exceptions);
+        public abstract void ClearAll(List<IGameObject> exceptions = null);
         public abstract void ClearChampions();
         public abstract Task<IChampion> CreateChampion(string characterName, IChampionData championData, ICharacterData characterData, ICharacterStatsData statsData, float positionX = 0, float positionY = 0, float positionZ = 0, float rotationY = 0);
         public abstract Task<IAttackableUnit> CreateGameCharacter(string characterName, ICharacterData characterData, ICharacterStatsData statsData, float positionX = 0, float positionY = 0, float positionZ = 0, float rotationY = 0);

@@ -36,6 +36,6 @@ namespace CombatSystem.Core
 
         int GetTotalCoinClaim();
 
-        void SetCollectGameItem((IGameItem, int) data);
+        void SetCollectGameItem((IGameItem item, int amount) data);
     }
 }

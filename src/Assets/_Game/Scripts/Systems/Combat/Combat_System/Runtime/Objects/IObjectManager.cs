@@ -60,7 +60,7 @@ namespace CombatSystem.Core
 
         IAttackableUnit GetGameUnit(uint id);
 
-        void ClearAll(List<IGameObject> exceptions);
+        void ClearAll(List<IGameObject> exceptions = null);
         void ClearChampions();
 
         void AddObject(IGameObject o);

@@ -1,6 +1,6 @@
 namespace CombatSystem.Core
 {
-    public interface ISfxHandler : IUpdate
+    public interface ISfxHandler : IUpdate, IPoolableObject
     {
         ISfxData Data { get; }
 

@@ -339,7 +339,7 @@ public class GuildProfileMySharesTab : MonoBehaviour, IGuildSharesBrowserDatasou
         string message =
             $"Burn your Guild seat means losing all your trophies.\\nAre you sure to lose all trophies?";
         UIPetopiaExtionsion.ShowConfirm(this, message, "Notice", OnConfirmBurnSlot,
-            true, true, null, "Burn", "Cancel", twoButtons: true);
+            true, true, null, "Burn", "Cancel");
     }
     
     private async void OnConfirmBurnSlot()
@@ -360,7 +360,7 @@ public class GuildProfileMySharesTab : MonoBehaviour, IGuildSharesBrowserDatasou
         string message =
             $"Selling your Guild seat means losing all your trophies.\\nAre you sure to lose all trophies?";
         UIPetopiaExtionsion.ShowConfirm(this, message, "Notice", ConfirmSellSeat,
-            true, true, null, "Sell", "Cancel", twoButtons: true);
+            true, true, null, "Sell", "Cancel");
     }
     
     private async void ConfirmSellSeat()

@@ -214,17 +214,17 @@ public class DailyLoginPopup : AWindowController<DailyLoginPopupProperties>
 
     private IEnumerable<ClaimedDailyRewardData> GetItemRewardFrom(IEnumerable<ClaimedDailyRewardData> allReward)
     {
-        return allReward.Where(reward => GameItemHelper.CheckIfItemId(reward.id));
+        return allReward.Where(reward => GameItemIDHelper.IsGameItemId(reward.id));
     }
     
     private IEnumerable<ClaimedDailyRewardData> GetEquipmentRewardFrom(IEnumerable<ClaimedDailyRewardData> allReward)
     {
-        return allReward.Where(reward => GameItemHelper.CheckIfEquipmentId(reward.id));
+        return allReward.Where(reward => GameItemIDHelper.IsEquipmentId(reward.id));
     }
     
     private IEnumerable<ClaimedDailyRewardData> GetHeroRewardFrom(IEnumerable<ClaimedDailyRewardData> allReward)
     {
-        return allReward.Where(reward => GameItemHelper.CheckIfCharacterId(reward.id));
+        return allReward.Where(reward => GameItemIDHelper.IsCharacterId(reward.id));
     }
     
     private IEnumerable<DayRewardData> GetDailyLoginData(DailyRewardData dailyReward)

@@ -1,0 +1,11 @@
+using System;
+using deVoid.UIFramework;
+
+/// The trophies a donation earned, out of today's limit.
+[Serializable]
+public class TrophyRewardPopupProperties : WindowProperties
+{
+    public int trophy;
+    public int limit;
+    public Action OnClose;
+}

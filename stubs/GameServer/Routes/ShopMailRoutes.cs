@@ -1,0 +1,155 @@
+// Stand-in for the game server's shop (game-currency packs; store purchases are never paid here) and mailbox.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+
+namespace GameServer
+{
+    public partial class ServerState
+    {
+        // Packs bought with game currency, and one store (IAP) pack that this server never sees paid.
+        private void SeedShop()
+        {
+            void Add(ShopBundle b) => Shop[b.id] = b;
+            Add(new ShopBundle { id = "gold_package", name = "Gold pack", useGameItem = true, itemTypePrice = Items.Gem, price = 50, Items = { (Items.Gold, 1000, 0) } });
+            Add(new ShopBundle { id = "energy_package", name = "Energy pack", useGameItem = true, itemTypePrice = Items.Gem, price = 20, Items = { (Items.Energy, 50, 0) } });
+            Add(new ShopBundle { id = "material_package_01", name = "Material pack", useGameItem = true, itemTypePrice = Items.Gold, price = 1000, limit = 3, Items = { (Items.EquipmentMaterial, 5, 0), (Items.WeaponMaterial, 5, 0) } });
+            Add(new ShopBundle { id = "beginer_pack", name = "Beginner pack", pack = "special", sectionId = "2", storePrice = 0.99f, limit = 1, Items = { (Items.Gem, 500, 0), (103001, 1, 0), (251001, 1, 2) } });
+        }
+    }
+
+    public static class ShopMailRoutes
+    {
+        public static void Map(Routes r)
+        {
+            var s = r.State;
+
+            r.Get("/v1/shop", q => new JObject
+            {
+                ["sectionDatas"] = new JArray(
+                    new JObject { ["id"] = 1, ["name"] = "Resources", ["category"] = "resource", ["order"] = 1, ["layoutCode"] = "default", ["templateCode"] = "default", ["listInShop"] = true },
+                    new JObject { ["id"] = 2, ["name"] = "Special packs", ["category"] = "special", ["order"] = 2, ["layoutCode"] = "default", ["templateCode"] = "default", ["listInShop"] = true }),
+                ["bundleDatas"] = new JArray(s.Shop.Values.Select(b => BundleJson(s, q.Player, b))),
+                ["purchased"] = new JArray(s.Purchases.Where(kv => kv.Key.user == q.Player.id).Select(kv => kv.Key.bundle)),
+            });
+            r.Get("/v1/shop/{bundleId}", q => BundleJson(s, q.Player, Bundle(s, q.Route("bundleId"))));
+            // A game-currency pack: its price is taken and its items given; refused when the player is short or at the limit.
+            r.Post("/v1/shop/buy", q =>
+            {
+                var b = Bundle(s, q.Str("bundle_id"));
+                if (!b.useGameItem) throw ApiError.Bad("This pack is sold in the store");
+                CheckLimit(s, q.Player, b);
+                s.Spend(q.Player, b.itemTypePrice, b.price);
+                return Deliver(s, q.Player, b, "game");
+            });
+            // Store purchases: a receipt is never valid here (billing answers unpaid), and test purchases are off.
+            r.Post("/v1/shop/verify-iap", q => throw ApiError.Bad("The purchase receipt could not be verified"));
+            r.Post("/v1/shop/buy-test", q => { Bundle(s, q.Str("bundle_id")); throw ApiError.Bad("Test purchases are not available on this server"); });
+            r.Post("/v1/shop/buy-razer", q => throw ApiError.Bad("Razer payments are not available on this server"));
+            r.Get("/v1/shop/verify-razer-receipt", q => throw ApiError.Bad("The purchase receipt could not be verified"));
+            r.Get("/v1/shop/mirai-token-uri", q => new JObject
+            {
+                ["name"] = "Diamond pack", ["image"] = q.Query("uri"), ["data"] = new JObject { ["item_id"] = Items.Gem.ToString(), ["amount"] = 100 },
+            });
+
+            // ---- mail: newest first; start/end select a page; claiming gives the items once; deleting removes ----
+            r.Get("/v1/mail", q =>
+            {
+                int start = Math.Max(0, q.QueryInt("start", 0)), end = Math.Max(start, q.QueryInt("end", start + 30));
+                bool? seen = q.QueryBool("seen"), isNew = q.QueryBool("new");
+                var mails = MailsOf(s, q.Player).Where(m => (seen == null || m.seen == seen) && (isNew == null || !m.seen == isNew));
+                return s.Page(mails, start, end - start, m => MailJson(m));
+            });
+            r.Get("/v1/mail/{mailId}", q =>
+            {
+                var mail = OwnMail(s, q.Player, q.RouteInt("mailId"));
+                mail.seen = true;
+                var json = MailJson(mail);
+                json["mail"] = new JObject { ["created_time"] = mail.created_time, ["data"] = new JObject { ["title"] = mail.title, ["text"] = mail.text, ["items"] = ItemsJson(mail) } };
+                return json;
+            });
+            r.Post("/v1/mail/claim", q => { Claim(s, q.Player, OwnMail(s, q.Player, q.Int("mail_id"))); return new JObject(); });
+            r.Post("/v1/mail/claim-all", q =>
+            {
+                var claimable = MailsOf(s, q.Player).Where(m => !m.claimed && m.Items.Count > 0).ToList();
+                if (claimable.Count == 0) throw ApiError.Bad("No mail to claim");
+                foreach (var m in claimable) Claim(s, q.Player, m);
+                return new JArray(claimable.Select(MailJson));
+            });
+            r.Post("/v1/mail/delete", q =>
+            {
+                var mail = OwnMail(s, q.Player, q.Int("mail_id"));
+                if (!mail.claimed && mail.Items.Count > 0) throw ApiError.Bad("Claim this mail's items before deleting it");
+                s.Mails.Remove(mail.id);
+                return true;
+            });
+            r.Post("/v1/mail/delete-claimed", q =>
+            {
+                var gone = MailsOf(s, q.Player).Where(m => m.claimed || m.Items.Count == 0 && m.seen).ToList();
+                foreach (var m in gone) s.Mails.Remove(m.id);
+                return gone.Count;
+            });
+        }
+
+        private static ShopBundle Bundle(ServerState s, string id)
+            => id != null && s.Shop.TryGetValue(id, out var b) ? b : throw ApiError.NotFound("Pack not found");
+
+        private static void CheckLimit(ServerState s, Player p, ShopBundle b)
+        {
+            if (b.limit > 0 && s.Purchases.TryGetValue((p.id, b.id), out var n) && n >= b.limit) throw ApiError.Bad("This pack is sold out");
+        }
+
+        private static JObject Deliver(ServerState s, Player p, ShopBundle b, string source)
+        {
+            var given = b.Items.Select(i => s.Give(p, i.item, i.amount, i.rarity)).ToList();
+            s.Purchases[(p.id, b.id)] = (s.Purchases.TryGetValue((p.id, b.id), out var n) ? n : 0) + 1;
+            return new JObject
+            {
+                ["id"] = s.NewId(), ["processed"] = true, ["bundle_id"] = b.id, ["source"] = source, ["transaction_id"] = Guid.NewGuid().ToString("N"), ["user_id"] = p.id,
+                ["items"] = new JArray(given.Select(g => new JObject { ["amount"] = g.amount, ["item_id"] = g.id.ToString() })),
+                ["game_transaction_id"] = Guid.NewGuid().ToString("N"), ["bundle_data"] = BundleJson(s, p, b),
+            };
+        }
+
+        private static JObject BundleJson(ServerState s, Player p, ShopBundle b)
+        {
+            int bought = s.Purchases.TryGetValue((p.id, b.id), out var n) ? n : 0;
+            List<(int item, int amount, int rarity)> items = b.Items.Where(i => !Items.IsHero(i.item) && !Items.IsEquipment(i.item)).ToList(), equips = b.Items.Where(i => Items.IsEquipment(i.item)).ToList();
+            return new JObject
+            {
+                ["id"] = b.id, ["pack"] = b.pack, ["name"] = b.name, ["sectionId"] = int.Parse(b.sectionId),
+                ["heroIds"] = new JArray(b.Items.Where(i => Items.IsHero(i.item)).Select(i => i.item.ToString())),
+                ["itemIds"] = new JArray(items.Select(i => i.item.ToString())), ["itemAmount"] = new JArray(items.Select(i => i.amount)), ["itemAmountDisplay"] = new JArray(items.Select(i => i.amount)),
+                ["equipmentIds"] = new JArray(equips.Select(i => i.item.ToString())), ["equipmentsAmount"] = new JArray(equips.Select(i => i.amount)), ["equipmentRarity"] = new JArray(equips.Select(i => i.rarity)),
+                ["price"] = b.useGameItem ? b.price : b.storePrice, ["playStoreProductCode"] = b.useGameItem ? "" : "com.petopia." + b.id, ["appStoreProductCode"] = b.useGameItem ? "" : "com.petopia." + b.id,
+                ["hasSaleOffPrice"] = false, ["saleOffPrice"] = 0, ["useGameItem"] = b.useGameItem, ["itemTypePrice"] = b.itemTypePrice, ["useAd"] = false, ["adItemName"] = "",
+                ["limit"] = b.limit, ["limitType"] = b.limit > 0 ? "all_time" : "", ["iconPath"] = "", ["vfxBackPath"] = "", ["vfxFrontPath"] = "", ["timeEnd"] = 0,
+                ["bonusItem"] = new JArray(), ["bonusItemAmount"] = new JArray(), ["itemLayout"] = "",
+                ["today"] = new JObject { ["purchased_count"] = bought }, ["all_time"] = new JObject { ["purchased_count"] = bought },
+                ["refresh_at"] = 0, ["sold_out"] = b.limit > 0 && bought >= b.limit,
+            };
+        }
+
+        private static IEnumerable<Mail> MailsOf(ServerState s, Player p) => s.Mails.Values.Where(m => m.owner == p.id).OrderByDescending(m => m.created_time).ThenByDescending(m => m.id);
+
+        private static Mail OwnMail(ServerState s, Player p, int id)
+            => s.Mails.TryGetValue(id, out var m) && m.owner == p.id ? m : throw ApiError.NotFound("Mail not found");
+
+        private static void Claim(ServerState s, Player p, Mail mail)
+        {
+            if (mail.Items.Count == 0) throw ApiError.Bad("This mail has nothing to claim");
+            if (mail.claimed) throw ApiError.Bad("This mail is already claimed");
+            foreach (var i in mail.Items) s.Give(p, i.item, i.quantity, i.rarity);
+            mail.claimed = mail.seen = true;
+        }
+
+        private static JArray ItemsJson(Mail m) => new JArray(m.Items.Select(i => new JObject { ["item_id"] = i.item.ToString(), ["quantity"] = i.quantity, ["rarity"] = i.rarity }));
+
+        private static JObject MailJson(Mail m) => new JObject
+        {
+            ["id"] = m.id, ["claimed"] = m.claimed, ["seen"] = m.seen, ["created_time"] = m.created_time,
+            ["extra_data"] = new JObject { ["title"] = m.title, ["from"] = "Petopia", ["items"] = ItemsJson(m), ["trophy"] = 0 },
+        };
+    }
+}
