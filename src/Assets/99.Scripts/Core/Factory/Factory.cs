@@ -24,6 +24,7 @@ namespace Game.Core
 
         private static object Create(Func<Entry, bool> match)
         {
+            if (entries.Count == 0) FactoryHelper.Setup();
             var entry = entries.Find(e => match(e));
             if (entry == null) return null;
             if (!entry.IsSingleton) return Activator.CreateInstance(entry.Type, true);

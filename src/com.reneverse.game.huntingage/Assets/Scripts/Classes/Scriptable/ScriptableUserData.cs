@@ -48,10 +48,13 @@ public class ScriptableUserData : ScriptableObject
         return IsUnlockFeature((int)feature);
     }
 
-    // A feature without a lock config is open; a dungeon lock opens once that campaign floor is reached.
+    // Open when the server lists it as unlocked, when it has no lock config, or when its campaign floor is reached.
     public bool IsUnlockFeature(int featureLockID)
     {
-        var config = ContentManager.Instance != null ? ContentManager.Instance.GetFeatureLockConfig(featureLockID) : null;
+        var unlocked = APIManager.Data?.VmMyInfo?.MyInfo?.game_feature_unlocked;
+        if (unlocked != null && unlocked.Contains(featureLockID)) return true;
+        var content = ContentManager.Instance;
+        var config = content != null && content.Initialized ? content.GetFeatureLockConfig(featureLockID) : null;
         if (config == null) return true;
         switch (config.UnlockType)
         {

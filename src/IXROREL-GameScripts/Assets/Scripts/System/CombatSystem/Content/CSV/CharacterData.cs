@@ -8,6 +8,8 @@ namespace CombatSystem.Content.CSV
     public class CharacterData : ICharacterData
     {
         private CharacterSavedData savedData;
+        private ScriptableBaseUnlockHero coinUnlockConfig;
+        private ScriptableBaseUnlockHero specialUnlockConfig;
 
         public int CharID { get; set; }
         public bool IsNft { get; set; }
@@ -40,8 +42,21 @@ namespace CombatSystem.Content.CSV
         public bool ShowBulletBar { get; set; }
         public int HudID { get; set; }
         public float VfxScale { get; set; }
-        public ScriptableBaseUnlockHero CoinUnlockConfig { get; set; }
-        public ScriptableBaseUnlockHero SpecialUnlockConfig { get; set; }
+        public string CoinUnlockConfigPath { get; set; }
+        public string SpecialUnlockConfigPath { get; set; }
+
+        // A row names its unlock assets by Resources path.
+        ScriptableBaseUnlockHero ICharacterData.CoinUnlockConfig
+        {
+            get => coinUnlockConfig ??= LoadUnlockConfig(CoinUnlockConfigPath);
+            set => coinUnlockConfig = value;
+        }
+
+        ScriptableBaseUnlockHero ICharacterData.SpecialUnlockConfig
+        {
+            get => specialUnlockConfig ??= LoadUnlockConfig(SpecialUnlockConfigPath);
+            set => specialUnlockConfig = value;
+        }
 
         // Heroes that animate by weapon use the controller of their default weapon.
         string ICharacterData.AnimatorByWeapon =>
@@ -71,6 +86,11 @@ namespace CombatSystem.Content.CSV
         public string GetModelName()
         {
             return CharacterDataHelper.GetCharacterDataModelName(this);
+        }
+
+        private static ScriptableBaseUnlockHero LoadUnlockConfig(string path)
+        {
+            return string.IsNullOrEmpty(path) ? null : Resources.Load<ScriptableBaseUnlockHero>(path);
         }
     }
 
