@@ -6,8 +6,10 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 using deVoid.UIFramework;
 using GameServer;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -21,8 +23,9 @@ namespace Start
         {
             int at = Array.IndexOf(args, "--frames");
             int maxFrames = at >= 0 && at + 1 < args.Length ? int.Parse(args[at + 1]) : 300000;
-            int port = GameServerHost.ConfiguredPort();
-            var server = GameServerHost.Start(port);
+            int port = ConfiguredPort();
+            // The server runs on its own threads, away from the loop's synchronization context.
+            var server = Task.Run(() => GameServerHost.Start(port)).Result;
             Console.WriteLine($"[Start] Game server stand-in on http://127.0.0.1:{port}/");
 
             // A new device: PlayerPrefs and saved files go to a fresh folder, removed at the end.
@@ -39,10 +42,18 @@ namespace Start
                 ? $"[Start] The main menu is open (frame {Time.frameCount})."
                 : $"[Start] The main menu did not open within {maxFrames} frames; the active scene is '{SceneManager.GetActiveScene().name}'.");
             if (Scenes.Missing.Count > 0) Console.WriteLine("[Start] Classes the scenes name that the build does not hold: " + string.Join(", ", Scenes.Missing));
-            server.StopAsync().Wait();
+            Task.Run(() => server.StopAsync()).Wait();
             Directory.SetCurrentDirectory(Path.GetTempPath());
             try { Directory.Delete(device, true); } catch (IOException) { }
             return open ? 0 : 1;
+        }
+
+        // The game server's port: game.devUrl of the APIConfig the game itself reads (Resources/APIConfig.json).
+        public static int ConfiguredPort()
+        {
+            var config = Resources.Load<TextAsset>("APIConfig");
+            var url = config == null ? null : (string)JObject.Parse(config.text).SelectToken("game.devUrl");
+            return url != null && Uri.TryCreate(url, UriKind.Absolute, out var uri) ? uri.Port : GameServerHost.DefaultPort;
         }
 
         // The main menu is open when its MainMenuWindow shows.

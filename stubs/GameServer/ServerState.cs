@@ -211,8 +211,11 @@ namespace GameServer
             return p;
         }
 
+        // The Mirai user id a Mirai token stands for (the Mirai stand-in's tokens read "mirai.<userId>.<serial>").
         public static string MiraiIdOf(string token)
         {
+            var parts = token.Split('.');
+            if (parts.Length == 3 && parts[0] == "mirai") return parts[1];
             using (var sha = System.Security.Cryptography.SHA256.Create())
                 return "mirai-" + BitConverter.ToString(sha.ComputeHash(System.Text.Encoding.UTF8.GetBytes(token))).Replace("-", "").Substring(0, 12).ToLowerInvariant();
         }

@@ -59,7 +59,7 @@ namespace GameServer
                 q.Player.extra_data.avatar_code = code;
                 return s.MyInfo(q.Player);
             });
-            // The first rename is free; later ones cost 100 gems.
+            // The first rename is free; later ones cost 80 gems (the price PanelUserProfiler shows).
             r.Post("/v1/user/nickname", q =>
             {
                 string nick = (q.Str("nickname") ?? "").Trim();
@@ -67,7 +67,7 @@ namespace GameServer
                 if (s.Players.Values.Any(x => x != q.Player && x.extra_data.nickname == nick)) throw ApiError.Bad("This nickname is taken");
                 var rename = q.Player.free_rename;
                 if (rename.used < rename.total) rename.used++;
-                else s.Spend(q.Player, Items.Gem, 100);
+                else s.Spend(q.Player, Items.Gem, 80);
                 q.Player.extra_data.nickname = nick;
                 return s.MyInfo(q.Player);
             });
@@ -174,7 +174,7 @@ namespace GameServer
             r.Post("/v1/match/validate-token", q => throw ApiError.Bad("Invalid match token"));
         }
 
-        private static Player ByMirai(ServerState s, string token) => s.Players.Values.FirstOrDefault(p => p.MiraiToken == token);
+        private static Player ByMirai(ServerState s, string token) => s.Players.Values.FirstOrDefault(p => p.mirai_id == ServerState.MiraiIdOf(token));
 
         private static int Invited(ServerState s, Player p) => s.Players.Values.Count(x => x.ref_from_user_id == p.id.ToString());
 

@@ -9,15 +9,20 @@ namespace GameServer
     public partial class ServerState
     {
         public readonly (int id, string name, int hp, int order)[] WorldBosses = { (1, "Jack", 100000, 1), (2, "Ly", 150000, 2) };
+        // Join requests the master answered: (guild, player) -> accepted, and when it was rejected; players kicked per guild.
+        public readonly Dictionary<(string guild, int user), (bool accepted, long at)> JoinAnswers = new Dictionary<(string, int), (bool, long)>();
+        public readonly HashSet<(string guild, int user)> Kicked = new HashSet<(string, int)>();
     }
 
     // Guild membership is the Mirai SDK's; the game server records a player in a guild the first time he uses that
     // guild's own features (its office members page, a donation, quests, bosses). The first such player is its master.
+    // An accepted join request lets the player buy a seat (rejected: he may ask again after the request timeout); a kicked
+    // player keeps a banned guild profile and cannot come back into that guild.
     // A donation of N gems (or gold) gives N / 10 (N / 100) trophies to the guild, up to the level's daily cap per player.
     public static class GuildRoutes
     {
         public const string SeasonCode = "wb-s1";
-        public const int WorldBossPlaysPerDay = 5, GuildBossPlaysPerDay = 3, GuildBossHp = 50000;
+        public const int WorldBossPlaysPerDay = 5, GuildBossPlaysPerDay = 3, GuildBossHp = 50000, RequestTimeout = 86400;
 
         private static readonly (int level, int trophies, int gem, int slot, int maxUserDonate)[] Levels = { (1, 0, 0, 10, 100), (2, 500, 100, 15, 150), (3, 1500, 300, 20, 200) };
         private static readonly (string item, int quantity)[] DonateConfig = { (Items.Gem.ToString(), 10), (Items.Gold.ToString(), 100) };
@@ -26,7 +31,7 @@ namespace GameServer
         {
             var s = r.State;
 
-            r.Get("/v1/guild/{guildId}", q => GuildJson(s, GuildOf(s, q.Route("guildId"))));
+            r.Get("/v1/guild/{guildId}", q => GuildJson(s, GuildOf(s, q.Player, q.Route("guildId")), q.Player));
             r.Post("/v1/guild/update", q =>
             {
                 var g = Master(s, q.Player, q.Need("guild_id"));
@@ -41,7 +46,7 @@ namespace GameServer
             });
             r.Get("/v1/guild/{guildId}/members", q =>
             {
-                var g = GuildOf(s, q.Route("guildId"));
+                var g = GuildOf(s, q.Player, q.Route("guildId"));
                 if (q.QueryBool("is_office_page") == true) Enroll(s, q.Player, g);
                 return new JArray(g.Members.Where(s.Players.ContainsKey).Select(id => s.Players[id]).Select(p =>
                 {
@@ -51,7 +56,7 @@ namespace GameServer
             });
             r.Get("/v1/guild/{guildId}/members/{memberId}", q =>
             {
-                var g = GuildOf(s, q.Route("guildId"));
+                var g = GuildOf(s, q.Player, q.Route("guildId"));
                 var m = s.PlayerById(q.RouteInt("memberId"));
                 if (m.GuildId != g.id) throw ApiError.NotFound("This player is not in the guild");
                 return new JObject
@@ -63,7 +68,7 @@ namespace GameServer
             });
             r.Post("/v1/guild/donate", q =>
             {
-                var g = GuildOf(s, q.Need("guild_id"));
+                var g = GuildOf(s, q.Player, q.Need("guild_id"));
                 Enroll(s, q.Player, g);
                 string item = q.Need("item_id");
                 int amount = q.Int("amount");
@@ -101,12 +106,17 @@ namespace GameServer
                 var m = s.PlayerById(q.Int("user_id"));
                 if (m == q.Player) throw ApiError.Bad("You cannot kick yourself");
                 if (m.GuildId != g.id) throw ApiError.Bad("This player is not in the guild");
+                var profile = (JObject)s.MyInfo(m)["user_guild_profile"];
+                profile["is_banned"] = true;
+                profile["extra_data"]["kick_reason"] = q.Str("reason");
+                m.user_guild_profile = profile;
+                s.Kicked.Add((g.id, m.id));
                 Leave(g, m);
                 return true;
             });
             r.Get("/v1/guild/{guildId}/join-requests", q =>
             {
-                var g = GuildOf(s, q.Route("guildId"));
+                var g = GuildOf(s, q.Player, q.Route("guildId"));
                 int page = Math.Max(1, q.QueryInt("page", 1)), limit = Math.Max(1, q.QueryInt("limit", 100));
                 var users = g.JoinRequests.Where(s.Players.ContainsKey).Select(id => s.Players[id]).ToList();
                 return new JObject
@@ -125,26 +135,34 @@ namespace GameServer
                 var m = Requester(s, g, q.Int("user_id"));
                 if (m.GuildId != null) throw ApiError.Bad("This player is already in a guild");
                 g.JoinRequests.Remove(m.id);
-                Join(g, m);
+                s.JoinAnswers[(g.id, m.id)] = (true, ServerState.Now);
                 return true;
             });
             r.Post("/v1/guild/join-requests/reject", q =>
             {
                 var g = Master(s, q.Player, q.Need("guild_id"));
-                g.JoinRequests.Remove(Requester(s, g, q.Int("user_id")).id);
+                int id = Requester(s, g, q.Int("user_id")).id;
+                g.JoinRequests.Remove(id);
+                s.JoinAnswers[(g.id, id)] = (false, ServerState.Now);
                 return true;
             });
+            // No request: no state. Pending, accepted, or rejected with the seconds left before asking again.
             r.Get("/v1/guild/{guildId}/join-requests/me", q =>
             {
-                var g = GuildOf(s, q.Route("guildId"));
-                string status = q.Player.GuildId == g.id ? "approved" : g.JoinRequests.Contains(q.Player.id) ? "pending" : "none";
-                return new JObject { ["state"] = new JObject { ["status"] = status, ["user_id"] = q.Player.id, ["created_at"] = q.Player.JoinedGuildAt, ["updated_at"] = q.Player.JoinedGuildAt, ["remain_time"] = 0 } };
+                var g = GuildOf(s, q.Player, q.Route("guildId"));
+                bool answered = s.JoinAnswers.TryGetValue((g.id, q.Player.id), out var answer);
+                string status = g.JoinRequests.Contains(q.Player.id) ? "pending" : !answered ? null : answer.accepted ? "accepted" : "rejected";
+                long remain = status == "rejected" ? Math.Max(0, answer.at + RequestTimeout - ServerState.Now) : 0;
+                return new JObject
+                {
+                    ["state"] = status == null ? null : new JObject { ["status"] = status, ["user_id"] = q.Player.id, ["created_at"] = answer.at, ["updated_at"] = answer.at, ["remain_time"] = remain },
+                };
             });
 
             // ---- guild quests: done today -> claimable once a day; the guild gets the trophies ----
             r.Get("/v1/guild/{guildId}/quests", q =>
             {
-                var g = GuildOf(s, q.Route("guildId"));
+                var g = GuildOf(s, q.Player, q.Route("guildId"));
                 Enroll(s, q.Player, g);
                 return new JArray(GuildQuests.Select(x =>
                 {
@@ -164,7 +182,7 @@ namespace GameServer
             });
             r.Post("/v1/guild/quests/claim", q =>
             {
-                var g = GuildOf(s, q.Need("guild_id"));
+                var g = GuildOf(s, q.Player, q.Need("guild_id"));
                 Enroll(s, q.Player, g);
                 var x = GuildQuests.FirstOrDefault(gq => gq.id == q.Str("quest_id"));
                 if (x.id == null) throw ApiError.NotFound("Quest not found");
@@ -179,7 +197,7 @@ namespace GameServer
             // ---- guild boss: 3 fights a day per player; damage lowers the boss's hp and ranks the members ----
             r.Get("/v1/guild/{guildId}/bosses", q =>
             {
-                var g = GuildOf(s, q.Route("guildId"));
+                var g = GuildOf(s, q.Player, q.Route("guildId"));
                 Enroll(s, q.Player, g);
                 int hp = g.BossHp.TryGetValue(1, out var h) ? h : GuildBossHp;
                 var top = Damage(g, 1).OrderByDescending(kv => kv.Value).FirstOrDefault();
@@ -200,7 +218,7 @@ namespace GameServer
             });
             r.Get("/v1/guild/{guildId}/bosses/{dungeonId}/leaderboard", q =>
             {
-                var g = GuildOf(s, q.Route("guildId"));
+                var g = GuildOf(s, q.Player, q.Route("guildId"));
                 int dungeon = q.RouteInt("dungeonId");
                 return new JObject
                 {
@@ -378,13 +396,14 @@ namespace GameServer
         private static int GuildQuestProgress(Player p, string id)
             => id == "gq-donate" ? (p.DonateDate >= ServerState.TodayStart && p.DonatedToday > 0 ? 1 : 0) : p.Count("guildboss:" + ServerState.Today);
 
-        // A guild the game server has not seen yet is created on first mention; the Petopia account asks to join it.
-        private static GuildRecord GuildOf(ServerState s, string id)
+        // A guild the game server has not seen yet is created on first mention, by its founder's game right after he made it
+        // (a player already in a guild is not its founder); the Petopia account asks to join it.
+        private static GuildRecord GuildOf(ServerState s, Player caller, string id)
         {
             if (string.IsNullOrEmpty(id)) throw ApiError.Bad("'guild_id' is required");
             if (!s.Guilds.TryGetValue(id, out var g))
             {
-                s.Guilds[id] = g = new GuildRecord { id = id, name = "Guild " + id };
+                s.Guilds[id] = g = new GuildRecord { id = id, name = "Guild " + id, owner_id = caller?.GuildId == null ? caller?.id ?? 0 : 0 };
                 g.JoinRequests.Add(1);
             }
             return g;
@@ -392,11 +411,11 @@ namespace GameServer
 
         private static void Join(GuildRecord g, Player p)
         {
+            if (g.owner_id == 0 && g.Members.Count == 0) g.owner_id = p.id;
             p.GuildId = g.id;
-            p.GuildRole = g.Members.Count == 0 ? "GUILD_MASTER" : "MEMBER";
+            p.GuildRole = p.id == g.owner_id ? "GUILD_MASTER" : "MEMBER";
             p.JoinedGuildAt = ServerState.Now;
             p.GuildTrophy = 0;
-            if (g.Members.Count == 0) g.owner_id = p.id;
             g.Members.Add(p.id);
             g.JoinRequests.Remove(p.id);
         }
@@ -409,13 +428,14 @@ namespace GameServer
 
         private static void Enroll(ServerState s, Player p, GuildRecord g)
         {
+            if (s.Kicked.Contains((g.id, p.id))) throw ApiError.Bad("You have been kicked from this guild");
             if (p.GuildId == null) Join(g, p);
             else if (p.GuildId != g.id) throw ApiError.Bad("You are not a member of this guild");
         }
 
         private static GuildRecord Master(ServerState s, Player p, string guildId)
         {
-            var g = GuildOf(s, guildId);
+            var g = GuildOf(s, p, guildId);
             if (p.GuildId != g.id || p.GuildRole != "GUILD_MASTER") throw ApiError.Bad("Only the guild master can do this");
             return g;
         }
@@ -431,8 +451,10 @@ namespace GameServer
             ["max_trophies_user_donate"] = l.maxUserDonate, ["max_trophies_perDay"] = l.maxUserDonate * l.slot,
         };
 
-        private static JObject GuildJson(ServerState s, GuildRecord g)
+        // The boss tickets are the viewer's: the guild boss fights he has left today.
+        private static JObject GuildJson(ServerState s, GuildRecord g, Player viewer = null)
         {
+            int used = viewer != null && viewer.GuildId == g.id ? Math.Min(GuildBossPlaysPerDay, viewer.Count("guildboss:" + ServerState.Today)) : 0;
             var owner = s.Players.TryGetValue(g.owner_id, out var o) ? o : null;
             var next = Levels.FirstOrDefault(l => l.level == g.level + 1);
             int rank = s.Guilds.Values.Count(x => x.trophy > g.trophy) + 1;
@@ -441,9 +463,9 @@ namespace GameServer
                 ["id"] = g.id, ["name"] = g.name, ["guild_mirai_id"] = g.id, ["owner_id"] = g.owner_id, ["trophy"] = g.trophy, ["coin_donated"] = g.coin_donated, ["gem_donated"] = g.gem_donated,
                 ["rank"] = rank, ["level"] = g.level, ["member_count"] = g.Members.Count, ["slot"] = Level(g).slot,
                 ["extra_data"] = new JObject { ["rank"] = rank, ["image"] = g.image, ["guild_symbol"] = g.symbol, ["description"] = g.description, ["contract_address"] = "" },
-                ["boss_ticket"] = new JObject { ["total"] = 3, ["used"] = 0 }, ["owner"] = owner == null ? null : new JObject { ["id"] = owner.id, ["name"] = owner.DisplayName },
+                ["boss_ticket"] = new JObject { ["total"] = GuildBossPlaysPerDay, ["used"] = used }, ["owner"] = owner == null ? null : new JObject { ["id"] = owner.id, ["name"] = owner.DisplayName },
                 ["next_level"] = next.level == 0 ? null : LevelJson(next),
-                ["minimum_trophy_config"] = new JObject { ["guild_level"] = g.level, ["min_trophy"] = 0, ["days_per_check"] = 7, ["request_timeout"] = 86400 },
+                ["minimum_trophy_config"] = new JObject { ["guild_level"] = g.level, ["min_trophy"] = 0, ["days_per_check"] = 7, ["request_timeout"] = RequestTimeout },
             };
         }
 

@@ -49,13 +49,17 @@ namespace GameServer
             });
 
             r.Get("/v1/equipment", q => s.Page(s.EquipsOf(q.Player), q.QueryInt("offset", 0), q.QueryInt("limit", 50), e => s.EquipJson(e)));
-            // Equipping puts the piece in its slot on this hero only, replacing what the slot held.
+            // Equipping puts the piece in its slot, replacing what the slot held: a weapon on this hero only; an armor piece
+            // on every hero of the player (the game shares armor between its heroes and swaps weapons per hero).
             r.Post("/v1/equipment/equip", q =>
             {
                 var hero = s.OwnHero(q.Player, q.Int("hero_id"));
                 var equip = s.OwnEquip(q.Player, q.Int("equipment_id"));
-                hero.Equipped.RemoveAll(id => s.Equips.TryGetValue(id, out var e) && e.equipment_type == equip.equipment_type);
-                hero.Equipped.Add(equip.id);
+                foreach (var h in Wearers(s, q.Player, hero, equip))
+                {
+                    h.Equipped.RemoveAll(id => s.Equips.TryGetValue(id, out var e) && e.equipment_type == equip.equipment_type);
+                    h.Equipped.Add(equip.id);
+                }
                 equip.is_new = false;
                 return s.HeroJson(hero);
             });
@@ -63,7 +67,8 @@ namespace GameServer
             {
                 var hero = s.OwnHero(q.Player, q.Int("hero_id"));
                 var equip = s.OwnEquip(q.Player, q.Int("equipment_id"));
-                if (!hero.Equipped.Remove(equip.id)) throw ApiError.Bad("This hero does not wear this equipment");
+                if (!hero.Equipped.Contains(equip.id)) throw ApiError.Bad("This hero does not wear this equipment");
+                foreach (var h in Wearers(s, q.Player, hero, equip)) h.Equipped.Remove(equip.id);
                 return s.HeroJson(hero);
             });
             r.Post("/v1/equipment/level-up", q =>
@@ -140,5 +145,8 @@ namespace GameServer
                 return rewards;
             });
         }
+
+        private static Hero[] Wearers(ServerState s, Player player, Hero hero, Equip equip)
+            => equip.equipment_type == 1 ? new[] { hero } : s.HeroesOf(player).ToArray();
     }
 }

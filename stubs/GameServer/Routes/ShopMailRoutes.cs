@@ -1,4 +1,4 @@
-// Stand-in for the game server's shop (game-currency packs; store purchases are never paid here) and mailbox.
+// Stand-in for the game server's shop (game-currency and ad packs; store packs paid only through the Unity Purchasing stand-in) and mailbox.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -8,15 +8,23 @@ namespace GameServer
 {
     public partial class ServerState
     {
-        // Packs bought with game currency, and one store (IAP) pack that this server never sees paid.
+        // Receipts already turned into items (a store transaction is delivered once).
+        public readonly HashSet<string> StoreTransactions = new HashSet<string>();
+
+        // Shop sections: 1 gold (game currency or an ad), 2 special store packs, 3 one-off packs (main-menu buttons), 4 energy.
+        // A pack with a game-currency price of 0 is paid by watching an ad.
         private void SeedShop()
         {
             void Add(ShopBundle b) => Shop[b.id] = b;
-            Add(new ShopBundle { id = "gold_package", name = "Gold pack", useGameItem = true, itemTypePrice = Items.Gem, price = 50, Items = { (Items.Gold, 1000, 0) } });
-            Add(new ShopBundle { id = "energy_package", name = "Energy pack", useGameItem = true, itemTypePrice = Items.Gem, price = 20, Items = { (Items.Energy, 50, 0) } });
-            Add(new ShopBundle { id = "material_package_01", name = "Material pack", useGameItem = true, itemTypePrice = Items.Gold, price = 1000, limit = 3, Items = { (Items.EquipmentMaterial, 5, 0), (Items.WeaponMaterial, 5, 0) } });
+            Add(new ShopBundle { id = "gold_pile", name = "Gold pile", useGameItem = true, itemTypePrice = Items.Gem, price = 50, Items = { (Items.Gold, 1000, 0) } });
+            Add(new ShopBundle { id = "gold_ad", name = "Free gold", useGameItem = true, limit = 3, Items = { (Items.Gold, 200, 0) } });
             Add(new ShopBundle { id = "beginer_pack", name = "Beginner pack", pack = "special", sectionId = "2", storePrice = 0.99f, limit = 1, Items = { (Items.Gem, 500, 0), (103001, 1, 0), (251001, 1, 2) } });
+            Add(new ShopBundle { id = "gold_package", name = "Gold pack", sectionId = "3", useGameItem = true, itemTypePrice = Items.Gem, price = 100, limit = 1, Items = { (Items.Gold, 5000, 0) } });
+            Add(new ShopBundle { id = "material_package_01", name = "Material pack", sectionId = "3", useGameItem = true, itemTypePrice = Items.Gold, price = 1000, limit = 1, Items = { (Items.EquipmentMaterial, 5, 0), (Items.WeaponMaterial, 5, 0) } });
+            Add(new ShopBundle { id = "energy_package", name = "Energy pack", sectionId = "4", useGameItem = true, itemTypePrice = Items.Gem, price = 20, Items = { (Items.Energy, 50, 0) } });
         }
+
+        public static bool IsAdPack(ShopBundle b) => b.useGameItem && b.price == 0;
     }
 
     public static class ShopMailRoutes
@@ -28,8 +36,8 @@ namespace GameServer
             r.Get("/v1/shop", q => new JObject
             {
                 ["sectionDatas"] = new JArray(
-                    new JObject { ["id"] = 1, ["name"] = "Resources", ["category"] = "resource", ["order"] = 1, ["layoutCode"] = "default", ["templateCode"] = "default", ["listInShop"] = true },
-                    new JObject { ["id"] = 2, ["name"] = "Special packs", ["category"] = "special", ["order"] = 2, ["layoutCode"] = "default", ["templateCode"] = "default", ["listInShop"] = true }),
+                    Section(1, "Gold", "default", "grid", true), Section(2, "Special packs", "special", "special", true),
+                    Section(3, "One-off packs", "default", "horizontal", false), Section(4, "Energy", "default", "horizontal", false)),
                 ["bundleDatas"] = new JArray(s.Shop.Values.Select(b => BundleJson(s, q.Player, b))),
                 ["purchased"] = new JArray(s.Purchases.Where(kv => kv.Key.user == q.Player.id).Select(kv => kv.Key.bundle)),
             });
@@ -40,11 +48,22 @@ namespace GameServer
                 var b = Bundle(s, q.Str("bundle_id"));
                 if (!b.useGameItem) throw ApiError.Bad("This pack is sold in the store");
                 CheckLimit(s, q.Player, b);
-                s.Spend(q.Player, b.itemTypePrice, b.price);
-                return Deliver(s, q.Player, b, "game");
+                if (!ServerState.IsAdPack(b)) s.Spend(q.Player, b.itemTypePrice, b.price);
+                return Deliver(s, q.Player, b, ServerState.IsAdPack(b) ? "ad" : "game");
             });
-            // Store purchases: a receipt is never valid here (billing answers unpaid), and test purchases are off.
-            r.Post("/v1/shop/verify-iap", q => throw ApiError.Bad("The purchase receipt could not be verified"));
+            // Store purchases: only a receipt of the Unity Purchasing stand-in is valid ({"Store":"StandIn","TransactionID","Payload":
+            // product code}), each once; it gives the pack of that product. Test purchases, Razer and the Mirai web shop stay unpaid.
+            r.Post("/v1/shop/verify-iap", q =>
+            {
+                JObject receipt;
+                try { receipt = JObject.Parse(q.Need("receipt")); } catch (Newtonsoft.Json.JsonException) { receipt = null; }
+                string transaction = (string)receipt?["TransactionID"], product = (string)receipt?["Payload"];
+                var b = s.Shop.Values.FirstOrDefault(x => !x.useGameItem && ProductCode(x) == product);
+                if ((string)receipt?["Store"] != "StandIn" || string.IsNullOrEmpty(transaction) || b == null) throw ApiError.Bad("The purchase receipt could not be verified");
+                if (!s.StoreTransactions.Add(transaction)) throw ApiError.Bad("This purchase was already delivered");
+                CheckLimit(s, q.Player, b);
+                return Deliver(s, q.Player, b, q.Str("source") ?? "android");
+            });
             r.Post("/v1/shop/buy-test", q => { Bundle(s, q.Str("bundle_id")); throw ApiError.Bad("Test purchases are not available on this server"); });
             r.Post("/v1/shop/buy-razer", q => throw ApiError.Bad("Razer payments are not available on this server"));
             r.Get("/v1/shop/verify-razer-receipt", q => throw ApiError.Bad("The purchase receipt could not be verified"));
@@ -92,6 +111,15 @@ namespace GameServer
             });
         }
 
+        private static JObject Section(int id, string name, string template, string layout, bool listed) => new JObject
+        {
+            ["id"] = id, ["name"] = name, ["category"] = "Normal", ["order"] = id, ["layoutCode"] = layout, ["templateCode"] = template, ["listInShop"] = listed,
+        };
+
+        private static readonly string[] ItemLayouts = { "", "gold", "special", "pack", "energy" };
+
+        private static string ProductCode(ShopBundle b) => b.useGameItem ? "" : "com.petopia." + b.id;
+
         private static ShopBundle Bundle(ServerState s, string id)
             => id != null && s.Shop.TryGetValue(id, out var b) ? b : throw ApiError.NotFound("Pack not found");
 
@@ -122,10 +150,11 @@ namespace GameServer
                 ["heroIds"] = new JArray(b.Items.Where(i => Items.IsHero(i.item)).Select(i => i.item.ToString())),
                 ["itemIds"] = new JArray(items.Select(i => i.item.ToString())), ["itemAmount"] = new JArray(items.Select(i => i.amount)), ["itemAmountDisplay"] = new JArray(items.Select(i => i.amount)),
                 ["equipmentIds"] = new JArray(equips.Select(i => i.item.ToString())), ["equipmentsAmount"] = new JArray(equips.Select(i => i.amount)), ["equipmentRarity"] = new JArray(equips.Select(i => i.rarity)),
-                ["price"] = b.useGameItem ? b.price : b.storePrice, ["playStoreProductCode"] = b.useGameItem ? "" : "com.petopia." + b.id, ["appStoreProductCode"] = b.useGameItem ? "" : "com.petopia." + b.id,
-                ["hasSaleOffPrice"] = false, ["saleOffPrice"] = 0, ["useGameItem"] = b.useGameItem, ["itemTypePrice"] = b.itemTypePrice, ["useAd"] = false, ["adItemName"] = "",
+                ["price"] = b.useGameItem ? b.price : b.storePrice, ["playStoreProductCode"] = ProductCode(b), ["appStoreProductCode"] = ProductCode(b),
+                ["hasSaleOffPrice"] = false, ["saleOffPrice"] = 0, ["useGameItem"] = b.useGameItem && !ServerState.IsAdPack(b), ["itemTypePrice"] = b.itemTypePrice,
+                ["useAd"] = ServerState.IsAdPack(b), ["adItemName"] = ServerState.IsAdPack(b) ? b.id : "",
                 ["limit"] = b.limit, ["limitType"] = b.limit > 0 ? "all_time" : "", ["iconPath"] = "", ["vfxBackPath"] = "", ["vfxFrontPath"] = "", ["timeEnd"] = 0,
-                ["bonusItem"] = new JArray(), ["bonusItemAmount"] = new JArray(), ["itemLayout"] = "",
+                ["bonusItem"] = new JArray(), ["bonusItemAmount"] = new JArray(), ["itemLayout"] = ItemLayouts[int.Parse(b.sectionId)],
                 ["today"] = new JObject { ["purchased_count"] = bought }, ["all_time"] = new JObject { ["purchased_count"] = bought },
                 ["refresh_at"] = 0, ["sold_out"] = b.limit > 0 && bought >= b.limit,
             };

@@ -158,7 +158,7 @@ namespace UnityEngine
         {
             if (ctx.owner == null && !ctx.assetRoots) return null;
             int d = ctx.owner != null ? ctx.owner.blankDepth : 0;
-            if (d >= 2) return null;
+            if (d >= 5) return null;
             var g = new GameObject(FieldName(s.f)) { blankDepth = d + 1 };
             if (ctx.owner != null) g.tr.Reparent(ctx.owner.tr);
             else { g.sceneData?.roots.Remove(g); g.sceneData = null; g.isAsset = true; }

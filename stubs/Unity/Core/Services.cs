@@ -314,6 +314,7 @@ namespace UnityEngine
             var any = files?.FirstOrDefault();
             var leaf = Path.GetFileName(key);
             Object result = null;
+            if (byPath.TryGetValue(key + ".prefab", out var prefab)) result = PrefabLoader.Load(prefab[0], type); else
             if (type == typeof(TextAsset)) result = any == null ? null : new TextAsset(any, true) { name = leaf };
             else if (typeof(ScriptableObject).IsAssignableFrom(type)) result = json == null ? null : LoadAsset(json, type);
             else if (type == typeof(Object))
@@ -418,7 +419,7 @@ namespace UnityEngine
             {
                 so.name = Path.GetFileNameWithoutExtension(file);
                 cache[ck] = so;
-                try { JsonSerializer.Create(UnityJsonContract.Settings).Populate(data.CreateReader(), so); }
+                try { JsonSerializer.Create(UnityJsonContract.Settings).Populate(data.CreateReader(), so); PrefabLoader.Link(data, so); }
                 catch (Exception e) { Debug.LogError("Resources: '" + file + "' does not fit " + type.Name + ": " + e.Message); }
             });
         }

@@ -703,7 +703,7 @@ public class MainMenuSceneController : MonoBehaviour
             data.sectionData = sectionDatas;
             data.shopItems = shopItems;
 
-            var currentHeaderBarConfig = mainMenuUiManager.GetCurrentOpeningWindow().GetProperties() as IHeaderBarAppearanceConfig;
+            var currentHeaderBarConfig = mainMenuUiManager.GetCurrentOpeningWindow()?.GetProperties() as IHeaderBarAppearanceConfig;
             data.OnBackAction = (() =>
             {
                 mainMenuUiManager.CloseWindow(UINameType.ShopWindow.ToString());

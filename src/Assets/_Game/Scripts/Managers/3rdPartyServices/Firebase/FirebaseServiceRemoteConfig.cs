@@ -169,8 +169,8 @@ namespace ThirdPartyServices.Firebase
     [Serializable]
     public class RemoteConfigEnvironmentModel : ARemoteConfigModel
     {
-        public RemoteConfigEnvironmentData android;
-        public RemoteConfigEnvironmentData iOS;
+        public RemoteConfigEnvironmentData android = new();
+        public RemoteConfigEnvironmentData iOS = new();
 
         public RemoteConfigEnvironmentData GetPlatform()
         {
@@ -181,8 +181,8 @@ namespace ThirdPartyServices.Firebase
     [Serializable]
     public class RemoteConfigEnvironmentData
     {
-        public List<string> production;
-        public List<string> alpha_test;
+        public List<string> production = new();
+        public List<string> alpha_test = new();
     }
 
     #endregion

@@ -8,4 +8,9 @@ public class TrophyRewardPopupProperties : WindowProperties
     public int trophy;
     public int limit;
     public Action OnClose;
+
+    public TrophyRewardPopupProperties()
+    {
+        isPopup = true;
+    }
 }

@@ -211,7 +211,7 @@ public class GuildOffice : MonoBehaviour
         List<GuildMemberViewData> guildMembers = await Datasource.GetGuildMembers(guildId, true);
         guildOfficeDetail.SetMemberData(guildMembers);
         currentGuildData = await Datasource.GetMyGuildDetailData();
-        var res = await APIManager.Data.GuildViewModel.GetGuildMember(guildId, isOfficePage: false);
+        var res = await APIManager.Data.GuildViewModel.GetGuildMember(guildId, isOfficePage: true);
         int memberCount = res.Where(member => member.is_banned == false && member.role != "GUILD_MASTER").Count();
         guildOfficeDetail.SetData(currentGuildData);
         guildOfficeDetail.ShowLoadingObject(false);
