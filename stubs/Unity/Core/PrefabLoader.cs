@@ -57,7 +57,16 @@ namespace UnityEngine
                 try { serializer.Populate(fields.CreateReader(), p.Key); }
                 catch (Exception e) { Debug.LogError("Resources: prefab '" + name + "': " + p.Key.GetType().Name + ": " + e.Message); }
             }
-            foreach (var p in pending) Serial.FillComponent(p.Key);
+            foreach (var p in pending)
+            {
+                Serial.FillComponent(p.Key);
+                foreach (var f in Serial.InstanceFields(p.Key.GetType()))
+                    if (p.Value.TryGetValue(f.Name, out var v) && v.Type == JTokenType.Null && f.GetValue(p.Key) is Object blank)
+                    {
+                        f.SetValue(p.Key, null);
+                        Object.DestroyImmediate(blank is Component bc ? bc.go : blank);
+                    }
+            }
             foreach (var p in pending) Engine.Sync(p.Key);
             return root;
         }

@@ -289,6 +289,6 @@ public class LoginInfo
     public void Active(bool isActive, string infoMessage)
     {
         info.SetActive(isActive);
-        txtInfo.text = infoMessage;
+        if (txtInfo != null) txtInfo.text = infoMessage;
     }
 }

@@ -208,12 +208,12 @@ public class AvatarTab
         var fromColorString = isChoose ? color1 : color2;
         var toColorString = isChoose ? white : color1;
 
-        if (ColorUtility.TryParseHtmlString(fromColorString, out var fromColor))
+        if (icnTitle != null && ColorUtility.TryParseHtmlString(fromColorString, out var fromColor))
         {
             icnTitle.color = fromColor;
         }
 
-        if (ColorUtility.TryParseHtmlString(toColorString, out var toColor))
+        if (txtTitle != null && ColorUtility.TryParseHtmlString(toColorString, out var toColor))
         {
             txtTitle.color = toColor;
         }
