@@ -518,7 +518,7 @@ public class GuildTests
         c.GetComponentsInChildren<TMP_Text>(false).Where(t => t.gameObject.activeInHierarchy).Select(t => t.text).ToList();
 
     // Runs frames until done (server calls take real time, so the limit is in seconds, not frames).
-    private static bool Until(Func<bool> done, double seconds = 10)
+    private static bool Until(Func<bool> done, double seconds = 30)
     {
         var end = DateTime.UtcNow.AddSeconds(seconds);
         while (!done())
