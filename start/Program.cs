@@ -64,7 +64,8 @@ namespace Start
         }
     }
 
-    // The player's taps on the way to the main menu: each button is tapped when it shows, once per showing.
+    // The player's taps on the way to the main menu: each button is tapped when it shows, once per showing, unless a
+    // loading screen covers it.
     public sealed class Player
     {
         private static readonly (string type, string button, string unless)[] Taps =
@@ -80,7 +81,10 @@ namespace Start
 
         public void Tap()
         {
-            foreach (var c in Object.FindObjectsOfType<MonoBehaviour>())
+            var shown = Object.FindObjectsOfType<MonoBehaviour>();
+            // A loading screen covers everything: nothing can be tapped while one shows.
+            if (shown.Any(c => (c.GetType().Name == "LoadingScreen" || c.GetType().Name == "SceneLoadingScreen") && c is IUIScreenController s && s.IsVisible)) return;
+            foreach (var c in shown)
                 foreach (var (type, button, needs) in Taps)
                 {
                     if (c.GetType().Name != type) continue;

@@ -60,8 +60,9 @@ namespace GameServer
                 string transaction = (string)receipt?["TransactionID"], product = (string)receipt?["Payload"];
                 var b = s.Shop.Values.FirstOrDefault(x => !x.useGameItem && ProductCode(x) == product);
                 if ((string)receipt?["Store"] != "StandIn" || string.IsNullOrEmpty(transaction) || b == null) throw ApiError.Bad("The purchase receipt could not be verified");
-                if (!s.StoreTransactions.Add(transaction)) throw ApiError.Bad("This purchase was already delivered");
+                if (s.StoreTransactions.Contains(transaction)) throw ApiError.Bad("This purchase was already delivered");
                 CheckLimit(s, q.Player, b);
+                s.StoreTransactions.Add(transaction);
                 return Deliver(s, q.Player, b, q.Str("source") ?? "android");
             });
             r.Post("/v1/shop/buy-test", q => { Bundle(s, q.Str("bundle_id")); throw ApiError.Bad("Test purchases are not available on this server"); });

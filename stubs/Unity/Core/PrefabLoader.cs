@@ -73,7 +73,7 @@ namespace UnityEngine
 
         private static GameObject Create(JObject data, Transform parent, List<KeyValuePair<Component, JObject>> pending)
         {
-            var g = new GameObject((string)data["name"] ?? "GameObject") { blankDepth = 1 };
+            var g = new GameObject((string)data["name"] ?? "GameObject");
             if (parent != null) g.tr.Reparent(parent);
             g.selfActive = (bool?)data["active"] ?? true;
             g.tag = (string)data["tag"] ?? g.tag;
@@ -116,7 +116,11 @@ namespace UnityEngine
         {
             protected override List<MemberInfo> GetSerializableMembers(Type objectType)
             {
-                return Serial.InstanceFields(objectType).Where(Serial.IsSerialized).Cast<MemberInfo>().ToList();
+                var members = Serial.InstanceFields(objectType).Where(Serial.IsSerialized).Cast<MemberInfo>().ToList();
+                if (objectType.Namespace != null && objectType.Namespace.StartsWith("UnityEngine") && typeof(Component).IsAssignableFrom(objectType))
+                    members.AddRange(objectType.GetProperties(BindingFlags.Instance | BindingFlags.Public)
+                        .Where(p => p.CanWrite && p.GetSetMethod() != null && p.GetIndexParameters().Length == 0));
+                return members;
             }
 
             protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)

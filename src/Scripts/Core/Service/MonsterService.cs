@@ -17,7 +17,7 @@ namespace CombatSystem.Core
 
         private async void Init()
         {
-            await UniTask.WaitUntil(() => contentManager != null);
+            await UniTask.WaitUntil(() => contentManager != null && contentManager.Initialized);
             var monsters = contentManager.Storage.MonsterDatas;
             monsterDataByThemes = new Dictionary<int, List<IMonsterData>>();
             foreach (var data in monsters)

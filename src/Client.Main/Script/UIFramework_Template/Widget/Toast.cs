@@ -53,6 +53,7 @@ public class Toast : AWindowController<ToastProperties>
 
     protected override void OnPropertiesSet()
     {
+        SetText(Properties.txtContent);
     }
 
     public void SetText(string text)

@@ -22,16 +22,13 @@ public class GameSceneManager : Singleton<GameSceneManager>, IGameSceneManager
 
     public void LoadScene(ISceneLoadParameters parameters)
     {
-        if (loading != null && !loading.CanBeInterrupted)
-        {
-            Debug.LogWarning($"[GameSceneManager] {loading.SceneType} is still loading; {parameters.SceneType} is ignored.");
-            return;
-        }
         LoadSceneAsync(parameters).Forget();
     }
 
+    // A load that cannot be interrupted finishes before the next one starts; one that can is cut short by it.
     private async UniTaskVoid LoadSceneAsync(ISceneLoadParameters parameters)
     {
+        while (loading != null && !loading.CanBeInterrupted) await UniTask.Yield();
         loading = parameters;
         OnSceneStartLoad(parameters);
         var operation = SceneManager.LoadSceneAsync(parameters.SceneType.ToString());

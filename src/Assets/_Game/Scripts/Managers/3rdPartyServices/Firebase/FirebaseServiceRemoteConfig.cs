@@ -199,8 +199,8 @@ namespace ThirdPartyServices.Firebase
         public bool personalLeaderboardStatus;
         public bool petoRaceStatus;
         public bool worldBossStatus;
-        public RemoteConfigFeatureByEnvModel dev;
-        public RemoteConfigFeatureByEnvModel prod;
+        public RemoteConfigFeatureByEnvModel dev = new();
+        public RemoteConfigFeatureByEnvModel prod = new();
     }
 
     [Serializable]
