@@ -33,6 +33,7 @@ namespace Start
             Directory.CreateDirectory(device);
             Directory.SetCurrentDirectory(device);
 
+            Scenes.IgnoreTutorial = args.Contains("--ignore-tutorial");
             Scenes.Install();
             SceneManager.LoadScene(nameof(SceneNameType.BeforeSplash));
             var player = new Player();

@@ -18,30 +18,15 @@ using Xunit;
 // L2, TR1-TR3, X1: the profile panel (rename, avatar, Mirai ID and wallet links, gift code, delete, logout, a 401
 // answer), Firebase and the environment choice, Airbridge and deep links, the game's own tracking queue, and the cheat
 // panels, against the server stand-in.
-public class AccountTrackingTests : IDisposable
+public class AccountTrackingTests
 {
     private readonly List<OpenWindowEventData> opened = new List<OpenWindowEventData>();
-    private readonly VersionEnvironment.Env environment = APIManager.Config.Environment, chosen = VersionEnvironment.Environment;
-    private readonly Dictionary<string, System.Action> scenes = SceneManager.SceneTable;
     private int playerId;
 
     public AccountTrackingTests()
     {
         TestHost.Begin();
-        // A fresh process: no tracking listeners of earlier scenes' objects, no cached tracking events on the device.
-        APIEventManager.TrackingDispatcher.ClearAllListener();
-        var cache = Path.Combine(Application.persistentDataPath, "Tracking");
-        if (Directory.Exists(cache)) Directory.Delete(cache, true);
         APIEventManager.Dispatcher.RegisterListener(EventID.OpenWindow, o => opened.Add((OpenWindowEventData)o));
-    }
-
-    // Leaves the process as found: no scene objects, the scene table and the environment that InitResource may have chosen.
-    public void Dispose()
-    {
-        EngineLoop.Reset();
-        SceneManager.SceneTable = scenes;
-        APIManager.Config.Environment = environment;
-        VersionEnvironment.Environment = chosen;
     }
 
     // ---- L2: the profile panel that MainMenuWindow.OnUserInfoClicked opens ----

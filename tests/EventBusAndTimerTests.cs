@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 // D4: the event bus (APIEventManager) and the timers (TimerService / NormalTimeListener) driven by the loop.
 public class EventBusAndTimerTests
 {

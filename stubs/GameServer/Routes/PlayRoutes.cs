@@ -14,7 +14,8 @@ namespace GameServer
         public const int GameEnergy = 5, GoldPerFloor = 10;
         public const string RaceEventId = "race-1", SurvivalEventId = "survival-1", MonsterEventId = "monster-1", LunarEventId = "lunar-1", MysticalEventId = "mystical-1";
 
-        private static readonly (int id, string name, int floors)[] Dungeons = { (1, "Green Forest", 10), (2, "Ice Cave", 15) };
+        // Dungeon 999 is the first run's tutorial battle: played once, never listed.
+        private static readonly (int id, string name, int floors, bool listed)[] Dungeons = { (1, "Green Forest", 10, true), (2, "Ice Cave", 15, true), (999, "Tutorial", 3, false) };
 
         public static void Map(Routes r)
         {
@@ -25,8 +26,8 @@ namespace GameServer
             {
                 ["dungeon_data"] = new JArray(Dungeons.Select(d => new JObject
                 {
-                    ["id"] = d.id, ["dungeonID"] = d.id, ["name"] = d.name, ["description"] = d.name, ["iconPath"] = "", ["isListingOnUI"] = true,
-                    ["unlockConditionID"] = d.id == 1 ? null : (JToken)(d.id - 1), ["playCostItem"] = Items.Energy.ToString(), ["playCostItemAmount"] = GameEnergy,
+                    ["id"] = d.id, ["dungeonID"] = d.id, ["name"] = d.name, ["description"] = d.name, ["iconPath"] = "", ["isListingOnUI"] = d.listed,
+                    ["unlockConditionID"] = d.id == 1 || !d.listed ? null : (JToken)(d.id - 1), ["playCostItem"] = Items.Energy.ToString(), ["playCostItemAmount"] = GameEnergy,
                     ["floorNum"] = d.floors, ["buffIds"] = new JArray(), ["buffIDsPlus"] = new JArray(),
                 })),
                 ["dungeon_reward_data"] = new JArray(Dungeons.Select(d => new JObject
@@ -338,7 +339,7 @@ namespace GameServer
 
         private static int DailyProgress(Player p, string questId) => questId == "daily-login" ? 1 : p.Count("games:" + ServerState.Today);
 
-        private static (int id, string name, int floors) Dungeon(int id)
+        private static (int id, string name, int floors, bool listed) Dungeon(int id)
             => Dungeons.FirstOrDefault(d => d.id == id) is var d && d.id != 0 ? d : throw ApiError.NotFound("Dungeon not found");
 
         private static string Event(string id) => id == RaceEventId || id == SurvivalEventId ? id : throw ApiError.NotFound("Event not found");

@@ -43,9 +43,4 @@ public class EventDispatcherT<TEnum> where TEnum : struct, Enum
             }
         }
     }
-
-    public void ClearAllListener()
-    {
-        listeners.Clear();
-    }
 }

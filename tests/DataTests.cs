@@ -1,0 +1,367 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using BestHTTP;
+using CombatSystem.Content;
+using CombatSystem.Core;
+using CombatSystem.Data;
+using CombatSystem.GamePlay;
+using Game.UI;
+using LevelEditor.Content.CSV;
+using Cysharp.Threading.Tasks;
+using TMPro;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+// D1-D3, D5, D6, LC1: the content tables InitResource loads (CSV and JSON), the graphic loader, the server client and its
+// view models, the local saves across a restart, the game-rule services, and the dungeon / floor / map configuration.
+public class DataTests
+{
+    public DataTests() => TestHost.Begin();
+
+    // ---- D1: InitResource opens the login window only once the content tables are in; they answer by id ----
+
+    [Fact]
+    public void InitResourceOpensTheLoginOnceTheContentTablesAreLoaded()
+    {
+        bool? loadedWhenLoginShown = null;
+        EngineLoop.Register(() =>
+        {
+            if (UnityEngine.Object.FindObjectsOfType<LoginWindow>().Any(w => w.gameObject.activeInHierarchy)) loadedWhenLoginShown = ContentManager.Instance.Initialized;
+            return loadedWhenLoginShown == null;
+        });
+        Boot();
+        Assert.True(Until(() => loadedWhenLoginShown != null));
+        Assert.True(loadedWhenLoginShown);
+
+        var content = ContentManager.Instance;
+        // Rows of the CSV tables ...
+        Assert.Equal("Ryan", content.GetCharacterData(101001).CharacterName);
+        Assert.Equal(201001, content.GetCharacterData(101001).DefaultWeaponId);
+        Assert.Equal("Forest Golem", content.GetMonsterData(3).MonsterName);
+        // ... and the JSON assets, read through the same getters.
+        Assert.Equal("Green Forest", content.GetDungeonConfig(1).Name);
+        Assert.Equal("Gold", content.GetGameItem(ScriptableUserInventory.coinId).Name);
+        Assert.Equal(new[] { "Common", "Rare" }, content.Storage.RarityData.Values.OrderBy(r => r.ID).Select(r => r.Name));
+    }
+
+    // ---- D2: InitResource's graphic loader loads once, hands the same asset back, and lets go when a scene loads ----
+
+    [Fact]
+    public void GraphicsAreLoadedOnceAndReleasedWhenTheNextSceneStartsLoading()
+    {
+        Boot();
+        var loader = GraphicLoader.Instance;
+        var icon = Run(loader.LoadSpriteAsync("Icons/Items/401002"));
+        Assert.NotNull(icon);
+        Assert.Same(icon, Run(loader.LoadSpriteAsync("Icons/Items/401002")));
+        var animator = Run(loader.LoadAnimatorAsync("Hero_Ryan")); // through Addressables
+        Assert.Same(animator, Run(loader.LoadAnimatorAsync("Hero_Ryan")));
+        var missing = Assert.ThrowsAny<Exception>(() => Run(loader.LoadCharacterModelAsync("Hero_Nobody")));
+        Assert.Contains("Asset not found, path: Hero_Nobody", missing.Message);
+
+        GameSceneManager.Instance.LoadScene(new SceneLoadParameters { SceneType = SceneNameType.MainMenu });
+        Assert.True(Until(() => SceneManager.GetActiveScene().name == nameof(SceneNameType.MainMenu)));
+        Assert.NotSame(icon, Run(loader.LoadSpriteAsync("Icons/Items/401002")));
+    }
+
+    // ---- D3: a guest login fills MyInfo; energy below the cap is fetched again once the server refills it ----
+
+    [Fact]
+    public void GuestLoginFillsMyInfoAndEnergyIsRefetchedWhenTheServerRefillsIt()
+    {
+        var login = Run(APIGame.LoginAsGuest(PetopiaExtentions.DeviceID));
+        APIManager.Data.tokenData.access_token = login.access_token;
+        APIManager.Data.tokenData.refresh_token = login.refresh_token;
+        var me = TestHost.Server.Players.Values.Single(p => p.guest_id == PetopiaExtentions.DeviceID);
+        me.energy = 40;
+        me.last_update_energy = (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 298; // a point owed in 2 s; the game asks 305 s after a refill
+        var energies = new List<int>();
+        var vm = APIManager.Data.VmMyInfo;
+        System.ComponentModel.PropertyChangedEventHandler onChange = (s, e) => { if (e.PropertyName == nameof(MyInfoViewModel.MyInfo)) energies.Add(vm.MyInfo.energy); };
+        vm.PropertyChanged += onChange;
+
+        var info = Run(vm.FetchMyInfo());
+        Assert.Equal(me.id, info.id);
+        Assert.Equal(me.name, vm.MyInfo.name);
+        Assert.Equal(me.gold, vm.MyInfo.gold);
+        Assert.Equal(40, vm.MyInfo.energy);
+        Assert.True(UserInventoryManager.Instance.UserInventory.TryGetItem(ScriptableUserInventory.coinId, out var gold));
+        Assert.Equal((uint)me.gold, gold.count);
+
+        Assert.True(Until(() => energies.Count >= 2, 15)); // the view model asks again on its own
+        vm.PropertyChanged -= onChange;
+        Assert.Equal(new[] { 40, 41 }, energies.Take(2));
+        Assert.Equal(41, me.energy);
+    }
+
+    // ---- D5: the saved login and the tutorial progress survive a restart of the app ----
+
+    [Fact]
+    public void SavedLoginAndTutorialProgressSurviveARestart()
+    {
+        Boot();
+        var window = LoginWindowShown();
+        Assert.True(Until(() => Shows(window, "loginPanel") && !Shows(window, "tapToPlayPanel")));
+        Field<Button>(Field<LoginPanel>(window, "loginPanel"), "btnLoginAsGuest").onClick.Invoke();
+        Field<Button>(Field<GuestNoticePanel>(window, "guestNoticePanel"), "btnAccept").onClick.Invoke();
+        Assert.True(Until(() => Shows(window, "tapToPlayPanel") && !Shows(window, "loginPanel")));
+        var player = APIManager.Data.VmMyInfo.MyInfo.id;
+        TutorialSystem.Instance.CompleteTut(E_Tutorial.Tutorial3);
+
+        Restart();
+        Boot();
+        window = LoginWindowShown();
+        Assert.True(Until(() => Shows(window, "tapToPlayPanel") && !Shows(window, "loginPanel"))); // no login asked
+        Assert.Equal(player, APIManager.Data.VmMyInfo.MyInfo.id);
+        Assert.Single(TestHost.Server.Players.Values, p => p.guest_id == PetopiaExtentions.DeviceID); // no second guest account
+        Assert.True(TutorialSystem.Instance.IsCompleteTut(E_Tutorial.Tutorial3));
+        Assert.False(TutorialSystem.Instance.IsCompleteTut(E_Tutorial.Tutorial4));
+    }
+
+    // ---- D6: the services price level-ups and rarity-ups and drop loot from the tables ----
+
+    [Fact]
+    public void ServicesPriceUpgradesAndDropLootFromTheTables()
+    {
+        Boot();
+        var services = ServiceManager.Instance;
+        var levelUp = services.GetService<ILevelupService>().GetLevelUp(3, 101001);
+        Assert.Equal(new[] { (ScriptableUserInventory.coinId, 200) }, levelUp.upgradeItemDic.Select(kv => (kv.Key.ID, kv.Value)));
+        var rarityUp = services.GetService<IRarityService>().GetRarityUp(101001, 2);
+        Assert.Equal(new[] { (ScriptableUserInventory.heroUpgradeId, 10), (ScriptableUserInventory.coinId, 500) },
+            rarityUp.upgradeItemDic.Select(kv => (kv.Key.ID, kv.Value)));
+        Assert.True(services.GetService<IRarityService>().GetRarity(1).IsMaxlevel(10));
+        Assert.False(services.GetService<IRarityService>().GetRarity(2).IsMaxlevel(10));
+
+        var loot = services.GetService<ILootSystemService>();
+        var hearts = 0;
+        var heart = loot.GetHeartDropable(1);
+        heart.OnDrop = (n, _) => hearts += n;
+        for (var mob = 0; mob < 200; mob++) heart.Drop();
+        Assert.Equal(2, hearts); // a quarter of the mobs would, but a floor drops at most two
+
+        var dealer = loot.GetForestDealer(1);
+        var picks = Enumerable.Range(0, 400).Select(_ => dealer.GetDealer()).GroupBy(d => d.ItemId).ToDictionary(g => g.Key, g => g.Count());
+        Assert.Equal(new[] { ScriptableUserInventory.heroUpgradeId, ScriptableUserInventory.coinId, ScriptableUserInventory.gemId }, picks.Keys.OrderBy(k => k));
+        Assert.True(picks[ScriptableUserInventory.coinId] > picks[ScriptableUserInventory.heroUpgradeId]
+                    && picks[ScriptableUserInventory.heroUpgradeId] > picks[ScriptableUserInventory.gemId]); // weights 60 / 30 / 10
+
+        var chest = services.GetService<IItemPackService>().GetItemPack(ContentManager.Instance.GetGameItem(701001));
+        Assert.Equal(new[] { (ScriptableUserInventory.coinId, 200) }, chest.GameItemElements.Select(e => (e.Id, e.Amount)));
+        Assert.Equal(new[] { 231001 }, chest.EquipElements.Select(e => e.Id));
+    }
+
+    // ---- LC1: a campaign floor leads through its map to the spawning areas, monsters, theme and rewards ----
+
+    [Fact]
+    public void CampaignFloorLeadsToItsMapSpawnAreasMonstersAndRewards()
+    {
+        Boot();
+        var content = ContentManager.Instance;
+        foreach (var (id, floors) in new[] { (1, 10), (2, 15) }) // the two campaign dungeons the server lists
+        {
+            Assert.Equal(floors, content.GetDungeonConfig(id).FloorNum);
+            Assert.Equal(Enumerable.Range(1, floors), content.GetAllDungeonFloorConfigs(id).Select(f => f.DungeonID));
+            Assert.Equal("SingleBossFightGameScript", content.GetDungeonFloorConfig(id, floors).GameScript);
+            Assert.NotNull(content.GetMonsterStrengthConfig((uint)content.GetDungeonFloorConfig(id, floors).MonsterLevel));
+        }
+
+        var dungeon = content.GetDungeonConfig(1);
+
+        var lastFloor = content.GetDungeonFloorConfig(dungeon.DungeonID, dungeon.FloorNum);
+        var map = content.GetLevelMapConfig(lastFloor.MapIDs.Single());
+        var bossArea = content.GetAreaConfigs(map.SpawningGroupID).Single();
+        Assert.Equal("Forest Golem", content.GetMonsterData(bossArea.MonsterIDs.Single()).MonsterName);
+        Assert.Equal("Forest", content.GetDungeonThemeConfig(lastFloor.ThemeID).Name);
+        Assert.NotNull(content.GetCameraSettings(map.CameraID));
+        Assert.NotNull(content.GetEnvironmentLightConfig(map.LightConfigID));
+
+        var firstFloorMap = content.GetLevelMapConfig(content.GetDungeonFloorConfig(dungeon.DungeonID, 1).MapIDs.Single());
+        Assert.Equal(new[] { 1, 2 }, content.GetAreaConfigs(firstFloorMap.SpawningGroupID).Select(a => a.SpawningAreaID));
+        Assert.Equal(new[] { 1, 2 }, content.GetAreaConfigs(firstFloorMap.SpawningGroupID)[1].MonsterIDs);
+
+        Assert.Equal(new[] { 1, 5, 10 }, content.GetDungeonRewards(dungeon.ID).Select(r => r.ModeLevel).OrderBy(l => l));
+        Assert.Equal(10, content.GetDungeonExperienceConfigs(dungeon.DungeonID).Single().Experiences.Length);
+        Assert.NotNull(content.GetDungeonReviveConfig(dungeon.DungeonReviveConfigID));
+    }
+
+    // ---- rules the jobs rest on ----
+
+    // D1: the CSV reader the tables go through.
+    [Fact]
+    public void CsvReaderSkipsBlankLinesLeavesEmptyCellsUnsetAndRejectsABadNumber()
+    {
+        var reader = new CSVReader<LevelSpawningAreaConfig>();
+        var rows = reader.ReadCSV<LevelSpawningAreaConfig>(
+            "SpawningGroupID,SpawningAreaID,Note,SpawningNum,MonsterIDs,NpcTypes\r\n7,1,bats,4,1;2,\r\n\r\n7,2,,1,3,0\r\n").ToList();
+        var areas = rows.Where(r => r != null).ToList();
+        Assert.Equal(new[] { 1, 2 }, areas.Select(a => a.SpawningAreaID));
+        Assert.Equal(new[] { 1, 2 }, areas[0].MonsterIDs);
+        Assert.Null(areas[0].NpcTypes);
+        Assert.Null(areas[1].Note);
+
+        var storage = new ContentDataStorage();
+        storage.InitializeSpawningAreaConfig(rows); // the blank lines' empty slots are passed over
+        Assert.Equal(2, storage.SpawningAreaConfigs[7].Count);
+
+        Assert.Throws<FormatException>(() => reader.ReadCSV<LevelSpawningAreaConfig>(
+            "SpawningGroupID,SpawningAreaID,SpawningNum\r\n7,1,four\r\n").ToList());
+        Assert.Throws<Exception>(() => reader.ReadCSV<LevelSpawningAreaConfig>(" "));
+    }
+
+    // D1, D6: an id the tables do not hold.
+    [Fact]
+    public void MissingIdsAreAnsweredWithNothingOrRefused()
+    {
+        Boot();
+        var content = ContentManager.Instance;
+        Assert.Null(content.GetCharacterData(999999));
+        Assert.Null(content.GetDungeonConfig(3));
+        Assert.Null(content.GetDungeonFloorConfig(1, 11));
+        Assert.Empty(content.GetDungeonRewards(2)); // Ice Cave's rewards come from the server only
+
+        var services = ServiceManager.Instance;
+        Assert.Null(services.GetService<ILevelupService>().GetLevelUp(1, 101001)); // a hero starts at level 1: nothing to pay
+        Assert.Null(services.GetService<ILevelupService>().GetLevelUp(22, 101001)); // past the end of the table
+        Assert.Null(services.GetService<IRarityService>().GetRarityUp(999999, 2));
+        Assert.Null(services.GetService<IItemPackService>().GetItemPack(999999));
+        Assert.Null(services.GetService<ILootSystemService>().GetHeartDropable(2));
+        Assert.Throws<KeyNotFoundException>(() => services.GetService<ILootSystemService>().GetForestDealer(2));
+        Assert.Throws<KeyNotFoundException>(() => services.GetService<IUnknownService>());
+    }
+
+    private interface IUnknownService : IService { }
+
+    // D6: monsters picked by NPC type among those of the floor's theme and of every theme.
+    [Fact]
+    public void MonsterServicePicksByNpcTypeWithinTheTheme()
+    {
+        Boot();
+        EngineLoop.RunFrames(1); // the service sorts the monsters by theme once the content is in
+        var monsters = ServiceManager.Instance.GetService<IMonsterService>();
+        var any = new LevelSpawningAreaConfig { SpawningGroupID = 9, SpawningAreaID = 1, NpcTypes = new[] { 0 } };
+        var picked = Enumerable.Range(0, 60).Select(_ => monsters.GetMonsterIdByNpcTypes(any, 1)).Distinct().OrderBy(i => i);
+        Assert.Equal(new[] { 1, 2, 3 }, picked);
+        Assert.Equal(-1, monsters.GetMonsterIdByNpcTypes(any, 2)); // no monster of theme 2
+        Assert.Equal(-1, monsters.GetMonsterIdByNpcTypes(new LevelSpawningAreaConfig { NpcTypes = new[] { 5 } }, 1));
+    }
+
+    // D3: what a failed call shows the player.
+    [Fact]
+    public void ARefusalShowsTheServersMessageAndALostConnectionAsksToCheckIt()
+    {
+        Start.Scenes.Install();
+        var refused = Assert.ThrowsAny<AsyncHTTPException>(() => Run(APIGame.LoginAsGuest("")));
+        Assert.Equal(400, refused.StatusCode);
+        refused.ShowException();
+        Assert.Equal("'device_id' is required", Confirm());
+
+        var retried = false;
+        // ... and the server can no longer be reached
+        APIManager.Config.game.devUrl = APIManager.Config.game.alphaTestUrl = APIManager.Config.game.productionUrl = "http://127.0.0.1:9/";
+        var lost = Assert.ThrowsAny<AsyncHTTPException>(() => Run(APIGame.LoginAsGuest(PetopiaExtentions.DeviceID)));
+        Assert.Equal(0, lost.StatusCode);
+        lost.ShowException(() => retried = true);
+        Assert.Equal("Internet connection lost. Please check the connection and try again.", Confirm());
+        Assert.True(retried);
+    }
+
+    // D5: a new device.
+    [Fact]
+    public void ANewDeviceStartsFromDefaultSavesAndHeroesUnlockedByTheTable()
+    {
+        Boot();
+        var login = LoginSavedDataHerlper.GetSavedData();
+        Assert.True(login.isShowPolicy);
+        Assert.True(login.isFirstLogin);
+        Assert.Equal("", login.accessToken);
+        Assert.True(PlayerPrefs.HasKey("Login")); // written on first read
+        Assert.False(LoginSavedDataHerlper.GetSpecialInfo());
+        LoginSavedDataHerlper.SavedSpecialInfoData(true);
+
+        var ryan = ContentManager.Instance.GetCharacterData(101001);
+        var jack = ContentManager.Instance.GetCharacterData(101002);
+        Assert.True(ryan.SavedData.IsUnlock);
+        Assert.False(jack.SavedData.IsUnlock);
+        jack.SavedData.Level = 4;
+        jack.SaveData();
+
+        Restart();
+        Boot();
+        Assert.True(LoginSavedDataHerlper.GetSpecialInfo());
+        Assert.Equal(4, ContentManager.Instance.GetCharacterData(101002).SavedData.Level);
+        Assert.Equal(1, ContentManager.Instance.GetCharacterData(101001).SavedData.Level);
+    }
+
+    // ---- helpers ----
+
+    // Unity loads the first scene; BeforeSplash goes on to InitResource, whose objects load the content and the saves.
+    private static void Boot()
+    {
+        Start.Scenes.Install();
+        SceneManager.LoadScene(nameof(SceneNameType.BeforeSplash));
+        Assert.True(Until(() => SceneManager.GetActiveScene().name == nameof(SceneNameType.InitResource)
+                                && ContentManager.Instance != null && ContentManager.Instance.Initialized && ServiceManager.Instance != null));
+    }
+
+    // The app is closed and opened again: every object and what memory held are gone; PlayerPrefs are read from disk again.
+    private static void Restart()
+    {
+        EngineLoop.Reset();
+        typeof(PlayerPrefs).GetField("values", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        APIManager.ClearLogout();
+    }
+
+    private static LoginWindow LoginWindowShown()
+    {
+        LoginWindow window = null;
+        Assert.True(Until(() => (window = UnityEngine.Object.FindObjectsOfType<LoginWindow>().FirstOrDefault(w => w.gameObject.activeInHierarchy)) != null));
+        return window;
+    }
+
+    private static bool Shows(LoginWindow window, string panel) => Field<Component>(window, panel).gameObject.activeSelf;
+
+    // Reads the confirm popup that shows and taps its confirm button.
+    private static string Confirm()
+    {
+        ConfirmPopup popup = null;
+        Assert.True(Until(() => (popup = UnityEngine.Object.FindObjectsOfType<ConfirmPopup>().FirstOrDefault(p => p.gameObject.activeInHierarchy)) != null), "no confirm popup");
+        var text = Field<TMP_Text>(popup, "TextContent").text;
+        Field<Doozy.Runtime.UIManager.Components.UIButton>(popup, "ButtonConfirm").onClickEvent.Invoke();
+        return text;
+    }
+
+    private static T Field<T>(object owner, string name)
+    {
+        for (var t = owner.GetType(); t != null; t = t.BaseType)
+        {
+            var f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+            if (f != null) return (T)f.GetValue(owner);
+        }
+        throw new MissingFieldException(owner.GetType().Name, name);
+    }
+
+    // Frames run until done; the server answers in real time, so the limit is a clock.
+    private static bool Until(Func<bool> done, double seconds = 20)
+    {
+        var clock = System.Diagnostics.Stopwatch.StartNew();
+        return EngineLoop.RunUntil(() => done() || clock.Elapsed.TotalSeconds > seconds, int.MaxValue) && done();
+    }
+
+    private static T Run<T>(System.Threading.Tasks.Task<T> task)
+    {
+        Assert.True(Until(() => task.IsCompleted), "task did not finish");
+        return task.GetAwaiter().GetResult();
+    }
+
+    private static T Run<T>(UniTask<T> task)
+    {
+        var awaiter = task.GetAwaiter();
+        Assert.True(Until(() => awaiter.IsCompleted), "task did not finish");
+        return awaiter.GetResult();
+    }
+}
