@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using CombatSystem.Content;
-using Cysharp.Threading.Tasks;
 using Firebase.RemoteConfig;
 using Game.UI;
 using ThirdPartyServices.Firebase;
@@ -14,6 +12,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static TestHost;
 
 // L2, TR1-TR3, X1: the profile panel (rename, avatar, Mirai ID and wallet links, gift code, delete, logout, a 401
 // answer), Firebase and the environment choice, Airbridge and deep links, the game's own tracking queue, and the cheat
@@ -80,7 +79,7 @@ public class AccountTrackingTests
     [Fact]
     public void GuestLinksAMiraiIdFromTheProfile()
     {
-        LoginAsGuest();
+        Remember(LoginAsGuest());
         var panel = new GameObject("PanelUserProfiler").AddComponent<PanelUserProfiler>();
         panel.Open();
         var connect = Field<Button>(panel, "btnConnectMiraiId");
@@ -284,35 +283,14 @@ public class AccountTrackingTests
 
     // ---- helpers ----
 
-    // Logs in as LoginWindowController does (with a Mirai ID, registering the game account, or as a guest of this
-    // device): tokens into APIManager.Data and the saved login, then my info.
-    private DataMyInfo Login(string email = "ann@account.test")
-    {
-        var mirai = Wait(SdkGuildHelper.LoginWithEmailPassword(email, "secret"));
-        return Enter(Run(APIGame.RegisterByMiraiId(mirai.access_token)), false);
-    }
+    // Logs in with a Mirai ID, as LoginWindowController does.
+    private DataMyInfo Login(string email = "ann@account.test") => Remember(LoginWithMirai(email));
 
-    private DataMyInfo LoginAsGuest() => Enter(Run(APIGame.LoginAsGuest(PetopiaExtentions.DeviceID)), true);
-
-    private DataMyInfo Enter(DataLoginToken login, bool guest)
+    // The player is kept by id: the server's record is read after a logout, or once the account is deleted.
+    private DataMyInfo Remember(DataMyInfo me)
     {
-        APIManager.Data.tokenData.access_token = login.access_token;
-        APIManager.Data.tokenData.refresh_token = login.refresh_token;
-        var saved = LoginSavedDataHerlper.GetSavedData();
-        saved.isLoginGuest = guest;
-        saved.accessToken = login.access_token;
-        saved.refreshToken = login.refresh_token;
-        LoginSavedDataHerlper.SavedData(saved);
-        var me = Run(APIManager.Data.VmMyInfo.FetchMyInfo());
         playerId = me.id;
         return me;
-    }
-
-    // The content tables InitResource's ContentManager loads.
-    private static void LoadContent()
-    {
-        var content = new GameObject("ContentManager").AddComponent<ContentManager>();
-        Assert.True(Until(() => content.Initialized));
     }
 
     private GameServer.Player Player() => TestHost.Server.Players[playerId];
@@ -358,23 +336,6 @@ public class AccountTrackingTests
     private List<string> Toasts() =>
         opened.Where(o => o.windowType == UINameType.Toast).Select(o => ((ToastProperties)o.properties).txtContent).ToList();
 
-    // The message of the confirm popup that shows now.
-    private static string ConfirmText()
-    {
-        ConfirmPopup popup = null;
-        Assert.True(Until(() => (popup = UnityEngine.Object.FindObjectsOfType<ConfirmPopup>().FirstOrDefault(p => p.gameObject.activeInHierarchy)) != null), "no confirm popup");
-        return Field<TMP_Text>(popup, "TextContent").text;
-    }
-
-    // Reads the confirm popup that shows and taps its confirm button.
-    private static string Confirm()
-    {
-        var text = ConfirmText();
-        var popup = UnityEngine.Object.FindObjectsOfType<ConfirmPopup>().First(p => p.gameObject.activeInHierarchy);
-        Field<Doozy.Runtime.UIManager.Components.UIButton>(popup, "ButtonConfirm").onClickEvent.Invoke();
-        return text;
-    }
-
     private static void AssertBackAtInitResourceLoggedOut()
     {
         Assert.True(Until(() => SceneManager.GetActiveScene().name == nameof(SceneNameType.InitResource)));
@@ -395,48 +356,5 @@ public class AccountTrackingTests
     private static int Tracked(string category)
     {
         lock (AirbridgeUnity.TrackedEvents) return AirbridgeUnity.TrackedEvents.Count(e => e.Category == category);
-    }
-
-    private static T Field<T>(object owner, string name)
-    {
-        for (var t = owner.GetType(); t != null; t = t.BaseType)
-        {
-            var f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null) return (T)f.GetValue(owner);
-        }
-        throw new MissingFieldException(owner.GetType().Name, name);
-    }
-
-    // Frames run until done; the server answers in real time, so the limit is a clock.
-    private static bool Until(Func<bool> done, double seconds = 20)
-    {
-        var clock = System.Diagnostics.Stopwatch.StartNew();
-        return EngineLoop.RunUntil(() => done() || clock.Elapsed.TotalSeconds > seconds, int.MaxValue) && done();
-    }
-
-    private static T Run<T>(UniTask<T> task)
-    {
-        var awaiter = task.GetAwaiter();
-        Assert.True(Until(() => awaiter.IsCompleted), "task did not finish");
-        return awaiter.GetResult();
-    }
-
-    private static void Run(UniTask task)
-    {
-        var awaiter = task.GetAwaiter();
-        Assert.True(Until(() => awaiter.IsCompleted), "task did not finish");
-        awaiter.GetResult();
-    }
-
-    private static void Wait(System.Threading.Tasks.Task task)
-    {
-        Assert.True(Until(() => task.IsCompleted), "task did not finish");
-        task.GetAwaiter().GetResult();
-    }
-
-    private static T Wait<T>(System.Threading.Tasks.Task<T> task)
-    {
-        Wait((System.Threading.Tasks.Task)task);
-        return task.Result;
     }
 }

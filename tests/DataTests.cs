@@ -9,12 +9,11 @@ using CombatSystem.Data;
 using CombatSystem.GamePlay;
 using Game.UI;
 using LevelEditor.Content.CSV;
-using Cysharp.Threading.Tasks;
-using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static TestHost;
 
 // D1-D3, D5, D6, LC1: the content tables InitResource loads (CSV and JSON), the graphic loader, the server client and its
 // view models, the local saves across a restart, the game-rule services, and the dungeon / floor / map configuration.
@@ -55,17 +54,17 @@ public class DataTests
     {
         Boot();
         var loader = GraphicLoader.Instance;
-        var icon = Run(loader.LoadSpriteAsync("Icons/Items/401002"));
+        var icon = Wait(loader.LoadSpriteAsync("Icons/Items/401002"));
         Assert.NotNull(icon);
-        Assert.Same(icon, Run(loader.LoadSpriteAsync("Icons/Items/401002")));
-        var animator = Run(loader.LoadAnimatorAsync("Hero_Ryan")); // through Addressables
-        Assert.Same(animator, Run(loader.LoadAnimatorAsync("Hero_Ryan")));
-        var missing = Assert.ThrowsAny<Exception>(() => Run(loader.LoadCharacterModelAsync("Hero_Nobody")));
+        Assert.Same(icon, Wait(loader.LoadSpriteAsync("Icons/Items/401002")));
+        var animator = Wait(loader.LoadAnimatorAsync("Hero_Ryan")); // through Addressables
+        Assert.Same(animator, Wait(loader.LoadAnimatorAsync("Hero_Ryan")));
+        var missing = Assert.ThrowsAny<Exception>(() => Wait(loader.LoadCharacterModelAsync("Hero_Nobody")));
         Assert.Contains("Asset not found, path: Hero_Nobody", missing.Message);
 
         GameSceneManager.Instance.LoadScene(new SceneLoadParameters { SceneType = SceneNameType.MainMenu });
         Assert.True(Until(() => SceneManager.GetActiveScene().name == nameof(SceneNameType.MainMenu)));
-        Assert.NotSame(icon, Run(loader.LoadSpriteAsync("Icons/Items/401002")));
+        Assert.NotSame(icon, Wait(loader.LoadSpriteAsync("Icons/Items/401002")));
     }
 
     // ---- D3: a guest login fills MyInfo; energy below the cap is fetched again once the server refills it ----
@@ -324,44 +323,4 @@ public class DataTests
     }
 
     private static bool Shows(LoginWindow window, string panel) => Field<Component>(window, panel).gameObject.activeSelf;
-
-    // Reads the confirm popup that shows and taps its confirm button.
-    private static string Confirm()
-    {
-        ConfirmPopup popup = null;
-        Assert.True(Until(() => (popup = UnityEngine.Object.FindObjectsOfType<ConfirmPopup>().FirstOrDefault(p => p.gameObject.activeInHierarchy)) != null), "no confirm popup");
-        var text = Field<TMP_Text>(popup, "TextContent").text;
-        Field<Doozy.Runtime.UIManager.Components.UIButton>(popup, "ButtonConfirm").onClickEvent.Invoke();
-        return text;
-    }
-
-    private static T Field<T>(object owner, string name)
-    {
-        for (var t = owner.GetType(); t != null; t = t.BaseType)
-        {
-            var f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null) return (T)f.GetValue(owner);
-        }
-        throw new MissingFieldException(owner.GetType().Name, name);
-    }
-
-    // Frames run until done; the server answers in real time, so the limit is a clock.
-    private static bool Until(Func<bool> done, double seconds = 20)
-    {
-        var clock = System.Diagnostics.Stopwatch.StartNew();
-        return EngineLoop.RunUntil(() => done() || clock.Elapsed.TotalSeconds > seconds, int.MaxValue) && done();
-    }
-
-    private static T Run<T>(System.Threading.Tasks.Task<T> task)
-    {
-        Assert.True(Until(() => task.IsCompleted), "task did not finish");
-        return task.GetAwaiter().GetResult();
-    }
-
-    private static T Run<T>(UniTask<T> task)
-    {
-        var awaiter = task.GetAwaiter();
-        Assert.True(Until(() => awaiter.IsCompleted), "task did not finish");
-        return awaiter.GetResult();
-    }
 }

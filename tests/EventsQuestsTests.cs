@@ -2,75 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Mirai;
 using UnityEngine;
 using Xunit;
+using static TestHost;
 
 // E1-E6, Q1, Q2, Q4, Q5, M1-M3: events, leaderboards, quests, rewards, mail, referral and mini games, played against the
 // server stand-in through the game's view models (and its windows where they stand without a prefab).
 public class EventsQuestsTests
 {
     public EventsQuestsTests() => TestHost.Begin();
-
-    // ---- logging in as LoginWindowController does: tokens into APIManager.Data and the saved login, then my info ----
-
-    private static DataMyInfo LoginAsGuest() => Enter(Run(APIGame.LoginAsGuest(PetopiaExtentions.DeviceID)), true);
-
-    private static DataMyInfo LoginWithMirai(string email)
-    {
-        var mirai = Wait(MiraiID.LoginEmailPassword(email, "secret"));
-        return Enter(Run(APIGame.RegisterByMiraiId(mirai.access_token)), false);
-    }
-
-    private static DataMyInfo Enter(DataLoginToken login, bool guest)
-    {
-        APIManager.Data.tokenData.access_token = login.access_token;
-        APIManager.Data.tokenData.refresh_token = login.refresh_token;
-        var saved = LoginSavedDataHerlper.GetSavedData();
-        saved.isLoginGuest = guest;
-        saved.accessToken = login.access_token;
-        saved.refreshToken = login.refresh_token;
-        LoginSavedDataHerlper.SavedData(saved);
-        return Run(APIManager.Data.VmMyInfo.FetchMyInfo());
-    }
-
-    // Frames run until the work is done; the server answers in real time, so the limit is a clock, not a frame count.
-    private static bool Until(Func<bool> done, double seconds = 30)
-    {
-        var clock = System.Diagnostics.Stopwatch.StartNew();
-        return EngineLoop.RunUntil(() => done() || clock.Elapsed.TotalSeconds > seconds, int.MaxValue) && done();
-    }
-
-    private static void Wait(Task task)
-    {
-        Assert.True(Until(() => task.IsCompleted), "task did not finish");
-        task.GetAwaiter().GetResult();
-    }
-
-    private static T Run<T>(Cysharp.Threading.Tasks.UniTask<T> task)
-    {
-        var awaiter = task.GetAwaiter();
-        Assert.True(Until(() => awaiter.IsCompleted), "task did not finish");
-        return awaiter.GetResult();
-    }
-
-    private static void Run(Cysharp.Threading.Tasks.UniTask task)
-    {
-        var awaiter = task.GetAwaiter();
-        Assert.True(Until(() => awaiter.IsCompleted), "task did not finish");
-        awaiter.GetResult();
-    }
-
-    private static T Wait<T>(Task<T> task)
-    {
-        Wait((Task)task);
-        return task.Result;
-    }
-
-    // The server refused the call (an answer came, and it was an error).
-    private static void Refused(Action call) => Assert.IsNotAssignableFrom<Xunit.Sdk.XunitException>(Assert.ThrowsAny<Exception>(call));
-
-    private static GameServer.Player Me => TestHost.Server.Players[APIManager.Data.VmMyInfo.MyInfo.id];
 
     // ---- E1: "Play" on the race leaderboard starts a race; its score reaches the leaderboard; its reward is claimed once ----
 
@@ -369,8 +309,7 @@ public class EventsQuestsTests
     public void SpinLandsOnTheRolledReward()
     {
         LoginAsGuest();
-        var content = new GameObject("ContentManager").AddComponent<CombatSystem.Content.ContentManager>();
-        Assert.True(Until(() => content.Initialized));
+        LoadContent();
         var vm = APIManager.Data.OnlineGiftViewModel;
         var wheel = Open<SpinOnlineGiftWindow>(new SpinOnlineGiftWindowProperties { onlineGiftData = Wait(vm.GetOnlineGiftData()) });
         var picker = Field<EasyUI.PickerWheelUI.PickerWheel>(wheel, "pickerWheel");
@@ -484,16 +423,4 @@ public class EventsQuestsTests
         EngineLoop.RunFrames(2);
         return window;
     }
-
-    private static T Field<T>(object owner, string name)
-    {
-        for (var type = owner.GetType(); type != null; type = type.BaseType)
-        {
-            var field = type.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
-            if (field != null) return (T)field.GetValue(owner);
-        }
-        throw new MissingFieldException(owner.GetType().Name, name);
-    }
-
-    private static string Text(object owner, string name) => Field<TMPro.TMP_Text>(owner, name).text;
 }

@@ -2,13 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Threading.Tasks;
-using Cysharp.Threading.Tasks;
 using deVoid.UIFramework;
 using Mirai;
 using TMPro;
 using UnityEngine;
 using Xunit;
+using static TestHost;
 
 // G1-G10: the guild hub and its windows, opened through the main menu's own window events, on the Mirai and server stand-ins.
 public class GuildTests
@@ -72,7 +71,7 @@ public class GuildTests
         Field<UnityEngine.UI.Button>(detail, "buttonRequestJoin").onClick.Invoke();
 
         Assert.True(Until(() => Toasts().Any(m => m.StartsWith("You request has been sent"))));
-        Assert.Equal(guildId, RunTask(SdkGuildHelper.GetJoinGuildRequested()).Single().guild);
+        Assert.Equal(guildId, Wait(SdkGuildHelper.GetJoinGuildRequested()).Single().guild);
     }
 
     // G3: the master sees the join request in the office and accepts it; the requester may then buy a seat.
@@ -101,7 +100,7 @@ public class GuildTests
     {
         string guildId = GuildMadeBy("ann@guild.test", "Dragon Riders");
         Restart("bob@guild.test");
-        RunTask(SdkGuildHelper.BuySlot(guildId));
+        Wait(SdkGuildHelper.BuySlot(guildId));
         OpenOffice();
         int bob = APIManager.Data.VmMyInfo.MyInfo.id;
         Restart("ann@guild.test");
@@ -198,7 +197,7 @@ public class GuildTests
         Field<TMP_InputField>(fractions, "inputFactionCount").text = "2";
         Assert.True(Until(() => Field<TMP_Text>(fractions, "textFractionPrice").text == "0.00003"));
         Field<Lean.Gui.LeanButton>(fractions, "buttonConfirm").OnClick.Invoke();
-        Assert.True(Until(() => RunTask(GuildTech.GetMyShareOfGuild(guildId)) == 2));
+        Assert.True(Until(() => Wait(GuildTech.GetMyShareOfGuild(guildId)) == 2));
     }
 
     // G6: from the profile a member sells a fraction back down the curve and puts his seat on sale.
@@ -207,8 +206,8 @@ public class GuildTests
     {
         string guildId = GuildMadeBy("ann@guild.test", "Dragon Riders");
         Restart("bob@guild.test");
-        RunTask(SdkGuildHelper.BuySlot(guildId));
-        RunTask(SdkGuildHelper.BuyShares(guildId, 2));
+        Wait(SdkGuildHelper.BuySlot(guildId));
+        Wait(SdkGuildHelper.BuyShares(guildId, 2));
         OpenOffice(); // the new member looks at his guild's office first
         var window = (GuildWindow)ui.GetWindow(nameof(UINameType.GuildWindow));
         Field<TabBar>(window, "tabBar").SelectTab(1, true);
@@ -219,7 +218,7 @@ public class GuildTests
         var fractions = Screen<GuildSellBuyFractionWindow>(UINameType.SellBuyFractionWindow);
         Assert.Equal("0.00002", Field<TMP_Text>(fractions, "textFractionPrice").text);
         Field<Lean.Gui.LeanButton>(fractions, "buttonConfirm").OnClick.Invoke();
-        Assert.True(Until(() => RunTask(GuildTech.GetMyShareOfGuild(guildId)) == 1));
+        Assert.True(Until(() => Wait(GuildTech.GetMyShareOfGuild(guildId)) == 1));
 
         var seat = Field<GuildShareItem>(shares, "myGuildItem");
         Assert.True(Until(() => seat.gameObject.activeInHierarchy && Texts(seat).Contains("Dragon Riders")));
@@ -231,7 +230,7 @@ public class GuildTests
         price.onEndEdit.Invoke(price.text);
         sell.OnClickConfirm();
         PressConfirm("Ok");
-        Assert.True(Until(() => RunTask(SdkGuildHelper.GetSellSlotData())?.price == 0.002));
+        Assert.True(Until(() => Wait(SdkGuildHelper.GetSellSlotData())?.price == 0.002));
         Assert.False(SdkGuildHelper.HasGuild());
     }
 
@@ -247,7 +246,7 @@ public class GuildTests
         string ann = MyName();
 
         Restart("bob@guild.test");
-        RunTask(SdkGuildHelper.BuySlot(guildId));
+        Wait(SdkGuildHelper.BuySlot(guildId));
         chat = OpenChat();
         Assert.True(Until(() => Texts(chat).Contains("Hello guild") && Texts(chat).Contains(ann)), string.Join(" | ", Texts(chat)));
     }
@@ -258,7 +257,7 @@ public class GuildTests
     {
         string guildId = GuildMadeBy("ann@guild.test", "Dragon Riders");
         var office = OpenOffice();
-        RunTask(APIManager.Data.GuildViewModel.DonateGuild(guildId, "402001", 10));
+        Wait(APIManager.Data.GuildViewModel.DonateGuild(guildId, "402001", 10));
         int gems = Run(APIManager.Data.VmMyInfo.FetchMyInfo()).gem;
         Field<UnityEngine.UI.Button>(Field<GuildOfficeDetail>(office, "guildOfficeDetail"), "buttonGuildQuest").onClick.Invoke();
         var quests = Screen<GuildQuestWindow>(UINameType.GuildQuestWindow);
@@ -286,7 +285,7 @@ public class GuildTests
         boss.OnPlayAsync(0);
         Assert.True(Until(() => played.Count == 1));
         Assert.Equal(GameplayModes.GuildBoss, played[0].mode);
-        RunTask(APIManager.Data.GuildViewModel.PostEndGameBossGuild(APIManager.Data.GuildViewModel.SelectedGuildBossItemModel.id, 1234));
+        Wait(APIManager.Data.GuildViewModel.PostEndGameBossGuild(APIManager.Data.GuildViewModel.SelectedGuildBossItemModel.id, 1234));
 
         boss.OnViewLeaderboard(0);
         var ranking = Screen<GuildBossRankingRewardWindow>(UINameType.GuildBossRankingRewardWindow);
@@ -301,7 +300,7 @@ public class GuildTests
     {
         string first = GuildMadeBy("ann@guild.test", "Dragon Riders");
         Restart("bob@guild.test");
-        RunTask(SdkGuildHelper.BuySlot(first));
+        Wait(SdkGuildHelper.BuySlot(first));
         GuildMadeBy("cid@guild.test", "Sea Wolves");
         OpenHub();
         Run(APIManager.Data.VmListGuildSeason.Fetch());
@@ -330,7 +329,7 @@ public class GuildTests
 
         Assert.Contains("Guild name must have 6 to 25 characters", Toasts());
         Assert.True(create.IsVisible);
-        Assert.Empty(RunTask(SdkGuildHelper.GetLeaderboard("members")).data);
+        Assert.Empty(Wait(SdkGuildHelper.GetLeaderboard("members")).data);
     }
 
     // G5: level up is refused while the guild lacks the trophies the next level asks for.
@@ -353,7 +352,7 @@ public class GuildTests
     public void OwnerCannotSellAllHisFractions()
     {
         string guildId = GuildMadeBy("ann@guild.test", "Dragon Riders");
-        RunTask(SdkGuildHelper.BuyShares(guildId, 1));
+        Wait(SdkGuildHelper.BuyShares(guildId, 1));
         var window = (GuildWindow)ui.GetWindow(nameof(UINameType.GuildWindow));
         Field<TabBar>(window, "tabBar").SelectTab(1, true);
         var shares = Field<GuildProfileMySharesTab>(Field<GuildUserProfile>(window, "guildUserProfile"), "mySharesTab");
@@ -363,7 +362,7 @@ public class GuildTests
         Field<Lean.Gui.LeanButton>(fractions, "buttonConfirm").OnClick.Invoke();
 
         Assert.True(Until(() => Confirms().Contains("You cannot sell all of your Fractions if you are owner of this guild.")));
-        Assert.Equal(1, RunTask(GuildTech.GetMyShareOfGuild(guildId)));
+        Assert.Equal(1, Wait(GuildTech.GetMyShareOfGuild(guildId)));
     }
 
     // ---- helpers ----
@@ -435,7 +434,7 @@ public class GuildTests
     // Logs in as the game does: the Mirai ID, then the game server with its token (registering the account the first time).
     private void Login(string email)
     {
-        var token = RunTask(SdkGuildHelper.LoginWithEmailPassword(email, "secret"));
+        var token = Wait(SdkGuildHelper.LoginWithEmailPassword(email, "secret"));
         if (!serverTokens.TryGetValue(email, out var access))
         {
             var data = Run(APIGame.CheckLinkedMiraiID(token.access_token)) ? Run(APIGame.LoginByMiraiID(token.access_token))
@@ -451,11 +450,7 @@ public class GuildTests
     {
         if (ui == null)
         {
-            if (CombatSystem.Content.ContentManager.Instance == null) // kept from the InitResource scene
-            {
-                var content = new GameObject("ContentManager").AddComponent<CombatSystem.Content.ContentManager>();
-                Assert.True(Until(() => content.Initialized));
-            }
+            if (CombatSystem.Content.ContentManager.Instance == null) LoadContent(); // else kept from the InitResource scene
             var root = new GameObject("MainMenuUiManager");
             root.SetActive(false);
             root.AddComponent<UIFrame>();
@@ -503,48 +498,7 @@ public class GuildTests
         return screen;
     }
 
-    private static T Field<T>(object owner, string name)
-    {
-        for (var t = owner.GetType(); t != null; t = t.BaseType)
-        {
-            var f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null) return (T)f.GetValue(owner);
-        }
-        throw new MissingFieldException(owner.GetType().Name, name);
-    }
-
     // What the player reads under an object: the texts of its active labels.
     private static List<string> Texts(Component c) =>
         c.GetComponentsInChildren<TMP_Text>(false).Where(t => t.gameObject.activeInHierarchy).Select(t => t.text).ToList();
-
-    // Runs frames until done (server calls take real time, so the limit is in seconds, not frames).
-    private static bool Until(Func<bool> done, double seconds = 30)
-    {
-        var end = DateTime.UtcNow.AddSeconds(seconds);
-        while (!done())
-        {
-            if (DateTime.UtcNow > end) return false;
-            EngineLoop.RunFrame();
-        }
-        return true;
-    }
-
-    private static T Run<T>(UniTask<T> task)
-    {
-        var awaiter = task.GetAwaiter();
-        Assert.True(Until(() => awaiter.IsCompleted), "task did not finish");
-        return awaiter.GetResult();
-    }
-
-    private static void RunTask(Task task)
-    {
-        Assert.True(Until(() => task.IsCompleted), "task did not finish");
-        task.GetAwaiter().GetResult();
-    }
-
-    private static T RunTask<T>(Task<T> task)
-    {
-        RunTask((Task)task);
-        return task.Result;
-    }
 }

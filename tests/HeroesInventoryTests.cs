@@ -1,14 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using CombatSystem.Content;
 using CombatSystem.Core;
 using CombatSystem.GamePlay;
 using Game.Core;
-using TMPro;
 using UnityEngine;
 using Xunit;
+using static TestHost;
 
 // H1-H6, I1-I3: heroes, equipment and inventory, played against the server stand-in through the game's view models
 // and the screens that stand without their prefab. A new player owns Ryan (101001, wearing the pistol) and Jack
@@ -31,66 +30,18 @@ public class HeroesInventoryTests
     private static GameServer.Player LoginAsGuest()
     {
         Boot();
-        var login = Run(APIGame.LoginAsGuest(PetopiaExtentions.DeviceID));
-        APIManager.Data.tokenData.access_token = login.access_token;
-        APIManager.Data.tokenData.refresh_token = login.refresh_token;
-        var saved = LoginSavedDataHerlper.GetSavedData();
-        saved.isLoginGuest = true;
-        saved.accessToken = login.access_token;
-        saved.refreshToken = login.refresh_token;
-        LoginSavedDataHerlper.SavedData(saved);
+        SaveLogin(Run(APIGame.LoginAsGuest(PetopiaExtentions.DeviceID)), true);
         Wait(APIManager.Data.EquipmentViewModel.GetListEquipmentDataModelAsync(0, 50));
         Run(APIManager.Data.VmMyInfo.FetchMyInfo());
         Run(APIManager.Data.VmListHero.FetchSelectedHero());
         return Me;
     }
 
-    private static GameServer.Player Me => TestHost.Server.Players[APIManager.Data.VmMyInfo.MyInfo.id];
     private static ListHeroViewModel Heroes => APIManager.Data.VmListHero;
     private static HeroInfoViewModel HeroVm(int ingameId) => Heroes.DictCachedHero.Values.First(h => h.HeroData.ingame_id == ingameId);
     private static GameServer.Hero ServerHero(int ingameId) => TestHost.Server.HeroesOf(Me).First(h => h.ingame_id == ingameId);
     private static EquipmentDataModel Owned(int ingameId) => APIManager.Data.EquipmentViewModel.ListEquipmentDataModel.data.First(e => e.ingame_id == ingameId);
     private static float StatOf(HeroInfoViewModel vm, Helper.StatType stat) => vm.GetFinalStatListCalculated().First(s => s.StatData.ID == (int)stat).Total;
-
-    // Frames run until the work is done; the server answers in real time, so the limit is a clock, not a frame count.
-    private static bool Until(Func<bool> done, double seconds = 30)
-    {
-        var clock = System.Diagnostics.Stopwatch.StartNew();
-        return EngineLoop.RunUntil(() => done() || clock.Elapsed.TotalSeconds > seconds, int.MaxValue) && done();
-    }
-
-    private static T Run<T>(Cysharp.Threading.Tasks.UniTask<T> task)
-    {
-        var awaiter = task.GetAwaiter();
-        Assert.True(Until(() => awaiter.IsCompleted), "task did not finish");
-        return awaiter.GetResult();
-    }
-
-    private static void Run(Cysharp.Threading.Tasks.UniTask task)
-    {
-        var awaiter = task.GetAwaiter();
-        Assert.True(Until(() => awaiter.IsCompleted), "task did not finish");
-        awaiter.GetResult();
-    }
-
-    private static void Wait(System.Threading.Tasks.Task task)
-    {
-        Assert.True(Until(() => task.IsCompleted), "task did not finish");
-        task.GetAwaiter().GetResult();
-    }
-
-    // A serialized field of a screen (what its prefab wires), read the way the player sees it.
-    private static T Field<T>(object owner, string name)
-    {
-        for (var t = owner.GetType(); t != null; t = t.BaseType)
-        {
-            var f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null) return (T)f.GetValue(owner);
-        }
-        throw new MissingFieldException(owner.GetType().Name, name);
-    }
-
-    private static string Text(object owner, string field) => Field<TMP_Text>(owner, field).text;
 
     private static List<T> Shown<T>(Transform container) where T : Component
         => Enumerable.Range(0, container.childCount).Select(container.GetChild).Where(c => c.gameObject.activeSelf)

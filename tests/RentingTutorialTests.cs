@@ -30,7 +30,7 @@ public class RentingTutorialTests
 
     // ---- the start, as a player taps through it ----
 
-    // The saved tutorial state is set first (null keeps what is saved); the tutorial system is the one its prefab holds.
+    // The saved tutorial state is set first (null keeps what is saved).
     private static void StartGame(params E_Tutorial[] done)
     {
         if (done != null)
@@ -39,7 +39,6 @@ public class RentingTutorialTests
             saved.tutIds.AddRange(done.Select(t => (int)t));
             LocalSaveManager.GetInstance().Save(saved);
         }
-        UnityEngine.Object.Instantiate(Resources.Load<GameObject>("TutorialSystem"));
         Start.Scenes.Install();
         SceneManager.LoadScene(nameof(SceneNameType.BeforeSplash));
         Tap("LoginPanel", "btnLoginAsGuest");

@@ -1,13 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using deVoid.UIFramework;
 using Game.UI;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
+using static TestHost;
 
 // P1-P4, Q3: the shop window, buying with game currency, an ad or the store, one-off packs, energy and the ad buff,
 // opened through the main menu's own window events, against the server, store and ad stand-ins.
@@ -34,7 +34,7 @@ public class ShopTests
         Assert.Equal("50", Text(confirm, "TextPrice"));
         Field<Doozy.Runtime.UIManager.Components.UIButton>(confirm, "ButtonConfirm").onClickEvent.Invoke();
 
-        Assert.Contains("1,000", Texts(Shown<RewardCollectedPopup>()));
+        Assert.Contains("1,000", TextsIncludingHidden(Shown<RewardCollectedPopup>()));
         Assert.Equal(gems - 50, Me.gem);
         Assert.Equal(gold + 1000, Me.gold);
     }
@@ -84,7 +84,7 @@ public class ShopTests
         Tap(Cell(shop, "beginer_pack"), "button");
 
         var reward = Shown<RewardCollectedPopup>();
-        Assert.Contains("500", Texts(reward));
+        Assert.Contains("500", TextsIncludingHidden(reward));
         Assert.Equal(gems + 500, Me.gem);
         Assert.Equal(1, TestHost.Server.Purchases[(Me.id, "beginer_pack")]);
         Assert.True(Until(() => Cells(shop).All(c => c.ShopItemId != "beginer_pack")));
@@ -107,7 +107,7 @@ public class ShopTests
 
         GoogleAdService.Instance.OnAdLoaded(AdType.Rewarded);
         Tap(Cell(shop, "gold_ad"), "button");
-        Assert.Contains("200", Texts(Shown<RewardCollectedPopup>()));
+        Assert.Contains("200", TextsIncludingHidden(Shown<RewardCollectedPopup>()));
         Assert.Equal(gold + 200, Me.gold);
     }
 
@@ -123,7 +123,7 @@ public class ShopTests
         int gems = Me.gem, gold = Me.gold;
         Tap(pack, "btnBuy");
 
-        Assert.Contains("5,000", Texts(Shown<RewardCollectedPopup>()));
+        Assert.Contains("5,000", TextsIncludingHidden(Shown<RewardCollectedPopup>()));
         Assert.False(pack.IsVisible);
         Assert.Equal(gems - 100, Me.gem);
         Assert.Equal(gold + 5000, Me.gold);
@@ -150,7 +150,7 @@ public class ShopTests
         int gems = Me.gem, energy = Me.energy;
         Tap(item, "button");
 
-        Assert.Contains("50", Texts(Shown<RewardCollectedPopup>()));
+        Assert.Contains("50", TextsIncludingHidden(Shown<RewardCollectedPopup>()));
         Assert.Equal(gems - 20, Me.gem);
         Assert.Equal(energy + 50, Me.energy);
     }
@@ -183,22 +183,6 @@ public class ShopTests
     }
 
     // ---- helpers ----
-
-    private static GameServer.Player Me => TestHost.Server.Players[APIManager.Data.VmMyInfo.MyInfo.id];
-
-    // Logs in as LoginWindowController does for a guest: tokens into APIManager.Data and the saved login, then my info.
-    private static void LoginAsGuest()
-    {
-        var login = Run(APIGame.LoginAsGuest(PetopiaExtentions.DeviceID));
-        APIManager.Data.tokenData.access_token = login.access_token;
-        APIManager.Data.tokenData.refresh_token = login.refresh_token;
-        var saved = LoginSavedDataHerlper.GetSavedData();
-        saved.isLoginGuest = true;
-        saved.accessToken = login.access_token;
-        saved.refreshToken = login.refresh_token;
-        LoginSavedDataHerlper.SavedData(saved);
-        Run(APIManager.Data.VmMyInfo.FetchMyInfo());
-    }
 
     // What InitResource and MainMenu hold for the shop: content, store and ads, the overlay and the main menu's screens.
     private void OpenMainMenu(UINameType start)
@@ -295,42 +279,8 @@ public class ShopTests
 
     private static void Tap(object owner, string button) => Field<UnityEngine.UI.Button>(owner, button).onClick.Invoke();
 
-    private static string Text(object owner, string field) => Field<TMP_Text>(owner, field).text;
-
-    private static List<string> Texts(Component c) => c.GetComponentsInChildren<TMP_Text>(true).Select(t => t.text).ToList();
-
-    private static T Field<T>(object owner, string name) => (T)FieldOf(owner, name).GetValue(owner);
+    // The texts of all the labels under an object, hidden ones too.
+    private static List<string> TextsIncludingHidden(Component c) => c.GetComponentsInChildren<TMP_Text>(true).Select(t => t.text).ToList();
 
     private static void Set(object owner, string name, object value) => FieldOf(owner, name).SetValue(owner, value);
-
-    private static FieldInfo FieldOf(object owner, string name)
-    {
-        for (var t = owner.GetType(); t != null; t = t.BaseType)
-        {
-            var f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null) return f;
-        }
-        throw new MissingFieldException(owner.GetType().Name, name);
-    }
-
-    // Frames run until the work is done; the server answers in real time, so the limit is a clock.
-    private static bool Until(Func<bool> done, double seconds = 20)
-    {
-        var clock = System.Diagnostics.Stopwatch.StartNew();
-        return EngineLoop.RunUntil(() => done() || clock.Elapsed.TotalSeconds > seconds, int.MaxValue) && done();
-    }
-
-    private static T Run<T>(Cysharp.Threading.Tasks.UniTask<T> task)
-    {
-        var awaiter = task.GetAwaiter();
-        Assert.True(Until(() => awaiter.IsCompleted), "task did not finish");
-        return awaiter.GetResult();
-    }
-
-    private static void Run(Cysharp.Threading.Tasks.UniTask task)
-    {
-        var awaiter = task.GetAwaiter();
-        Assert.True(Until(() => awaiter.IsCompleted), "task did not finish");
-        awaiter.GetResult();
-    }
 }

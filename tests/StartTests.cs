@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using CombatSystem.Content;
 using CombatSystem.Content.CSV;
 using CombatSystem.Core;
@@ -169,15 +168,5 @@ public class StartTests
     private static bool Visible<T>() where T : Component
     {
         return UnityEngine.Object.FindObjectsOfType<T>().Any(c => c.gameObject.activeInHierarchy && (!(c is IUIScreenController s) || s.IsVisible));
-    }
-
-    private static T Field<T>(object owner, string name)
-    {
-        for (var t = owner.GetType(); t != null; t = t.BaseType)
-        {
-            var f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null) return (T)f.GetValue(owner);
-        }
-        throw new MissingFieldException(owner.GetType().Name, name);
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using CombatSystem.Content;
 using deVoid.UIFramework;
 using Game.UI;
@@ -10,6 +9,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static TestHost;
 
 // U1-U4 and the lists: the main menu hub, the UI framework (windows, popups, dialogs, toasts, loading screens), settings,
 // widgets, and lists whose cells the list libraries build from the game's data. The game runs from BeforeSplash as the
@@ -120,7 +120,7 @@ public class UiListTests
         Assert.False(dialog != null && dialog.gameObject.activeInHierarchy);
 
         // The claim-all button on a mailbox with nothing to claim: the server's refusal reaches the player as a notice.
-        Run(APIManager.Data.MailBoxViewModel.ClaimAllMail());
+        Wait(APIManager.Data.MailBoxViewModel.ClaimAllMail());
         Field<Button>(Shown<HeaderBarComponent>(), "buttonMail").onClick.Invoke();
         var mailbox = Shown<MailBoxPopup>();
         EngineLoop.RunFrames(10);
@@ -236,8 +236,6 @@ public class UiListTests
         EngineLoop.RunFrames(20);
     }
 
-    private static GameServer.Player Me => TestHost.Server.Players[APIManager.Data.VmMyInfo.MyInfo.id];
-
     // The screen or widget of this type once it shows (screens: once their controller says so).
     private static T Shown<T>(Func<T, bool> which = null) where T : Component
     {
@@ -263,38 +261,4 @@ public class UiListTests
         Field<Transform>(popup, "container").GetComponentsInChildren<RewardCell>(false).Select(c => Text(c, "txtAmount")).ToList();
 
     private static string Amount(HeaderBarComponent header, string button) => Text(Field<CurrencyButton>(header, button), "textAmount");
-
-    private static string Text(object owner, string field) => Field<TMP_Text>(owner, field).text;
-
-    private static bool Until(Func<bool> done, double seconds = 30) => TestHost.Until(done, seconds);
-
-    private static T Run<T>(Cysharp.Threading.Tasks.UniTask<T> task)
-    {
-        var awaiter = task.GetAwaiter();
-        Assert.True(Until(() => awaiter.IsCompleted), "task did not finish");
-        return awaiter.GetResult();
-    }
-
-    private static void Run(Cysharp.Threading.Tasks.UniTask task)
-    {
-        var awaiter = task.GetAwaiter();
-        Assert.True(Until(() => awaiter.IsCompleted), "task did not finish");
-        awaiter.GetResult();
-    }
-
-    private static void Run(System.Threading.Tasks.Task task)
-    {
-        Assert.True(Until(() => task.IsCompleted), "task did not finish");
-        task.GetAwaiter().GetResult();
-    }
-
-    private static T Field<T>(object owner, string name)
-    {
-        for (var t = owner.GetType(); t != null; t = t.BaseType)
-        {
-            var f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null) return (T)f.GetValue(owner);
-        }
-        throw new MissingFieldException(owner.GetType().Name, name);
-    }
 }

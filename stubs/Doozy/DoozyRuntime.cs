@@ -172,7 +172,14 @@ namespace Doozy.Runtime.UIManager.Components
 
         public ControlMode Mode = ControlMode.OneToggleOn;
         public UnityEvent<UIToggle> OnToggleTriggeredCallback = new UnityEvent<UIToggle>();
-        public int lastToggleOnIndex { get; private set; } = -1;
+        private int lastOn = -1;
+
+        // The toggle turned on last; before any change, the one that is on (as the prefab sets it).
+        public int lastToggleOnIndex
+        {
+            get => lastOn >= 0 ? lastOn : toggles.FindIndex(t => t.isOn);
+            private set => lastOn = value;
+        }
 
         private readonly List<UIToggle> registered = new List<UIToggle>();
 
@@ -242,8 +249,9 @@ namespace Doozy.Runtime.UIManager.Containers
         }
     }
 
-    // UIPopup.Get(name) builds the popup "prefab" of that name: a GameObject carrying UIPopup and, when the program
-    // has one, the MonoBehaviour of the same name (e.g. "ConfirmPopup" -> Game.UI.ConfirmPopup).
+    // UIPopup.Get(name) builds the popup prefab of that name: Resources/UI/Popups/<name>.prefab.json where one ships,
+    // else a blank GameObject; it carries UIPopup and, when the program has one, the MonoBehaviour of the same name
+    // (e.g. "ConfirmPopup" -> Game.UI.ConfirmPopup).
     public class UIPopup : MonoBehaviour
     {
         private static readonly Dictionary<string, Type> componentTypes = new Dictionary<string, Type>();
@@ -255,10 +263,12 @@ namespace Doozy.Runtime.UIManager.Containers
 
         public static UIPopup Get(string popupName)
         {
-            var go = new GameObject(popupName);
-            var popup = go.AddComponent<UIPopup>();
+            var prefab = Resources.Load<GameObject>("UI/Popups/" + popupName);
+            var go = prefab != null ? Instantiate(prefab) : new GameObject();
+            go.name = popupName;
+            var popup = go.GetComponent<UIPopup>() ?? go.AddComponent<UIPopup>();
             var type = FindComponentType(popupName);
-            if (type != null) go.AddComponent(type);
+            if (type != null && go.GetComponent(type) == null) go.AddComponent(type);
             return popup;
         }
 

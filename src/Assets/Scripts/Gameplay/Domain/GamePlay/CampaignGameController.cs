@@ -971,8 +971,8 @@ namespace CombatSystem.GamePlay
                 SetLevelUpIngame();
             }
 
-            ShowBuffSelection(receivedBuffSlotToSelect);
             ChangeState(GameStates.SelectStarterBuff);
+            ShowBuffSelection(receivedBuffSlotToSelect);
             return true;
         }
 
