@@ -200,7 +200,6 @@ public class ShopTests
         ui = Manager<MainMenuUiManager>((UINameType.MainMenuWindow, typeof(MainMenuWindow)), (UINameType.HeaderBarPanel, typeof(HeaderBarPanel)),
             (UINameType.ShopWindow, typeof(ShopWindow)), (UINameType.EnergyPurchaseWindow, typeof(EnergyPurchaseWindow)), (UINameType.AdBuffPopup, typeof(AdBuffPopup)),
             (UINameType.GoldPackPanel, typeof(GodlPackWindow)), (UINameType.SpecialOfferWindow, typeof(SpeicalOfferWindow)), (UINameType.RewardHero, typeof(RewardHeroWindow)));
-        WireShopPrefabs(ui.GetComponentInChildren<ShopWindow>(true));
         var scene = new GameObject("MainMenuSceneController");
         scene.SetActive(false);
         var controller = scene.AddComponent<MainMenuSceneController>();
@@ -221,32 +220,16 @@ public class ShopTests
         var manager = root.AddComponent<T>();
         foreach (var (id, type) in screens)
         {
-            var child = new GameObject(id.ToString());
+            // The screen from its shipped prefab (as the start builds it), else a blank object carrying the screen.
+            var prefab = Resources.Load<GameObject>("UI/Windows/" + id);
+            var child = prefab != null ? UnityEngine.Object.Instantiate(prefab, root.transform, false) : new GameObject(id.ToString());
             child.transform.SetParent(root.transform, false);
-            child.AddComponent(type);
+            if (child.GetComponent(type) == null) child.AddComponent(type);
             var list = typeof(IPanelController).IsAssignableFrom(type) ? "panelDefinition" : "layoutDefinition";
             Field<List<BaseUIManager.UIDefineData>>(manager, list).Add(new BaseUIManager.UIDefineData { layoutName = id, layoutGameObject = child });
         }
         root.SetActive(true);
         return manager;
-    }
-
-    // The shop prefab's maps (Unity keeps them in the ShopWindow prefab): section template code and item layout -> prefab.
-    private static void WireShopPrefabs(ShopWindow shop)
-    {
-        var controller = Field<ShopSectionController>(shop, "shopSectionController");
-        T Prefab<T>() where T : Component => new GameObject(typeof(T).Name).AddComponent<T>();
-        Set(controller, "shopSectionPrefabs", new[]
-        {
-            new ShopSectionController.ShopSectionInfo { sectionNameType = "default", shopSectionPrefab = Prefab<ShopSection>() },
-            new ShopSectionController.ShopSectionInfo { sectionNameType = "special", shopSectionPrefab = Prefab<SpecialPackSection>() },
-        });
-        Set(Field<ShopTabSelection>(shop, "tabSelection"), "selectionItemPrefab", Prefab<TabSectionItem>());
-        Set(controller, "shopItemPrefabs", new[]
-        {
-            new ShopSectionController.ShopItemInfo { itemNameType = "gold", shopItemPrefab = Prefab<ShopGoldItem>() },
-            new ShopSectionController.ShopItemInfo { itemNameType = "special", shopItemPrefab = Prefab<ShopSpecialItem>() },
-        });
     }
 
     private ShopWindow OpenShop()
