@@ -1,8 +1,12 @@
-// Stand-in for Opsive Behavior Designer's runtime (tasks, shared variables, BehaviorTree): a plain runner of a flat root sequence.
+// Stand-in for Opsive Behavior Designer's runtime (tasks, shared variables, BehaviorTree): a plain runner of a flat root sequence,
+// its tree assets read from json.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using BehaviorDesigner.Runtime.Tasks;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 
 namespace BehaviorDesigner.Runtime.Tasks
@@ -114,10 +118,14 @@ namespace BehaviorDesigner.Runtime
     [Serializable] public class SharedVector3 : SharedVariable<Vector3> { public static implicit operator SharedVector3(Vector3 value) { return new SharedVector3 { mValue = value }; } }
 
     // A tree asset: no editor graph here, so it carries the root tasks (run in order) and its named variables.
-    // Instantiate copies only serialized fields, so a copy reads them from the asset it was made from.
+    // Its json (Resources/BehaviorTrees/<name>.json) gives "tasks": [{"$type": task class, its fields}] and "repeat"
+    // (the sequence starts over when it completes). Instantiate copies only serialized fields, so a copy reads them
+    // from the asset it was made from.
     public abstract class ExternalBehavior : ScriptableObject
     {
         [SerializeField] private ExternalBehavior origin;
+        [SerializeField] private List<JObject> tasks;
+        [SerializeField] private bool repeat;
         private List<Task> rootTasks;
         private List<SharedVariable> variables;
 
@@ -125,10 +133,33 @@ namespace BehaviorDesigner.Runtime
 
         private bool IsCopy { get { return !ReferenceEquals(origin, this) && !ReferenceEquals(origin, null); } }
 
+        public bool Repeat { get { return repeat; } }
+
         public List<Task> RootTasks
         {
-            get { return rootTasks ?? (IsCopy ? origin.RootTasks : rootTasks = new List<Task>()); }
+            get { return rootTasks ?? (IsCopy ? origin.RootTasks : rootTasks = ReadTasks()); }
             set { rootTasks = value; }
+        }
+
+        private List<Task> ReadTasks()
+        {
+            var list = new List<Task>();
+            foreach (var data in tasks ?? new List<JObject>())
+            {
+                var name = (string)data["$type"];
+                var type = typeof(Task).Assembly.GetTypes().FirstOrDefault(t => typeof(Task).IsAssignableFrom(t) && !t.IsAbstract && (t.Name == name || t.FullName == name));
+                if (type == null)
+                {
+                    Debug.LogError("Behavior tree '" + name + "': no such task");
+                    continue;
+                }
+                var task = (Task)Activator.CreateInstance(type);
+                var fields = (JObject)data.DeepClone();
+                fields.Remove("$type");
+                JsonSerializer.Create(UnityJsonContract.Settings).Populate(fields.CreateReader(), task);
+                list.Add(task);
+            }
+            return list;
         }
 
         public List<SharedVariable> Variables
@@ -327,7 +358,7 @@ namespace BehaviorDesigner.Runtime
         {
             index = 0;
             taskStarted = false;
-            if (!RestartWhenComplete) running = false;
+            if (!RestartWhenComplete && (external == null || !external.Repeat)) running = false;
         }
     }
 

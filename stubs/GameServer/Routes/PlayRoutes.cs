@@ -28,7 +28,9 @@ namespace GameServer
                 {
                     ["id"] = d.id, ["dungeonID"] = d.id, ["name"] = d.name, ["description"] = d.name, ["iconPath"] = "", ["isListingOnUI"] = d.listed,
                     ["unlockConditionID"] = d.id == 1 || !d.listed ? null : (JToken)(d.id - 1), ["playCostItem"] = Items.Energy.ToString(), ["playCostItemAmount"] = GameEnergy,
-                    ["floorNum"] = d.floors, ["buffIds"] = new JArray(), ["buffIDsPlus"] = new JArray(),
+                    ["floorNum"] = d.floors, ["buffIds"] = new JArray(1, 2, 3), ["buffIDsPlus"] = new JArray(),
+                    ["powerUp"] = 5, ["powerUpMaxFloor"] = d.floors, ["experiencePerPower"] = 100, ["experiencePerGain"] = 20,
+                    ["experiencePerGainType"] = "Percent", ["dungeonReviveConfigID"] = 1,
                 })),
                 ["dungeon_reward_data"] = new JArray(Dungeons.Select(d => new JObject
                 {

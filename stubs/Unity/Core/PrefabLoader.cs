@@ -1,9 +1,10 @@
 // Stand-in for Unity's prefab assets and asset references (the engine is not available here). A prefab is the file
 // Resources/<path>.prefab.json: {"name", "active", "tag", "layer", "position", "rotation" (euler), "scale",
 // "components": [{"$type": "TypeName", field: value, ...}], "children": [ same shape ]}. Fields follow JsonUtility's
-// rules, and an object reference is written {"$ref": "child/path"} (an object of this prefab, "" for its root; the
-// field's type picks the GameObject, Transform or component there) or {"$asset": "Resources/path"} (another asset,
-// also inside a ScriptableObject's json).
+// rules (engine components also take their public properties, e.g. a collider's size); an object reference is written
+// {"$ref": "child/path"} (an object of this prefab, "" for its root; the field's type picks the GameObject, Transform or
+// component there) or {"$asset": "Resources/path"} (another asset, also inside a ScriptableObject's json); null leaves
+// a reference unassigned (no blank placeholder).
 using System;
 using System.Collections.Generic;
 using System.IO;

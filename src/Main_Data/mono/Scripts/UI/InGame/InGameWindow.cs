@@ -66,6 +66,31 @@ public class InGameWindow : AWindowController<InGameWindowProperties>
         }
     }
 
+    protected override void AddListeners()
+    {
+        base.AddListeners();
+        foreach (var (id, listener) in Listeners()) APIEventManager.Dispatcher.RegisterListener(id, listener);
+    }
+
+    protected override void RemoveListeners()
+    {
+        base.RemoveListeners();
+        foreach (var (id, listener) in Listeners()) APIEventManager.Dispatcher.RemoveListener(id, listener);
+    }
+
+    private (EventID, Action<object>)[] listeners;
+
+    private (EventID, Action<object>)[] Listeners() => listeners ??= new (EventID, Action<object>)[]
+    {
+        (EventID.SelectDungeonBuff, OnSelectDungeonBuff), (EventID.GameLevelCleared, OnGameLevelCleared),
+        (EventID.GameStateChanged, OnGameStateChanged), (EventID.UpdateUICoinCollected, OnUpdateCoiCollected),
+        (EventID.RegisterBossCharacter, OnBossCharacterRegistered), (EventID.CharacterHpChange, OnCharacterHpChanged),
+        (EventID.TakeDamageEvent, OnCharacterTakeDamage), (EventID.CharacterDie, OnCharacterDie), (EventID.OnExpEarned, OnExpEarned),
+        (EventID.GoToNextLevel, OnGoToNextLevel), (EventID.CharacterSpellsChange, OnCharacterSpellChange),
+        (EventID.OnShowTimeIngame, OnRacingEventStart), (EventID.IngameTimeUpdate, OnRacingEventUpdate),
+        (EventID.SpellLockByDebuff, OnSpellLockByDebuff), (EventID.PauseGame, OnPauseGame), (EventID.UnpauseGame, OnUnpauseGame),
+    };
+
     protected override void OnPropertiesSet()
     {
         base.OnPropertiesSet();
@@ -424,7 +449,7 @@ public class InGameWindow : AWindowController<InGameWindowProperties>
     void OnCharacterSpellChange(object e)
     {
         var iattackableUnit = (IAttackableUnit)e;
-        if ((iattackableUnit != Properties.localCharacter))
+        if (Properties == null || iattackableUnit != Properties.localCharacter)
         {
             return;
         }

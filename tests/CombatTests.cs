@@ -1,0 +1,301 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using CombatSystem.Content;
+using CombatSystem.Core;
+using CombatSystem.GamePlay;
+using Helper;
+using deVoid.UIFramework;
+using LevelEditor;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+using static TestHost;
+using Object = UnityEngine.Object;
+
+// C1, C5-C9, K1, K3-K6, A1 and a race run: runs played through the real controllers on the stand-in engine: the start's
+// scene table loads the gameplay scene from the main menu, and the test plays as the player does (joystick moves, spell
+// keys, buff and button taps).
+public class CombatTests
+{
+    private const int Coin = 401002;
+
+    public CombatTests()
+    {
+        Begin();
+        Start.Scenes.Install();
+    }
+
+    // ---- C1, C5-C9, A1: a run from the chapter's Play button to its result ----
+
+    [Fact]
+    public void CampaignRunClearsItsWavesLevelsUpAndEndsInDefeatWhenTheHeroFalls()
+    {
+        var menu = ToMainMenu();
+        int energy = Me.energy, gold = Me.gold;
+        var game = PlayFirstChapter(menu);
+        Assert.Equal(energy - 5, Me.energy);
+
+        // Floor 1 is map 1001: the hero at its entrance, the exit gate closed, wave 0's three slimes.
+        var map = Object.FindObjectOfType<LevelSceneData>();
+        Assert.Equal(1001, map.ID);
+        Assert.Equal(new Vector3(6, 0, 2), Hero.Position);
+        Assert.False(MapController.Instance.ExitGate.IsOpen);
+        Assert.Equal(new[] { "Green Slime", "Green Slime", "Green Slime" }, Monsters().Select(m => m.Name));
+        var camera = CameraController.Instance;
+        Assert.Same(((Component)Hero).transform, Field<Transform>(camera, "target"));
+        float cameraZ = camera.transform.position.z;
+        var music = Field<AudioSource>(BGMManager.Instance, "audioSource");
+        Assert.True(Until(() => music.isPlaying && Named(music.clip, "Forest")), "the forest theme does not play");
+
+        Assert.True(Fight(() => game.DungeonPlayerSession.CurrentWave == 1), "wave 1 did not come");
+        Assert.True(camera.transform.position.z > cameraZ + 2, "the camera did not follow the hero");
+        Assert.True(Until(() => Monsters().Count == 2), "wave 1 is not two monsters");
+
+        // The floor cleared: the hero levels up and picks one of the dungeon's buffs; the coin the monsters dropped is his.
+        Assert.True(Fight(() => Visible<BuffSelectingWindow>()), "no buff to pick");
+        Assert.Equal(2, game.DungeonPlayerSession.CurrentLevel);
+        var cards = Field<List<BuffSelector>>(Object.FindObjectOfType<BuffSelectingWindow>(), "cards").Where(c => c.gameObject.activeSelf).ToList();
+        Assert.Equal(new[] { "Power Up", "Swift", "Vitality" }, cards.Select(c => Field<TMPro.TMP_Text>(c, "textName").text).OrderBy(n => n));
+        float attack = Hero.Stats.GetBaseStat(BaseStatDefinitions.atk).Total;
+        cards.First(c => Field<TMPro.TMP_Text>(c, "textName").text == "Power Up").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        Assert.Equal(attack * 1.2f, Hero.Stats.GetBaseStat(BaseStatDefinitions.atk).Total, 3);
+        Assert.Equal(new[] { 1 }, game.DungeonPlayerSession.CollectedBuffs.Select(b => b.BuffID));
+        Assert.True(Until(() => Text(Object.FindObjectOfType<InGameWindow>(), "textCurrentLevel") == "Level: 2"), "the HUD does not show level 2");
+        Assert.True(Until(() => game.GameControllerStates.CurrentStates == GameStates.LevelCleared));
+        Assert.True(Until(() => game.LootSystem.CollectedGameItemDatas.Any(kv => kv.Key.ID == Coin && kv.Value == 10)), "the dropped coin was not collected");
+
+        // The open exit gate leads to floor 2.
+        Assert.True(MapController.Instance.ExitGate.IsOpen);
+        Assert.True(WalkTo(((Component)MapController.Instance.ExitGate).transform.position, () => game.DungeonPlayerSession.CurrentDungeonFloor == 2), "the gate did not lead on");
+        Assert.True(Until(() => game.GameControllerStates.CurrentStates == GameStates.WaitForStart && Hero != null && Monsters().Count == 3));
+
+        // The hero walks into the hole: he falls, declines the revive, and the run ends in defeat with floor 1 kept.
+        var hole = Object.FindObjectOfType<DeadObstacleTrigger>().transform.position;
+        Assert.True(WalkTo(hole, () => Visible<ReviveHeroWindow>()), "the revive offer did not show");
+        Field<UnityEngine.UI.Button>(Object.FindObjectOfType<ReviveHeroWindow>(), "buttonCancel").onClick.Invoke();
+        Assert.True(Until(() => Visible<GameResultWindow>()), "no result window");
+        Assert.Equal("Defeat", Text(Object.FindObjectOfType<GameResultWindow>(), "textGameResult"));
+        Assert.True(Named(music.lastOneShot, "Defeat"), "the defeat theme did not play");
+        Assert.Equal(gold + 10, Me.gold);
+    }
+
+    // ---- K4: the damage rules: crit on normal attacks, defense, the shield first, the minimum of 1 ----
+
+    [Fact]
+    public void DamageTakesCritAndDefenseIntoAccountAndHitsTheShieldFirst()
+    {
+        var game = PlayFirstChapter(ToMainMenu());
+        var slime = Monsters().First();
+        Move(Vector3.forward);
+        Assert.True(Until(() => game.GameControllerStates.CurrentStates == GameStates.Running));
+        Stop();
+        float def = slime.Stats.GetBaseStat(BaseStatDefinitions.def).Total, hp = slime.Stats.CurrentHealthPoint;
+
+        Hit(Hero, slime, 20, crit: true);
+        Assert.Equal(hp - (20 * 1.5f - def), slime.Stats.CurrentHealthPoint, 3);
+        Hit(Hero, slime, 1, crit: false);
+        Assert.Equal(hp - (20 * 1.5f - def) - 1, slime.Stats.CurrentHealthPoint, 3);
+
+        float heroHp = Hero.Stats.CurrentHealthPoint;
+        Hero.Stats.AddHpVirtualByValue(30);
+        Hit(slime, Hero, 20 + Hero.Stats.GetBaseStat(BaseStatDefinitions.def).Total, crit: false);
+        Assert.Equal(10, Hero.Stats.CurrentHpVirtual, 3);
+        Assert.Equal(heroHp, Hero.Stats.CurrentHealthPoint);
+        Hit(slime, Hero, 30 + Hero.Stats.GetBaseStat(BaseStatDefinitions.def).Total, crit: false);
+        Assert.Equal(0, Hero.Stats.CurrentHpVirtual);
+        Assert.Equal(heroHp - 20, Hero.Stats.CurrentHealthPoint, 3);
+    }
+
+    // ---- K1, K3: the skill's cooldown and the buff it leaves, which wears off; the weapon's ammo and reload ----
+
+    [Fact]
+    public void GrenadeSlowsForTwoSecondsAndCoolsDownAndThePistolUsesAmmoAndReloads()
+    {
+        var game = PlayFirstChapter(ToMainMenu());
+        var grenade = Hero.Spells.Values.Single(s => s.SpellData.Name == "Grenade");
+        var pistol = Hero.NormalAttackSpell;
+        Assert.True(WalkTo(new Vector3(6, 0, 8)), "the hero did not get in range");
+        Assert.Equal(GameStates.Running, game.GameControllerStates.CurrentStates);
+
+        float speed = Monsters().First().Stats.GetBaseStat(BaseStatDefinitions.move_spd).Total;
+        Cast(grenade);
+        IAttackableUnit slime = null;
+        Assert.True(Until(() => (slime = Monsters().FirstOrDefault(Slowed)) != null), "the blast left no slow");
+        float slowedAt = Time.time;
+        Assert.Equal(speed * 0.7f, slime.Stats.GetBaseStat(BaseStatDefinitions.move_spd).Total, 3);
+        Assert.True(Until(() => grenade.State == SpellState.Cooldown));
+        Cast(grenade);
+        Assert.Equal(SpellState.Cooldown, grenade.State);
+        Assert.True(Until(() => !Slowed(slime)));
+        Assert.InRange(Time.time - slowedAt, 1.9f, 2.2f);
+        Assert.Equal(speed, slime.Stats.GetBaseStat(BaseStatDefinitions.move_spd).Total, 3);
+
+        Assert.Equal(6, pistol.CurrentAmmo);
+        Cast(pistol);
+        Assert.True(Until(() => pistol.CurrentAmmo == 5));
+        Assert.True(Fight(() => pistol.State == SpellState.Reload), "the magazine did not run dry");
+        Assert.Equal(0, pistol.CurrentAmmo);
+        Assert.True(Until(() => pistol.CurrentAmmo == 6 && pistol.State != SpellState.Reload), "no reload");
+        Assert.True(Until(() => grenade.State == SpellState.Ready), "the cooldown did not end");
+        Assert.InRange(Time.time - slowedAt, 7.5f, 8.5f);
+    }
+
+    // ---- K5: a visual effect is pooled at its place with its model and goes back to the pool when its lifetime ends ----
+
+    [Fact]
+    public void VisualEffectShowsItsModelAtItsPlaceForItsLifetime()
+    {
+        PlayFirstChapter(ToMainMenu());
+        VfxManager.Instance.VisualizeVfx(2, new Vector3(3, 0, 4), Quaternion.identity);
+        VfxHandler vfx = null;
+        Assert.True(Until(() => (vfx = Object.FindObjectsOfType<VfxHandler>().FirstOrDefault(v => v.CurrentModel != null)) != null), "no effect");
+        Assert.Equal("Explosion", vfx.Name);
+        Assert.Equal(new Vector3(3, 0, 4), vfx.Position);
+        Assert.StartsWith("Explosion", vfx.CurrentModel.name);
+        float shownAt = Time.time;
+        Assert.True(Until(() => !vfx.gameObject.activeInHierarchy), "the effect stayed");
+        Assert.InRange(Time.time - shownAt, 0.9f, 1.2f);
+    }
+
+    // ---- K6: the monsters' behavior trees chase the hero and attack him ----
+
+    [Fact]
+    public void MonstersChaseTheHeroAndHitHim()
+    {
+        var game = PlayFirstChapter(ToMainMenu());
+        float hp = Hero.Stats.CurrentHealthPoint;
+        var slime = Monsters().First();
+        float distance = (slime.Position - Hero.Position).magnitude;
+        Move(Vector3.back);
+        Assert.True(Until(() => game.GameControllerStates.CurrentStates == GameStates.Running));
+        Stop();
+        Assert.True(Until(() => (slime.Position - Hero.Position).magnitude < distance - 3), "the slime did not come");
+        Assert.True(Until(() => Hero.Stats.CurrentHealthPoint < hp), "the hero was not hit");
+    }
+
+    // ---- E1 in play: a race run ends when the hero falls; its floor and time go to the event ----
+
+    [Fact]
+    public void RaceRunEndsWhenTheHeroFallsAndSendsItsScoreToTheEvent()
+    {
+        LoginWithMirai("racer@petopia.io");
+        ToMainMenu();
+        Wait(APIManager.Data.EventViewModel.GetAllEvent());
+        var panel = new GameObject("RacingEventLeaderboardPanel").AddComponent<RacingEventLeaderboardPanel>();
+        Field<UnityEngine.UI.Button>(panel, "btnPlay").onClick.Invoke();
+        Assert.True(Until(() => GameController.Instance is EventRaceGameController c && c.GameControllerStates.CurrentStates == GameStates.WaitForStart, 60),
+            "the race did not start");
+
+        var hole = Object.FindObjectOfType<DeadObstacleTrigger>().transform.position;
+        Assert.True(WalkTo(hole, () => Visible<RacingEventGameResultWindow>()), "the race did not end");
+        Assert.Equal("Defeat", Text(Object.FindObjectOfType<RacingEventGameResultWindow>(), "textGameResult"));
+        var score = Server.EventScores[GameServer.PlayRoutes.RaceEventId][Me.id];
+        Assert.Equal(0, score.floor);
+        Assert.Equal("101001", score.hero);
+    }
+
+    // ---- playing ----
+
+    private static IAttackableUnit Hero => GameController.Instance.GameControllerStates.LocalPlayer;
+
+    private static List<IAttackableUnit> Monsters() =>
+        GameSpawnManager.Instance.FindAllGameObjects(TeamId.TeamMonster).OfType<IAttackableUnit>().OrderBy(m => m.GameID).ToList();
+
+    private static bool Named(Object asset, string name) => asset != null && string.Equals(asset.name, name, StringComparison.OrdinalIgnoreCase);
+
+    private static bool Slowed(IAttackableUnit unit) => unit.CharacterBuff.Buffs.Any(b => b.BuffData.ID == 4 && !b.IsEnded);
+
+    // The movement joystick held in a direction, and let go (what the in-game window posts).
+    private static void Move(Vector3 direction) => APIEventManager.Dispatcher.PostEvent(EventID.OnMovementInputHold, new Vector2(direction.x, direction.z).normalized);
+
+    private static void Stop() => APIEventManager.Dispatcher.PostEvent(EventID.OnMovementInputUp);
+
+    // A spell key pressed and released.
+    private static void Cast(ISpell spell)
+    {
+        var slot = new InputCastSpellData { slot = Hero.Spells.First(s => s.Value == spell).Key };
+        APIEventManager.Dispatcher.PostEvent(EventID.OnKeyboardSpellInputDown, slot);
+        APIEventManager.Dispatcher.PostEvent(EventID.OnKeyboardSpellInputUp, slot);
+    }
+
+    // Walks toward the point until the condition holds (by default: until the hero stands there).
+    private static bool WalkTo(Vector3 point, Func<bool> done = null)
+    {
+        bool result = Until(() =>
+        {
+            if (done != null && done()) return true;
+            if (Hero == null || Hero.IsDead) return false;
+            var d = point - Hero.Position;
+            d.y = 0;
+            if (d.magnitude > 0.3f) Move(d);
+            return done == null && d.magnitude <= 0.3f;
+        });
+        Stop();
+        return result;
+    }
+
+    // Goes for the nearest monster and shoots it when in range, until the condition holds.
+    private static bool Fight(Func<bool> done)
+    {
+        bool moving = false;
+        int frame = 0;
+        bool result = Until(() =>
+        {
+            if (done()) return true;
+            var hero = Hero;
+            var target = hero == null ? null : Monsters().OrderBy(m => (m.Position - hero.Position).sqrMagnitude).FirstOrDefault();
+            if (target == null) return false;
+            var d = target.Position - hero.Position;
+            d.y = 0;
+            if (d.magnitude > 5f) { Move(d); moving = true; }
+            else
+            {
+                if (moving) { Stop(); moving = false; }
+                if (frame++ % 5 == 0 && hero.NormalAttackSpell.State == SpellState.Ready) Cast(hero.NormalAttackSpell);
+            }
+            return false;
+        }, 120);
+        Stop();
+        return result;
+    }
+
+    // Damage through the game's damage event, as a spell's damage action posts it (no evasion: true hit).
+    private static void Hit(IAttackableUnit from, IAttackableUnit target, float damage, bool crit)
+    {
+        GameplayHelper.TriggerTakeDamageAction(new DamageEventParameters
+        {
+            From = from, Targets = new List<IAttackableUnit> { target }, Damage = damage, UseNormalAttackDamage = true,
+            CritRate = crit ? 1 : 0, CritDamageRate = 1.5f, TrueHitRate = 1,
+        });
+    }
+
+    // ---- the way there ----
+
+    private static MainMenuWindow ToMainMenu()
+    {
+        var tutorials = new UserTutorialSavedData();
+        tutorials.SaveAllTut(15);
+        LocalSaveManager.GetInstance().Save(tutorials);
+        SceneManager.LoadScene(nameof(SceneNameType.BeforeSplash));
+        var player = new Start.Player();
+        Assert.True(Until(() => { player.Tap(); return Start.Program.MainMenuOpen(); }, 60), "the main menu did not open");
+        return Object.FindObjectsOfType<MainMenuWindow>().First(w => w.IsVisible);
+    }
+
+    // The Campaign button, then Play on the first chapter: the run stands ready for the first input.
+    private static CampaignGameController PlayFirstChapter(MainMenuWindow menu)
+    {
+        menu.btnCampaign.onClick.Invoke();
+        Assert.True(Until(() => Visible<ChapterSelectionWindow>()), "no chapters");
+        Object.FindObjectOfType<ChapterSelectionWindow>().FirstItem.BtnPlay.onClick.Invoke();
+        Assert.True(Until(() => GameController.Instance is CampaignGameController c && c.GameControllerStates.CurrentStates == GameStates.WaitForStart
+            && Visible<InGameWindow>(), 60), "the run did not start");
+        return (CampaignGameController)GameController.Instance;
+    }
+
+    private static bool Visible<T>() where T : Component
+    {
+        return Object.FindObjectsOfType<T>().Any(c => c.gameObject.activeInHierarchy && (!(c is IUIScreenController s) || s.IsVisible));
+    }
+}
