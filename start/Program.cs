@@ -82,9 +82,8 @@ namespace Start
 
         public void Tap()
         {
+            if (Covered()) return;
             var shown = Object.FindObjectsOfType<MonoBehaviour>();
-            // A loading screen covers everything: nothing can be tapped while one shows.
-            if (shown.Any(c => (c.GetType().Name == "LoadingScreen" || c.GetType().Name == "SceneLoadingScreen") && c is IUIScreenController s && s.IsVisible)) return;
             foreach (var c in shown)
                 foreach (var (type, button, needs) in Taps)
                 {
@@ -96,6 +95,13 @@ namespace Start
                     Console.WriteLine($"[Start] The player taps {type}.{button}");
                     b.onClick.Invoke();
                 }
+        }
+
+        // A loading screen covers everything: nothing can be tapped while one shows.
+        public static bool Covered()
+        {
+            return Object.FindObjectsOfType<MonoBehaviour>().Any(c =>
+                (c.GetType().Name == "LoadingScreen" || c.GetType().Name == "SceneLoadingScreen") && c is IUIScreenController s && s.IsVisible);
         }
 
         private static object Member(object owner, string name)

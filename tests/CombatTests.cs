@@ -197,9 +197,9 @@ public class CombatTests
 
     // ---- playing ----
 
-    private static IAttackableUnit Hero => GameController.Instance.GameControllerStates.LocalPlayer;
+    internal static IAttackableUnit Hero => GameController.Instance.GameControllerStates.LocalPlayer;
 
-    private static List<IAttackableUnit> Monsters() =>
+    internal static List<IAttackableUnit> Monsters() =>
         GameSpawnManager.Instance.FindAllGameObjects(TeamId.TeamMonster).OfType<IAttackableUnit>().OrderBy(m => m.GameID).ToList();
 
     private static bool Named(Object asset, string name) => asset != null && string.Equals(asset.name, name, StringComparison.OrdinalIgnoreCase);
@@ -207,9 +207,9 @@ public class CombatTests
     private static bool Slowed(IAttackableUnit unit) => unit.CharacterBuff.Buffs.Any(b => b.BuffData.ID == 4 && !b.IsEnded);
 
     // The movement joystick held in a direction, and let go (what the in-game window posts).
-    private static void Move(Vector3 direction) => APIEventManager.Dispatcher.PostEvent(EventID.OnMovementInputHold, new Vector2(direction.x, direction.z).normalized);
+    internal static void Move(Vector3 direction) => APIEventManager.Dispatcher.PostEvent(EventID.OnMovementInputHold, new Vector2(direction.x, direction.z).normalized);
 
-    private static void Stop() => APIEventManager.Dispatcher.PostEvent(EventID.OnMovementInputUp);
+    internal static void Stop() => APIEventManager.Dispatcher.PostEvent(EventID.OnMovementInputUp);
 
     // A spell key pressed and released.
     private static void Cast(ISpell spell)
@@ -220,7 +220,7 @@ public class CombatTests
     }
 
     // Walks toward the point until the condition holds (by default: until the hero stands there).
-    private static bool WalkTo(Vector3 point, Func<bool> done = null)
+    internal static bool WalkTo(Vector3 point, Func<bool> done = null)
     {
         bool result = Until(() =>
         {
@@ -236,7 +236,7 @@ public class CombatTests
     }
 
     // Goes for the nearest monster and shoots it when in range, until the condition holds.
-    private static bool Fight(Func<bool> done)
+    internal static bool Fight(Func<bool> done)
     {
         bool moving = false;
         int frame = 0;
@@ -272,7 +272,7 @@ public class CombatTests
 
     // ---- the way there ----
 
-    private static MainMenuWindow ToMainMenu()
+    internal static MainMenuWindow ToMainMenu()
     {
         var tutorials = new UserTutorialSavedData();
         tutorials.SaveAllTut(15);
@@ -294,7 +294,7 @@ public class CombatTests
         return (CampaignGameController)GameController.Instance;
     }
 
-    private static bool Visible<T>() where T : Component
+    internal static bool Visible<T>() where T : Component
     {
         return Object.FindObjectsOfType<T>().Any(c => c.gameObject.activeInHierarchy && (!(c is IUIScreenController s) || s.IsVisible));
     }

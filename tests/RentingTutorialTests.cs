@@ -30,7 +30,8 @@ public class RentingTutorialTests
 
     // ---- the start, as a player taps through it ----
 
-    // The saved tutorial state is set first (null keeps what is saved).
+    // The saved tutorial state is set first (null: a returning player, whose saved state and login are kept, so the
+    // game signs in by itself and only the tap to play is left).
     private static void StartGame(params E_Tutorial[] done)
     {
         if (done != null)
@@ -41,8 +42,11 @@ public class RentingTutorialTests
         }
         Start.Scenes.Install();
         SceneManager.LoadScene(nameof(SceneNameType.BeforeSplash));
-        Tap("LoginPanel", "btnLoginAsGuest");
-        Tap("GuestNoticePanel", "btnAccept");
+        if (done != null)
+        {
+            Tap("LoginPanel", "btnLoginAsGuest");
+            Tap("GuestNoticePanel", "btnAccept");
+        }
         Tap("TapToPlayPanel", "btnTapToPlay");
     }
 
@@ -53,11 +57,11 @@ public class RentingTutorialTests
         return UnityEngine.Object.FindObjectOfType<MainMenuWindow>();
     }
 
-    // Taps a button of a screen once it shows.
+    // Taps a button of a screen once it shows and no loading screen covers it.
     private static void Tap(string screen, string button)
     {
         Button shown = null;
-        Assert.True(TestHost.Until(() => (shown = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Where(c => c.GetType().Name == screen)
+        Assert.True(TestHost.Until(() => !Start.Player.Covered() && (shown = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Where(c => c.GetType().Name == screen)
             .Select(c => Field<Button>(c, button)).FirstOrDefault(b => b != null && b.gameObject.activeInHierarchy)) != null), screen + "." + button + " did not show");
         shown.onClick.Invoke();
     }
@@ -91,21 +95,12 @@ public class RentingTutorialTests
     // ---- the renting window ----
 
     // The MainMenu scene's renting view: a Doozy view, hidden at start, that Doozy's flow shows on the renting signal.
-    private static RentingWindow RentingView()
-    {
-        var view = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("UI/Renting/RentingWindow")).GetComponent<UIView>();
-        view.Hide();
-        SignalsService.GetStream(nameof(StreamId.Window), nameof(StreamId.Window.OpenRentingHeroWindow))
-            .ConnectReceiver(new SignalReceiver().SetOnSignalCallback(_ => view.Show()));
-        return view.GetComponent<RentingWindow>();
-    }
-
     // Presses the main menu's renting button; the window opens on the market tab.
     private static RentingWindow OpenRenting(MainMenuWindow menu)
     {
-        var window = RentingView();
         Field<Button>(menu, "buttonRenting").onClick.Invoke();
-        Assert.True(window.gameObject.activeInHierarchy);
+        var window = UnityEngine.Object.FindObjectOfType<RentingWindow>();
+        Assert.True(window != null && window.gameObject.activeInHierarchy);
         Loaded(window, 0);
         return window;
     }
@@ -298,6 +293,8 @@ public class RentingTutorialTests
         Assert.False(chapterMask.gameObject.activeSelf);
         Assert.True(tut.IsCompleteTut(E_Tutorial.Tutorial3));
         Assert.Equal(new[] { 1, 2, 3 }, LocalSaveManager.GetInstance().LoadData<UserTutorialSavedData>("user_tutorial_key").tutIds);
+        // The run it asked for starts and waits for the player's first input: nothing is left in flight.
+        Assert.True(TestHost.Until(() => CombatSystem.GamePlay.GameController.Instance?.GameControllerStates.CurrentStates == GameStates.WaitForStart, 60));
 
         // The game starts again on this device: the finished guide does not come back.
         EngineLoop.Reset();

@@ -35,6 +35,7 @@ namespace GameServer
             ShopMailRoutes.Map(routes);
             GuildRoutes.Map(routes);
             RentingRoutes.MapRenting(app);
+            MatchMakingSocket.Map(app, State);
             app.StartAsync().GetAwaiter().GetResult();
             return app;
         }

@@ -23,6 +23,8 @@ namespace GameServer
     {
         public const string SeasonCode = "wb-s1";
         public const int WorldBossPlaysPerDay = 5, GuildBossPlaysPerDay = 3, GuildBossHp = 50000, RequestTimeout = 86400;
+        // The dungeons the fights are played in: the guild boss's, and the world boss's by boss id (WorldBossDungeon + id).
+        public const int GuildBossDungeon = 11001, WorldBossDungeon = 12000;
 
         private static readonly (int level, int trophies, int gem, int slot, int maxUserDonate)[] Levels = { (1, 0, 0, 10, 100), (2, 500, 100, 15, 150), (3, 1500, 300, 20, 200) };
         private static readonly (string item, int quantity)[] DonateConfig = { (Items.Gem.ToString(), 10), (Items.Gold.ToString(), 100) };
@@ -205,7 +207,7 @@ namespace GameServer
                 {
                     ["guild_boss"] = new JArray(new JObject
                     {
-                        ["id"] = 1, ["guild_id"] = g.id, ["dungeon_id"] = 1, ["hp"] = hp, ["date"] = ServerState.TodayStart, ["latest"] = true, ["no"] = 1, ["time_remain"] = ServerState.TodayStart + 86400 - ServerState.Now,
+                        ["id"] = 1, ["guild_id"] = g.id, ["dungeon_id"] = GuildBossDungeon, ["hp"] = hp, ["date"] = ServerState.TodayStart, ["latest"] = true, ["no"] = 1, ["time_remain"] = ServerState.TodayStart + 86400 - ServerState.Now,
                         ["extra_data"] = new JObject
                         {
                             ["max_hp"] = GuildBossHp, ["boss_id"] = "gb-1", ["reset_at"] = ServerState.TodayStart + 86400, ["lock_description"] = "", ["level_unlock"] = 1,
@@ -298,7 +300,7 @@ namespace GameServer
                         var top = WbDamage(s, b.id).OrderByDescending(kv => kv.Value.damage).FirstOrDefault();
                         return new JObject
                         {
-                            ["id"] = b.id, ["dungeon_id"] = b.id, ["hp"] = s.WorldBossHp[b.id], ["date"] = (int)ServerState.TodayStart, ["latest"] = true, ["no"] = 1, ["order"] = b.order,
+                            ["id"] = b.id, ["dungeon_id"] = WorldBossDungeon + b.id, ["hp"] = s.WorldBossHp[b.id], ["date"] = (int)ServerState.TodayStart, ["latest"] = true, ["no"] = 1, ["order"] = b.order,
                             ["code"] = SeasonCode, ["time_remain"] = (int)(ServerState.TodayStart + 86400 - ServerState.Now), ["is_dead"] = s.WorldBossHp[b.id] <= 0,
                             ["extra_data"] = new JObject
                             {
@@ -309,7 +311,7 @@ namespace GameServer
                     })),
                     ["all_boss"] = new JArray(s.WorldBosses.Select(b => new JObject
                     {
-                        ["id"] = b.id, ["boss_name"] = b.name, ["code"] = SeasonCode, ["hp"] = b.hp, ["reset_time_day"] = 1, ["boss_banner"] = "", ["dungeon_i_d"] = b.id,
+                        ["id"] = b.id, ["boss_name"] = b.name, ["code"] = SeasonCode, ["hp"] = b.hp, ["reset_time_day"] = 1, ["boss_banner"] = "", ["dungeon_i_d"] = WorldBossDungeon + b.id,
                         ["limit_per_day"] = WorldBossPlaysPerDay, ["buff_time"] = 0, ["lock_description"] = "", ["order"] = b.order, ["in_game_world_boss_id"] = b.id,
                     })),
                     ["user_data"] = new JObject { ["date"] = ServerState.TodayStart, ["count"] = q.Player.Count("worldboss:" + ServerState.Today) },

@@ -14,8 +14,20 @@ namespace GameServer
         public const int GameEnergy = 5, GoldPerFloor = 10;
         public const string RaceEventId = "race-1", SurvivalEventId = "survival-1", MonsterEventId = "monster-1", LunarEventId = "lunar-1", MysticalEventId = "mystical-1";
 
-        // Dungeon 999 is the first run's tutorial battle: played once, never listed.
-        private static readonly (int id, string name, int floors, bool listed)[] Dungeons = { (1, "Green Forest", 10, true), (2, "Ice Cave", 15, true), (999, "Tutorial", 3, false) };
+        // Dungeon 999 is the first run's tutorial battle: played once, never listed. Dungeons 3 and 4 are played from the
+        // adventure window only: the tower floor by floor, the trial ground by the adventure v2 challenges. The boss dungeons
+        // (one floor, the boss alone) are played from the guild boss and world boss windows.
+        private static readonly (int id, string name, int floors, bool listed)[] Dungeons =
+            { (1, "Green Forest", 10, true), (2, "Ice Cave", 15, true), (999, "Tutorial", 3, false), (TowerDungeon, "Forest Tower", 3, false), (4, "Trial Ground", 1, false),
+              (GuildRoutes.GuildBossDungeon, "Guild Boss", 1, false), (GuildRoutes.WorldBossDungeon + 1, "Jack", 1, false), (GuildRoutes.WorldBossDungeon + 2, "Ly", 1, false) };
+
+        // Adventures: replaying a cleared tower floor (or sweeping it) takes one of RetryCount + FreeRetryCount daily turns;
+        // each tower floor pays its first-clear reward once; its buffs are the starter picks (no power-up from floors). A trial challenge must be cleared within its time limit.
+        public const int TowerDungeon = 3, TowerRetries = 1, TowerFreeRetries = 2, TrialTimeLimit = 60;
+        public const string TrialId = "trial-1";
+        private static readonly (int id, int dungeon, string name, int firstBuffs, string layout, string scene)[] Adventures =
+            { (1, TowerDungeon, "Forest Tower", 1, "AdventureDetailLayout1", "GamePlay_Adventure"), (2, 4, "Forest Trials", 0, "AdventureDetailLayout2", "Gameplay_Adventure_Mode2") };
+        private static int TowerGems(int floor) => 20 * floor;
 
         public static void Map(Routes r)
         {
@@ -29,30 +41,39 @@ namespace GameServer
                     ["id"] = d.id, ["dungeonID"] = d.id, ["name"] = d.name, ["description"] = d.name, ["iconPath"] = "", ["isListingOnUI"] = d.listed,
                     ["unlockConditionID"] = d.id == 1 || !d.listed ? null : (JToken)(d.id - 1), ["playCostItem"] = Items.Energy.ToString(), ["playCostItemAmount"] = GameEnergy,
                     ["floorNum"] = d.floors, ["buffIds"] = new JArray(1, 2, 3), ["buffIDsPlus"] = new JArray(),
-                    ["powerUp"] = 5, ["powerUpMaxFloor"] = d.floors, ["experiencePerPower"] = 100, ["experiencePerGain"] = 20,
+                    ["powerUp"] = 5, ["powerUpMaxFloor"] = d.id == TowerDungeon ? 0 : d.floors, ["experiencePerPower"] = 100, ["experiencePerGain"] = 20,
                     ["experiencePerGainType"] = "Percent", ["dungeonReviveConfigID"] = 1,
                 })),
-                ["dungeon_reward_data"] = new JArray(Dungeons.Select(d => new JObject
+                ["dungeon_reward_data"] = new JArray(Dungeons.Where(d => d.id != TowerDungeon).Select(d => (d.id, 1, 50, 100))
+                    .Concat(Enumerable.Range(1, Dungeon(TowerDungeon).floors).Select(f => (TowerDungeon, f, TowerGems(f), GoldPerFloor * f))).Select(x => new JObject
                 {
-                    ["dungeonID"] = d.id, ["modeLevel"] = 1, ["firstRewards"] = new JArray(Items.Gem.ToString()), ["firstRewardValues"] = new JArray(50), ["firstRewardsRarity"] = new JArray(0),
+                    ["dungeonID"] = x.Item1, ["modeLevel"] = x.Item2, ["firstRewards"] = new JArray(Items.Gem.ToString()), ["firstRewardValues"] = new JArray(x.Item3), ["firstRewardsRarity"] = new JArray(0),
                     ["firstRewardEquipments"] = new JArray(), ["firstRewardEquipmentValues"] = new JArray(), ["firstRewardEquipmentRarity"] = new JArray(),
-                    ["retryRewards"] = new JArray(Items.Gold.ToString()), ["retryRewardValues"] = new JArray(100), ["retryRewardEquipments"] = new JArray(),
+                    ["retryRewards"] = new JArray(Items.Gold.ToString()), ["retryRewardValues"] = new JArray(x.Item4), ["retryRewardEquipments"] = new JArray(),
                     ["retryRewardEquipmentValues"] = new JArray(), ["retryRewardEquipmentRarity"] = new JArray(),
                 })),
                 ["dungeon_unlock_conditions"] = new JArray(new JObject { ["ID"] = 1, ["previous_dungeon_id"] = 1, ["unlocked_level"] = 10, ["lock_format"] = "Clear 10 floors of Green Forest" }),
-                ["adventure_dungeon_data"] = new JArray(),
+                ["adventure_dungeon_data"] = new JArray(Adventures.Select(a => new JObject
+                {
+                    ["id"] = a.id, ["dungeon_id"] = a.dungeon, ["name"] = a.name, ["description"] = a.name, ["banner_image_path"] = "", ["first_buffs"] = a.firstBuffs,
+                    ["reset_type"] = "RetryCount, DateTimeReset", ["active"] = true, ["retry_count"] = TowerRetries, ["free_retry_count"] = TowerFreeRetries, ["detail_layout_type"] = a.layout,
+                    ["game_play_scene"] = a.scene, ["feature_lock_id"] = 0, ["next_reset"] = ServerState.TodayStart + 86400 - ServerState.Now, ["next_reset_type"] = ServerState.TodayStart + 86400 - ServerState.Now,
+                    ["reroll_payment_config_id"] = 0,
+                })),
             });
             r.Get("/v1/dungeon/user-data", q => new JObject
             {
                 ["user_game_data"] = new JArray(s.DungeonProgress.Where(kv => kv.Key.user == q.Player.id).Select(kv => new JObject
                 {
-                    ["dungeon_id"] = kv.Key.dungeon, ["max_level"] = kv.Value.maxLevel, ["max_level_reward_claimed"] = kv.Value.rewardClaimed, ["retry_count"] = 0,
+                    ["dungeon_id"] = kv.Key.dungeon, ["max_level"] = kv.Value.maxLevel, ["max_level_reward_claimed"] = kv.Value.rewardClaimed,
+                    ["retry_count"] = q.Player.Count(RetryKey(kv.Key.dungeon)),
                 })),
                 ["dungeon_condition_unlocked"] = new JArray(s.DungeonProgress.Where(kv => kv.Key.user == q.Player.id && kv.Key.dungeon == 1 && kv.Value.maxLevel >= 10).Select(kv => 1)),
             });
             r.Post("/v1/game/start", q =>
             {
                 var d = Dungeon(q.Int("dungeon_id"));
+                if (d.id == TowerDungeon && s.DungeonProgress.TryGetValue((q.Player.id, d.id), out var p) && q.Int("floor") <= p.maxLevel) UseTowerTurns(q.Player, 1);
                 s.Spend(q.Player, Items.Energy, GameEnergy);
                 return GameJson(s, NewGame(s, q.Player, "campaign", d.id, d.floors));
             });
@@ -77,6 +98,7 @@ namespace GameServer
                 int level = q.Int("level"), count = q.Int("count");
                 if (count <= 0) throw ApiError.Bad("Invalid sweep count");
                 if (!s.DungeonProgress.TryGetValue((q.Player.id, d.id), out var p) || p.maxLevel < level) throw ApiError.Bad("Clear this floor before sweeping it");
+                if (d.id == TowerDungeon) UseTowerTurns(q.Player, count);
                 s.Spend(q.Player, Items.Energy, GameEnergy * count);
                 s.Give(q.Player, Items.Gold, GoldPerFloor * level * count);
                 return true;
@@ -84,6 +106,13 @@ namespace GameServer
             r.Post("/v1/dungeon/claim-first-reward", q =>
             {
                 var d = Dungeon(q.Int("dungeon_id"));
+                if (d.id == TowerDungeon)
+                {
+                    var tower = s.DungeonProgress.TryGetValue((q.Player.id, d.id), out var t) ? t : (0, 0);
+                    s.Give(q.Player, Items.Gem, Enumerable.Range(tower.Item2 + 1, Math.Max(0, tower.Item1 - tower.Item2)).Sum(TowerGems));
+                    s.DungeonProgress[(q.Player.id, d.id)] = (tower.Item1, Math.Max(tower.Item1, tower.Item2));
+                    return true;
+                }
                 if (!s.DungeonProgress.TryGetValue((q.Player.id, d.id), out var p) || p.maxLevel < d.floors) throw ApiError.Bad("Clear every floor first");
                 if (p.rewardClaimed >= d.floors) throw ApiError.Bad("The first clear reward is already claimed");
                 s.DungeonProgress[(q.Player.id, d.id)] = (p.maxLevel, d.floors);
@@ -92,7 +121,16 @@ namespace GameServer
             });
 
             // ---- adventure v2: challenges ranked by clear time ----
-            r.Get("/v1/adventure-v2/challenges", q => new JObject { ["challenges"] = new JArray() });
+            r.Get("/v1/adventure-v2/challenges", q => new JObject { ["challenges"] = new JArray(new JObject
+            {
+                ["challenge_id"] = TrialId, ["adventure_id"] = 2, ["name"] = "Trial 1", ["description"] = "Clear the trial ground without skills", ["dungeon_id"] = 4, ["floor"] = 1,
+                ["challenge_win_condition_ids"] = new JArray("win-time"), ["challenge_condition_ids"] = new JArray(), ["challenge_debuff_ids"] = new JArray("no-skills"),
+                ["challenge_reward_id"] = "trial-reward", ["challenge_reward_ranking_id"] = "", ["lock"] = 0, ["challenge_join_conditions"] = new JArray(),
+                ["challenge_win_conditions"] = new JArray(new JObject { ["challenge_win_condition_id"] = "win-time", ["challenge"] = $"Clear within {TrialTimeLimit} seconds", ["amount"] = TrialTimeLimit, ["type"] = "Time" }),
+                ["challenge_debuff"] = new JArray(new JObject { ["challenge_debuff_id"] = "no-skills", ["hero_skill"] = "All", ["debuff_hero"] = "", ["buff_monster"] = "", ["description"] = "Skills are locked" }),
+                ["challenge_reward_ranking"] = new JArray(),
+                ["challenge_reward"] = new JObject { ["id"] = 1, ["challenge_reward_id"] = "trial-reward", ["item_ids"] = new JArray(Items.Gold), ["item_values"] = new JArray(100), ["item_rarities"] = new JArray(0) },
+            }) });
             r.Get("/v1/adventure-v2/user-data", q => new JObject
             {
                 ["user_data"] = new JObject { ["max_floor"] = q.Player.Count("adventure:max_floor"), ["session_loop"] = 0, ["session_count"] = q.Player.Count("adventure:games"), ["session_reset"] = 0 },
@@ -101,14 +139,16 @@ namespace GameServer
             {
                 s.OwnHero(q.Player, q.Int("hero_id"));
                 s.Spend(q.Player, Items.Energy, GameEnergy);
-                var game = NewGame(s, q.Player, "adventure", 1, 10);
-                game.challenge_id = q.Need("challenge_id");
+                if (q.Need("challenge_id") != TrialId) throw ApiError.NotFound("Challenge not found");
+                var game = NewGame(s, q.Player, "adventure", 4, 1);
+                game.challenge_id = TrialId;
                 return GameJson(s, game);
             });
             r.Post("/v1/adventure-v2/end", q =>
             {
                 var game = OpenGame(s, q.Player, q.Int("game_id"), "adventure");
                 int time = q.Int("time");
+                if (time > TrialTimeLimit) throw ApiError.Bad("The challenge's time limit has passed");
                 game.ended = true;
                 q.Player.AddCount("adventure:games");
                 if (!s.AdventureRanks.TryGetValue(game.challenge_id, out var ranks)) s.AdventureRanks[game.challenge_id] = ranks = new Dictionary<int, (long, int)>();
@@ -124,8 +164,9 @@ namespace GameServer
             r.Get("/v1/adventure-v2/ranks/{challengeId}/me", q => AdventureRanks(s, q.Route("challengeId")).FirstOrDefault(x => (int)x["user"]["id"] == q.Player.id));
             r.Post("/v1/adventure-v2/claim-reward", q =>
             {
-                if (q.Player.Count("adventure:games") == 0) throw ApiError.Bad("Play a challenge first");
-                if (!q.Player.Claimed.Add("adventure-reward:" + ServerState.Today)) throw ApiError.Bad("Today's adventure reward is already claimed");
+                // Nothing to claim before a challenge is played, nor twice a day: the window shows no reward then.
+                if (q.Player.Count("adventure:games") == 0 || !q.Player.Claimed.Add("adventure-reward:" + ServerState.Today))
+                    return new JObject { ["item_drop"] = new JArray(), ["equipment_drop"] = new JArray() };
                 s.Give(q.Player, Items.Gem, 20);
                 return new JObject { ["item_drop"] = new JArray(new JObject { ["amount"] = 20, ["item_id"] = Items.Gem, ["item_rarity"] = 0 }), ["equipment_drop"] = new JArray() };
             });
@@ -343,6 +384,14 @@ namespace GameServer
 
         private static (int id, string name, int floors, bool listed) Dungeon(int id)
             => Dungeons.FirstOrDefault(d => d.id == id) is var d && d.id != 0 ? d : throw ApiError.NotFound("Dungeon not found");
+
+        private static string RetryKey(int dungeon) => $"retry:{dungeon}:{ServerState.Today}";
+
+        private static void UseTowerTurns(Player p, int count)
+        {
+            if (p.Count(RetryKey(TowerDungeon)) + count > TowerRetries + TowerFreeRetries) throw ApiError.Bad("No play turns left today");
+            p.AddCount(RetryKey(TowerDungeon), count);
+        }
 
         private static string Event(string id) => id == RaceEventId || id == SurvivalEventId ? id : throw ApiError.NotFound("Event not found");
 

@@ -37,7 +37,7 @@ namespace CombatSystem.GamePlay
 				return;
 			if (info.IsMissed || info.IsBlocked)
 				return;
-			CharacterDamageDeal += (info.PhysicDamage + info.PhysicDamage);
+			CharacterDamageDeal += (info.PhysicDamage + info.MagicDamage);
 		}
 
 		private SafeFloat currentTimePlay = new SafeFloat(-1);

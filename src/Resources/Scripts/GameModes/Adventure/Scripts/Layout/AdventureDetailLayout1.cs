@@ -49,8 +49,15 @@ public class AdventureDetailLayout1 : BaseMainMenuWindow<AdventureDetailWindowPr
         floors = ContentManager.Instance.GetAllDungeonFloorConfigs(AdventureConfig.DungeonID)
             .Select((floor, index) => new AdventureDetailFloorItem1.Data(index + 1, index + 1 <= unlockedLevel)).ToList();
         floorScroller.SetData(floors);
-        SelectFloor(Mathf.Clamp(unlockedLevel, 1, Mathf.Max(1, floors.Count)));
+        selectedFloor = Mathf.Clamp(unlockedLevel, 1, Mathf.Max(1, floors.Count));
+        if (gameObject.activeInHierarchy) SelectFloor(selectedFloor);
         ShowRunResult();
+    }
+
+    // The floor detail finds its button labels among its shown children: it is filled once the window shows.
+    private void OnEnable()
+    {
+        if (floors.Count > 0) SelectFloor(selectedFloor);
     }
 
     private void OnFloorClicked(int index)
