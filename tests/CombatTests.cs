@@ -110,11 +110,10 @@ public class CombatTests
     // ---- K1, K3: the skill's cooldown and the buff it leaves, which wears off; the weapon's ammo and reload ----
 
     [Fact]
-    public void GrenadeSlowsForTwoSecondsAndCoolsDownAndThePistolUsesAmmoAndReloads()
+    public void GrenadeSlowsForTwoSecondsAndCoolsDown()
     {
         var game = PlayFirstChapter(ToMainMenu());
         var grenade = Hero.Spells.Values.Single(s => s.SpellData.Name == "Grenade");
-        var pistol = Hero.NormalAttackSpell;
         Assert.True(WalkTo(new Vector3(6, 0, 8)), "the hero did not get in range");
         Assert.Equal(GameStates.Running, game.GameControllerStates.CurrentStates);
 
@@ -130,15 +129,21 @@ public class CombatTests
         Assert.True(Until(() => !Slowed(slime)));
         Assert.InRange(Time.time - slowedAt, 1.9f, 2.2f);
         Assert.Equal(speed, slime.Stats.GetBaseStat(BaseStatDefinitions.move_spd).Total, 3);
+        Assert.True(Until(() => grenade.State == SpellState.Ready), "the cooldown did not end");
+        Assert.InRange(Time.time - slowedAt, 7.5f, 8.5f);
+    }
 
+    // On a fresh floor, as six shots cannot clear both of its waves (the floor stays in play through the reload).
+    [Fact]
+    public void PistolUsesAmmoAndReloads()
+    {
+        PlayFirstChapter(ToMainMenu());
+        var pistol = Hero.NormalAttackSpell;
         Assert.Equal(6, pistol.CurrentAmmo);
-        Cast(pistol);
-        Assert.True(Until(() => pistol.CurrentAmmo == 5));
+        Assert.True(Fight(() => pistol.CurrentAmmo == 5), "no shot");
         Assert.True(Fight(() => pistol.State == SpellState.Reload), "the magazine did not run dry");
         Assert.Equal(0, pistol.CurrentAmmo);
         Assert.True(Until(() => pistol.CurrentAmmo == 6 && pistol.State != SpellState.Reload), "no reload");
-        Assert.True(Until(() => grenade.State == SpellState.Ready), "the cooldown did not end");
-        Assert.InRange(Time.time - slowedAt, 7.5f, 8.5f);
     }
 
     // ---- K5: a visual effect is pooled at its place with its model and goes back to the pool when its lifetime ends ----
