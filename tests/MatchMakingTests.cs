@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using CombatSystem.Content;
-using Doozy.Runtime.Signals;
 using Doozy.Runtime.UIManager.Containers;
 using Game.UI;
 using UnityEngine;
@@ -23,17 +22,18 @@ public class MatchMakingTests
     public void FightQueuesThePlayerAndASecondPlayerMakesTheMatchThatLoadsThePvpArena()
     {
         var menu = CombatTests.ToMainMenu();
-        var (arena, matchMaking) = ArenaViews();
         var other = new OtherDevice("101002", "231001", true);
         Assert.True(Until(() => other.Found == "1/2"), "the other player is not queued");
         SceneNameType? requested = null;
         APIEventManager.Dispatcher.RegisterListener(EventID.SceneStartLoading, e => requested = ((SceneLoadParameters)e).SceneType);
 
         Field<Button>(menu, "buttonPvp").onClick.Invoke();
-        Assert.True(arena.gameObject.activeInHierarchy);
+        var arena = Object.FindObjectOfType<ArenaWindow>();
+        Assert.True(arena != null && arena.gameObject.activeInHierarchy);
         Field<Doozy.Runtime.UIManager.Components.UIToggle>(arena, "toggleCompetitor").OnPointerClick(null);
         Field<Doozy.Runtime.UIManager.Components.UIButton>(arena, "buttonFight").onClickEvent.Invoke();
-        Assert.True(matchMaking.gameObject.activeInHierarchy);
+        var matchMaking = Object.FindObjectOfType<MatchMakingPanel>();
+        Assert.True(matchMaking != null && matchMaking.gameObject.activeInHierarchy);
 
         Assert.True(Until(() => APIManager.Data.ArenaViewModel.roomConnectData != null), "no match was made");
         Assert.True(Until(() => Text(matchMaking, "textPlayerFound") == "Player found 2/2"));
@@ -54,9 +54,9 @@ public class MatchMakingTests
     public void APlayerWhoLeavesTheQueueIsNotMatched()
     {
         var menu = CombatTests.ToMainMenu();
-        var (arena, matchMaking) = ArenaViews();
         Field<Button>(menu, "buttonPvp").onClick.Invoke();
-        Field<Doozy.Runtime.UIManager.Components.UIButton>(arena, "buttonFight").onClickEvent.Invoke();
+        Field<Doozy.Runtime.UIManager.Components.UIButton>(Object.FindObjectOfType<ArenaWindow>(), "buttonFight").onClickEvent.Invoke();
+        var matchMaking = Object.FindObjectOfType<MatchMakingPanel>();
         Assert.True(Until(() => Text(matchMaking, "textPlayerFound") == "Player found 1/2"), "the player is not queued");
 
         // Back out of the matchmaking view: the game leaves the queue, and the next player waits alone.
@@ -69,34 +69,6 @@ public class MatchMakingTests
         other.Leave();
     }
 
-    // The main menu's arena views, hidden at start, shown and hidden by Doozy's flow on the signals the game sends.
-    private static (ArenaWindow, MatchMakingPanel) ArenaViews()
-    {
-        var arena = View("ArenaWindow");
-        var matchMaking = View("MatchMakingPanel");
-        On(StreamId.Window.OpenPvpWindow, arena, true);
-        On(StreamId.Window.WindowRentingMatchMaking, matchMaking, true);
-        On(StreamId.Window.WindowRentingHome, matchMaking, false);
-        return (arena.GetComponent<ArenaWindow>(), matchMaking.GetComponent<MatchMakingPanel>());
-    }
-
-    private static UIView View(string name)
-    {
-        var view = Object.Instantiate(Resources.Load<GameObject>("UI/Arena/" + name)).GetComponent<UIView>();
-        view.Hide();
-        return view;
-    }
-
-    // The signal streams outlive a test's objects: a view of an earlier test is gone.
-    private static void On(StreamId.Window id, UIView view, bool show)
-    {
-        SignalsService.GetStream(nameof(StreamId.Window), id.ToString()).ConnectReceiver(new SignalReceiver().SetOnSignalCallback(_ =>
-        {
-            if (!view) return;
-            if (show) view.Show();
-            else view.Hide();
-        }));
-    }
 
     // A second player's game on another device: its own guest login, queued through the game's socket controller.
     private class OtherDevice
