@@ -13,7 +13,7 @@ using Xunit;
 using static TestHost;
 using Object = UnityEngine.Object;
 
-// C1, C5-C9, K1, K3-K6, A1 and a race run: runs played through the real controllers on the stand-in engine: the start's
+// C1, C5-C9, K1-K6, A1 and a race run: runs played through the real controllers on the stand-in engine: the start's
 // scene table loads the gameplay scene from the main menu, and the test plays as the player does (joystick moves, spell
 // keys, buff and button taps).
 public class CombatTests
@@ -144,6 +144,38 @@ public class CombatTests
         Assert.True(Fight(() => pistol.State == SpellState.Reload), "the magazine did not run dry");
         Assert.Equal(0, pistol.CurrentAmmo);
         Assert.True(Until(() => pistol.CurrentAmmo == 6 && pistol.State != SpellState.Reload), "no reload");
+    }
+
+    // ---- K2: a spell played by the class its data names: Jack, given a shotgun, fires its pellets in a cone ----
+
+    [Fact]
+    public void JacksShotgunBlastFiresItsPelletsInACone()
+    {
+        var menu = ToMainMenu();
+        var heroes = APIManager.Data.VmListHero;
+        HeroInfoViewModel jack = null;
+        Assert.True(Until(() => (jack = heroes.DictCachedHero.Values.FirstOrDefault(h => h.HeroData.ingame_id == 101002)) != null), "Jack is not listed");
+        int shotgunId = Server.AddEquip(Me, 201002, 1).id;
+        Wait(APIManager.Data.EquipmentViewModel.GetListEquipmentDataModelAsync(0, 50));
+        Run(jack.PostSelectThisHero());
+        heroes.SelectedHero = jack;
+        Run(jack.PostChangeWeapon(APIManager.Data.EquipmentViewModel.ListEquipmentDataModel.data.First(e => e.id == shotgunId)));
+
+        // Back to the main menu, as after a run: it shows the selected hero, whom the next run plays.
+        GameSceneManager.Instance.LoadScene(new SceneLoadParameters { SceneType = SceneNameType.MainMenu, ShowLoadingScreen = true, AutoHideLoadingScreen = true });
+        Assert.True(Until(() => !menu && Start.Program.MainMenuOpen()), "the main menu did not come back");
+        PlayFirstChapter(Object.FindObjectsOfType<MainMenuWindow>().First(w => w.IsVisible));
+        Assert.Equal(101002, Hero.CharData.CharID);
+        var blast = Assert.IsType<CombatSystem.Scripts.ShotgunSpell>(Hero.NormalAttackSpell);
+        Assert.True(WalkTo(new Vector3(6, 0, 8)), "the hero did not get in range");
+        Cast(blast);
+        List<ISpellProjectile> pellets = null;
+        Assert.True(Until(() => (pellets = GameSpawnManager.Instance.FindAllGameObjects().OfType<ISpellProjectile>().Where(p => p.OriginSpell == blast).ToList()).Count == 3),
+            "no three pellets");
+        Assert.Equal(5, blast.CurrentAmmo);
+        Assert.All(pellets, p => Assert.Equal(Hero.Position.x, p.StartPosition.x, 3));
+        var angles = pellets.SelectMany(p => pellets.Select(q => Math.Round(Vector3.Angle(p.StartDirection, q.StartDirection)))).Where(a => a > 0).Distinct().OrderBy(a => a);
+        Assert.Equal(new[] { 10.0, 20.0 }, angles);
     }
 
     // ---- K5: a visual effect is pooled at its place with its model and goes back to the pool when its lifetime ends ----

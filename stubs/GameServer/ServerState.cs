@@ -178,11 +178,16 @@ namespace GameServer
             p.last_update_energy += (int)(gained * 300);
         }
 
+        private static string Base64Url(string text) => Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(text)).TrimEnd('=').Replace('+', '-').Replace('/', '_');
+
         public Player PlayerById(int id) => Players.TryGetValue(id, out var p) ? p : throw ApiError.NotFound("User not found");
 
+        // The access token is JWT-shaped, as the game reads its "exp" to know when to refresh it; it holds for a day.
         public JObject IssueTokens(Player player)
         {
-            string access = Guid.NewGuid().ToString("N"), refresh = Guid.NewGuid().ToString("N");
+            string access = Base64Url("{\"alg\":\"none\",\"typ\":\"JWT\"}") + "."
+                + Base64Url(new JObject { ["sub"] = player.id, ["exp"] = Now + 86400 }.ToString(Formatting.None)) + "." + Guid.NewGuid().ToString("N");
+            string refresh = Guid.NewGuid().ToString("N");
             AccessTokens[access] = player.id;
             RefreshTokens[refresh] = player.id;
             return new JObject { ["access_token"] = access, ["refresh_token"] = refresh };
