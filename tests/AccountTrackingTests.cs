@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using CombatSystem.Content;
-using Firebase.RemoteConfig;
 using Game.UI;
 using ThirdPartyServices.Firebase;
 using TMPro;
@@ -173,19 +172,13 @@ public class AccountTrackingTests
             Assert.True(Until(() => APIManager.Config.Environment == VersionEnvironment.Env.Production));
 
             // The console lists this version as an alpha-test build; InitResource (entered again, as after a logout) follows it.
-            Wait(FirebaseRemoteConfig.DefaultInstance.SetDefaultsAsync(new Dictionary<string, object>
-                { ["environment"] = "{\"android\":{\"production\":[],\"alpha_test\":[\"" + Application.version + "\"]}}" }));
-            bool? fetched = null;
-            FirebaseServiceRemoteConfig.Fetch(ok => fetched = ok);
-            Assert.True(Until(() => fetched == true));
+            PublishRemoteConfig("environment", "{\"android\":{\"production\":[],\"alpha_test\":[\"" + Application.version + "\"]}}");
             GameSceneManager.Instance.LoadScene(new SceneLoadParameters { SceneType = SceneNameType.InitResource });
             Assert.True(Until(() => APIManager.Config.Environment == VersionEnvironment.Env.AlphaTest));
         }
         finally
         {
-            bool? reset = null;
-            FirebaseServiceRemoteConfig.Init(ok => reset = ok); // back to the game's defaults for later tests
-            Until(() => reset != null);
+            RestoreRemoteConfig();
         }
     }
 

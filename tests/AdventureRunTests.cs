@@ -89,11 +89,4 @@ public class AdventureRunTests
         Assert.True(Until(() => Visible<T>()), "no adventure layout");
         return Object.FindObjectOfType<T>();
     }
-
-    // Taps the buff card of that name in the buff selection that shows.
-    private static void Pick(string buff)
-    {
-        var cards = Field<List<BuffSelector>>(Object.FindObjectOfType<BuffSelectingWindow>(), "cards").Where(c => c.gameObject.activeSelf);
-        cards.First(c => Field<TMPro.TMP_Text>(c, "textName").text == buff).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
-    }
 }

@@ -180,11 +180,8 @@ public class BossSurvivalRunTests : IDisposable
     private MainMenuWindow WithFeatures(MainMenuWindow menu)
     {
         var on = "{\"guildStatus\":true,\"guildSeasonStatus\":true,\"worldBossStatus\":true}";
-        Wait(Firebase.RemoteConfig.FirebaseRemoteConfig.DefaultInstance.SetDefaultsAsync(new Dictionary<string, object> { ["core_feature_status"] = $"{{\"dev\":{on},\"prod\":{on}}}" }));
         featuresOn = true;
-        bool? fetched = null;
-        ThirdPartyServices.Firebase.FirebaseServiceRemoteConfig.Fetch(ok => fetched = ok);
-        Assert.True(Until(() => fetched == true));
+        PublishRemoteConfig("core_feature_status", $"{{\"dev\":{on},\"prod\":{on}}}");
         APIEventManager.Dispatcher.PostEvent(EventID.OpenWindow, new OpenWindowEventData(UINameType.MainMenuWindow));
         Assert.True(Until(() => Field<ThirdPartyServices.Firebase.RemoteConfigFeatureByEnvModel>(menu, "_feaConfig")?.worldBossStatus == true), "the main menu did not open again");
         // Opened again, the main menu opens the race popup by itself (the first time this session); the player closes it.
@@ -196,10 +193,7 @@ public class BossSurvivalRunTests : IDisposable
 
     public void Dispose()
     {
-        if (!featuresOn) return;
-        bool? reset = null;
-        ThirdPartyServices.Firebase.FirebaseServiceRemoteConfig.Init(ok => reset = ok);
-        Until(() => reset != null);
+        if (featuresOn) RestoreRemoteConfig();
     }
 
     // ---- playing ----
@@ -212,8 +206,8 @@ public class BossSurvivalRunTests : IDisposable
         {
             BuffSelector card = null;
             Assert.True(Until(() => game.DungeonPlayerSession.CollectedBuffs.Count() == i && Visible<BuffSelectingWindow>()
-                && (card = Field<List<BuffSelector>>(Object.FindObjectOfType<BuffSelectingWindow>(), "cards").FirstOrDefault(c => c.gameObject.activeSelf && !names.Contains(Field<TMPro.TMP_Text>(c, "textName").text))) != null), "no buff offer");
-            names.Add(Field<TMPro.TMP_Text>(card, "textName").text);
+                && (card = BuffCards().FirstOrDefault(c => !names.Contains(BuffName(c)))) != null), "no buff offer");
+            names.Add(BuffName(card));
             card.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
         }
         Assert.True(Until(() => game.GameControllerStates.CurrentStates == GameStates.WaitForStart && Visible<InGameWindow>()), "the run did not stand ready");

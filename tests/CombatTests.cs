@@ -55,10 +55,9 @@ public class CombatTests
         // The floor cleared: the hero levels up and picks one of the dungeon's buffs; the coin the monsters dropped is his.
         Assert.True(Fight(() => Visible<BuffSelectingWindow>()), "no buff to pick");
         Assert.Equal(2, game.DungeonPlayerSession.CurrentLevel);
-        var cards = Field<List<BuffSelector>>(Object.FindObjectOfType<BuffSelectingWindow>(), "cards").Where(c => c.gameObject.activeSelf).ToList();
-        Assert.Equal(new[] { "Power Up", "Swift", "Vitality" }, cards.Select(c => Field<TMPro.TMP_Text>(c, "textName").text).OrderBy(n => n));
+        Assert.Equal(new[] { "Power Up", "Swift", "Vitality" }, BuffCards().Select(BuffName).OrderBy(n => n));
         float attack = Hero.Stats.GetBaseStat(BaseStatDefinitions.atk).Total;
-        cards.First(c => Field<TMPro.TMP_Text>(c, "textName").text == "Power Up").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        Pick("Power Up");
         Assert.Equal(attack * 1.2f, Hero.Stats.GetBaseStat(BaseStatDefinitions.atk).Total, 3);
         Assert.Equal(new[] { 1 }, game.DungeonPlayerSession.CollectedBuffs.Select(b => b.BuffID));
         Assert.True(Until(() => Text(Object.FindObjectOfType<InGameWindow>(), "textCurrentLevel") == "Level: 2"), "the HUD does not show level 2");
@@ -233,6 +232,15 @@ public class CombatTests
     }
 
     // ---- playing ----
+
+    // The buff cards the buff selection offers, and their names.
+    internal static List<BuffSelector> BuffCards() =>
+        Field<List<BuffSelector>>(Object.FindObjectOfType<BuffSelectingWindow>(), "cards").Where(c => c.gameObject.activeSelf).ToList();
+
+    internal static string BuffName(BuffSelector card) => Field<TMPro.TMP_Text>(card, "textName").text;
+
+    // Taps the buff card of that name.
+    internal static void Pick(string buff) => BuffCards().First(c => BuffName(c) == buff).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
 
     internal static IAttackableUnit Hero => GameController.Instance.GameControllerStates.LocalPlayer;
 

@@ -108,12 +108,7 @@ namespace GameServer
                         bool.TryParse(query["has_betting"], out client.Betting);
                         var queue = state.ArenaQueues[client.Betting];
                         // A player queues once: a new connection takes the place of an earlier one.
-                        foreach (var earlier in queue.Where(p => p.user_id == player.id).ToList())
-                        {
-                            queue.Remove(earlier);
-                            queued.Remove(earlier, out var previous);
-                            previous.Queued = null;
-                        }
+                        foreach (var earlier in queue.Where(p => p.user_id == player.id).ToList()) Dequeue(queue, earlier);
                         client.Queued = new ArenaPlayer { user_id = player.id, hero = query["hero"], weapon = query["weapon"] };
                         queue.Add(client.Queued);
                         queued[client.Queued] = client;
@@ -125,10 +120,7 @@ namespace GameServer
                             {
                                 p.team = p.position = match.players.Count;
                                 match.players.Add(p);
-                                queue.Remove(p);
-                                queued.Remove(p, out var member);
-                                member.Queued = null;
-                                outgoing.Add((member, Event("match:created", new { match_id = match.id, match.host, match.port })));
+                                outgoing.Add((Dequeue(queue, p), Event("match:created", new { match_id = match.id, match.host, match.port })));
                             }
                             state.Matches[match.id] = match;
                         }
@@ -144,11 +136,18 @@ namespace GameServer
                 {
                     if (client.Queued == null) return new List<(Client, string)>();
                     var queue = state.ArenaQueues[client.Betting];
-                    queue.Remove(client.Queued);
-                    queued.Remove(client.Queued);
-                    client.Queued = null;
+                    Dequeue(queue, client.Queued);
                     return QueueChanged(queue);
                 }
+            }
+
+            // Takes the player out of its queue; answers the client that held the place.
+            Client Dequeue(List<ArenaPlayer> queue, ArenaPlayer player)
+            {
+                queue.Remove(player);
+                queued.Remove(player, out var client);
+                client.Queued = null;
+                return client;
             }
 
             List<(Client, string)> QueueChanged(List<ArenaPlayer> queue)

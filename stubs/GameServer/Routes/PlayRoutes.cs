@@ -18,15 +18,15 @@ namespace GameServer
         // adventure window only: the tower floor by floor, the trial ground by the adventure v2 challenges. The boss dungeons
         // (one floor, the boss alone) are played from the guild boss and world boss windows.
         private static readonly (int id, string name, int floors, bool listed)[] Dungeons =
-            { (1, "Green Forest", 10, true), (2, "Ice Cave", 15, true), (999, "Tutorial", 3, false), (TowerDungeon, "Forest Tower", 3, false), (4, "Trial Ground", 1, false),
+            { (1, "Green Forest", 10, true), (2, "Ice Cave", 15, true), (999, "Tutorial", 3, false), (TowerDungeon, "Forest Tower", 3, false), (TrialDungeon, "Trial Ground", 1, false),
               (GuildRoutes.GuildBossDungeon, "Guild Boss", 1, false), (GuildRoutes.WorldBossDungeon + 1, "Jack", 1, false), (GuildRoutes.WorldBossDungeon + 2, "Ly", 1, false) };
 
         // Adventures: replaying a cleared tower floor (or sweeping it) takes one of RetryCount + FreeRetryCount daily turns;
         // each tower floor pays its first-clear reward once; its buffs are the starter picks (no power-up from floors). A trial challenge must be cleared within its time limit.
-        public const int TowerDungeon = 3, TowerRetries = 1, TowerFreeRetries = 2, TrialTimeLimit = 60;
+        public const int TowerDungeon = 3, TrialDungeon = 4, TowerRetries = 1, TowerFreeRetries = 2, TrialTimeLimit = 60;
         public const string TrialId = "trial-1";
         private static readonly (int id, int dungeon, string name, int firstBuffs, string layout, string scene)[] Adventures =
-            { (1, TowerDungeon, "Forest Tower", 1, "AdventureDetailLayout1", "GamePlay_Adventure"), (2, 4, "Forest Trials", 0, "AdventureDetailLayout2", "Gameplay_Adventure_Mode2") };
+            { (1, TowerDungeon, "Forest Tower", 1, "AdventureDetailLayout1", "GamePlay_Adventure"), (2, TrialDungeon, "Forest Trials", 0, "AdventureDetailLayout2", "Gameplay_Adventure_Mode2") };
         private static int TowerGems(int floor) => 20 * floor;
 
         public static void Map(Routes r)
@@ -123,7 +123,7 @@ namespace GameServer
             // ---- adventure v2: challenges ranked by clear time ----
             r.Get("/v1/adventure-v2/challenges", q => new JObject { ["challenges"] = new JArray(new JObject
             {
-                ["challenge_id"] = TrialId, ["adventure_id"] = 2, ["name"] = "Trial 1", ["description"] = "Clear the trial ground without skills", ["dungeon_id"] = 4, ["floor"] = 1,
+                ["challenge_id"] = TrialId, ["adventure_id"] = 2, ["name"] = "Trial 1", ["description"] = "Clear the trial ground without skills", ["dungeon_id"] = TrialDungeon, ["floor"] = 1,
                 ["challenge_win_condition_ids"] = new JArray("win-time"), ["challenge_condition_ids"] = new JArray(), ["challenge_debuff_ids"] = new JArray("no-skills"),
                 ["challenge_reward_id"] = "trial-reward", ["challenge_reward_ranking_id"] = "", ["lock"] = 0, ["challenge_join_conditions"] = new JArray(),
                 ["challenge_win_conditions"] = new JArray(new JObject { ["challenge_win_condition_id"] = "win-time", ["challenge"] = $"Clear within {TrialTimeLimit} seconds", ["amount"] = TrialTimeLimit, ["type"] = "Time" }),
@@ -140,7 +140,7 @@ namespace GameServer
                 s.OwnHero(q.Player, q.Int("hero_id"));
                 s.Spend(q.Player, Items.Energy, GameEnergy);
                 if (q.Need("challenge_id") != TrialId) throw ApiError.NotFound("Challenge not found");
-                var game = NewGame(s, q.Player, "adventure", 4, 1);
+                var game = NewGame(s, q.Player, "adventure", TrialDungeon, Dungeon(TrialDungeon).floors);
                 game.challenge_id = TrialId;
                 return GameJson(s, game);
             });
