@@ -1,6 +1,7 @@
 // Stand-in for the Firebase Unity SDK (app, analytics, crashlytics, messaging, remote config, main-thread task extension).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Globalization;
 using System.Threading.Tasks;
 using UnityEngine;
@@ -122,13 +123,40 @@ namespace Firebase.RemoteConfig
         }
     }
 
-    // Answers from the defaults the game sets: a fetch succeeds and brings nothing new.
+    // The console is Resources/RemoteConfig.json (key -> value; an object or array value is handed on as its json text):
+    // a fetch brings the values published there, and activating them puts them over the defaults the game sets.
     public sealed class FirebaseRemoteConfig
     {
         public static FirebaseRemoteConfig DefaultInstance { get; } = new FirebaseRemoteConfig();
 
         private readonly Dictionary<string, object> defaults = new Dictionary<string, object>();
+        private Dictionary<string, object> console;
+        private Dictionary<string, object> fetched = new Dictionary<string, object>();
+        private Dictionary<string, object> active = new Dictionary<string, object>();
         public ConfigInfo Info { get; } = new ConfigInfo();
+
+        // Publishes a value on the console, as a tester would there (null takes it off); Restore goes back to the file's values.
+        public void Publish(string key, object value)
+        {
+            lock (defaults)
+            {
+                console ??= ReadConsole();
+                if (value == null) console.Remove(key);
+                else console[key] = value;
+            }
+        }
+
+        public void Restore() { lock (defaults) console = ReadConsole(); }
+
+        private static Dictionary<string, object> ReadConsole()
+        {
+            var file = UnityEngine.Resources.Load<UnityEngine.TextAsset>("RemoteConfig");
+            var values = new Dictionary<string, object>();
+            if (file == null) return values;
+            foreach (var p in Newtonsoft.Json.Linq.JObject.Parse(file.text).Properties())
+                values[p.Name] = p.Value is Newtonsoft.Json.Linq.JValue v ? v.Value : p.Value.ToString(Newtonsoft.Json.Formatting.None);
+            return values;
+        }
 
         public Task SetDefaultsAsync(IDictionary<string, object> values)
         {
@@ -142,15 +170,25 @@ namespace Firebase.RemoteConfig
 
         public Task FetchAsync(TimeSpan cacheExpiration)
         {
+            lock (defaults) fetched = new Dictionary<string, object>(console ??= ReadConsole());
             Info.LastFetchStatus = LastFetchStatus.Success;
             return Task.CompletedTask;
         }
 
-        public Task<bool> ActivateAsync() { return Task.FromResult(false); }
+        // True when the fetched values differ from the active ones.
+        public Task<bool> ActivateAsync()
+        {
+            lock (defaults)
+            {
+                bool changed = fetched.Count != active.Count || fetched.Any(p => !active.TryGetValue(p.Key, out var v) || !Equals(v, p.Value));
+                active = fetched;
+                return Task.FromResult(changed);
+            }
+        }
 
         public ConfigValue GetValue(string key)
         {
-            lock (defaults) return new ConfigValue(defaults.TryGetValue(key, out var v) ? v : null);
+            lock (defaults) return new ConfigValue(active.TryGetValue(key, out var a) ? a : defaults.TryGetValue(key, out var v) ? v : null);
         }
     }
 }

@@ -280,7 +280,6 @@ namespace UnityEngine
             if (t.IsValueType || v is string) return v;
             if (v is Delegate) return null;
             if (map.TryGetValue(v, out var done)) return done;
-            if (IsUnityEvent(t)) return Serial.New(t);
             if (depth > 6) return v;
             if (v is Array a)
             {
@@ -306,7 +305,8 @@ namespace UnityEngine
             }
             if (t.Assembly == Serial.Own && (Serial.HasSerializable(t) || StandIn(t)))
             {
-                var n = memberwise.Invoke(v, null);
+                // A UnityEvent copies its stored calls (targets remapped), not the listeners added in code.
+                var n = IsUnityEvent(t) ? Serial.New(t) : memberwise.Invoke(v, null);
                 map[v] = n;
                 CopyFields(v, n, map);
                 return n;
