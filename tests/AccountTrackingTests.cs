@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using CombatSystem.Content;
+using CombatSystem.GamePlay;
 using Game.UI;
 using ThirdPartyServices.Firebase;
 using TMPro;
@@ -13,13 +14,12 @@ using UnityEngine.UI;
 using Xunit;
 using static TestHost;
 
-// L2, TR1-TR3, X1: the profile panel (rename, avatar, Mirai ID and wallet links, gift code, delete, logout, a 401
-// answer), Firebase and the environment choice, Airbridge and deep links, the game's own tracking queue, and the cheat
-// panels, against the server stand-in.
+// L2, U3, TR1-TR3, X1: the profile panel (rename, avatar, Mirai ID link, gift code, delete, logout, a 401 answer), the
+// settings window, Firebase and the environment choice, Airbridge and deep links, the game's own tracking queue, the cheat
+// panels, and the main menu's remote-config features, from the start against the server stand-in.
 public class AccountTrackingTests
 {
     private readonly List<OpenWindowEventData> opened = new List<OpenWindowEventData>();
-    private int playerId;
 
     public AccountTrackingTests()
     {
@@ -27,27 +27,29 @@ public class AccountTrackingTests
         APIEventManager.Dispatcher.RegisterListener(EventID.OpenWindow, o => opened.Add((OpenWindowEventData)o));
     }
 
-    // ---- L2: the profile panel that MainMenuWindow.OnUserInfoClicked opens ----
+    // ---- L2: the profile panel that the main menu's user-info button opens ----
 
     [Fact]
     public void RenameIsSavedOnTheServerAndAnEmptyNameIsRefused()
     {
-        var me = Login();
-        var panel = OpenProfile();
+        var panel = OpenProfile(ToMainMenu(miraiId: "ann@account.test"));
         var name = Field<TMP_InputField>(panel, "ipfUserName");
-        Assert.Equal(me.Name, name.text);
+        var before = Me.name;
+        Assert.Equal(before, name.text);
+        Assert.StartsWith("Mirai ID: ", Text(panel, "txtMiraiId"));
+        Assert.False(Field<Button>(panel, "btnConnectMiraiId").gameObject.activeInHierarchy);
 
         Rename(panel, "   ");
         Assert.Contains("Invalid Name", Toasts());
-        Assert.Equal(me.Name, name.text);
-        Assert.Null(Player().extra_data.nickname);
+        Assert.Equal(before, name.text);
+        Assert.Null(Me.extra_data.nickname);
 
         Rename(panel, "Kestrel");
         Assert.True(Until(() => Toasts().Contains("Change name success")));
-        Assert.Equal("Kestrel", Player().extra_data.nickname);
+        Assert.Equal("Kestrel", Me.extra_data.nickname);
         Assert.Equal("Kestrel", name.text);
-        Assert.Equal("Kestrel", APIManager.Data.VmMyInfo.MyInfo.Name);
-        Assert.Equal(200, Player().gem); // the first rename is free
+        Assert.True(Until(() => Text(Shown<MainMenuWindow>(), "txtUserName") == "Kestrel"));
+        Assert.Equal(200, Me.gem); // the first rename is free
 
         Rename(panel, "Falcon"); // the next one costs gems: the panel asks first
         Assert.Contains("80", ConfirmText());
@@ -56,76 +58,68 @@ public class AccountTrackingTests
     [Fact]
     public void AvatarChosenAmongOwnHeroesIsSaved()
     {
-        Login();
-        LoadContent();
-        Run(APIManager.Data.VmListHero.ReloadHeroList());
-        var panel = OpenProfile();
-        Field<Button>(panel, "btnAvatar").onClick.Invoke();
-        var picker = Field<PanelAvatar>(panel, "panelAvatar");
-        Assert.True(picker.gameObject.activeInHierarchy);
-        Assert.True(Until(() => Player().extra_data.avatar_code == "101001")); // none yet: the first own hero's
+        var panel = OpenProfile(ToMainMenu(miraiId: "ann@account.test"));
+        Tap(Field<Button>(panel, "btnAvatar"));
+        var picker = Shown<PanelAvatar>();
+        Assert.True(Until(() => Me.extra_data.avatar_code == "101001")); // none yet: the first own hero's
 
         var cells = Field<List<Avatar>>(picker, "avatars");
         Assert.Equal(new[] { 101001, 101002 }, cells.Select(c => c.CharacterData.CharID));
+        Assert.True(cells[0].GoSelected.activeSelf);
         var second = cells[1];
-        Field<Button>(second, "btnChoose").onClick.Invoke();
+        Tap(Field<Button>(second, "btnChoose"));
         Assert.True(second.GoChoosing.activeSelf);
-        Field<Button>(picker, "btnOk").onClick.Invoke();
-        Assert.True(Until(() => Player().extra_data.avatar_code == "101002"));
+        Tap(Field<Button>(picker, "btnOk"));
+        Assert.True(Until(() => Me.extra_data.avatar_code == "101002"));
         Assert.True(Until(() => second.GoSelected.activeSelf && !cells[0].GoSelected.activeSelf));
     }
 
     [Fact]
     public void GuestLinksAMiraiIdFromTheProfile()
     {
-        Remember(LoginAsGuest());
-        var panel = new GameObject("PanelUserProfiler").AddComponent<PanelUserProfiler>();
-        panel.Open();
+        var panel = OpenProfile(ToMainMenu());
+        Assert.False(Field<TMP_Text>(panel, "txtMiraiId").gameObject.activeInHierarchy);
         var connect = Field<Button>(panel, "btnConnectMiraiId");
-        Assert.True(connect.gameObject.activeSelf);
-        connect.onClick.Invoke();
-        var link = Field<PanelLinkMiraiId>(panel, "panelLinkMiraiId");
-        Assert.True(link.gameObject.activeSelf);
+        Tap(connect);
+        var link = Shown<PanelLinkMiraiId>();
 
         var login = Field<LoginMiraiIDPanel>(link, "panelLoginMiraiID");
         Field<TMP_InputField>(login, "ipfLogin").text = "bo@account.test";
         Field<TMP_InputField>(login, "ipfPassword").text = "secret";
-        Field<Button>(login, "btnLogin").onClick.Invoke();
-        Assert.True(Until(() => Field<TMP_Text>(panel, "txtMiraiId").text.StartsWith("Mirai ID: ")));
-        Assert.NotNull(Player().mirai_id);
-        Assert.Equal(Player().guest_id, PetopiaExtentions.DeviceID);
-        Assert.False(connect.gameObject.activeSelf);
-        Assert.False(link.gameObject.activeSelf);
+        Tap(Field<Button>(login, "btnLogin"));
+        Assert.True(Until(() => Text(panel, "txtMiraiId").StartsWith("Mirai ID: ") && Field<TMP_Text>(panel, "txtMiraiId").gameObject.activeInHierarchy));
+        Assert.NotNull(Me.mirai_id);
+        Assert.Equal(Me.guest_id, PetopiaExtentions.DeviceID);
+        Assert.False(connect.gameObject.activeInHierarchy);
+        Assert.False(link.gameObject.activeInHierarchy);
+        Assert.True(panel.gameObject.activeInHierarchy);
     }
 
     [Fact]
     public void GiftCodeWelcomeRewardsOnceAndOtherCodesAreRefused()
     {
-        Login();
-        var gift = OpenGiftCode(OpenProfile());
+        var gift = OpenGiftCode(OpenProfile(ToMainMenu(miraiId: "ann@account.test")));
 
         Redeem(gift, "WELCOME");
         Assert.True(Until(() => opened.Any(o => o.windowType == UINameType.RewardCollectedPopup)));
         var reward = (RewardCollectedPopupProperties)opened.Last(o => o.windowType == UINameType.RewardCollectedPopup).properties;
         Assert.Contains(new KeyValuePair<int, int>(ScriptableUserInventory.gemId, 100), reward.items);
         Assert.Contains(new KeyValuePair<int, int>(ScriptableUserInventory.coinId, 1000), reward.items);
-        Assert.Equal(300, Player().gem);
+        Assert.Equal(300, Me.gem);
         Assert.Equal(300, APIManager.Data.VmMyInfo.MyInfo.gem);
 
         Redeem(gift, "WELCOME");
         Assert.Equal("This gift code has already been used", Confirm());
         Redeem(gift, "NOPE");
         Assert.Equal("Invalid gift code", Confirm());
-        Assert.Equal(300, Player().gem);
+        Assert.Equal(300, Me.gem);
     }
 
     [Fact]
     public void LogoutClearsTheTokensAndReturnsToInitResource()
     {
-        Login();
-        Start.Scenes.Install();
-        var panel = OpenProfile();
-        Field<Button>(panel, "btnLogout").onClick.Invoke();
+        var panel = OpenProfile(ToMainMenu(miraiId: "ann@account.test"));
+        Tap(Field<Button>(panel, "btnLogout"));
         Assert.Equal("Are you sure you want to log out of Petopia?", Confirm());
         AssertBackAtInitResourceLoggedOut();
     }
@@ -133,23 +127,28 @@ public class AccountTrackingTests
     [Fact]
     public void DeletingTheAccountOutsideProductionRemovesItAndLogsOut()
     {
-        APIManager.Config.Environment = VersionEnvironment.Env.Dev;
-        Login();
-        Start.Scenes.Install();
-        var delete = Field<Button>(OpenProfile(), "btnDeleteAccount");
-        Assert.True(delete.gameObject.activeSelf);
-        delete.onClick.Invoke();
-        Assert.Equal("Are you sure you want to delete this account?", Confirm());
-        AssertBackAtInitResourceLoggedOut();
-        Assert.False(TestHost.Server.Players.ContainsKey(playerId));
+        try
+        {
+            // The console lists this version as an alpha-test build: the delete button shows.
+            PublishRemoteConfig("environment", "{\"android\":{\"production\":[],\"alpha_test\":[\"" + Application.version + "\"]}}");
+            var panel = OpenProfile(ToMainMenu(miraiId: "ann@account.test"));
+            int id = Me.id;
+            Tap(Field<Button>(panel, "btnDeleteAccount"));
+            Assert.Equal("Are you sure you want to delete this account?", Confirm());
+            AssertBackAtInitResourceLoggedOut();
+            Assert.False(TestHost.Server.Players.ContainsKey(id));
+        }
+        finally
+        {
+            RestoreRemoteConfig();
+        }
     }
 
     [Fact]
     public void AnUnauthorizedAnswerShowsTheNoticeAndReturnsToInitResource()
     {
-        Login();
-        Start.Scenes.Install();
-        var gift = OpenGiftCode(OpenProfile());
+        var gift = OpenGiftCode(OpenProfile(ToMainMenu(miraiId: "ann@account.test")));
+        Assert.False(Field<Button>(Shown<PanelUserProfiler>(), "btnDeleteAccount").gameObject.activeInHierarchy); // production
         TestHost.Server.AccessTokens.Clear(); // the session ended on the server (the account logged in elsewhere)
         Redeem(gift, "WELCOME");
         Assert.Equal("This account was logged in on another device!", Confirm());
@@ -236,83 +235,134 @@ public class AccountTrackingTests
         Assert.True(Until(() => Directory.GetFiles(Path.Combine(Application.persistentDataPath, "Tracking")).Length == 0));
     }
 
-    // ---- X1: the server cheat panel of development builds ----
+    // ---- X1: the main menu's debug menu (the server cheat, the next game's hero and map) and the gameplay cheats ----
 
     [Fact]
     public void CheatPanelGrantsTheChosenItemOnTheServer()
     {
-        Login();
-        LoadContent();
-        var cheat = new GameObject("APICheatUI").AddComponent<APICheatUI>();
-        Assert.False(cheat.gameObject.activeSelf); // hidden until the debug menu shows it
-        cheat.gameObject.SetActive(true);
-        EngineLoop.RunFrames(2);
+        ToMainMenu();
+        var cheat = UnityEngine.Object.FindObjectOfType<APICheatUI>(true);
+        Assert.False(cheat.gameObject.activeInHierarchy); // hidden until the debug menu shows it
+        Tap(DebugButton("buttonApiCheat"));
+        Assert.True(Until(() => cheat.gameObject.activeInHierarchy && cheat.dropdownItem.options.Count > 0));
         Assert.False(cheat.content.activeSelf);
-        cheat.btnCheatOpen.onClick.Invoke();
+        Tap(cheat.btnCheatOpen);
         Assert.True(cheat.content.activeSelf);
 
+        int gem = Me.gem;
         cheat.dropdownItem.value = cheat.dropdownItem.options.FindIndex(o => o.text == ScriptableUserInventory.gemId.ToString());
         cheat.inputFieldItemAmount.text = "50";
-        cheat.btnCheat.onClick.Invoke();
+        Tap(cheat.btnCheat);
         Assert.True(Until(() => Toasts().Contains("Cheat success")));
-        Assert.Equal(250, Player().gem);
+        Assert.Equal(gem + 50, Me.gem);
     }
 
     [Fact]
-    public void LevelCheatPanelOverridesTheNextMapUntilNoneIsChosen()
+    public void DebugMenuChoosesTheNextGamesHeroAndMap()
     {
-        LoadContent();
-        var panel = new GameObject("LevelCheatPanel").AddComponent<LevelCheatPanel>();
-        var maps = Field<Transform>(panel, "toggleHolder").GetComponentsInChildren<CheatToggle>(true);
+        ToMainMenu();
+        Tap(DebugButton("buttonHeroCheat"));
+        var heroes = Shown<HeroCheatPanel>().GetComponentsInChildren<CheatToggle>().Where(t => t.Label.StartsWith("Character: ")).ToArray();
+        Assert.Equal(ContentManager.Instance.Storage.CharacterDatas.Count, heroes.Length);
+        var other = heroes.First(t => !t.Toggle.isOn);
+        Tap(other.Toggle);
+        Assert.Equal(ContentManager.Instance.Storage.CharacterDatas.Single(c => "Character: " + c.Value.CharacterName == other.Label).Key,
+            Resources.Load<ScriptableObjectArchitecture.IntVariable>("Scriptable/Variables/CharacterId").Value);
+
+        Tap(DebugButton("buttonLevelCheat"));
+        var maps = Field<Transform>(Shown<LevelCheatPanel>(), "toggleHolder").GetComponentsInChildren<CheatToggle>();
         var id = ContentManager.Instance.Storage.LevelMapConfigs.Keys.First();
         Assert.Equal("None", maps[0].Label);
         Assert.Equal(ContentManager.Instance.Storage.LevelMapConfigs.Count + 1, maps.Length);
-
-        maps.Single(t => t.Label == "Map: " + id).Toggle.isOn = true;
+        Tap(maps.Single(t => t.Label == "Map: " + id).Toggle);
         Assert.Equal(id, CheatData.OverrideLevelID);
-        maps[0].Toggle.isOn = true;
+        Tap(maps[0].Toggle);
         Assert.Null(CheatData.OverrideLevelID);
+    }
+
+    // ---- U3: the settings window of the header bar: volumes, language, legal links ----
+
+    [Fact]
+    public void SettingsSaveAChangedVolumeAndTheLanguageChosenInTheList()
+    {
+        ToMainMenu();
+        var music = Field<AudioSource>(BGMManager.Instance, "audioSource");
+        Assert.True(Until(() => music.isPlaying && string.Equals(music.clip.name, "MainMenu", StringComparison.OrdinalIgnoreCase)), "the main menu theme does not play");
+        Assert.Equal(0.6f * 0.8f, music.volume, 3);
+        Tap(Field<Button>(Shown<HeaderBarComponent>(), "buttonSettings"));
+        var settings = Shown<SettingWindow>();
+        var bgm = Field<Slider>(settings, "sliderBgm");
+        Assert.Equal(0.8f, bgm.value, 3);
+        Assert.Equal(1f, Field<Slider>(settings, "sliderSfx").value, 3);
+        Assert.Equal("English", Text(settings, "textLanguage"));
+        Assert.Equal("Version: " + Application.version, Text(settings, "textVersion"));
+
+        bgm.value = 0.25f; // the player drags the sliders
+        Field<Slider>(settings, "sliderSfx").value = 0f;
+        Assert.Equal(0.6f * 0.25f, music.volume, 3);
+        Assert.Same(Field<Image>(Field<SettingIconStateHandle>(settings, "sfxIcon"), "icon").sprite, Field<Sprite>(Field<SettingIconStateHandle>(settings, "sfxIcon"), "offSprite"));
+
+        Tap(Control<Button>(settings, "Language/buttonLanguage"));
+        var part = Shown<LanguageSelectionPart>();
+        EngineLoop.RunFrames(2);
+        var cells = part.GetComponentsInChildren<LanguageCell>(false);
+        Assert.Equal(new[] { "English", "Tiếng Việt" }, cells.Select(c => Text(c, "textLanguage")));
+        Assert.Equal(new[] { true, false }, cells.Select(c => Field<GameObject>(c, "selectObject").activeSelf));
+        Tap(Field<Button>(cells[1], "button"));
+        Assert.Equal(new[] { false, true }, cells.Select(c => Field<GameObject>(c, "selectObject").activeSelf));
+        Tap(Field<Button>(part, "buttonConfirm"));
+        Assert.False(part.gameObject.activeSelf);
+        Assert.Equal("Tiếng Việt", Text(settings, "textLanguage"));
+
+        var saved = ScriptableObject.CreateInstance<ScriptableGameSettings>();
+        saved.LoadData();
+        Assert.Equal(0.25f, saved.MusicVolume, 3);
+        Assert.Equal(0f, saved.SfxVolume, 3);
+        Assert.Equal(1, saved.SelectedLanguage);
+
+        // The legal links open the addresses of the settings data.
+        var links = new List<string>();
+        Application.LogCallback onLog = (message, stack, kind) => { if (message.StartsWith("Application.OpenURL: ")) links.Add(message.Substring(21)); };
+        Application.logMessageReceived += onLog;
+        Tap(Control<Button>(settings, "Legal/buttonTermOfService"));
+        Tap(Control<Button>(settings, "Legal/buttonPrivacyPolicy"));
+        Application.logMessageReceived -= onLog;
+        Assert.Equal(new[] { "https://example.com/terms", "https://example.com/privacy" }, links);
+
+        Tap(Control<Button>(settings, "buttonClose"));
+        Assert.True(Until(() => !settings.IsVisible));
+    }
+
+    // ---- the main menu's features that the remote config switches on (issue 20) ----
+
+    [Fact]
+    public void MainMenuShowsTheFeaturesTheRemoteConfigSwitchesOnToAMiraiPlayer()
+    {
+        var menu = ToMainMenu(miraiId: "ann@account.test");
+        foreach (var entry in new[] { "buttonOpenGuild", "panelGuildSeason", "buttonReferral", "buttonWorldBoss", "panelLunarCheckIn", "panelMysticalShop", "panelLunarEventShop" })
+            Assert.True(Until(() => Field<Component>(menu, entry).gameObject.activeInHierarchy), entry + " does not show");
+        Assert.False(Field<GameObject>(menu, "reneverseAd").activeInHierarchy); // an ad: off in the console
     }
 
     // ---- helpers ----
 
-    // Logs in with a Mirai ID, as LoginWindowController does.
-    private DataMyInfo Login(string email = "ann@account.test") => Remember(LoginWithMirai(email));
-
-    // The player is kept by id: the server's record is read after a logout, or once the account is deleted.
-    private DataMyInfo Remember(DataMyInfo me)
+    // The player taps the main menu's user-info button: the profile panel opens.
+    private static PanelUserProfiler OpenProfile(MainMenuWindow menu)
     {
-        playerId = me.id;
-        return me;
-    }
-
-    private GameServer.Player Player() => TestHost.Server.Players[playerId];
-
-    // The panel is a serialized child of MainMenuWindow, whose user-info button calls Open(). The player links the
-    // account's wallet there first (the panel then shows the Mirai ID and wallet rows).
-    private static PanelUserProfiler OpenProfile()
-    {
-        var panel = new GameObject("PanelUserProfiler").AddComponent<PanelUserProfiler>();
-        panel.Open();
-        Field<Button>(panel, "btnConnectWallet").onClick.Invoke();
-        Assert.True(Until(() => Field<TMP_Text>(panel, "txtWalletAddress").text.StartsWith("Mirai Wallet: 0x")));
-        Assert.StartsWith("Mirai ID: ", Field<TMP_Text>(panel, "txtMiraiId").text);
-        Assert.True(panel.gameObject.activeInHierarchy);
-        return panel;
+        Tap(Field<Button>(menu, "buttonUserInfo"));
+        return Shown<PanelUserProfiler>();
     }
 
     private static PanelGiftCode OpenGiftCode(PanelUserProfiler profile)
     {
-        Field<Button>(profile, "btnGiftCode").onClick.Invoke();
-        var gift = Field<PanelGiftCode>(profile, "panelGiftCode");
-        Assert.True(gift.gameObject.activeInHierarchy);
-        return gift;
+        Tap(Field<Button>(profile, "btnGiftCode"));
+        return Shown<PanelGiftCode>();
     }
 
-    // The player taps the name, types and submits.
+    // The player taps the name's edit button, types and submits.
     private static void Rename(PanelUserProfiler panel, string name)
     {
-        Field<Button>(panel, "btnChangeName").onClick.Invoke();
+        Tap(Field<Button>(panel, "btnChangeName"));
         var field = Field<TMP_InputField>(panel, "ipfUserName");
         field.text = name;
         field.OnSubmit(null);
@@ -321,10 +371,13 @@ public class AccountTrackingTests
     private static void Redeem(PanelGiftCode gift, string code)
     {
         Field<TMP_InputField>(gift, "ipfCode").text = code;
-        var exchange = Field<Lean.Gui.LeanButton>(gift, "btnExchange");
-        Assert.True(exchange.interactable);
-        exchange.OnClick.Invoke();
+        Tap(Field<Lean.Gui.LeanButton>(gift, "btnExchange"));
     }
+
+    // A control of a layout that no field names, by its path.
+    private static T Control<T>(Component root, string path) where T : Component => root.transform.Find(path).GetComponent<T>();
+
+    private static Button DebugButton(string name) => Control<Button>(GameObject.Find("CheatUI").transform, "Buttons/" + name);
 
     private List<string> Toasts() =>
         opened.Where(o => o.windowType == UINameType.Toast).Select(o => ((ToastProperties)o.properties).txtContent).ToList();

@@ -166,47 +166,6 @@ public class UiListTests
         Assert.True(Until(() => !loading.IsVisible));
     }
 
-    // ---- U3 + FancyScrollView list: the settings show the saved values; a volume and a language are saved ----
-
-    [Fact]
-    public void SettingsSaveAChangedVolumeAndTheLanguageChosenInTheList()
-    {
-        Boot();
-        Field<Button>(Shown<HeaderBarComponent>(), "buttonSettings").onClick.Invoke();
-        var settings = Shown<SettingWindow>();
-        var music = Field<Slider>(settings, "sliderBgm");
-        Assert.Equal(0.8f, music.value, 3);
-        Assert.Equal("English", Text(settings, "textLanguage"));
-        Assert.Equal("Version: " + Application.version, Text(settings, "textVersion"));
-
-        music.value = 0.25f;
-        settings.OnClickLanguage();
-        var part = Field<LanguageSelectionPart>(settings, "languagePart");
-        EngineLoop.RunFrames(2);
-        var cells = part.GetComponentsInChildren<LanguageCell>(false);
-        Assert.Equal(new[] { "English", "Tiếng Việt" }, cells.Select(c => Text(c, "textLanguage")));
-        Assert.Equal(new[] { true, false }, cells.Select(c => Field<GameObject>(c, "selectObject").activeSelf));
-        Field<Button>(cells[1], "button").onClick.Invoke();
-        Assert.Equal(new[] { false, true }, cells.Select(c => Field<GameObject>(c, "selectObject").activeSelf));
-        Field<Button>(part, "buttonConfirm").onClick.Invoke();
-        Assert.False(part.gameObject.activeSelf);
-        Assert.Equal("Tiếng Việt", Text(settings, "textLanguage"));
-
-        var saved = ScriptableObject.CreateInstance<ScriptableGameSettings>();
-        saved.LoadData();
-        Assert.Equal(0.25f, saved.MusicVolume, 3);
-        Assert.Equal(1, saved.SelectedLanguage);
-
-        // The legal links open the addresses of the settings data.
-        var opened = new List<string>();
-        Application.LogCallback onLog = (message, stack, kind) => { if (message.StartsWith("Application.OpenURL: ")) opened.Add(message.Substring(21)); };
-        Application.logMessageReceived += onLog;
-        settings.OnClickTermOfService();
-        settings.OnClickPrivacyPolicy();
-        Application.logMessageReceived -= onLog;
-        Assert.Equal(new[] { "https://example.com/terms", "https://example.com/privacy" }, opened);
-    }
-
     // ---- U4: the item-detail popup shows what the server says of an item ----
 
     [Fact]
