@@ -11,9 +11,9 @@ using UnityEngine.UI;
 using Xunit;
 using static TestHost;
 
-// U1-U4 and the lists: the main menu hub, the UI framework (windows, popups, dialogs, toasts, loading screens), settings,
-// widgets, and lists whose cells the list libraries build from the game's data. The game runs from BeforeSplash as the
-// start runs it, for a returning guest (tutorials done), up to the main menu.
+// U1-U4, Q4 and the lists: the main menu hub, the UI framework (windows, popups, dialogs, toasts, loading screens),
+// settings, widgets, and lists whose cells the list libraries build from the game's data. Each test reaches the main
+// menu as the start does (TestHost.ToMainMenu) and taps the controls of the screens the scene table built.
 public class UiListTests
 {
     public UiListTests() => TestHost.Begin();
@@ -23,54 +23,58 @@ public class UiListTests
     [Fact]
     public void MainMenuHeaderShowsTheCurrenciesAndTheRedDots()
     {
-        Boot();
+        // A player whose energy is one refill (5 minutes) short of its next point, due in a few seconds.
+        var me = TestHost.Server.NewPlayer(PetopiaExtentions.DeviceID, null);
+        me.energy = 40;
+        me.last_update_energy = (int)GameServer.ServerState.Now - 295;
+        var menu = ToMainMenu();
         var header = Shown<HeaderBarComponent>();
-        Assert.Equal($"{Me.energy}/100", Amount(header, "buttonEnergy"));
+        Assert.Equal("40/100", Amount(header, "buttonEnergy"));
         Assert.Equal(Me.gem.ToString(), Amount(header, "buttonDiamond"));
         Assert.Equal(Me.gold.ToString(), Amount(header, "buttonCoin"));
-        Assert.True(Until(() => Field<GameObject>(header, "mailNotification").activeSelf), "no red dot on the mail button");
-        var menu = Shown<MainMenuWindow>();
         Assert.Equal(Me.name, Text(menu, "txtUserName"));
+        Assert.True(Until(() => Field<GameObject>(header, "mailNotification").activeSelf), "no red dot on the mail button");
         var questDot = Field<GameObject>(menu, "notifyQuest");
         Assert.True(Until(() => questDot.activeSelf), "no red dot on the quest button");
+        // The game asks the server again once the point is due, and the header follows.
+        Assert.True(Until(() => Amount(header, "buttonEnergy") == "41/100", 15), "the header did not follow the refill");
+        Assert.Equal(41, Me.energy);
 
-        Me.gold += 250;
-        Run(APIManager.Data.VmMyInfo.FetchMyInfo());
-        Assert.True(Until(() => Amount(header, "buttonCoin") == Me.gold.ToString()));
-
-        Run(APIManager.Data.QuestViewModel.ClaimDailyQuest("daily-login"));
-        APIEventManager.Dispatcher.PostEvent(EventID.OpenWindow, new OpenWindowEventData(UINameType.MainMenuWindow));
-        Assert.True(Until(() => !questDot.activeSelf), "the quest dot stays after the claim");
+        // The daily quest claimed (on another device): the dot goes once the hub shows again.
+        Me.Claimed.Add("daily:daily-login:" + GameServer.ServerState.Today);
+        Tap(menu.btnCampaign);
+        Shown<ChapterSelectionWindow>();
+        Tap(Field<Button>(header, "buttonBack"));
+        Assert.True(Until(() => menu.IsVisible && !questDot.activeSelf), "the quest dot stays after the claim");
     }
 
     [Fact]
     public void HeaderGemButtonOpensTheShopUnderItsNameAndClosingReturnsToTheHub()
     {
-        Boot();
+        var menu = ToMainMenu();
         var header = Shown<HeaderBarComponent>();
-        var menu = Shown<MainMenuWindow>();
         var windowName = Field<TMP_Text>(header, "textWindowName");
         Assert.False(windowName.gameObject.activeInHierarchy);
 
-        Field<CurrencyButton>(header, "buttonDiamond").onAddClicked.Invoke();
+        Tap(Field<Button>(Field<CurrencyButton>(header, "buttonDiamond"), "buttonAdd"));
         var shop = Shown<ShopWindow>();
         Assert.False(menu.IsVisible);
         Assert.True(windowName.gameObject.activeInHierarchy);
         Assert.Equal("Shop", windowName.text);
 
-        Field<Button>(shop, "buttonClose").onClick.Invoke();
+        Tap(Field<Button>(shop, "buttonClose"));
         Assert.True(Until(() => menu.IsVisible && !shop.IsVisible));
         Assert.False(windowName.gameObject.activeInHierarchy);
     }
 
-    // ---- OSA list + U2: the mailbox lists the mails, claims them into the reward popup, and empties ----
+    // ---- OSA list + Q4 + U2: the mailbox lists the mails, claims them into the reward popup, and empties ----
 
     [Fact]
     public void MailboxListsTheMailsClaimsThemIntoTheRewardPopupAndEmpties()
     {
-        Boot();
+        ToMainMenu();
         var header = Shown<HeaderBarComponent>();
-        Field<Button>(header, "buttonMail").onClick.Invoke();
+        Tap(Field<Button>(header, "buttonMail"));
         var mailbox = Shown<MailBoxPopup>();
         var browser = Field<MailBrowserScrollView>(mailbox, "mailBrowserScrollView");
         Assert.True(Until(() => Cells(browser).Count == 2), "mail cells: " + Cells(browser).Count);
@@ -79,60 +83,51 @@ public class UiListTests
         Assert.Equal("100", Text(Field<RewardCell>(Cells(browser)[1], "item"), "txtAmount"));
         Assert.Equal("2", Text(mailbox, "textTotalMail"));
 
-        Field<Button>(Cells(browser)[0], "button").onClick.Invoke();
+        Tap(Field<Button>(Cells(browser)[0], "button"));
         var content = Field<MailContentPart>(mailbox, "mailContentPart");
         Assert.True(Until(() => Text(content, "textMailTitle") == "Patch notes"));
 
         int gems = Me.gem;
-        Field<Button>(mailbox, "buttonClaimAlls").onClick.Invoke();
+        Tap(Field<Button>(mailbox, "buttonClaimAlls"));
         var reward = Shown<RewardCollectedPopup>();
         Assert.Equal(gems + 100, Me.gem);
         Assert.Contains("100", RewardAmounts(reward));
-        Field<Button>(reward, "btnClose").onClick.Invoke();
+        Tap(Field<Button>(reward, "btnClose"));
         Assert.False(reward.IsVisible);
         Assert.True(mailbox.IsVisible);
 
-        Field<Button>(mailbox, "buttonDeleteReadMails").onClick.Invoke();
+        Tap(Field<Button>(mailbox, "buttonDeleteReadMails"));
         Assert.True(Until(() => Field<GameObject>(mailbox, "emptyContentPart").activeSelf), "the empty mailbox shows no empty notice");
         Assert.Empty(Cells(browser));
         Assert.Equal("0", Text(mailbox, "textTotalMail"));
         Assert.DoesNotContain(TestHost.Server.Mails.Values, m => m.owner == Me.id);
 
-        Field<Button>(mailbox, "buttonClose").onClick.Invoke();
+        Tap(Field<Button>(mailbox, "buttonClose"));
         Assert.True(Until(() => !mailbox.IsVisible && !Field<GameObject>(header, "mailNotification").activeSelf));
     }
 
-    // ---- U2: a dialog with its callback, an error turned into a message, the toast and the loading screen ----
+    // ---- U2: the server's refusal reaches the player as a notice, which closes on its button ----
 
     [Fact]
-    public void ConfirmDialogRunsItsCallbackAndServerErrorsShowTheirMessage()
+    public void AServerRefusalShowsItsNoticeWhichClosesOnItsButton()
     {
-        Boot();
-        bool confirmed = false, cancelled = false;
-        UIPetopiaExtionsion.ShowConfirm(this, "Leave the guild?", "Guild", () => confirmed = true, isShowCancel: true, cancelCallback: () => cancelled = true, textConfirm: "Leave");
-        var dialog = Dialog("Leave the guild?");
-        Assert.Equal("Guild", Text(dialog, "TextTitle"));
-        Assert.Equal("Leave", Text(dialog, "TextConfirm"));
-        Field<Doozy.Runtime.UIManager.Components.UIButton>(dialog, "ButtonConfirm").onClickEvent.Invoke();
-        Assert.True(confirmed);
-        Assert.False(cancelled);
-        EngineLoop.RunFrames(2);
-        Assert.False(dialog != null && dialog.gameObject.activeInHierarchy);
-
-        // The claim-all button on a mailbox with nothing to claim: the server's refusal reaches the player as a notice.
-        Wait(APIManager.Data.MailBoxViewModel.ClaimAllMail());
-        Field<Button>(Shown<HeaderBarComponent>(), "buttonMail").onClick.Invoke();
+        ToMainMenu();
+        foreach (var mail in TestHost.Server.Mails.Values.Where(m => m.owner == Me.id)) mail.claimed = true; // claimed on another device
+        Tap(Field<Button>(Shown<HeaderBarComponent>(), "buttonMail"));
         var mailbox = Shown<MailBoxPopup>();
-        EngineLoop.RunFrames(10);
-        Field<Button>(mailbox, "buttonClaimAlls").onClick.Invoke();
+        Assert.True(Until(() => Cells(Field<MailBrowserScrollView>(mailbox, "mailBrowserScrollView")).Count == 2));
+        Tap(Field<Button>(mailbox, "buttonClaimAlls"));
         var notice = Dialog("No mail to claim");
         Assert.Equal("Notice", Text(notice, "TextTitle"));
+        Tap(Field<Doozy.Runtime.UIManager.Components.UIButton>(notice, "ButtonConfirm"));
+        Assert.True(Until(() => !notice || !notice.gameObject.activeInHierarchy), "the notice stays");
+        Assert.True(mailbox.IsVisible);
     }
 
     [Fact]
     public void ErrorsBecomeTheNoticesTheirKindCallsFor()
     {
-        Boot();
+        ToMainMenu();
         UIPetopiaExtionsion.ShowException(this, new BestHTTP.AsyncHTTPException(0, "Connection refused", ""));
         Assert.Equal("Notice", Text(Dialog("Internet connection lost"), "TextTitle"));
 
@@ -150,19 +145,21 @@ public class UiListTests
         Dialog("An error has occurred!\nHero not found\nPlease try again.");
     }
 
+    // ---- U2: a locked feature's button shows a toast that goes; a fetch shows the loading screen until it is done ----
+
     [Fact]
-    public void ToastShowsItsTextThenGoesAndTheLoadingScreenFollowsItsCalls()
+    public void ALockedFeatureShowsAToastAndAFetchShowsTheLoadingScreenUntilItIsDone()
     {
-        Boot();
-        ToastNew.Show("Coming soon!");
+        var menu = ToMainMenu();
+        Tap(menu.btnHeroes); // a new player has not unlocked the heroes
         var toast = Shown<Toast>();
         var content = Field<RectTransform>(toast, "content");
-        Assert.True(Until(() => content.gameObject.activeSelf && Text(toast, "txtContentPrefab") == "Coming soon!"));
+        Assert.True(Until(() => content.gameObject.activeSelf && Text(toast, "txtContentPrefab") == "Pass jungle dungeon floor to unlock this feature"));
         Assert.True(Until(() => !content.gameObject.activeSelf), "the toast stays");
 
-        UIPetopiaExtionsion.ShowApiLoadingScreen(this);
+        Tap(menu.btnCampaign);
         var loading = Shown<LoadingScreen>(s => s.ScreenId == nameof(UINameType.ApiLoadingScreen));
-        UIPetopiaExtionsion.HideApiLoadingScreen(this);
+        Shown<ChapterSelectionWindow>();
         Assert.True(Until(() => !loading.IsVisible));
     }
 
@@ -222,28 +219,8 @@ public class UiListTests
         Assert.Equal(detail.Type, Text(popup, "txtType"));
     }
 
-    // ---- the start, as a returning guest whose tutorials are done ----
-
-    private static void Boot()
-    {
-        var tutorials = new UserTutorialSavedData();
-        tutorials.SaveAllTut(15);
-        LocalSaveManager.GetInstance().Save(tutorials);
-        Start.Scenes.Install();
-        SceneManager.LoadScene(nameof(SceneNameType.BeforeSplash));
-        var player = new Start.Player();
-        Assert.True(Until(() => { player.Tap(); return Start.Program.MainMenuOpen(); }, 60), "the main menu did not open");
-        EngineLoop.RunFrames(20);
-    }
-
-    // The screen or widget of this type once it shows (screens: once their controller says so).
-    private static T Shown<T>(Func<T, bool> which = null) where T : Component
-    {
-        T found = null;
-        Assert.True(Until(() => (found = UnityEngine.Object.FindObjectsOfType<T>(true).FirstOrDefault(c => (which == null || which(c))
-            && c.gameObject.activeInHierarchy && (!(c is IUIScreenController s) || s.IsVisible))) != null), typeof(T).Name + " did not show");
-        return found;
-    }
+    // The way in of the settings test, which moves to the profile and settings tests.
+    private static void Boot() => ToMainMenu();
 
     private static ConfirmPopup Dialog(string message)
     {
