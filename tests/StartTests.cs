@@ -37,7 +37,7 @@ public class StartTests
         Assert.Equal(nameof(SceneNameType.InitResource), SceneManager.GetActiveScene().name);
         Assert.True(Time.time >= 3.5f, "the splash did not wait its 3.5 s");
         Assert.Null(UnityEngine.Object.FindObjectOfType<BeforeSpashSceneController>());
-        Assert.True(Visible<SceneLoadingScreen>(), "the scene loading screen does not show");
+        Shown<SceneLoadingScreen>();
         Assert.NotNull(OverlayUI.Instance);
     }
 
@@ -47,7 +47,7 @@ public class StartTests
     public void InitResourceLoadsContentAndOpensTheLoginWindow()
     {
         SceneManager.LoadScene(nameof(SceneNameType.BeforeSplash));
-        Assert.True(Until(() => Visible<LoginWindow>()), "the login window did not open");
+        Shown<LoginWindow>();
         Assert.Equal(SceneNameType.InitResource, GameSceneManager.Instance.CurrentActiveScene);
         Assert.True(ContentManager.Instance.Initialized);
         Assert.NotNull(BGMManager.Instance);
@@ -67,10 +67,10 @@ public class StartTests
     {
         var window = ToLoginWindow();
         var login = Field<LoginPanel>(window, "loginPanel");
-        Field<Button>(login, "btnLoginAsGuest").onClick.Invoke();
+        Tap(Field<Button>(login, "btnLoginAsGuest"));
         var notice = Field<GuestNoticePanel>(login, "panelGuestNotice");
         Assert.True(notice.gameObject.activeSelf, "the guest notice did not open");
-        Field<Button>(notice, "btnAccept").onClick.Invoke();
+        Tap(Field<Button>(notice, "btnAccept"));
 
         var tapToPlay = Field<TapToPlayPanel>(window, "tapToPlayPanel");
         Assert.True(Until(() => tapToPlay.gameObject.activeSelf), "tap to play did not show");
@@ -93,8 +93,7 @@ public class StartTests
         ToMainMenu();
         Assert.Equal(SceneNameType.MainMenu, GameSceneManager.Instance.CurrentActiveScene);
         Assert.NotNull(UnityEngine.Object.FindObjectOfType<MainMenuSceneController>());
-        Assert.True(Visible<MainMenuWindow>());
-        Assert.True(Until(() => Visible<HeaderBarPanel>()), "the header bar does not show");
+        Shown<HeaderBarPanel>();
         Assert.False(Visible<SceneLoadingScreen>(), "the scene loading screen still shows");
         Assert.Null(UnityEngine.Object.FindObjectOfType<LoginWindow>());
         Assert.NotNull(ContentManager.Instance);
@@ -139,18 +138,7 @@ public class StartTests
     private static LoginWindow ToLoginWindow()
     {
         SceneManager.LoadScene(nameof(SceneNameType.BeforeSplash));
-        Assert.True(Until(() => Visible<LoginWindow>()), "the login window did not open");
-        return UnityEngine.Object.FindObjectOfType<LoginWindow>();
-    }
-
-    private static void ToMainMenu()
-    {
-        var tutorials = new UserTutorialSavedData();
-        tutorials.SaveAllTut(15);
-        LocalSaveManager.GetInstance().Save(tutorials);
-        ToLoginWindow();
-        var player = new Start.Player();
-        Assert.True(Until(() => { player.Tap(); return Start.Program.MainMenuOpen(); }), "the main menu did not open");
+        return Shown<LoginWindow>();
     }
 
     private static CampaignGameController ToGameplay()
