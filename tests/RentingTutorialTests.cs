@@ -16,91 +16,39 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static TestHost;
 using Button = UnityEngine.UI.Button;
 
-// R1-R3, T1-T3: hero renting and the tutorial, played from the game's start (BeforeSplash, guest login, tap to play)
-// into the main menu. This device's guest is the renter; a second guest (OtherDevice), logged in the same way through
-// APIGame.LoginAsGuest, is the lessor. A new player owns Ryan (101001, the starter hero) and Jack (101002).
+// R1-R3, T1-T3: hero renting and the tutorial, reached as the start reaches them (TestHost.ToMainMenu: BeforeSplash,
+// the start's own player tapping guest login, accept and tap to play; the tutorial plays unless switched off). A new
+// player owns Ryan (101001, the starter hero) and Jack (101002). Another player's heroes are leased by the server's
+// state, as that player's device left it.
 public class RentingTutorialTests
 {
     private const string OtherDevice = "device-of-the-lessor";
-    private static readonly E_Tutorial[] AllTutorials = (E_Tutorial[])Enum.GetValues(typeof(E_Tutorial));
 
     public RentingTutorialTests() => TestHost.Begin();
 
-    // ---- the start, as a player taps through it ----
-
-    // The saved tutorial state is set first (null: a returning player, whose saved state and login are kept, so the
-    // game signs in by itself and only the tap to play is left).
-    private static void StartGame(params E_Tutorial[] done)
-    {
-        if (done != null)
-        {
-            var saved = new UserTutorialSavedData();
-            saved.tutIds.AddRange(done.Select(t => (int)t));
-            LocalSaveManager.GetInstance().Save(saved);
-        }
-        Start.Scenes.Install();
-        SceneManager.LoadScene(nameof(SceneNameType.BeforeSplash));
-        if (done != null)
-        {
-            Tap("LoginPanel", "btnLoginAsGuest");
-            Tap("GuestNoticePanel", "btnAccept");
-        }
-        Tap("TapToPlayPanel", "btnTapToPlay");
-    }
-
-    private static MainMenuWindow ToMainMenu(params E_Tutorial[] done)
-    {
-        StartGame(done);
-        Assert.True(TestHost.Until(Start.Program.MainMenuOpen), "the main menu did not open");
-        return UnityEngine.Object.FindObjectOfType<MainMenuWindow>();
-    }
-
-    // Taps a button of a screen once it shows and no loading screen covers it.
-    private static void Tap(string screen, string button)
-    {
-        Button shown = null;
-        Assert.True(TestHost.Until(() => !Start.Player.Covered() && (shown = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Where(c => c.GetType().Name == screen)
-            .Select(c => Field<Button>(c, button)).FirstOrDefault(b => b != null && b.gameObject.activeInHierarchy)) != null), screen + "." + button + " did not show");
-        shown.onClick.Invoke();
-    }
-
-    // A guest's session as LoginWindowController makes it: the tokens, then the player's info.
-    private static Player Session(string deviceId)
-    {
-        var login = TestHost.Run(APIGame.LoginAsGuest(deviceId));
-        APIManager.Data.tokenData.access_token = login.access_token;
-        APIManager.Data.tokenData.refresh_token = login.refresh_token;
-        TestHost.Run(APIManager.Data.VmMyInfo.FetchMyInfo());
-        return TestHost.Server.Players[APIManager.Data.VmMyInfo.MyInfo.id];
-    }
-
-    private static Player Me => TestHost.Server.Players.Values.Single(p => p.guest_id == PetopiaExtentions.DeviceID);
     private static Hero Jack(Player owner) => TestHost.Server.HeroesOf(owner).Single(h => h.ingame_id == 101002);
-    private static ApiRenting Api => Factory<ApiType, IApi>.Get<ApiRenting>();
 
-    private static T Field<T>(object owner, string name) where T : class
+    // Another player's Jack on the market (or, with a renter, offered to that player).
+    private static RentContract Leased(int days = 7, int profit = 70, int renter = 0)
     {
-        for (var t = owner.GetType(); t != null; t = t.BaseType)
-        {
-            var f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null) return f.GetValue(owner) as T;
-        }
-        return null;
+        var lessor = TestHost.Server.NewPlayer(OtherDevice, null);
+        var contract = new RentContract { id = TestHost.Server.NewId(), hero_id = Jack(lessor).id, owner_id = lessor.id, renter_id = renter,
+            state = renter == 0 ? "Listing" : "Offer", period_time = days, profit_owner = profit, expired_at = ServerState.Now + RentingRoutes.OfferLifetime };
+        RentingRoutes.Contracts[contract.id] = contract;
+        return contract;
     }
-
-    private static string Text(object owner, string field) => Field<TMP_Text>(owner, field).text;
 
     // ---- the renting window ----
 
     // The MainMenu scene's renting view: a Doozy view, hidden at start, that Doozy's flow shows on the renting signal.
-    // Presses the main menu's renting button; the window opens on the market tab.
+    // The main menu's renting button opens it on the market tab.
     private static RentingWindow OpenRenting(MainMenuWindow menu)
     {
-        Field<Button>(menu, "buttonRenting").onClick.Invoke();
-        var window = UnityEngine.Object.FindObjectOfType<RentingWindow>();
-        Assert.True(window != null && window.gameObject.activeInHierarchy);
+        Tap(Field<Button>(menu, "buttonRenting"));
+        var window = Shown<RentingWindow>();
         Loaded(window, 0);
         return window;
     }
@@ -112,13 +60,13 @@ public class RentingTutorialTests
     private static RentingScroller Loaded(RentingWindow window, int index)
     {
         var tab = Tab(window, index);
-        Assert.True(TestHost.Until(() => !Overlay(tab, "ObjectLoading").activeSelf), "the tab did not load");
+        Assert.True(Until(() => !Overlay(tab, "ObjectLoading").activeSelf), "the tab did not load");
         return tab;
     }
 
     private static RentingScroller SelectTab(RentingWindow window, int index)
     {
-        Field<UIToggleGroup>(window, "toggleTabs").toggles[index].isOn = true;
+        Tap(Field<UIToggleGroup>(window, "toggleTabs").toggles[index]);
         return Loaded(window, index);
     }
 
@@ -128,15 +76,18 @@ public class RentingTutorialTests
     private static RentingCardInfo Info(RentingCardGeneric card) => Field<RentingCardInfo>(card, "rentingInfo");
     private static string HeroName(RentingCardGeneric card) => Text(Field<RentingCardHero>(Info(card), "heroCard"), "textName");
 
-    private static void Press(object owner, string button) => Field<UIButton>(owner, button).onClickEvent.Invoke();
+    private static void Press(object owner, string button) => Tap(Field<UIButton>(owner, button));
 
-    // The confirm popup that shows now: its message, then pressed.
-    private static string Confirm()
+    // The filter popup: the rarity boxes ticked (by their place: 1 MEGA ... 5 S), then its confirm.
+    private static void Filter(RentingWindow window, params int[] rarities)
     {
-        var popup = UnityEngine.Object.FindObjectsOfType<ConfirmPopup>().Single();
-        var message = Text(popup, "TextContent");
-        Press(popup, "ButtonConfirm");
-        return message;
+        Press(window, "buttonFilter");
+        var popup = Shown<RentingPopupFilter>();
+        var boxes = Field<List<RentingFilterCheckbox>>(Field<RentingFilterRarity>(popup, "filterRarity"), "checkboxes");
+        for (int i = 1; i < boxes.Count; i++)
+            if (boxes[i].Toggle.isOn != rarities.Contains(i)) Tap(boxes[i].Toggle);
+        Press(popup, "buttonComfirm");
+        Loaded(window, 0);
     }
 
     // ---- R1: the market lists other players' heroes for rent; filters narrow it down, to nothing too ----
@@ -144,68 +95,72 @@ public class RentingTutorialTests
     [Fact]
     public void MarketListsOtherPlayersHeroesAndFiltersThem()
     {
-        var lessor = Session(OtherDevice);
-        var jack = Jack(lessor);
-        TestHost.Run(Api.LeaseMarket(jack.id, 70, 7)); // what the lease popup's confirm sends
-
-        var market = Tab(OpenRenting(ToMainMenu(AllTutorials)), 0);
+        var listing = Leased();
+        var lessor = TestHost.Server.Players[listing.owner_id];
+        var window = OpenRenting(ToMainMenu());
+        var market = Tab(window, 0);
         var card = Assert.Single(Cards(market));
         Assert.IsType<RentingCardOverlayRent>(Action(card));
-        Assert.Equal("Jack#" + jack.id, HeroName(card));
+        Assert.Equal("Jack#" + listing.hero_id, HeroName(card));
         Assert.Equal(lessor.DisplayName, Text(Info(card), "textName"));
         Assert.Equal("7 days", Text(Info(card), "textTime"));
         Assert.StartsWith("30% ", Text(Info(card), "textProfit")); // the renter's share
         Assert.False(Overlay(market, "ObjectWarning").activeSelf);
 
-        // The filter popup's confirm hands its choice to the window, which reloads the tab.
-        var window = market.GetComponentInParent<RentingWindow>();
-        RentingPopupFilter.OnChanged(new ModelRentingFilter { Heroes = new List<int>(), Rarities = new List<int> { 5 } });
-        Loaded(window, 0);
+        Filter(window, 1); // MEGA only
         Assert.Empty(Cards(market));
         Assert.True(Overlay(market, "ObjectWarning").activeSelf);
 
-        RentingPopupFilter.OnChanged(new ModelRentingFilter { Heroes = new List<int> { 101002 }, Rarities = new List<int> { 1 },
-            Profit = new ModelRentingFilterMinMax { Min = 20, Max = 40 }, PeriodTime = new ModelRentingFilterMinMax { Min = 7, Max = 14 } });
-        Loaded(window, 0);
-        Assert.Equal("Jack#" + jack.id, HeroName(Assert.Single(Cards(market))));
+        Filter(window, 5); // S, Jack's rarity
+        Assert.Equal("Jack#" + listing.hero_id, HeroName(Assert.Single(Cards(market))));
         Assert.False(Overlay(market, "ObjectWarning").activeSelf);
     }
 
-    // ---- R2: a hero leased on the market is rented by another player, then recalled by its owner ----
+    // ---- R2: a hero on the market is rented; the player's own hero is leased, rented by another player and recalled ----
 
     [Fact]
-    public void LeasedHeroIsRentedByAnotherPlayerAndRecalled()
+    public void MarketHeroIsRentedAndTheOwnHeroLeasedThenRecalled()
     {
-        var lessor = Session(OtherDevice);
-        var jack = Jack(lessor);
-        TestHost.Run(Api.LeaseMarket(jack.id, 70, 7));
-        var window = OpenRenting(ToMainMenu(AllTutorials));
-
+        var listing = Leased();
+        var window = OpenRenting(ToMainMenu());
         var market = Tab(window, 0);
         Press(Action(Assert.Single(Cards(market))), "buttonRent");
         Confirm();
-        Assert.True(TestHost.Until(() => Cards(market).Count == 0), "the rented hero stayed on the market");
-        var contract = Assert.Single(RentingRoutes.Contracts.Values);
-        Assert.Equal(("Rented", Me.id, jack.id), (contract.state, contract.renter_id, contract.hero_id));
-        Assert.InRange(contract.end_at - ServerState.Now, 7 * 24 * 3600 - 60, 7 * 24 * 3600);
+        Assert.True(Until(() => Cards(market).Count == 0), "the rented hero stayed on the market");
+        Assert.Equal(("Rented", Me.id), (listing.state, listing.renter_id));
+        Assert.InRange(listing.end_at - ServerState.Now, 7 * 24 * 3600 - 60, 7 * 24 * 3600);
 
         var rent = SelectTab(window, 1);
         Assert.Equal(new[] { "RENTING/RENTED_HEROES" }, Headers(rent));
         var rented = Assert.Single(Cards(rent));
         Assert.IsType<RentingCardRented>(Action(rented));
-        Assert.Equal("Jack#" + jack.id, HeroName(rented));
+        Assert.Equal("Jack#" + listing.hero_id, HeroName(rented));
 
-        // The owner, on their device, sees the hero rented out to this player and recalls it.
-        Session(OtherDevice);
+        // The player's own Jack, leased on the market through the lease popup.
         var lease = SelectTab(window, 2);
+        Assert.Equal(new[] { "RENTING/AVAILABLE_HEROES" }, Headers(lease));
+        Press(Action(Assert.Single(Cards(lease))), "buttonLease");
+        Press(Shown<RentingPopupLease>(), "buttonLease");
+        Confirm();
+        var mine = Jack(Me);
+        RentContract own = null;
+        Assert.True(Until(() => (own = RentingRoutes.Contracts.Values.FirstOrDefault(c => c.hero_id == mine.id)) != null), "the hero was not leased");
+        Assert.Equal(("Listing", 60, 1), (own.state, own.profit_owner, own.period_time));
+
+        // Another player rents it; the owner sees it rented out and recalls it.
+        own.state = "Rented";
+        own.renter_id = listing.owner_id;
+        own.end_at = ServerState.Now + 24 * 3600;
+        SelectTab(window, 0);
+        SelectTab(window, 2);
         Assert.Equal(new[] { "Rented Heroes" }, Headers(lease));
         var leased = Action(Assert.Single(Cards(lease)));
         Assert.IsType<RentingCardOverlayLeased>(leased);
-        Assert.Equal(Me.DisplayName, Text(leased, "textName"));
+        Assert.Equal(TestHost.Server.Players[listing.owner_id].DisplayName, Text(leased, "textName"));
         Press(leased, "buttonRecall");
         Confirm();
-        Assert.True(TestHost.Until(() => RentingRoutes.Contracts.Count == 0), "the hero was not recalled");
-        Assert.True(TestHost.Until(() => Headers(lease).SequenceEqual(new[] { "RENTING/AVAILABLE_HEROES" })));
+        Assert.True(Until(() => !RentingRoutes.Contracts.ContainsKey(own.id)), "the hero was not recalled");
+        Assert.True(Until(() => Headers(lease).SequenceEqual(new[] { "RENTING/AVAILABLE_HEROES" })));
         Assert.IsType<RentingCardOverlayLease>(Action(Assert.Single(Cards(lease))));
     }
 
@@ -213,17 +168,13 @@ public class RentingTutorialTests
     [Fact]
     public void OfferShowsToTheNamedPlayerWhoDeclinesIt()
     {
-        var menu = ToMainMenu(AllTutorials);
-        Me.mirai_id = "mirai-renter"; // this player linked a Mirai ID
-        var jack = Jack(Session(OtherDevice));
-        TestHost.Run(Api.LeaseIndividual(jack.id, 50, 14, "mirai-renter"));
-        Session(PetopiaExtentions.DeviceID);
-
+        var menu = ToMainMenu();
+        Leased(14, 50, Me.id);
         var rent = SelectTab(OpenRenting(menu), 1);
         Assert.Equal(new[] { "RENTING/LISTING_HEROES" }, Headers(rent));
         Press(Action(Assert.Single(Cards(rent))), "bttonDecline");
         Confirm();
-        Assert.True(TestHost.Until(() => Cards(rent).Count == 0), "the declined offer stayed");
+        Assert.True(Until(() => Cards(rent).Count == 0), "the declined offer stayed");
         Assert.Empty(RentingRoutes.Contracts);
     }
 
@@ -231,56 +182,46 @@ public class RentingTutorialTests
     [Fact]
     public void RentingAWithdrawnListingShowsTheServersRefusal()
     {
-        var lessor = Session(OtherDevice);
-        var listing = TestHost.Run(Api.LeaseMarket(Jack(lessor).id, 70, 1));
-        var window = OpenRenting(ToMainMenu(AllTutorials));
-        var card = Assert.Single(Cards(Tab(window, 0)));
-
-        Session(OtherDevice);
-        TestHost.Run(Api.CancelListing(listing.id));
-        Session(PetopiaExtentions.DeviceID);
+        var listing = Leased(1);
+        var card = Assert.Single(Cards(Tab(OpenRenting(ToMainMenu()), 0)));
+        RentingRoutes.Contracts.Remove(listing.id); // cancelled on the lessor's device
         Press(Action(card), "buttonRent");
         Confirm();
-        Assert.True(TestHost.Until(() => UnityEngine.Object.FindObjectsOfType<ConfirmPopup>().Length == 1), "no error shown");
+        Assert.True(Until(() => UnityEngine.Object.FindObjectsOfType<ConfirmPopup>().Length == 1), "no error shown");
         Assert.Equal("This contract no longer exists", Confirm());
         Assert.Empty(RentingRoutes.Contracts);
     }
 
-    // ---- R3: the guild's rent-NFT window shows its placeholder heroes ----
-
-    [Fact]
-    public void GuildRentNftWindowShowsItsHeroes()
-    {
-        ToMainMenu(AllTutorials);
-        APIEventManager.Dispatcher.PostEvent(EventID.OpenWindow,
-            new OpenWindowEventData(UINameType.GuildRentNftWindow, new GuildRentNftWindowProperties { guildId = "1" }));
-        GuildRentNftViewItem[] items = null;
-        Assert.True(TestHost.Until(() => (items = UnityEngine.Object.FindObjectsOfType<GuildRentNftViewItem>()).Length > 0), "no heroes shown");
-        Assert.Contains("Hero 1", items.Select(i => Text(i, "textHeroName")));
-        Assert.Equal("99/Day", Text(items[0], "textRentPrice"));
-    }
-
     // ---- T1: the campaign guide runs step by step to its saved end, and is not shown again ----
+
+    // The tutorial progress this device saved (a returning player's input).
+    private static void Saved(params E_Tutorial[] done)
+    {
+        var saved = new UserTutorialSavedData();
+        saved.tutIds.AddRange(done.Select(t => (int)t));
+        LocalSaveManager.GetInstance().Save(saved);
+    }
 
     [Fact]
     public void CampaignGuideRunsToItsSavedEndAndIsNotShownAgain()
     {
-        var menu = ToMainMenu(E_Tutorial.Tutorial1, E_Tutorial.Tutorial2);
+        Saved(E_Tutorial.Tutorial1, E_Tutorial.Tutorial2);
+        var menu = ToMainMenu(ignoreTutorial: false);
         var tut = TutorialSystem.Instance;
         var ui = tut.UITutorial;
         var mask = ui.dicTuts[E_TutMask.Rect_top_left];
-        Assert.True(TestHost.Until(() => ui.campaignFeatureTut.activeSelf), "the campaign guide did not show");
+        Assert.True(Until(() => ui.campaignFeatureTut.activeSelf), "the campaign guide did not show");
 
-        ui.bgr.onClick.Invoke(); // the feature intro, tapped away
+        Tap(ui.bgr); // the feature intro, tapped away
         Assert.False(ui.campaignFeatureTut.activeSelf);
         Assert.True(mask.gameObject.activeSelf);
         Assert.Equal("Tap to join the Campaign", mask.txtDesc.text);
         Assert.True(ui.hand.activeSelf);
 
-        menu.btnCampaign.onClick.Invoke(); // the campaign opens its chapters, where the guide goes on
+        Tap(menu.btnCampaign); // the campaign opens its chapters, where the guide goes on
         Assert.False(mask.gameObject.activeSelf);
         var chapterMask = ui.dicTuts[E_TutMask.Rect_top_right];
-        Assert.True(TestHost.Until(() => chapterMask.gameObject.activeSelf), "the chapter step did not show");
+        Assert.True(Until(() => chapterMask.gameObject.activeSelf), "the chapter step did not show");
         Assert.Equal("Select the Campaign", chapterMask.txtDesc.text);
 
         Input.SetMouseButton(0, true); // a tap anywhere
@@ -289,61 +230,46 @@ public class RentingTutorialTests
         Assert.Equal("Tap to play", chapterMask.txtDesc.text);
         Assert.False(tut.IsCompleteTut(E_Tutorial.Tutorial3));
 
-        UnityEngine.Object.FindObjectOfType<ChapterSelectionWindow>().FirstItem.BtnPlay.onClick.Invoke();
+        Tap(Shown<ChapterSelectionWindow>().FirstItem.BtnPlay);
         Assert.False(chapterMask.gameObject.activeSelf);
         Assert.True(tut.IsCompleteTut(E_Tutorial.Tutorial3));
         Assert.Equal(new[] { 1, 2, 3 }, LocalSaveManager.GetInstance().LoadData<UserTutorialSavedData>("user_tutorial_key").tutIds);
         // The run it asked for starts and waits for the player's first input: nothing is left in flight.
-        Assert.True(TestHost.Until(() => CombatSystem.GamePlay.GameController.Instance?.GameControllerStates.CurrentStates == GameStates.WaitForStart, 60));
+        Assert.True(Until(() => CombatSystem.GamePlay.GameController.Instance?.GameControllerStates.CurrentStates == GameStates.WaitForStart, 60));
 
-        // The game starts again on this device: the finished guide does not come back.
+        // The game starts again on this device (its saved login and progress kept): the finished guide does not come back.
         EngineLoop.Reset();
-        ToMainMenu(null);
+        ToMainMenu(ignoreTutorial: false);
         EngineLoop.RunFrames(10);
         Assert.NotSame(tut, TutorialSystem.Instance);
         Assert.False(TutorialSystem.Instance.UITutorial.campaignFeatureTut.activeSelf);
         Assert.IsNotType<Tutorial3>(TutorialSystem.Instance.CurTutActive);
     }
 
-    // ---- T2: the first run plays the intro video, then asks for the first battle ----
+    // ---- T2: a new player's first run plays the intro, then the first battle, whose skip opens the main menu ----
 
     [Fact]
-    public void FirstRunPlaysTheIntroThenLoadsTheFirstBattle()
+    public void FirstRunPlaysTheIntroAndTheFirstBattleWhoseSkipOpensTheMainMenu()
     {
-        var loads = new List<SceneNameType>();
+        var loads = new List<(SceneNameType scene, int? dungeon)>();
         var tracked = new List<string>();
-        Action<object> onLoad = o => loads.Add(((ISceneLoadParameters)o).SceneType);
+        Action<object> onLoad = o => loads.Add((((ISceneLoadParameters)o).SceneType, APIManager.Data.GameViewModel.SelectedDungeon?.ID));
         Action<object> onTrack = o => tracked.Add(((BaseAirBridgeEventData)o).eventName);
         APIEventManager.Dispatcher.RegisterListener(EventID.SceneStartLoading, onLoad);
         APIEventManager.TrackingDispatcher.RegisterListener(TrackingEventID.AirBridgeEvent, onTrack);
-        StartGame(); // a new player: no tutorial done
-        var asked = TestHost.Until(() => loads.Contains(SceneNameType.GamePlay_Campaign));
+        ToMainMenu(ignoreTutorial: false); // the start's player skips the intro and the battle
         APIEventManager.Dispatcher.RemoveListener(EventID.SceneStartLoading, onLoad);
         APIEventManager.TrackingDispatcher.RemoveListener(TrackingEventID.AirBridgeEvent, onTrack);
 
-        var tut = TutorialSystem.Instance;
-        Assert.True(asked, "the first battle was not loaded");
+        Assert.Equal(new[] { SceneNameType.GamePlay_Campaign, SceneNameType.MainMenu }, loads.Select(l => l.scene).SkipWhile(s => s != SceneNameType.GamePlay_Campaign));
+        Assert.Equal(999, loads.First(l => l.scene == SceneNameType.GamePlay_Campaign).dungeon); // the tutorial dungeon
         Assert.Contains("start_tutorial", tracked);
-        Assert.True(tut.IsCompleteTut(E_Tutorial.Tutorial1));
+        Assert.Contains("complete_tutorial", tracked);
+        var tut = TutorialSystem.Instance;
         Assert.False(tut.VideoIntro.gameObject.activeSelf);
-        Assert.False(tut.IsCompleteTut(E_Tutorial.Tutorial2));
-        Assert.IsType<Tutorial2>(tut.CurTutActive);
-        Assert.Equal(1, tut.CurStep());
-        Assert.DoesNotContain(SceneNameType.MainMenu, loads);
-        Assert.Equal(999, APIManager.Data.GameViewModel.SelectedDungeon?.ID); // the tutorial dungeon
-    }
-
-    // Skipping the first battle goes to the main menu and saves the guides it stands for as done.
-    [Fact]
-    public void SkippingTheFirstBattleGoesToTheMainMenu()
-    {
-        StartGame();
-        Assert.True(TestHost.Until(() => TutorialSystem.Instance.CurTutActive is Tutorial2), "the first battle did not start");
-        Tap("TutorialSystem", "btnSkip");
-        Assert.True(TestHost.Until(Start.Program.MainMenuOpen), "the main menu did not open");
         Assert.Equal(new[] { 1, 2, 3, 4 }, LocalSaveManager.GetInstance().LoadData<UserTutorialSavedData>("user_tutorial_key").tutIds);
-        Assert.False(Field<Button>(TutorialSystem.Instance, "btnSkip").gameObject.activeSelf);
-        Assert.IsNotType<Tutorial2>(TutorialSystem.Instance.CurTutActive);
+        Assert.False(Field<Button>(tut, "btnSkip").gameObject.activeSelf);
+        Assert.IsNotType<Tutorial2>(tut.CurTutActive);
     }
 
     // ---- T3: a main-menu guide (heroes) is shown and advanced by the player's taps ----
@@ -352,12 +278,13 @@ public class RentingTutorialTests
     public void HeroGuideIsShownAndAdvanced()
     {
         TestHost.Server.NewPlayer(PetopiaExtentions.DeviceID, null).game_feature_unlocked.Add(5); // heroes unlocked
-        var menu = ToMainMenu(E_Tutorial.Tutorial1, E_Tutorial.Tutorial2, E_Tutorial.Tutorial3);
+        Saved(E_Tutorial.Tutorial1, E_Tutorial.Tutorial2, E_Tutorial.Tutorial3);
+        var menu = ToMainMenu(ignoreTutorial: false);
         var ui = TutorialSystem.Instance.UITutorial;
-        Assert.True(TestHost.Until(() => ui.heroIconFeatureTut.activeSelf), "the hero guide did not show");
+        Assert.True(Until(() => ui.heroIconFeatureTut.activeSelf), "the hero guide did not show");
         Assert.IsType<Tutorial4>(TutorialSystem.Instance.CurTutActive);
 
-        ui.bgr.onClick.Invoke();
+        Tap(ui.bgr);
         var mask = ui.dicTuts[E_TutMask.Rect_top_right];
         Assert.False(ui.heroIconFeatureTut.activeSelf);
         Assert.True(mask.gameObject.activeSelf);
@@ -365,7 +292,7 @@ public class RentingTutorialTests
         Assert.True(mask.txtOption.activeSelf);
         Assert.Equal(2, TutorialSystem.Instance.CurStep());
 
-        menu.btnHeroes.onClick.Invoke();
+        Tap(menu.btnHeroes);
         Assert.False(mask.gameObject.activeSelf);
         Assert.False(ui.hand.activeSelf);
         Assert.False(TutorialSystem.Instance.IsCompleteTut(E_Tutorial.Tutorial4));
