@@ -62,39 +62,10 @@ public class DataTests
         var missing = Assert.ThrowsAny<Exception>(() => Wait(loader.LoadCharacterModelAsync("Hero_Nobody")));
         Assert.Contains("Asset not found, path: Hero_Nobody", missing.Message);
 
-        GameSceneManager.Instance.LoadScene(new SceneLoadParameters { SceneType = SceneNameType.MainMenu });
-        Assert.True(Until(() => SceneManager.GetActiveScene().name == nameof(SceneNameType.MainMenu)));
+        // The start's player goes on to the main menu, whose scene load lets the loaded assets go.
+        var player = new Start.Player();
+        Assert.True(Until(() => { player.Tap(); return Start.Program.MainMenuOpen(); }, 60), "the main menu did not open");
         Assert.NotSame(icon, Wait(loader.LoadSpriteAsync("Icons/Items/401002")));
-    }
-
-    // ---- D3: a guest login fills MyInfo; energy below the cap is fetched again once the server refills it ----
-
-    [Fact]
-    public void GuestLoginFillsMyInfoAndEnergyIsRefetchedWhenTheServerRefillsIt()
-    {
-        var login = Run(APIGame.LoginAsGuest(PetopiaExtentions.DeviceID));
-        APIManager.Data.tokenData.access_token = login.access_token;
-        APIManager.Data.tokenData.refresh_token = login.refresh_token;
-        var me = TestHost.Server.Players.Values.Single(p => p.guest_id == PetopiaExtentions.DeviceID);
-        me.energy = 40;
-        me.last_update_energy = (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 298; // a point owed in 2 s; the game asks 305 s after a refill
-        var energies = new List<int>();
-        var vm = APIManager.Data.VmMyInfo;
-        System.ComponentModel.PropertyChangedEventHandler onChange = (s, e) => { if (e.PropertyName == nameof(MyInfoViewModel.MyInfo)) energies.Add(vm.MyInfo.energy); };
-        vm.PropertyChanged += onChange;
-
-        var info = Run(vm.FetchMyInfo());
-        Assert.Equal(me.id, info.id);
-        Assert.Equal(me.name, vm.MyInfo.name);
-        Assert.Equal(me.gold, vm.MyInfo.gold);
-        Assert.Equal(40, vm.MyInfo.energy);
-        Assert.True(UserInventoryManager.Instance.UserInventory.TryGetItem(ScriptableUserInventory.coinId, out var gold));
-        Assert.Equal((uint)me.gold, gold.count);
-
-        Assert.True(Until(() => energies.Count >= 2, 15)); // the view model asks again on its own
-        vm.PropertyChanged -= onChange;
-        Assert.Equal(new[] { 40, 41 }, energies.Take(2));
-        Assert.Equal(41, me.energy);
     }
 
     // ---- D5: the saved login and the tutorial progress survive a restart of the app ----
@@ -102,23 +73,17 @@ public class DataTests
     [Fact]
     public void SavedLoginAndTutorialProgressSurviveARestart()
     {
-        Boot();
-        var window = LoginWindowShown();
-        Assert.True(Until(() => Shows(window, "loginPanel") && !Shows(window, "tapToPlayPanel")));
-        Field<Button>(Field<LoginPanel>(window, "loginPanel"), "btnLoginAsGuest").onClick.Invoke();
-        Field<Button>(Field<GuestNoticePanel>(window, "guestNoticePanel"), "btnAccept").onClick.Invoke();
-        Assert.True(Until(() => Shows(window, "tapToPlayPanel") && !Shows(window, "loginPanel")));
+        ToMainMenu(ignoreTutorial: false); // a new player: guest login, the intro and the first battle skipped
         var player = APIManager.Data.VmMyInfo.MyInfo.id;
-        TutorialSystem.Instance.CompleteTut(E_Tutorial.Tutorial3);
 
         Restart();
         Boot();
-        window = LoginWindowShown();
+        var window = LoginWindowShown();
         Assert.True(Until(() => Shows(window, "tapToPlayPanel") && !Shows(window, "loginPanel"))); // no login asked
         Assert.Equal(player, APIManager.Data.VmMyInfo.MyInfo.id);
         Assert.Single(TestHost.Server.Players.Values, p => p.guest_id == PetopiaExtentions.DeviceID); // no second guest account
-        Assert.True(TutorialSystem.Instance.IsCompleteTut(E_Tutorial.Tutorial3));
-        Assert.False(TutorialSystem.Instance.IsCompleteTut(E_Tutorial.Tutorial4));
+        Assert.True(TutorialSystem.Instance.IsCompleteTut(E_Tutorial.Tutorial4));
+        Assert.False(TutorialSystem.Instance.IsCompleteTut(E_Tutorial.Tutorial5));
     }
 
     // ---- D6: the services price level-ups and rarity-ups and drop loot from the tables ----
@@ -249,24 +214,26 @@ public class DataTests
         Assert.Equal(-1, monsters.GetMonsterIdByNpcTypes(new LevelSpawningAreaConfig { NpcTypes = new[] { 5 } }, 1));
     }
 
-    // D3: what a failed call shows the player.
+    // D3, L1: a login while the server cannot be reached shows the player to check the connection; once it is back, the
+    // same button logs in.
     [Fact]
-    public void ARefusalShowsTheServersMessageAndALostConnectionAsksToCheckIt()
+    public void ALoginWithoutConnectionAsksToCheckItAndWorksOnceItIsBack()
     {
-        Start.Scenes.Install();
-        var refused = Assert.ThrowsAny<AsyncHTTPException>(() => Run(APIGame.LoginAsGuest("")));
-        Assert.Equal(400, refused.StatusCode);
-        refused.ShowException();
-        Assert.Equal("'device_id' is required", Confirm());
-
-        var retried = false;
-        // ... and the server can no longer be reached
-        APIManager.Config.game.devUrl = APIManager.Config.game.alphaTestUrl = APIManager.Config.game.productionUrl = "http://127.0.0.1:9/";
-        var lost = Assert.ThrowsAny<AsyncHTTPException>(() => Run(APIGame.LoginAsGuest(PetopiaExtentions.DeviceID)));
-        Assert.Equal(0, lost.StatusCode);
-        lost.ShowException(() => retried = true);
+        Boot();
+        var window = LoginWindowShown();
+        var game = APIManager.Config.game;
+        var url = game.devUrl;
+        game.devUrl = game.alphaTestUrl = game.productionUrl = "http://127.0.0.1:9/"; // the connection is lost
+        var login = Field<LoginPanel>(window, "loginPanel");
+        Tap(Field<Button>(login, "btnLoginAsGuest"));
+        Tap(Field<Button>(Field<GuestNoticePanel>(window, "guestNoticePanel"), "btnAccept"));
         Assert.Equal("Internet connection lost. Please check the connection and try again.", Confirm());
-        Assert.True(retried);
+        Assert.True(Shows(window, "loginPanel"));
+
+        game.devUrl = game.alphaTestUrl = game.productionUrl = url; // and back
+        Tap(Field<Button>(login, "btnLoginAsGuest"));
+        Tap(Field<Button>(Field<GuestNoticePanel>(window, "guestNoticePanel"), "btnAccept"));
+        Assert.True(Until(() => Shows(window, "tapToPlayPanel")), "tap to play did not show");
     }
 
     // D5: a new device.

@@ -5,7 +5,7 @@ using Xunit;
 // D4: the event bus (APIEventManager) and the timers (TimerService / NormalTimeListener) driven by the loop.
 public class EventBusAndTimerTests
 {
-    public EventBusAndTimerTests() => EngineLoop.Reset();
+    public EventBusAndTimerTests() => TestHost.Begin(); // a fresh bus: no listeners of earlier tests
 
     [Fact]
     public void PostedEventReachesListenersUntilRemoved()
@@ -37,12 +37,15 @@ public class EventBusAndTimerTests
     [Fact]
     public void TimerListenerEndsAfterItsDuration()
     {
-        new GameObject("Timer").AddComponent<TimerService>();
+        // The timer service the InitResource scene holds.
+        Start.Scenes.Install();
+        UnityEngine.SceneManagement.SceneManager.LoadScene(nameof(SceneNameType.BeforeSplash));
+        Assert.True(TestHost.Until(() => TimerService.Instance != null));
         bool ended = false;
         var progress = new List<float>();
         var timer = new NormalTimeListener { EndListener = () => ended = true, UpdateProgressListener = (p, _) => progress.Add(p) };
         timer.StartSub(30); // milliseconds of game time (TimerService reads the clock)
         Assert.True(EngineLoop.RunUntil(() => ended, 1000000));
-        Assert.Empty(TimerService.Instance._listeners);
+        Assert.DoesNotContain(timer, TimerService.Instance._listeners);
     }
 }

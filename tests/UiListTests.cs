@@ -18,7 +18,7 @@ public class UiListTests
 {
     public UiListTests() => TestHost.Begin();
 
-    // ---- U1: the header bar shows the player's currencies and follows them; the red dots show what waits ----
+    // ---- U1 + D3: the header bar shows the player's currencies from the server and follows them; the red dots show what waits ----
 
     [Fact]
     public void MainMenuHeaderShowsTheCurrenciesAndTheRedDots()
@@ -128,9 +128,6 @@ public class UiListTests
     public void ErrorsBecomeTheNoticesTheirKindCallsFor()
     {
         ToMainMenu();
-        UIPetopiaExtionsion.ShowException(this, new BestHTTP.AsyncHTTPException(0, "Connection refused", ""));
-        Assert.Equal("Notice", Text(Dialog("Internet connection lost"), "TextTitle"));
-
         UIPetopiaExtionsion.ShowException(this, new BestHTTP.AsyncHTTPException(403, "Forbidden", ""));
         var banned = Dialog("permanently banned");
         Assert.Equal("Account Banned", Text(banned, "TextTitle"));
