@@ -12,11 +12,11 @@ public class EventBusAndTimerTests
     {
         var received = new List<object>();
         System.Action<object> listener = received.Add;
-        APIEventManager.Dispatcher.RegisterListener(EventID.OpenWindow, listener);
-        var data = new OpenWindowEventData(UINameType.ShopWindow);
-        APIEventManager.Dispatcher.PostEvent(EventID.OpenWindow, data);
-        APIEventManager.Dispatcher.RemoveListener(EventID.OpenWindow, listener);
-        APIEventManager.Dispatcher.PostEvent(EventID.OpenWindow, data);
+        APIEventManager.Dispatcher.RegisterListener(EventID.GameBegin, listener);
+        var data = new object();
+        APIEventManager.Dispatcher.PostEvent(EventID.GameBegin, data);
+        APIEventManager.Dispatcher.RemoveListener(EventID.GameBegin, listener);
+        APIEventManager.Dispatcher.PostEvent(EventID.GameBegin, data);
         Assert.Equal(new object[] { data }, received);
     }
 

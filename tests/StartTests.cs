@@ -85,6 +85,21 @@ public class StartTests
         Assert.NotEmpty(APIManager.Data.GameViewModel.allDungeons);
     }
 
+    // ---- L1: a social sign-in on the login window's Mirai panel registers the game account for that Mirai user ----
+
+    [Fact]
+    public void SocialSignInRegistersTheGameAccountAndReachesTapToPlay()
+    {
+        var window = ToLoginWindow();
+        var google = Shown<LoginMiraiIDPanel>().GetComponentsInChildren<Button>().Single(b => b.name == "buttonGoogle");
+        Tap(google);
+        Assert.True(Until(() => Field<TapToPlayPanel>(window, "tapToPlayPanel").gameObject.activeSelf), "tap to play did not show");
+        var me = Server.Players[APIManager.Data.VmMyInfo.MyInfo.id];
+        Assert.Equal(Mirai.MiraiID.UserProfile.userId, me.mirai_id);
+        Assert.Null(me.guest_id);
+        Assert.False(LoginSavedDataHerlper.GetSavedData().isLoginGuest);
+    }
+
     // ---- S3: tap to play (tutorials done) opens the main menu: its start window and header bar ----
 
     [Fact]

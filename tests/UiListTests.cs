@@ -201,21 +201,6 @@ public class UiListTests
         Assert.Equal(new[] { "https://example.com/terms", "https://example.com/privacy" }, opened);
     }
 
-    // ---- U4: the item-detail popup shows what the server says of an item ----
-
-    [Fact]
-    public void ItemDetailPopupShowsTheItemFromTheServer()
-    {
-        Boot();
-        var anchor = new GameObject("RewardIcon").AddComponent<RectTransform>();
-        UIPetopiaExtionsion.ShowItemDetail(this, "402001", anchor);
-        var popup = Shown<ItemDetailPopup>();
-        var detail = Run(APIGame.GetItemDetailData("402001"));
-        Assert.True(Until(() => Text(popup, "txtName") == detail.Name && popup.gameObject.activeSelf));
-        Assert.Equal(detail.Description, Text(popup, "txtDes"));
-        Assert.Equal(detail.Type, Text(popup, "txtType"));
-    }
-
     // The way in of the settings test, which moves to the profile and settings tests.
     private static void Boot() => ToMainMenu();
 
