@@ -78,7 +78,7 @@ public class DataTests
 
         Restart();
         Boot();
-        var window = LoginWindowShown();
+        var window = Shown<LoginWindow>();
         Assert.True(Until(() => Shows(window, "tapToPlayPanel") && !Shows(window, "loginPanel"))); // no login asked
         Assert.Equal(player, APIManager.Data.VmMyInfo.MyInfo.id);
         Assert.Single(TestHost.Server.Players.Values, p => p.guest_id == PetopiaExtentions.DeviceID); // no second guest account
@@ -220,7 +220,7 @@ public class DataTests
     public void ALoginWithoutConnectionAsksToCheckItAndWorksOnceItIsBack()
     {
         Boot();
-        var window = LoginWindowShown();
+        var window = Shown<LoginWindow>();
         var game = APIManager.Config.game;
         var url = game.devUrl;
         game.devUrl = game.alphaTestUrl = game.productionUrl = "http://127.0.0.1:9/"; // the connection is lost
@@ -280,13 +280,6 @@ public class DataTests
         EngineLoop.Reset();
         typeof(PlayerPrefs).GetField("values", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         APIManager.ClearLogout();
-    }
-
-    private static LoginWindow LoginWindowShown()
-    {
-        LoginWindow window = null;
-        Assert.True(Until(() => (window = UnityEngine.Object.FindObjectsOfType<LoginWindow>().FirstOrDefault(w => w.gameObject.activeInHierarchy)) != null));
-        return window;
     }
 
     private static bool Shows(LoginWindow window, string panel) => Field<Component>(window, panel).gameObject.activeSelf;

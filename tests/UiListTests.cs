@@ -11,7 +11,7 @@ using UnityEngine.UI;
 using Xunit;
 using static TestHost;
 
-// U1-U4, Q4 and the lists: the main menu hub, the UI framework (windows, popups, dialogs, toasts, loading screens),
+// U1, U2, Q4 and the lists: the main menu hub, the UI framework (windows, popups, dialogs, toasts, loading screens),
 // settings, widgets, and lists whose cells the list libraries build from the game's data. Each test reaches the main
 // menu as the start does (TestHost.ToMainMenu) and taps the controls of the screens the scene table built.
 public class UiListTests
