@@ -34,11 +34,14 @@ public class RentingTutorialTests
     // Another player's Jack on the market (or, with a renter, offered to that player).
     private static RentContract Leased(int days = 7, int profit = 70, int renter = 0)
     {
-        var lessor = TestHost.Server.NewPlayer(OtherDevice, null);
-        var contract = new RentContract { id = TestHost.Server.NewId(), hero_id = Jack(lessor).id, owner_id = lessor.id, renter_id = renter,
-            state = renter == 0 ? "Listing" : "Offer", period_time = days, profit_owner = profit, expired_at = ServerState.Now + RentingRoutes.OfferLifetime };
-        RentingRoutes.Contracts[contract.id] = contract;
-        return contract;
+        lock (TestHost.Server)
+        {
+            var lessor = TestHost.Server.NewPlayer(OtherDevice, null);
+            var contract = new RentContract { id = TestHost.Server.NewId(), hero_id = Jack(lessor).id, owner_id = lessor.id, renter_id = renter,
+                state = renter == 0 ? "Listing" : "Offer", period_time = days, profit_owner = profit, expired_at = ServerState.Now + RentingRoutes.OfferLifetime };
+            RentingRoutes.Contracts[contract.id] = contract;
+            return contract;
+        }
     }
 
     // ---- the renting window ----
@@ -148,9 +151,7 @@ public class RentingTutorialTests
         Assert.Equal(("Listing", 60, 1), (own.state, own.profit_owner, own.period_time));
 
         // Another player rents it; the owner sees it rented out and recalls it.
-        own.state = "Rented";
-        own.renter_id = listing.owner_id;
-        own.end_at = ServerState.Now + 24 * 3600;
+        lock (TestHost.Server) (own.state, own.renter_id, own.end_at) = ("Rented", listing.owner_id, ServerState.Now + 24 * 3600);
         SelectTab(window, 0);
         SelectTab(window, 2);
         Assert.Equal(new[] { "Rented Heroes" }, Headers(lease));
@@ -184,7 +185,7 @@ public class RentingTutorialTests
     {
         var listing = Leased(1);
         var card = Assert.Single(Cards(Tab(OpenRenting(ToMainMenu()), 0)));
-        RentingRoutes.Contracts.Remove(listing.id); // cancelled on the lessor's device
+        lock (TestHost.Server) RentingRoutes.Contracts.Remove(listing.id); // cancelled on the lessor's device
         Press(Action(card), "buttonRent");
         Confirm();
         Assert.True(Until(() => UnityEngine.Object.FindObjectsOfType<ConfirmPopup>().Length == 1), "no error shown");

@@ -41,7 +41,7 @@ public class UiListTests
         Assert.Equal(41, Me.energy);
 
         // The daily quest claimed (on another device): the dot goes once the hub shows again.
-        Me.Claimed.Add("daily:daily-login:" + GameServer.ServerState.Today);
+        lock (TestHost.Server) Me.Claimed.Add("daily:daily-login:" + GameServer.ServerState.Today);
         Tap(menu.btnCampaign);
         Shown<ChapterSelectionWindow>();
         Tap(Field<Button>(header, "buttonBack"));
@@ -112,7 +112,7 @@ public class UiListTests
     public void AServerRefusalShowsItsNoticeWhichClosesOnItsButton()
     {
         ToMainMenu();
-        foreach (var mail in TestHost.Server.Mails.Values.Where(m => m.owner == Me.id)) mail.claimed = true; // claimed on another device
+        lock (TestHost.Server) foreach (var mail in TestHost.Server.Mails.Values.Where(m => m.owner == Me.id)) mail.claimed = true; // claimed on another device
         Tap(Field<Button>(Shown<HeaderBarComponent>(), "buttonMail"));
         var mailbox = Shown<MailBoxPopup>();
         Assert.True(Until(() => Cells(Field<MailBrowserScrollView>(mailbox, "mailBrowserScrollView")).Count == 2));
