@@ -122,6 +122,10 @@ namespace GameServer
         public bool useGameItem;
         public int itemTypePrice, price, limit;
         public float storePrice;
+        // "daily" or "weekly": the limit holds for that period, then the pack is on sale again (else for all time).
+        public string limitType;
+        // Given free, once, to a player who has made a store purchase.
+        public bool firstPurchaseReward;
         public List<(int item, int amount, int rarity)> Items = new List<(int, int, int)>();
     }
 

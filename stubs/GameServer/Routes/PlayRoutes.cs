@@ -244,7 +244,7 @@ namespace GameServer
                 return rank;
             });
 
-            // ---- lunar event (check-in and shop) and mystical shop: items bought with gems, up to a limit each ----
+            // ---- lunar event (check-in and shop) and mystical shop: items bought with gems (the lunar shop's with envelopes), up to a limit each ----
             r.Get("/v1/lunar-event", q => new JArray(SpecialShop(s, q.Player, LunarEventId, "ValentineLunarItemId")));
             r.Post("/v1/lunar-event/buy", q => BuySpecial(s, q, LunarEventId));
             r.Get("/v1/mystical-shop", q => new JArray(SpecialShop(s, q.Player, MysticalEventId, "MysticalItemID")));
@@ -260,6 +260,7 @@ namespace GameServer
                 q.Player.Claimed.Add("lunar:" + ServerState.Today);
                 q.Player.AddCount("lunar:days");
                 s.Give(q.Player, Items.Gold, 200 * day);
+                if (day == 7) s.Give(q.Player, LunarHero, 1);
                 return true;
             });
 
@@ -279,21 +280,23 @@ namespace GameServer
             });
             r.Post("/v1/online-gift/enable-roll", q => { q.Player.NextRollAt = 0; return true; });
 
-            // ---- daily login reward: 7 days in turn, one a day ----
+            // ---- daily login reward: 7 days in turn, one a day; a new player's first seven days are its beginner rewards ----
             r.Get("/v1/daily-reward", q =>
             {
                 var p = q.Player;
                 bool claimedToday = p.DailyLastClaim == ServerState.Today;
                 int next = p.DailyDaysClaimed % 7 + 1, inCycle = claimedToday ? (p.DailyDaysClaimed - 1) % 7 + 1 : next - 1;
+                bool beginner = p.DailyDaysClaimed < 7 || p.DailyDaysClaimed == 7 && claimedToday;
                 return new JObject
                 {
-                    ["today"] = claimedToday ? inCycle : next, ["now"] = ServerState.Now, ["beginner_rewards"] = new JArray(),
-                    ["daily_rewards"] = new JArray(Enumerable.Range(1, 7).Select(day => new JObject
+                    ["today"] = claimedToday ? inCycle : next, ["now"] = ServerState.Now,
+                    [beginner ? "beginner_rewards" : "daily_rewards"] = new JArray(Enumerable.Range(1, 7).Select(day => new JObject
                     {
                         ["day"] = day, ["item_ids"] = new JArray(DailyItem(day).ToString()), ["item_values"] = new JArray(DailyAmount(day)), ["item_rarities"] = new JArray(0),
                         ["equipment_ids"] = new JArray(), ["equipment_values"] = new JArray(), ["equipment_rarities"] = new JArray(), ["hero_id"] = null,
                         ["claimed"] = day <= inCycle, ["can_claim"] = !claimedToday && day == next,
                     })),
+                    [beginner ? "daily_rewards" : "beginner_rewards"] = new JArray(),
                 };
             });
             r.Post("/v1/daily-reward/claim", q =>
@@ -315,7 +318,7 @@ namespace GameServer
             // ---- daily quests and achievements (APIQuest) ----
             r.Get("/v1/quest/daily", q => new JArray(DailyQuests.Select(x => new JObject
             {
-                ["id"] = x.id, ["quest_id"] = x.questId, ["type"] = "Energy", ["description_eng"] = x.text, ["item_id"] = new JArray(Items.Gem), ["item_value"] = new JArray(x.gems),
+                ["id"] = x.id, ["quest_id"] = x.questId, ["type"] = x.type, ["description_eng"] = x.text, ["item_id"] = new JArray(Items.Gem), ["item_value"] = new JArray(x.gems),
                 ["item_rarity"] = new JArray(0), ["equipment_id"] = new JArray(), ["equipment_value"] = new JArray(), ["equipment_rarity"] = new JArray(), ["quantity"] = x.quantity, ["Status"] = "Active",
             })));
             r.Get("/v1/quest/daily/user-data", q => new JArray(DailyQuests.Select(x => new JObject
@@ -369,18 +372,22 @@ namespace GameServer
         }
 
         public const int MonsterId = 103001;
+        // The lunar check-in's seventh day also gives a hero.
+        private const int LunarHero = 101002;
         private static long EventStart => ServerState.TodayStart - 86400;
         private static long EventEnd => ServerState.TodayStart + 6 * 86400;
         private static readonly (int item, int amount)[] Wheel = { (Items.Gold, 300), (Items.Gem, 10), (Items.Energy, 10), (Items.Gold, 500), (Items.Gem, 30) };
         private static int DailyItem(int day) => day % 2 == 1 ? Items.Gold : Items.Gem;
         private static int DailyAmount(int day) => day % 2 == 1 ? 500 * day : 20 * day;
-        private static readonly (int id, string questId, string text, int quantity, int gems)[] DailyQuests =
+        // A quest's type (the game's DailyQuestType) names the window its "Go to" opens; the server learns of no ad watched.
+        private static readonly (int id, string questId, string type, string text, int quantity, int gems)[] DailyQuests =
         {
-            (1, "daily-login", "Log in today", 1, 20),
-            (2, "daily-play", "Finish 3 campaign games", 3, 50),
+            (1, "daily-login", "Login", "Log in today", 1, 20),
+            (2, "daily-play", "Campaign", "Finish 3 campaign games", 3, 50),
+            (3, "daily-ads", "WatchAds", "Watch an ad", 1, 10),
         };
 
-        private static int DailyProgress(Player p, string questId) => questId == "daily-login" ? 1 : p.Count("games:" + ServerState.Today);
+        private static int DailyProgress(Player p, string questId) => questId == "daily-login" ? 1 : questId == "daily-play" ? p.Count("games:" + ServerState.Today) : 0;
 
         private static (int id, string name, int floors, bool listed) Dungeon(int id)
             => Dungeons.FirstOrDefault(d => d.id == id) is var d && d.id != 0 ? d : throw ApiError.NotFound("Dungeon not found");
@@ -486,17 +493,21 @@ namespace GameServer
         }
 
         private static readonly (string id, int price, int limit, int item, int amount)[] SpecialItems = { ("s1", 50, 3, Items.Gold, 1000), ("s2", 100, 1, Items.HeroMaterial, 10) };
+        // The lunar shop pages its items by ten: twelve envelope-priced items.
+        private static readonly (string id, int price, int limit, int item, int amount)[] LunarItems = Enumerable.Range(1, 12)
+            .Select(i => ("l" + i, 5 * i, 1 + i % 3, new[] { Items.Gold, Items.Energy, Items.HeroMaterial, Items.WeaponMaterial }[i % 4], 100 * i)).ToArray();
+        private static (string id, int price, int limit, int item, int amount)[] ShopItems(string eventId) => eventId == LunarEventId ? LunarItems : SpecialItems;
 
         private static JObject SpecialShop(ServerState s, Player p, string eventId, string itemKey) => new JObject
         {
             ["EventID"] = eventId, ["DateTimeStart"] = EventStart, ["DateTimeEnd"] = EventEnd, ["ShowTimeStart"] = EventStart, ["ShowTimeEnd"] = EventEnd + 86400,
-            ["Data"] = new JArray(SpecialItems.Select(x =>
+            ["Data"] = new JArray(ShopItems(eventId).Select(x =>
             {
                 int bought = s.EventShopBuys.TryGetValue((p.id, eventId + ":" + x.id), out var n) ? n : 0;
                 return new JObject
                 {
                     [itemKey] = x.id, ["UseAds"] = false, ["CanBuy"] = bought < x.limit, ["Sales"] = 0, ["Limit"] = x.limit, ["BuyCount"] = bought,
-                    ["ItemPriceID"] = Items.Gem, ["ItemPriceValue"] = x.price,
+                    ["ItemPriceID"] = eventId == LunarEventId ? 0 : Items.Gem, ["ItemPriceValue"] = x.price,
                     ["ItemRewards"] = new JArray(new JObject { ["ItemID"] = x.item, ["ItemValue"] = x.amount, ["ItemRarity"] = 0 }), ["EquipmentRewards"] = new JArray(),
                 };
             })),
@@ -505,12 +516,14 @@ namespace GameServer
         private static object BuySpecial(ServerState s, Req q, string eventId)
         {
             if (q.Str("event_id") != eventId) throw ApiError.NotFound("Event not found");
-            var x = SpecialItems.FirstOrDefault(i => i.id == q.Str("item_id"));
+            var x = ShopItems(eventId).FirstOrDefault(i => i.id == q.Str("item_id"));
             if (x.id == null) throw ApiError.NotFound("Item not found");
             var key = (q.Player.id, eventId + ":" + x.id);
             int bought = s.EventShopBuys.TryGetValue(key, out var n) ? n : 0;
             if (bought >= x.limit) throw ApiError.Bad("You have bought this item as many times as allowed");
-            s.Spend(q.Player, Items.Gem, x.price);
+            if (eventId != LunarEventId) s.Spend(q.Player, Items.Gem, x.price);
+            else if (q.Player.extra_data.envelope < x.price) throw ApiError.Bad("Not enough Envelope");
+            else q.Player.extra_data.envelope -= x.price;
             s.EventShopBuys[key] = bought + 1;
             s.Give(q.Player, x.item, x.amount);
             return true;
@@ -527,7 +540,7 @@ namespace GameServer
                 ["CurrentDay"] = today ? done : done + 1,
                 ["Rewards"] = new JArray(Enumerable.Range(1, 7).Select(day => new JObject
                 {
-                    ["ID"] = day, ["heroId"] = null, ["Day"] = day, ["SpecialDay"] = day == 7,
+                    ["ID"] = day, ["heroId"] = day == 7 ? LunarHero.ToString() : null, ["Day"] = day, ["SpecialDay"] = day == 7,
                     ["ItemRewards"] = new JArray(new JObject { ["ItemID"] = Items.Gold, ["ItemValue"] = 200 * day, ["ItemRarity"] = 0 }), ["EquipmentRewards"] = new JArray(),
                     ["IsClaimed"] = day <= done, ["CanClaim"] = !today && day == done + 1, ["CanClaimAt"] = today && day == done + 1 ? ServerState.TodayStart + 86400 : 0,
                 })),
@@ -545,7 +558,7 @@ namespace GameServer
                     ["equipment_ids"] = new JArray(), ["equipment_values"] = new JArray(), ["equipment_rarities"] = new JArray(), ["hero_id"] = null,
                 })),
                 ["claimed_count"] = used, ["day"] = (int)(ServerState.TodayStart / 86400), ["last_claimed"] = (int)Math.Max(0, p.NextRollAt - 600),
-                ["can_roll"] = used < 5 && ServerState.Now >= p.NextRollAt, ["next_roll"] = (int)p.NextRollAt, ["max_roll_per_day"] = 5,
+                ["can_roll"] = used < 5 && ServerState.Now >= p.NextRollAt, ["next_roll"] = (int)Math.Max(0, p.NextRollAt - ServerState.Now), ["max_roll_per_day"] = 5,
             };
         }
     }

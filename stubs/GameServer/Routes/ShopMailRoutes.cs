@@ -11,7 +11,8 @@ namespace GameServer
         // Receipts already turned into items (a store transaction is delivered once).
         public readonly HashSet<string> StoreTransactions = new HashSet<string>();
 
-        // Shop sections: 1 gold (game currency or an ad), 2 special store packs, 3 one-off packs (main-menu buttons), 4 energy.
+        // Shop sections: 1 gold (game currency or an ad), 2 special store packs, 3 one-off packs (main-menu buttons), 4 energy,
+        // 5 the special-offer window's packs (its first-purchase reward, daily and weekly packs).
         // A pack with a game-currency price of 0 is paid by watching an ad.
         private void SeedShop()
         {
@@ -22,9 +23,17 @@ namespace GameServer
             Add(new ShopBundle { id = "gold_package", name = "Gold pack", sectionId = "3", useGameItem = true, itemTypePrice = Items.Gem, price = 100, limit = 1, Items = { (Items.Gold, 5000, 0) } });
             Add(new ShopBundle { id = "material_package_01", name = "Material pack", sectionId = "3", useGameItem = true, itemTypePrice = Items.Gold, price = 1000, limit = 1, Items = { (Items.EquipmentMaterial, 5, 0), (Items.WeaponMaterial, 5, 0) } });
             Add(new ShopBundle { id = "energy_package", name = "Energy pack", sectionId = "4", useGameItem = true, itemTypePrice = Items.Gem, price = 20, Items = { (Items.Energy, 50, 0) } });
+            Add(new ShopBundle { id = "first_purchase_reward", name = "First purchase reward", sectionId = "5", useGameItem = true, firstPurchaseReward = true, limit = 1, Items = { (Items.Gem, 300, 0), (Items.Gold, 3000, 0) } });
+            Add(new ShopBundle { id = "daily_pack_free", name = "Daily free pack", sectionId = "5", useGameItem = true, limit = 1, limitType = "daily", Items = { (Items.Gold, 500, 0) } });
+            Add(new ShopBundle { id = "daily_pack_gems", name = "Daily pack", sectionId = "5", useGameItem = true, itemTypePrice = Items.Gem, price = 30, limit = 1, limitType = "daily", Items = { (Items.Energy, 30, 0), (Items.HeroMaterial, 5, 0) } });
+            Add(new ShopBundle { id = "weekly_pack_gold", name = "Weekly pack", sectionId = "5", useGameItem = true, itemTypePrice = Items.Gold, price = 5000, limit = 1, limitType = "weekly", Items = { (Items.EquipmentMaterial, 20, 0), (Items.WeaponMaterial, 20, 0) } });
+            Add(new ShopBundle { id = "weekly_pack_store", name = "Weekly gem pack", sectionId = "5", storePrice = 4.99f, limit = 1, limitType = "weekly", Items = { (Items.Gem, 1000, 0) } });
         }
 
-        public static bool IsAdPack(ShopBundle b) => b.useGameItem && b.price == 0;
+        public static bool IsAdPack(ShopBundle b) => b.useGameItem && b.price == 0 && !b.firstPurchaseReward;
+
+        // The first-purchase reward is on sale once the player has bought a pack in the store.
+        public bool OnSale(Player p, ShopBundle b) => !b.firstPurchaseReward || Purchases.Keys.Any(k => k.user == p.id && Shop.TryGetValue(k.bundle, out var x) && !x.useGameItem);
     }
 
     public static class ShopMailRoutes
@@ -37,8 +46,8 @@ namespace GameServer
             {
                 ["sectionDatas"] = new JArray(
                     Section(1, "Gold", "default", "grid", true), Section(2, "Special packs", "special", "special", true),
-                    Section(3, "One-off packs", "default", "horizontal", false), Section(4, "Energy", "default", "horizontal", false)),
-                ["bundleDatas"] = new JArray(s.Shop.Values.Select(b => BundleJson(s, q.Player, b))),
+                    Section(3, "One-off packs", "default", "horizontal", false), Section(4, "Energy", "default", "horizontal", false), Section(5, "Special offers", "default", "horizontal", false)),
+                ["bundleDatas"] = new JArray(s.Shop.Values.Where(b => s.OnSale(q.Player, b)).Select(b => BundleJson(s, q.Player, b))),
                 ["purchased"] = new JArray(s.Purchases.Where(kv => kv.Key.user == q.Player.id).Select(kv => kv.Key.bundle)),
             });
             r.Get("/v1/shop/{bundleId}", q => BundleJson(s, q.Player, Bundle(s, q.Route("bundleId"))));
@@ -47,6 +56,7 @@ namespace GameServer
             {
                 var b = Bundle(s, q.Str("bundle_id"));
                 if (!b.useGameItem) throw ApiError.Bad("This pack is sold in the store");
+                if (!s.OnSale(q.Player, b)) throw ApiError.Bad("Make a purchase in the store first");
                 CheckLimit(s, q.Player, b);
                 if (!ServerState.IsAdPack(b)) s.Spend(q.Player, b.itemTypePrice, b.price);
                 return Deliver(s, q.Player, b, ServerState.IsAdPack(b) ? "ad" : "game");
@@ -68,9 +78,11 @@ namespace GameServer
             r.Post("/v1/shop/buy-test", q => { Bundle(s, q.Str("bundle_id")); throw ApiError.Bad("Test purchases are not available on this server"); });
             r.Post("/v1/shop/buy-razer", q => throw ApiError.Bad("Razer payments are not available on this server"));
             r.Get("/v1/shop/verify-razer-receipt", q => throw ApiError.Bad("The purchase receipt could not be verified"));
-            r.Get("/v1/shop/mirai-token-uri", q => new JObject
+            // A Mirai web shop token's link ends with the pack it sold: its name and its first item.
+            r.Get("/v1/shop/mirai-token-uri", q =>
             {
-                ["name"] = "Diamond pack", ["image"] = q.Query("uri"), ["data"] = new JObject { ["item_id"] = Items.Gem.ToString(), ["amount"] = 100 },
+                var b = Bundle(s, q.Query("uri")?.TrimEnd('/').Split('/').Last());
+                return new JObject { ["name"] = b.name, ["image"] = q.Query("uri"), ["data"] = new JObject { ["item_id"] = b.Items[0].item.ToString(), ["amount"] = b.Items[0].amount } };
             });
 
             // ---- mail: newest first; start/end select a page; claiming gives the items once; deleting removes ----
@@ -117,7 +129,7 @@ namespace GameServer
             ["id"] = id, ["name"] = name, ["category"] = "Normal", ["order"] = id, ["layoutCode"] = layout, ["templateCode"] = template, ["listInShop"] = listed,
         };
 
-        private static readonly string[] ItemLayouts = { "", "gold", "special", "pack", "energy" };
+        private static readonly string[] ItemLayouts = { "", "gold", "special", "pack", "energy", "offer" };
 
         private static string ProductCode(ShopBundle b) => b.useGameItem ? "" : "com.petopia." + b.id;
 
@@ -126,13 +138,22 @@ namespace GameServer
 
         private static void CheckLimit(ServerState s, Player p, ShopBundle b)
         {
-            if (b.limit > 0 && s.Purchases.TryGetValue((p.id, b.id), out var n) && n >= b.limit) throw ApiError.Bad("This pack is sold out");
+            if (b.limit > 0 && Bought(s, p, b) >= b.limit) throw ApiError.Bad("This pack is sold out");
         }
+
+        // Bought in the pack's limit period (this day, this week from Monday, or all time); the period's end in seconds from now.
+        private static string Period(ShopBundle b) => b.limitType == "daily" ? ServerState.Today : b.limitType == "weekly" ? WeekStart.ToString() : null;
+        private static long WeekStart => ServerState.TodayStart - ((int)DateTime.UtcNow.DayOfWeek + 6) % 7 * 86400L;
+        private static int Bought(ServerState s, Player p, ShopBundle b)
+            => Period(b) != null ? p.Count($"shop:{b.id}:{Period(b)}") : s.Purchases.TryGetValue((p.id, b.id), out var n) ? n : 0;
+        private static long RefreshIn(ShopBundle b)
+            => b.limitType == "daily" ? ServerState.TodayStart + 86400 - ServerState.Now : b.limitType == "weekly" ? WeekStart + 7 * 86400 - ServerState.Now : 0;
 
         private static JObject Deliver(ServerState s, Player p, ShopBundle b, string source)
         {
             var given = b.Items.Select(i => s.Give(p, i.item, i.amount, i.rarity)).ToList();
             s.Purchases[(p.id, b.id)] = (s.Purchases.TryGetValue((p.id, b.id), out var n) ? n : 0) + 1;
+            if (Period(b) != null) p.AddCount($"shop:{b.id}:{Period(b)}");
             return new JObject
             {
                 ["id"] = s.NewId(), ["processed"] = true, ["bundle_id"] = b.id, ["source"] = source, ["transaction_id"] = Guid.NewGuid().ToString("N"), ["user_id"] = p.id,
@@ -143,7 +164,7 @@ namespace GameServer
 
         private static JObject BundleJson(ServerState s, Player p, ShopBundle b)
         {
-            int bought = s.Purchases.TryGetValue((p.id, b.id), out var n) ? n : 0;
+            int bought = Bought(s, p, b);
             List<(int item, int amount, int rarity)> items = b.Items.Where(i => !Items.IsHero(i.item) && !Items.IsEquipment(i.item)).ToList(), equips = b.Items.Where(i => Items.IsEquipment(i.item)).ToList();
             return new JObject
             {
@@ -154,10 +175,10 @@ namespace GameServer
                 ["price"] = b.useGameItem ? b.price : b.storePrice, ["playStoreProductCode"] = ProductCode(b), ["appStoreProductCode"] = ProductCode(b),
                 ["hasSaleOffPrice"] = false, ["saleOffPrice"] = 0, ["useGameItem"] = b.useGameItem && !ServerState.IsAdPack(b), ["itemTypePrice"] = b.itemTypePrice,
                 ["useAd"] = ServerState.IsAdPack(b), ["adItemName"] = ServerState.IsAdPack(b) ? b.id : "",
-                ["limit"] = b.limit, ["limitType"] = b.limit > 0 ? "all_time" : "", ["iconPath"] = "", ["vfxBackPath"] = "", ["vfxFrontPath"] = "", ["timeEnd"] = 0,
+                ["limit"] = b.limit, ["limitType"] = b.limit > 0 ? b.limitType ?? "all_time" : "", ["iconPath"] = "Icons/Items/" + b.Items[0].item, ["vfxBackPath"] = "", ["vfxFrontPath"] = "", ["timeEnd"] = 0,
                 ["bonusItem"] = new JArray(), ["bonusItemAmount"] = new JArray(), ["itemLayout"] = ItemLayouts[int.Parse(b.sectionId)],
                 ["today"] = new JObject { ["purchased_count"] = bought }, ["all_time"] = new JObject { ["purchased_count"] = bought },
-                ["refresh_at"] = 0, ["sold_out"] = b.limit > 0 && bought >= b.limit,
+                ["refresh_at"] = RefreshIn(b), ["sold_out"] = b.limit > 0 && bought >= b.limit,
             };
         }
 

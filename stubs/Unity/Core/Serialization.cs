@@ -262,7 +262,7 @@ namespace UnityEngine
             {
                 if (f.IsStatic || typeof(Delegate).IsAssignableFrom(f.FieldType)) return false;
                 if (StandIn(f.DeclaringType))
-                    return f.FieldType.IsValueType || f.FieldType == typeof(string) || Serial.ListElement(f.FieldType) == null && !typeof(IEnumerable).IsAssignableFrom(f.FieldType) || Serial.IsSerialized(f);
+                    return f.FieldType.IsValueType || f.FieldType == typeof(string) || typeof(Object).IsAssignableFrom(f.FieldType) || Serial.ListElement(f.FieldType) == null && !typeof(IEnumerable).IsAssignableFrom(f.FieldType) || Serial.IsSerialized(f);
                 return Serial.IsSerialized(f) && UnitySerializable(f.FieldType);
             }).ToArray());
         }

@@ -25,7 +25,7 @@ public abstract class ViewModel : INotifyPropertyChanged
     }
 }
 
-/// A value fetched from the server on demand; owners bind to its changes and unbind when they close.
+/// A value fetched from the server on demand; owners bind to it (and its changes) and unbind when they close.
 [Serializable]
 public class ViewModelFetch<T> : ViewModel
 {
@@ -71,6 +71,8 @@ public class ViewModelFetch<T> : ViewModel
         };
         bindings.Add((owner, propertyName, handler));
         PropertyChanged += handler;
+        // A binding starts from the value already fetched, as the owners that bind after fetching expect.
+        if (_value != null) handler(this, new PropertyChangedEventArgs(propertyName));
     }
 
     public void UnBind(object owner)

@@ -52,7 +52,7 @@ public class DailyQuestHolder : MonoBehaviour
         if (curTimeleft != timeleft)
         {
             var dt = TimeUtil.ToDateTime(timeleft);
-            var time = dt.ToString("hh:mm:ss");
+            var time = dt.ToString("HH:mm:ss");
             txtTimeLeft.text = $"Time left <color=#44A816>{time}</color>";
         }
 

@@ -71,7 +71,7 @@ public class ShopSpecialItem : AShopItem
     }
 
     private void SetData(string id,
-        double price,
+        float price,
         string priceCurrency,
         bool hasSaleOffPrice,
         double saleOffPrice,
