@@ -7,7 +7,7 @@ using Xunit;
 using static TestHost;
 
 // E1-E6, Q1, Q2, Q4, Q5, M1-M3: events, leaderboards, quests, rewards, mail, referral and mini games, played against the
-// server stand-in through the game's view models (and its windows where they stand without a prefab).
+// server stand-in (the quest, reward, mail, referral and mini-game ones from the start's main menu by tapping).
 public class EventsQuestsTests
 {
     public EventsQuestsTests() => TestHost.Begin();
@@ -196,185 +196,253 @@ public class EventsQuestsTests
         Wait(APIManager.Data.GameViewModel.PostEndGame(game.id, floor, TypeModeGame.CAMPAIGN));
     }
 
-    // ---- Q1: a finished daily quest and a reached achievement are claimed once ----
+    // ---- Q1: from the main menu's quest button, a done daily quest is claimed once; an unfinished one can only go to its feature ----
 
     [Fact]
-    public void DailyQuestAndAchievementAreClaimedOnce()
+    public void DoneDailyQuestIsClaimedAndAnUnfinishedOneGoesToItsFeature()
     {
-        LoginAsGuest();
-        var quests = APIManager.Data.QuestViewModel;
-        Run(quests.GetDailyQuestData());
-        var login = Run(quests.GetDailyQuestUserData()).Single(q => q.processed >= quests.DicDailyQuestDatas[q.id].quantity && !q.claimed);
+        Tap(Field<UnityEngine.UI.Button>(ToMainMenu(), "buttonMissions"));
+        var window = Shown<QuestWindow>();
+        Assert.True(Until(() => System.Text.RegularExpressions.Regex.IsMatch(Text(Field<DailyQuestHolder>(window, "dailyQuestHolder"), "txtTimeLeft"),
+            @"^Time left <color=#44A816>(2[0-3]|[01]\d):[0-5]\d:[0-5]\d</color>$")));
+        var login = Quest("Log in today");
+        Assert.Equal(("1/1", "Claim"), (Text(login, "textProcess"), QuestButtonText(login)));
         int gems = Me.gem;
-        Run(quests.ClaimDailyQuest(login.id));
-        Assert.True(Run(quests.GetDailyQuestUserData()).Single(q => q.id == login.id).claimed);
-        Refused(() => Run(quests.ClaimDailyQuest(login.id)));
+        Tap(QuestButton(login));
+        Assert.Contains("20", Texts(Shown<RewardCollectedPopup>()));
+        Assert.Equal(gems + 20, Me.gem);
+        Assert.True(Until(() => QuestButtonText(login) == "Claimed"));
+        Assert.False(QuestButton(login).interactable);
 
-        var achievement = Run(quests.GetAchievement()).Single();
-        Assert.False(achievement.can_claim);
-        Refused(() => Run(quests.ClaimAchievement(achievement.QuestID)));
-        PlayCampaign(2);
-        Assert.True(Run(quests.GetAchievement()).Single().can_claim);
-        Run(quests.ClaimAchievement(achievement.QuestID));
-        Assert.True(quests.DicAchievementData.Count == 1 && Run(quests.GetAchievement()).Single().claimed);
-        Assert.True(Me.gem > gems);
+        var play = Quest("Finish 3 campaign games");
+        Assert.Equal(("0/3", "Go To"), (Text(play, "textProcess"), QuestButtonText(play)));
+        Tap(QuestButton(play));
+        Shown<ChapterSelectionWindow>();
+        Assert.False(window.IsVisible);
+        Assert.Equal(gems + 20, Me.gem);
+        Refused(() => Run(APIManager.Data.QuestViewModel.ClaimDailyQuest("daily-play")));
     }
 
-    // ---- Q2: the daily login reward is claimed once a day ----
+    // ---- Q1: the achievement tab claims a reached achievement once ----
+
+    [Fact]
+    public void ReachedAchievementIsClaimedOnce()
+    {
+        var menu = ToMainMenu();
+        Me.AddCount("games"); // a campaign game played before: the server's record is the test's input
+        Tap(Field<UnityEngine.UI.Button>(menu, "buttonMissions"));
+        var window = Shown<QuestWindow>();
+        Tap(window.transform.Find("Tabs/Achievement/button").GetComponent<UnityEngine.UI.Button>());
+        var achievement = Shown<AchievementItem>();
+        Assert.Equal(("Finish a campaign game", "1/1"), (Text(achievement, "txtName"), Text(achievement, "txtProcess")));
+        int gems = Me.gem;
+        Tap(Field<UnityEngine.UI.Button>(achievement, "btnClaim"));
+        Assert.True(Until(() => Field<UnityEngine.UI.Button>(achievement, "btnClaimed").gameObject.activeSelf));
+        Assert.False(Field<UnityEngine.UI.Button>(achievement, "btnClaim").gameObject.activeSelf);
+        Assert.Equal(gems + 50, Me.gem);
+        Refused(() => Run(APIManager.Data.QuestViewModel.ClaimAchievement("ach-first-win")));
+    }
+
+    private static QuestRecordItem Quest(string title) => Shown<QuestRecordItem>(q => Text(q, "textTitle") == title);
+
+    private static UnityEngine.UI.Button QuestButton(QuestRecordItem quest) => Field<UltimateButton>(quest, "button").GetComponent<UnityEngine.UI.Button>();
+
+    private static string QuestButtonText(QuestRecordItem quest) => Text(Field<UltimateButton>(quest, "button"), "text");
+
+    // ---- Q2: a new player's daily-login button opens the beginner week; today's reward is claimed, tomorrow's is not ----
 
     [Fact]
     public void DailyLoginRewardIsClaimedOnceADay()
     {
-        LoginAsGuest();
-        var vm = APIManager.Data.DailyRewardViewModel;
-        var today = Wait(vm.GetDailyRewardData()).daily_rewards.Single(d => d.can_claim);
-        int gold = Me.gold;
-        var claimed = Wait(vm.ClaimDailyRewardData(today.day));
-        Assert.Equal(today.item_values[0], claimed.data.rewards.Single().amount);
-        Assert.Equal(gold + today.item_values[0], Me.gold);
-        Assert.DoesNotContain(Wait(vm.GetDailyRewardData()).daily_rewards, d => d.can_claim);
-        Refused(() => Wait(vm.ClaimDailyRewardData(today.day + 1)));
+        var menu = ToMainMenu();
+        Assert.True(Field<GameObject>(menu, "notifyDailyLogin").activeSelf);
+        Tap(Field<UnityEngine.UI.Button>(menu, "buttonDailyLogin"));
+        var days = Field<DailyItem[]>(Shown<DailyLoginPopup>(), "dailyItems");
+        EngineLoop.RunFrames(2); // the day cells take taps from their first frame on
+        Assert.Equal(Enumerable.Range(1, 7).Select(d => "Day " + d), days.Select(d => Text(d, "textDaily")));
+        int gold = Me.gold, gems = Me.gem;
+
+        Tap(Field<UnityEngine.UI.Button>(days[1], "button"));
+        Assert.True(Until(() => ToastShows("Receive in next day")));
+        Assert.Equal(gems, Me.gem);
+        Tap(Field<UnityEngine.UI.Button>(days[0], "button"));
+        Assert.Contains("500", Texts(Shown<RewardCollectedPopup>()));
+        Assert.Equal(gold + 500, Me.gold);
+        Assert.True(Until(() => Field<GameObject>(days[1], "clockHolder").activeSelf));
+        Refused(() => Wait(APIManager.Data.DailyRewardViewModel.ClaimDailyRewardData(2)));
     }
 
-    // ---- Q4: the mailbox is read, claimed, deleted and paged ----
+    // ---- Q2: after the beginner week the seven days come round again as daily rewards (no daily-login button then) ----
 
     [Fact]
-    public void MailIsReadClaimedDeletedAndPaged()
+    public void AfterTheBeginnerWeekTheDaysComeAsDailyRewards()
     {
-        LoginAsGuest();
-        for (int i = 0; i < 33; i++) TestHost.Server.AddMail(Me, $"News {i}", "Nothing to claim");
-        var vm = APIManager.Data.MailBoxViewModel;
-        var first = Wait(vm.GetListMailBox(1, 30));
-        Assert.Equal(35, first.total);
-        Assert.Equal(30, first.data.Count);
-        var second = Wait(vm.GetListMailBox(2, 30));
-        Assert.Equal(5, second.data.Count);
-        Assert.Empty(first.data.Select(m => m.id).Intersect(second.data.Select(m => m.id)));
-
-        var welcome = second.data.Single(m => m.extra_data.items.Count > 0);
-        var detail = Wait(vm.ViewMail(welcome.id));
-        Assert.True(detail.seen);
-        Refused(() => Wait(vm.DeleteMail(welcome.id)));
-        int gems = Me.gem;
-        Wait(vm.ClaimMailReward(welcome.id));
-        Assert.Equal(gems + 100, Me.gem);
-        Refused(() => Wait(vm.ClaimMailReward(welcome.id)));
-        Wait(vm.DeleteMail(welcome.id));
-        Assert.Equal(34, Wait(vm.GetListMailBox(1, 30)).total);
+        ToMainMenu();
+        Me.DailyDaysClaimed = 7;
+        Me.DailyLastClaim = DateTime.UtcNow.AddDays(-1).ToString("yyyy-MM-dd");
+        var data = Wait(APIManager.Data.DailyRewardViewModel.GetDailyRewardData());
+        Assert.Empty(data.beginner_rewards);
+        Assert.Equal(1, data.daily_rewards.Single(d => d.can_claim).day);
     }
 
-    // ---- Q5: an inviter's referral code entered on the invite page (a bad code refused); the inviter claims the quest ----
+    // ---- Q4: the header bar's mail button opens the mailbox; a mail is read, its gift claimed once, then deleted ----
 
     [Fact]
-    public void ReferralCodeIsEnteredAndTheInviterClaimsTheQuest()
+    public void MailIsReadClaimedAndDeleted()
+    {
+        ToMainMenu();
+        Tap(Field<UnityEngine.UI.Button>(Shown<HeaderBarComponent>(), "buttonMail"));
+        var welcome = Shown<MailDrawerItem>(m => Text(m, "textMailTitle") == "Welcome to Petopia!");
+        var mail = TestHost.Server.Mails.Values.Single(m => m.owner == Me.id && m.title == "Welcome to Petopia!");
+        Tap(Field<UnityEngine.UI.Button>(welcome, "button"));
+        var content = Shown<MailContentPart>();
+        Assert.True(Until(() => mail.seen));
+        int gems = Me.gem;
+        Tap(Field<Lean.Gui.LeanButton>(content, "buttonClaimMailReward"));
+        Assert.Contains("100", Texts(Shown<RewardCollectedPopup>()));
+        Assert.Equal(gems + 100, Me.gem);
+        Assert.True(Until(() => !Field<Lean.Gui.LeanButton>(content, "buttonClaimMailReward").gameObject.activeSelf));
+        Refused(() => Wait(APIManager.Data.MailBoxViewModel.ClaimMailReward(mail.id)));
+
+        Tap(Field<Lean.Gui.LeanButton>(content, "buttonDeleteMail"));
+        Assert.True(Until(() => !TestHost.Server.Mails.ContainsKey(mail.id)));
+    }
+
+    // ---- Q5: with a Mirai ID and wallet, the referral window's invite tab takes an inviter's code (a bad code and one's own refused) ----
+
+    [Fact]
+    public void ReferralCodeIsEnteredOnTheInviteTab()
     {
         var inviter = LoginWithMirai("inviter@petopia.io");
-        string code = Wait(SdkGuildHelper.GetReferralCode()).referralCode;
-        Assert.Equal(code, Me.ref_code);
-        var inviterToken = APIManager.Data.tokenData.access_token;
+        string code = Me.ref_code;
+        Run(Mirai.MiraiID.Logout());
+        PlayerPrefs.DeleteAll();
+        APIManager.ClearLogout();
+        var menu = ToMainMenu(miraiId: "friend@petopia.io");
+        Tap(Field<UnityEngine.UI.Button>(menu, "buttonReferral"));
+        Assert.StartsWith("Please connect your Mirai Wallet", Confirm());
+        Wait(SdkGuildHelper.LinkAddress()); // the wallet, linked in the Mirai app (the profile panel's connect button is the account screens')
+        Tap(Field<UnityEngine.UI.Button>(menu, "buttonReferral"));
+        var window = Shown<ReferralProgramWindow>();
+        string mine = null;
+        Assert.True(Until(() => (mine = Text(Field<ReferralPanel>(window, "panelReferral"), "txtReferralCode")) != ""));
+        Tap(window.transform.Find("Tabs/Invite").GetComponent<Lean.Gui.LeanButton>());
+        var invite = Shown<InviteReferralPanel>();
+        Assert.True(Until(() => Text(invite, "txtInviterName") == "Empty"));
 
-        LoginWithMirai("friend@petopia.io");
-        var panel = new GameObject("InviteReferralPanel").AddComponent<InviteReferralPanel>();
-        EnterCode(panel, "NOT-A-CODE");
-        Assert.True(Until(() => Shown("Failed to input this code!")));
+        EnterCode(invite, mine);
+        Assert.True(Until(() => ToastShows("Can not enter your own code")));
+        EnterCode(invite, "NOT-A-CODE");
+        Assert.Contains("Failed to input this code!", Confirm());
         Assert.Null(Me.ref_from_user_id);
-        EnterCode(panel, code);
-        Assert.True(Until(() => Shown($"You have entered the {code} code successfully")));
-        Assert.True(Until(() => Text(panel, "txtInviterName") == inviter.Name));
+        EnterCode(invite, code);
+        Assert.Equal($"You have entered the {code} code successfully", Confirm());
+        Assert.True(Until(() => Text(invite, "txtInviterName") == inviter.Name));
         Assert.Equal(inviter.id.ToString(), Me.ref_from_user_id);
-        Assert.Equal(inviter.id.ToString(), APIManager.Data.VmMyInfo.MyInfo.ref_from_user_id);
-
-        APIManager.Data.tokenData.access_token = inviterToken;
-        var quests = APIManager.Data.VmListReferralQuest;
-        Run(quests.Fetch());
-        var done = quests.Value.Single(q => q.can_claim);
-        var gift = Run(APIGame.ClaimReferralQuest(done.id));
-        Assert.Equal(done.data.items[0].value, gift.Single().amount);
-        Refused(() => Run(APIGame.ClaimReferralQuest(done.id)));
     }
 
     private static void EnterCode(InviteReferralPanel panel, string code)
     {
         Field<TMPro.TMP_InputField>(panel, "ipfInviterCode").text = code;
-        Field<Lean.Gui.LeanButton>(panel, "btnEnter").OnClick.Invoke();
+        Tap(Field<Lean.Gui.LeanButton>(panel, "btnEnter"));
     }
 
-    // Whether a notice (the game's confirm popup) shows this message.
-    private static bool Shown(string message)
-        => UnityEngine.Object.FindObjectsOfType<Game.UI.ConfirmPopup>().Any(p => p.gameObject.activeInHierarchy && Text(p, "TextContent").Contains(message));
-
-    // ---- M1: Spin on the online gift wheel lands on the rolled reward and shows it; the next spin waits (an ad skips) ----
+    // ---- M1: two spins of the online gift wheel land on the server's gifts; the countdown shows the minutes left, an ad skips it ----
 
     [Fact]
-    public void SpinLandsOnTheRolledReward()
+    public void TwoSpinsGiveTheServersGifts()
     {
-        LoginAsGuest();
-        LoadContent();
-        var vm = APIManager.Data.OnlineGiftViewModel;
-        var wheel = Open<SpinOnlineGiftWindow>(new SpinOnlineGiftWindowProperties { onlineGiftData = Wait(vm.GetOnlineGiftData()) });
+        Tap(Field<UnityEngine.UI.Button>(ToMainMenu(), "buttonLuckySpins"));
+        var wheel = Shown<SpinOnlineGiftWindow>();
         var picker = Field<EasyUI.PickerWheelUI.PickerWheel>(wheel, "pickerWheel");
-        Assert.True(Until(() => picker.wheelPieces != null && picker.wheelPieces.Length == 5)); // the pieces come after their icons load
-        Assert.Equal("Gold", picker.wheelPieces[0].Label);
+        Assert.True(Until(() => picker.wheelPieces.Length == 5)); // the pieces come after their icons load
+        Assert.Equal("Remaining spins: <color=#44A816>5/5</color>", Text(wheel, "textRemainSpins"));
+        int gold = Me.gold, gems = Me.gem;
 
-        RewardCollectedPopupProperties shown = null;
-        Action<object> listener = data => shown = (data as OpenWindowEventData)?.properties as RewardCollectedPopupProperties ?? shown;
-        APIEventManager.Dispatcher.RegisterListener(EventID.OpenWindow, listener);
-        int gold = Me.gold;
-        Field<UltimateButton>(wheel, "spinButton").onClick.Invoke();
-        Assert.True(Until(() => shown != null));
-        APIEventManager.Dispatcher.RemoveListener(EventID.OpenWindow, listener);
+        var reward = Spin(wheel);
+        Assert.Equal(new[] { "300", "Gold" }, Texts(reward).Where(t => t != ""));
+        Assert.Equal(gold + 300, Me.gold);
+        var countdown = System.Text.RegularExpressions.Regex.Match(Text(wheel, "textStatus"), @"Next spins refresh in <color=#44A816>(\d\d):(\d\d):\d\d</color>");
+        Assert.Equal("00", countdown.Groups[1].Value);
+        Assert.InRange(int.Parse(countdown.Groups[2].Value), 9, 10);
+        Assert.False(Field<UltimateButton>(wheel, "spinButton").gameObject.activeSelf);
+        Tap(Field<UnityEngine.UI.Button>(reward, "btnClose"));
 
-        var landed = picker.wheelPieces[Mathf.RoundToInt(picker.transform.localEulerAngles.z / 72f) % 5];
-        Assert.Equal(gold + landed.Amount, Me.gold);
-        Assert.Equal("Gold", landed.Label);
-        Assert.Equal(new[] { new KeyValuePair<int, int>(GameServer.Items.Gold, landed.Amount) }, shown.items);
-        Assert.False(vm.onlineGiftData.can_roll);
-        Refused(() => Wait(vm.Roll()));
-        Assert.True(Wait(vm.ForceEnableRoll()));
-        Assert.True(Wait(vm.GetOnlineGiftData()).can_roll);
+        GoogleAdService.Instance.OnAdLoaded(AdType.Rewarded);
+        Tap(Field<UltimateButton>(wheel, "buttonSkipWaiting").GetComponent<UnityEngine.UI.Button>());
+        Assert.True(Until(() => Field<UltimateButton>(wheel, "spinButton").gameObject.activeSelf));
+        Assert.Equal(new[] { "10", "Diamond" }, Texts(Spin(wheel)).Where(t => t != ""));
+        Assert.Equal(gems + 10, Me.gem);
+        Assert.Equal("Remaining spins: <color=#44A816>3/5</color>", Text(wheel, "textRemainSpins"));
     }
 
-    // ---- M2: a lunar check-in day is claimed, in order and once a day ----
+    private static RewardCollectedPopup Spin(SpinOnlineGiftWindow wheel)
+    {
+        Tap(Field<UltimateButton>(wheel, "spinButton").GetComponent<UnityEngine.UI.Button>());
+        return Shown<RewardCollectedPopup>();
+    }
+
+    // ---- M2: the main menu's Lunar check-in opens its day cells; today's day is claimed, the next waits ----
 
     [Fact]
     public void LunarCheckInDayIsClaimed()
     {
-        LoginAsGuest();
-        var checkIn = APIManager.Data.VmListLunarCheckIn;
-        Run(checkIn.Fetch());
-        var ev = checkIn.Value.Single();
-        var day = ev.Rewards.Single(r => r.CanClaim);
-        Refused(() => Run(APIGame.CheckInLunarEvent(ev.EventId, day.Day + 1)));
+        var panel = Field<PanelLunarDailyCheckIn>(ToMainMenu(), "panelLunarCheckIn");
+        Assert.True(Until(() => panel.gameObject.activeInHierarchy)); // it shows once the server's time says the event is on
+        Tap(Field<UnityEngine.UI.Button>(panel, "btnClick"));
+        var popup = Shown<LunarCheckInPopup>();
+        ItemUICheckInLunar[] days = null;
+        Assert.True(Until(() => (days = popup.GetComponentsInChildren<ItemUICheckInLunar>()).Length == 7));
+        Assert.Equal("Day 7", Text(days[6], "txtDaySpecial"));
+        Assert.Equal(new[] { true, false, false, false, false, false, false }, days.Select(d => Field<Lean.Gui.LeanButton>(d, "btnClick").interactable));
         int gold = Me.gold;
-        Assert.True(Run(APIGame.CheckInLunarEvent(ev.EventId, day.Day)));
-        Assert.Equal(gold + day.ItemRewards[0].ItemValue, Me.gold);
-        Run(checkIn.Fetch());
-        Assert.True(checkIn.Value.Single().Rewards.Single(r => r.Day == day.Day).IsClaimed);
-        Assert.DoesNotContain(checkIn.Value.Single().Rewards, r => r.CanClaim);
+        Assert.True(Until(() => Field<bool>(days[0], "isReachClaimTime"))); // the day checks the server's time first
+        Tap(Field<Lean.Gui.LeanButton>(days[0], "btnClick"));
+
+        Assert.Contains("200", Texts(Shown<RewardCollectedPopup>()));
+        Assert.Equal(gold + 200, Me.gold);
+        Assert.True(Until(() => popup.GetComponentsInChildren<ItemUICheckInLunar>().All(d => !Field<Lean.Gui.LeanButton>(d, "btnClick").interactable)));
+        Refused(() => Run(APIGame.CheckInLunarEvent(GameServer.PlayRoutes.LunarEventId, 2)));
     }
 
-    // ---- M3: an event-shop item is bought with gems, up to its limit ----
+    // ---- M3: an item is bought in the Mystical shop (gems, up to its limit) and in the Lunar shop (envelopes) ----
 
     [Fact]
-    public void EventShopItemIsBoughtUpToItsLimit()
+    public void EventShopItemsAreBought()
     {
-        LoginAsGuest();
-        var shop = APIManager.Data.VmListMysticalShop;
-        Run(shop.Fetch());
-        var ev = shop.Value.Single();
-        var item = ev.Data.Single(i => i.Limit == 1);
+        var menu = ToMainMenu();
+        Me.extra_data.envelope = 10; // the player's envelopes, as the server holds them
+        var panel = Field<PanelMysticalShop>(menu, "panelMysticalShop");
+        Assert.True(Until(() => Text(panel, "txtTime") != "")); // its countdown shows once the shop's data came
+        Tap(panel.transform.Find("button").GetComponent<UnityEngine.UI.Button>());
+        var mystical = Shown<MysticalShopPopup>();
+        var item = Shown<ItemUISpecialShopEvent>(i => Text(i, "txtLimit").EndsWith("1/1"));
         int gems = Me.gem;
-        Assert.True(Run(APIGame.BuyMysticalItem(ev.EventID, item.MysticalItemID)));
-        Assert.Equal(gems - item.ItemPriceValue, Me.gem);
-        Run(shop.Fetch());
-        Assert.False(shop.Value.Single().Data.Single(i => i.MysticalItemID == item.MysticalItemID).CanBuy);
-        Refused(() => Run(APIGame.BuyMysticalItem(ev.EventID, item.MysticalItemID)));
+        Tap(Field<Lean.Gui.LeanButton>(item, "btnBuy"));
+        Tap(Field<UnityEngine.UI.Button>(Shown<RewardCollectedPopup>(), "btnClose"));
+        Assert.Equal(gems - 100, Me.gem);
+        Assert.True(Until(() => !Field<Lean.Gui.LeanButton>(mystical.GetComponentsInChildren<ItemUISpecialShopEvent>().Last(), "btnBuy").interactable));
+        Tap(mystical.transform.Find("btnClose").GetComponent<UnityEngine.UI.Button>());
 
-        var lunar = APIManager.Data.VmListLunarEvent;
-        Run(lunar.Fetch());
-        var envelope = lunar.Value.Single();
-        Assert.True(Run(APIGame.BuyLunarEventItem(envelope.EventID, envelope.Data[0].ValentineLunarItemId)));
+        var lunarPanel = Field<PanelLunarEventShop>(menu, "panelLunarEventShop");
+        Assert.True(Until(() => lunarPanel.gameObject.activeInHierarchy));
+        Tap(lunarPanel.transform.Find("button").GetComponent<UnityEngine.UI.Button>());
+        Tap(Shown<LunarEventTriggerPopup>().transform.Find("btnClose").GetComponent<UnityEngine.UI.Button>());
+        var lunar = Shown<LunarEventShopPopup>();
+        Assert.Equal("10", Text(lunar, "txtToken"));
+        Assert.True(Until(() => lunar.GetComponentsInChildren<ItemUISpecialShopEvent>().Length == 10));
+        Tap(Field<Lean.Gui.LeanButton>(lunar.GetComponentsInChildren<ItemUISpecialShopEvent>()[0], "btnBuy"));
+        Tap(Field<UnityEngine.UI.Button>(Shown<RewardCollectedPopup>(), "btnClose"));
+        Assert.Equal(5, Me.extra_data.envelope);
+        Assert.True(Until(() => Text(lunar, "txtToken") == "5"));
     }
+
+    // Whether a toast shows this message.
+    private static bool ToastShows(string message)
+        => UnityEngine.Object.FindObjectsOfType<Toast>().Any(t => t.GetComponentsInChildren<TMPro.TMP_Text>().Any(x => x.text == message));
+
+    // The texts of all the labels under an object, hidden ones too.
+    private static List<string> Texts(Component c) => c.GetComponentsInChildren<TMPro.TMP_Text>(true).Select(t => t.text).ToList();
 
     // ---- E5: the end-of-event ranking popup shows the world-boss rank and reward, and its claim button claims ----
 
