@@ -20,6 +20,8 @@ namespace Lean.Gui
     public class LeanToggle : MonoBehaviour
     {
         [SerializeField] private bool on;
+        // Tabs: turning one on turns off the toggles beside it.
+        [SerializeField] private bool turnOffSiblings;
 
         public UnityEvent OnOn = new UnityEvent();
 
@@ -29,6 +31,9 @@ namespace Lean.Gui
         {
             if (on) return;
             on = true;
+            if (turnOffSiblings && transform.parent != null)
+                foreach (var sibling in transform.parent.GetComponentsInChildren<LeanToggle>(true))
+                    if (sibling != this && sibling.transform.parent == transform.parent) sibling.TurnOff();
             OnOn.Invoke();
         }
 

@@ -5,15 +5,13 @@ using Newtonsoft.Json.Linq;
 
 namespace GameServer
 {
-    // Cost rules (the game's upgrade tables are client data the server cannot read, so simple formulas):
-    // hero level-up: 100 gold x current level, up to level 60;
-    // hero rarity-up: 10 hero upgrade materials x current rarity and 500 gold x current rarity, up to rarity 5;
-    // equipment level-up: 50 gold x current level and 1 weapon (weapons) or equipment upgrade material, up to level 60;
+    // Cost rules: a hero's level-up and rarity-up and an equipment level-up cost what the game's upgrade tables say for the
+    // level or rarity reached (GameData), a hero levels up to the highest level of its rarity;
     // equipment rarity-up: burns at least one other unworn piece of the same slot, up to rarity 5;
     // extraction: an unworn piece gives back 2 x rarity + (level - 1) of its upgrade material.
     public static class HeroRoutes
     {
-        public const int MaxLevel = 60, MaxRarity = 5;
+        public const int MaxRarity = 5;
 
         public static void Map(Routes r)
         {
@@ -24,18 +22,18 @@ namespace GameServer
             r.Post("/v1/hero/level-up", q =>
             {
                 var hero = s.OwnHero(q.Player, q.Int("hero_id"));
-                if (hero.level >= MaxLevel) throw ApiError.Bad("This hero is at the highest level");
-                s.Spend(q.Player, Items.Gold, 100 * hero.level);
+                var cost = hero.level < GameData.MaxLevel(hero.rarity) ? GameData.HeroLevelUp(hero.ingame_id, hero.level + 1) : null;
+                if (cost == null) throw ApiError.Bad("This hero is at the highest level");
+                Pay(s, q.Player, cost);
                 hero.level++;
                 return s.HeroJson(hero);
             });
             r.Post("/v1/hero/rarity-up", q =>
             {
                 var hero = s.OwnHero(q.Player, q.Int("hero_id"));
-                if (hero.rarity >= MaxRarity) throw ApiError.Bad("This hero is at the highest rarity");
-                if (q.Player.upgrade_material.hero < 10 * hero.rarity) throw ApiError.Bad("Not enough hero upgrade material");
-                s.Spend(q.Player, Items.Gold, 500 * hero.rarity);
-                s.Spend(q.Player, Items.HeroMaterial, 10 * hero.rarity);
+                var cost = GameData.HeroRarityUp(hero.ingame_id, hero.rarity + 1);
+                if (cost == null) throw ApiError.Bad("This hero is at the highest rarity");
+                Pay(s, q.Player, cost);
                 hero.rarity++;
                 return s.HeroJson(hero);
             });
@@ -74,11 +72,9 @@ namespace GameServer
             r.Post("/v1/equipment/level-up", q =>
             {
                 var equip = s.OwnEquip(q.Player, q.Int("equipment_id"));
-                if (equip.level >= MaxLevel) throw ApiError.Bad("This equipment is at the highest level");
-                int material = equip.equipment_type == 1 ? Items.WeaponMaterial : Items.EquipmentMaterial;
-                if (s.Balance(q.Player, material) < 1) throw ApiError.Bad($"Not enough {Items.Name(material)}");
-                s.Spend(q.Player, Items.Gold, 50 * equip.level);
-                s.Spend(q.Player, material, 1);
+                var cost = equip.level < GameData.MaxLevel(equip.rarity) ? GameData.EquipLevelUp(equip.ingame_id, equip.level + 1) : null;
+                if (cost == null) throw ApiError.Bad("This equipment is at the highest level");
+                Pay(s, q.Player, cost);
                 equip.level++;
                 return s.EquipJson(equip);
             });
@@ -127,23 +123,31 @@ namespace GameServer
                 return true;
             });
 
-            // A chest opens into 200 gold and one armor piece.
+            // A box opens into what its item pack holds (GameData.BoxContents), once per box opened.
             r.Post("/v1/box/open", q =>
             {
                 int box = int.TryParse(q.Str("box_id"), out var b) ? b : throw ApiError.Bad("'box_id' is required");
                 int amount = q.Int("amount");
                 if (amount <= 0) throw ApiError.Bad("Invalid amount");
+                var contents = GameData.BoxContents(box) ?? throw ApiError.Bad("This item is no box");
                 s.Spend(q.Player, box, amount);
                 var rewards = new JArray();
                 for (int i = 0; i < amount; i++)
-                {
-                    s.Give(q.Player, Items.Gold, 200);
-                    s.Give(q.Player, 231001, 1, 1);
-                    rewards.Add(new JObject { ["id"] = Items.Gold, ["amount"] = 200, ["rarity"] = 0 });
-                    rewards.Add(new JObject { ["id"] = 231001, ["amount"] = 1, ["rarity"] = 1 });
-                }
+                    foreach (var (id, count, rarity) in contents)
+                    {
+                        s.Give(q.Player, id, count, rarity);
+                        rewards.Add(new JObject { ["id"] = id, ["amount"] = count, ["rarity"] = rarity });
+                    }
                 return rewards;
             });
+        }
+
+        // Takes every item of a cost, or nothing when the player is short of one.
+        private static void Pay(ServerState s, Player player, System.Collections.Generic.List<(int item, int count)> cost)
+        {
+            foreach (var (item, count) in cost)
+                if (s.Balance(player, item) < count) throw ApiError.Bad($"Not enough {Items.Name(item) ?? item.ToString()}");
+            foreach (var (item, count) in cost) s.Spend(player, item, count);
         }
 
         private static Hero[] Wearers(ServerState s, Player player, Hero hero, Equip equip)

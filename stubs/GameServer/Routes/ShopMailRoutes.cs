@@ -21,6 +21,7 @@ namespace GameServer
             Add(new ShopBundle { id = "beginer_pack", name = "Beginner pack", pack = "special", sectionId = "2", storePrice = 0.99f, limit = 1, Items = { (Items.Gem, 500, 0), (103001, 1, 0), (251001, 1, 2) } });
             Add(new ShopBundle { id = "gold_package", name = "Gold pack", sectionId = "3", useGameItem = true, itemTypePrice = Items.Gem, price = 100, limit = 1, Items = { (Items.Gold, 5000, 0) } });
             Add(new ShopBundle { id = "material_package_01", name = "Material pack", sectionId = "3", useGameItem = true, itemTypePrice = Items.Gold, price = 1000, limit = 1, Items = { (Items.EquipmentMaterial, 5, 0), (Items.WeaponMaterial, 5, 0) } });
+            Add(new ShopBundle { id = "hero_jack", name = "Jack", sectionId = "3", useGameItem = true, itemTypePrice = Items.Gem, price = 300, limit = 1, Items = { (101002, 1, 0) } });
             Add(new ShopBundle { id = "energy_package", name = "Energy pack", sectionId = "4", useGameItem = true, itemTypePrice = Items.Gem, price = 20, Items = { (Items.Energy, 50, 0) } });
         }
 

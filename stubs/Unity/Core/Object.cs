@@ -248,12 +248,13 @@ namespace UnityEngine
         }
 
         // Depth-first over this object and its children; inactive branches are skipped unless asked for.
+        // Unity's rule: the object itself is always searched; its children while active, or all when inactive ones are asked for.
         internal IEnumerable<GameObject> Walk(bool includeInactive)
         {
-            if (!includeInactive && !activeInHierarchy) yield break;
             yield return this;
             foreach (var child in tr.children.ToArray())
-                foreach (var g in child.go.Walk(includeInactive)) yield return g;
+                if (includeInactive || child.go.activeInHierarchy)
+                    foreach (var g in child.go.Walk(includeInactive)) yield return g;
         }
 
         public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }

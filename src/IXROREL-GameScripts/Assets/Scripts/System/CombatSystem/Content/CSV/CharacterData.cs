@@ -1,3 +1,4 @@
+using System.Linq;
 using CombatSystem.Core;
 using CombatSystem.Data;
 using Helper;
@@ -62,14 +63,9 @@ namespace CombatSystem.Content.CSV
         string ICharacterData.AnimatorByWeapon =>
             IsUseWeaponAnim && !string.IsNullOrEmpty(AnimatorWeaponPrefix) ? $"{AnimatorWeaponPrefix}{DefaultWeaponId}" : AnimatorName;
 
-        ICharacterSaveData ISavedDataWrapper<ICharacterSaveData>.SavedData
-        {
-            get
-            {
-                if (savedData == null) InitData($"character_{CharID}");
-                return savedData;
-            }
-        }
+        // The player's hero of this character as the server holds it (level, rarity, unlocked).
+        ICharacterSaveData ISavedDataWrapper<ICharacterSaveData>.SavedData =>
+            new CharacterSavedServerData(APIManager.Data.VmListHero.DictCachedHero.Values.FirstOrDefault(h => h.HeroData.ingame_id == CharID)?.HeroData.id ?? 0);
 
         public void InitData(string id)
         {
