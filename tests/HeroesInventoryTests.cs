@@ -125,4 +125,31 @@ public class HeroesInventoryTests
         Assert.Equal("Insufficient Item", Toast());
         Assert.Equal((1, 600, 5), (Hero(Me, 101002).rarity, Me.gold, Me.upgrade_material.hero));
     }
+    // ---- H4: a locked hero is bought with the gems its unlock asks, revealed and listed ----
+
+    [Fact]
+    public void LockedHeroIsBoughtRevealedAndListed()
+    {
+        var roster = Roster(p => { Server.Heroes.Remove(Hero(p, 101002).id); p.gem = 500; });
+        Assert.True(Field<GameObject>(roster, "objPartLockedHero").activeSelf);
+        var locked = Assert.Single(Slots(roster, "posContainHeroLock"));
+        Assert.Equal(("Jack", "Unlock with 300 gems"), (Text(locked, "txtName"), Text(locked, "txtUnlockCondition")));
+
+        Tap(locked.GetComponent<Button>());
+        var unlock = Shown<UnlockHeroWindow>();
+        Assert.Equal("Jack", Text(Shown<HeroInfoSheet>(), "txtName"));
+        var buy = Field<Transform>(unlock, "goBuyContainer").GetChild(0);
+        Assert.Equal("300", buy.Find("cost/frame/txt_cost").GetComponent<TMPro.TMP_Text>().text);
+        Tap(buy.GetComponent<Button>());
+
+        var reveal = Shown<RewardHeroWindow>(w => w.IsVisible);
+        Assert.Equal("Jack", Text(reveal, "txtName"));
+        Assert.True(Until(() => reveal.CanClose));
+        Tap(Field<Button>(reveal, "btnClose"));
+        roster = Shown<ListHeroWindow>(w => w.IsVisible);
+        Assert.True(Until(() => Slots(roster, "posContainHeroUnlock").Count == 2), "Jack is not listed");
+        Assert.Equal(new[] { "Ryan", "Jack" }, Slots(roster, "posContainHeroUnlock").Select(s => Text(s, "txtName")));
+        Assert.False(Field<GameObject>(roster, "objPartLockedHero").activeSelf);
+        Assert.Equal(500 - 300, Me.gem);
+    }
 }
