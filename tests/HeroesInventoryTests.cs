@@ -16,11 +16,11 @@ public class HeroesInventoryTests
 
     // ---- the way in ----
 
-    // The guest of this device, with the heroes feature unlocked and whatever the test sets, reaches the main menu.
+    // The guest of this device, with the heroes and equipment features unlocked and whatever the test sets, reaches the main menu.
     private static MainMenuWindow MainMenu(Action<GameServer.Player> setup = null)
     {
         var player = Server.NewPlayer(PetopiaExtentions.DeviceID, null);
-        player.game_feature_unlocked.Add(5);
+        player.game_feature_unlocked.AddRange(new[] { 5, 3 });
         setup?.Invoke(player);
         return ToMainMenu();
     }
@@ -151,5 +151,51 @@ public class HeroesInventoryTests
         Assert.Equal(new[] { "Ryan", "Jack" }, Slots(roster, "posContainHeroUnlock").Select(s => Text(s, "txtName")));
         Assert.False(Field<GameObject>(roster, "objPartLockedHero").activeSelf);
         Assert.Equal(500 - 300, Me.gem);
+    }
+    // ---- H5: two pieces are put on, the weapon is swapped and a piece is taken off ----
+
+    private static HeroEquipmentItem Piece(HeroInventorySheet sheet, int ingameId, int rarity = 1)
+    {
+        HeroEquipmentItem item = null;
+        Assert.True(Until(() => (item = Field<List<HeroEquipmentItem>>(sheet, "_equipItems").FirstOrDefault(i => i.SavedData?.ingame_id == ingameId && i.SavedData.rarity == rarity)) != null));
+        return item;
+    }
+
+    private static EquipInfoInHeroPanel PieceInfo(HeroInventorySheet sheet, int ingameId, int rarity = 1)
+    {
+        Tap(Piece(sheet, ingameId, rarity).BtnChoose);
+        return Shown<EquipInfoInHeroPanel>();
+    }
+
+    // Taps a button of the equipment info, which closes once the server has answered.
+    private static void TapAndWait(EquipInfoInHeroPanel panel, string button)
+    {
+        Tap(Field<LeanButton>(panel, button));
+        Assert.True(Until(() => !panel.gameObject.activeSelf), button + " did not finish");
+    }
+
+    private static List<int> Worn(int ingameId) => Hero(Me, ingameId).Equipped.Select(id => Server.Equips[id].ingame_id).OrderBy(i => i).ToList();
+
+    [Fact]
+    public void PiecesArePutOnSwappedAndTakenOff()
+    {
+        var details = Details(Roster(p => Server.AddEquip(p, 201001, 2)), "Ryan");
+        var sheet = Tab<HeroInventorySheet>(details, 1);
+        Assert.Equal(20, Field<List<HeroEquipmentItem>>(sheet, "_equipItems").Count); // his two pistols and three armor pieces, padded with empty slots
+
+        TapAndWait(PieceInfo(sheet, 231001), "btnEquip");
+        TapAndWait(PieceInfo(sheet, 241001), "btnEquip");
+        Assert.Equal(new[] { 201001, 231001, 241001 }, Worn(101001));
+        Assert.Equal(new[] { 231001, 241001 }, Worn(101002)); // armor is shared by every hero
+        TapAndWait(PieceInfo(sheet, 201001, 2), "btnSwap");
+        Assert.Equal(2, Server.Equips[Hero(Me, 101001).Equipped.First(id => Server.Equips[id].equipment_type == 1)].rarity);
+
+        // The armor slot of the hero's equipment shows what he wears; from there it is taken off.
+        var armorSlot = Field<List<EquipGeneralItem>>(Field<PanelHeroGeneralInfo>(details, "panelHeroGeneralInfo"), "equipGeneralItems").First(i => i.EquipType == CombatSystem.Core.EquipmentType.Armor);
+        Assert.True(Until(() => armorSlot.SavedData?.ingame_id == 231001));
+        Tap(armorSlot.GetComponent<LeanButton>());
+        TapAndWait(Shown<EquipInfoInHeroPanel>(), "btnUnEquip");
+        Assert.Equal(new[] { 201001, 241001 }, Worn(101001));
+        Assert.Equal(new[] { 241001 }, Worn(101002));
     }
 }

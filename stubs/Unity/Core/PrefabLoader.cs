@@ -118,8 +118,10 @@ namespace UnityEngine
             protected override List<MemberInfo> GetSerializableMembers(Type objectType)
             {
                 var members = Serial.InstanceFields(objectType).Where(Serial.IsSerialized).Cast<MemberInfo>().ToList();
-                if (objectType.Namespace != null && objectType.Namespace.StartsWith("UnityEngine") && typeof(Component).IsAssignableFrom(objectType))
+                // Engine components' own values are properties here (also where a library's control derives from one).
+                if (typeof(Component).IsAssignableFrom(objectType))
                     members.AddRange(objectType.GetProperties(BindingFlags.Instance | BindingFlags.Public)
+                        .Where(p => p.DeclaringType.Namespace != null && p.DeclaringType.Namespace.StartsWith("UnityEngine"))
                         .Where(p => p.CanWrite && p.GetSetMethod() != null && p.GetIndexParameters().Length == 0));
                 return members;
             }

@@ -20,7 +20,9 @@ namespace CombatSystem.Content.CSV
         public int[] BonusStatIDs { get; set; }
         public int[] BonusStatValues { get; set; }
         public int[] EffectIDs { get; set; }
-        public int[] GraphicsID { get; set; }
+        private int[] graphicsID;
+        // An empty cell reads as no graphics (an armor piece), as the game's equipment assets list none.
+        public int[] GraphicsID { get => graphicsID ?? System.Array.Empty<int>(); set => graphicsID = value; }
         public int[] TargetHeros { get; set; }
         public int VfxID { get; set; }
         public int SfxID { get; set; }
