@@ -138,6 +138,8 @@ public class HeroesInventoryTests
         Tap(locked.GetComponent<Button>());
         var unlock = Shown<UnlockHeroWindow>();
         Assert.Equal("Jack", Text(Shown<HeroInfoSheet>(), "txtName"));
+        var view = Field<CharVisualComponent>(unlock, "charVisual"); // Jack shows in 3D
+        Assert.True(Until(() => Field<Transform>(view, "characterHolder").localScale == Vector3.one && Field<GameObject>(view, "currentCharacter")?.name.StartsWith("Hero_Jack") == true));
         var buy = Field<Transform>(unlock, "goBuyContainer").GetChild(0);
         Assert.Equal("300", buy.Find("cost/frame/txt_cost").GetComponent<TMPro.TMP_Text>().text);
         Tap(buy.GetComponent<Button>());
@@ -151,6 +153,13 @@ public class HeroesInventoryTests
         Assert.Equal(new[] { "Ryan", "Jack" }, Slots(roster, "posContainHeroUnlock").Select(s => Text(s, "txtName")));
         Assert.False(Field<GameObject>(roster, "objPartLockedHero").activeSelf);
         Assert.Equal(500 - 300, Me.gem);
+
+        // With the heroes reloaded, the selected hero still puts a piece on and takes it off.
+        var details = Details(roster, "Ryan");
+        TapAndWait(PieceInfo(Tab<HeroInventorySheet>(details, 1), 231001), "btnEquip");
+        Tap(ArmorSlot(details).GetComponent<LeanButton>());
+        TapAndWait(Shown<EquipInfoInHeroPanel>(), "btnUnEquip");
+        Assert.Equal(new[] { 201001 }, Worn(101001));
     }
     // ---- H5: two pieces are put on, the weapon is swapped and a piece is taken off ----
 
@@ -174,6 +183,9 @@ public class HeroesInventoryTests
         Assert.True(Until(() => !panel.gameObject.activeSelf), button + " did not finish");
     }
 
+    private static EquipGeneralItem ArmorSlot(HeroSelectionWindow details)
+        => Field<List<EquipGeneralItem>>(Field<PanelHeroGeneralInfo>(details, "panelHeroGeneralInfo"), "equipGeneralItems").First(i => i.EquipType == CombatSystem.Core.EquipmentType.Armor);
+
     private static List<int> Worn(int ingameId) => Hero(Me, ingameId).Equipped.Select(id => Server.Equips[id].ingame_id).OrderBy(i => i).ToList();
 
     [Fact]
@@ -191,7 +203,7 @@ public class HeroesInventoryTests
         Assert.Equal(2, Server.Equips[Hero(Me, 101001).Equipped.First(id => Server.Equips[id].equipment_type == 1)].rarity);
 
         // The armor slot of the hero's equipment shows what he wears; from there it is taken off.
-        var armorSlot = Field<List<EquipGeneralItem>>(Field<PanelHeroGeneralInfo>(details, "panelHeroGeneralInfo"), "equipGeneralItems").First(i => i.EquipType == CombatSystem.Core.EquipmentType.Armor);
+        var armorSlot = ArmorSlot(details);
         Assert.True(Until(() => armorSlot.SavedData?.ingame_id == 231001));
         Tap(armorSlot.GetComponent<LeanButton>());
         TapAndWait(Shown<EquipInfoInHeroPanel>(), "btnUnEquip");

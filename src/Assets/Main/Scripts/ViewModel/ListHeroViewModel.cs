@@ -153,6 +153,8 @@ public class ListHeroViewModel : ViewModel
     {
         DictCachedHero.Clear();
         await InitCacheHeroes();
+        if (_selectedHero != null && DictCachedHero.TryGetValue(_selectedHero.HeroData.id, out var reloaded))
+            SelectedHero = reloaded;
         OnPropertyChanged(nameof(ReloadHeroList));
     }
 
