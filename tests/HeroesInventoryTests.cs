@@ -210,4 +210,64 @@ public class HeroesInventoryTests
         Assert.Equal(new[] { 201001, 241001 }, Worn(101001));
         Assert.Equal(new[] { 241001 }, Worn(101002));
     }
+    // ---- I1: the inventory lists, filters and sorts, shows a piece and extracts one ----
+
+    private static InventoryWindow Inventory(Action<GameServer.Player> setup = null)
+    {
+        Tap(Field<Button>(MainMenu(setup), "buttonInventory"));
+        return Shown<InventoryWindow>(w => w.IsVisible);
+    }
+
+    // The cells that show something, in the grid's order.
+    private static List<InventoryCell> Cells() => UnityEngine.Object.FindObjectsOfType<InventoryCell>()
+        .Where(c => c.Data != null && !c.IsEmpty()).OrderBy(c => c.Index).ToList();
+
+    private static int[] Pieces() => Cells().Where(c => c.Data.EquipmentSaveData != null).Select(c => c.Data.EquipmentSaveData.ingame_id).ToArray();
+
+    private static void TapCell(Func<InventoryItemData, bool> which) => Tap(Field<Button>(Cells().First(c => which(c.Data)), "btnClick"));
+
+    [Fact]
+    public void InventoryListsFiltersSortsShowsAndExtracts()
+    {
+        var inventory = Inventory(p =>
+        {
+            foreach (var e in Server.EquipsOf(p))
+            {
+                e.is_new = false; // seen before: a tap shows a piece at once
+                if (e.ingame_id == 231001) e.level = 3;
+                if (e.ingame_id == 231002) e.rarity = 2;
+            }
+        });
+        // Pieces first, by rarity then level, then the materials and the chest.
+        Assert.Equal(new[] { 201001, 231002, 231001, 241001 }, Pieces());
+        Assert.Equal(new[] { 301001, 301002, 301003, 701001 }, Cells().Where(c => c.Data.EquipmentSaveData == null).Select(c => c.Data.GameItemSaveData.id).OrderBy(i => i));
+        Assert.Equal("Item owned <color=#8D693E>8", Text(Field<InventoryExtract>(inventory, "inventoryExtract"), "txtItemOwned"));
+
+        var filter = Field<InventoryFilter>(inventory, "inventoryFilter");
+        Tap(Field<Button>(Field<FilterItem>(filter, "filterArmor"), "btnClick"));
+        Assert.Equal(new[] { 231002, 231001 }, Pieces());
+        var sort = Field<InventorySort>(inventory, "inventorySort");
+        Tap(Field<Button>(sort, "btnSort"));
+        Tap(Field<List<InventoryToggleSort>>(sort, "sortToggles")[1].toggle); // "Level"
+        Assert.Equal(new[] { 231001, 231002 }, Pieces());
+        Assert.Equal("Sort by Level", Text(sort, "txtBtnSort"));
+
+        TapCell(d => d.EquipmentSaveData.ingame_id == 231002);
+        var info = Shown<EquipInfoInInventoryPanel>();
+        Assert.Equal(("Rare Iron Armor", "Level 1/20"), (Text(info, "txtName"), Text(info, "txtLevel")));
+
+        // Extraction lists the unworn pieces, previews what the chosen one gives back and returns it.
+        Tap(Field<Button>(Field<InventoryExtract>(inventory, "inventoryExtract"), "btnExtract"));
+        Tap(Field<Button>(Field<FilterItem>(filter, "filterAll"), "btnClick"));
+        Assert.Equal(new[] { 231001, 231002, 241001 }, Pieces());
+        TapCell(d => d.EquipmentSaveData.ingame_id == 231002);
+        var detail = Field<PanelExtractDetail>(inventory, "panelExtractDetail");
+        var preview = Field<Transform>(detail, "container").GetChild(0).GetComponent<PartItemUpgradeMat>();
+        Assert.True(Until(() => Text(preview, "txtAmount") == "4"), "the preview did not show"); // EquipRarityUpData: 301003 x4 at rarity 2
+        Tap(Field<Button>(detail, "btnExtract"));
+        Confirm();
+        Shown<RewardCollectedPopup>();
+        Assert.DoesNotContain(Server.EquipsOf(Me), e => e.ingame_id == 231002);
+        Assert.Equal(5 + 4, Me.upgrade_material.equipment);
+    }
 }

@@ -56,6 +56,18 @@ namespace GameServer
         public static List<(int item, int count)> EquipLevelUp(int equip, int level)
             => Cost(Rows("EquipLevelUpData").FirstOrDefault(r => Int(r, "objUpgradeId") == equip && Int(r, "level") == level));
 
+        // What extracting a piece gives back: what its level and its rarity give when detached (EquipLevelUpData, EquipRarityUpData).
+        public static List<(int item, int count)> EquipDetach(int equip, int level, int rarity)
+        {
+            var rows = new[]
+            {
+                Rows("EquipLevelUpData").FirstOrDefault(r => Int(r, "objUpgradeId") == equip && Int(r, "level") == level),
+                Rows("EquipRarityUpData").FirstOrDefault(r => Int(r, "ObjUpgradeId") == equip && Int(r, "RarityID") == rarity),
+            };
+            return rows.Where(r => r != null).SelectMany(r => Ints(Get(r, "ItemDetachIDs")).Zip(Ints(Get(r, "ItemDetachCounts")), (i, c) => (i, c)))
+                .GroupBy(x => x.i).Select(g => (g.Key, g.Sum(x => x.c))).Where(x => x.Item2 > 0).ToList();
+        }
+
         // The highest level a rarity allows (RarityData), 0 for an unknown rarity.
         public static int MaxLevel(int rarity) => Rows("RarityData").Where(r => Int(r, "ID") == rarity).Select(r => Int(r, "MaxLevelUnlock")).FirstOrDefault();
 

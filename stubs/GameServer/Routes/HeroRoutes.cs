@@ -8,7 +8,7 @@ namespace GameServer
     // Cost rules: a hero's level-up and rarity-up and an equipment level-up cost what the game's upgrade tables say for the
     // level or rarity reached (GameData), a hero levels up to the highest level of its rarity;
     // equipment rarity-up: burns at least one other unworn piece of the same slot, up to rarity 5;
-    // extraction: an unworn piece gives back 2 x rarity + (level - 1) of its upgrade material.
+    // extraction: an unworn piece gives back what its level and rarity give when detached (GameData).
     public static class HeroRoutes
     {
         public const int MaxRarity = 5;
@@ -98,11 +98,12 @@ namespace GameServer
                 var data = new JArray();
                 foreach (var e in pieces)
                 {
-                    int material = e.equipment_type == 1 ? Items.WeaponMaterial : Items.EquipmentMaterial;
-                    int amount = 2 * e.rarity + e.level - 1;
                     s.Equips.Remove(e.id);
-                    s.Give(q.Player, material, amount);
-                    data.Add(new JObject { ["id"] = material, ["amount"] = amount });
+                    foreach (var (material, amount) in GameData.EquipDetach(e.ingame_id, e.level, e.rarity))
+                    {
+                        s.Give(q.Player, material, amount);
+                        data.Add(new JObject { ["id"] = material, ["amount"] = amount });
+                    }
                 }
                 return new JObject { ["data"] = data };
             });
