@@ -270,4 +270,57 @@ public class HeroesInventoryTests
         Assert.DoesNotContain(Server.EquipsOf(Me), e => e.ingame_id == 231002);
         Assert.Equal(5 + 4, Me.upgrade_material.equipment);
     }
+    // ---- H6: a piece is levelled up for what its data costs, then fused with two copies into the next rarity ----
+
+    [Fact]
+    public void PieceIsLevelledUpAndFused()
+    {
+        var copies = new List<GameServer.Equip>();
+        var inventory = Inventory(p =>
+        {
+            copies.Add(Server.AddEquip(p, 231001, 1));
+            copies.Add(Server.AddEquip(p, 231001, 1));
+            foreach (var e in Server.EquipsOf(p)) e.is_new = false;
+        });
+        var armor = Server.EquipsOf(Me).First(e => e.ingame_id == 231001);
+        TapCell(d => d.EquipmentSaveData?.id == armor.id);
+        var info = Shown<EquipInfoInInventoryPanel>(p => Text(p, "txtLevel") == "Level 1/10");
+        var coin = Field<CurrencyButton>(Field<PartItemConsumeEquip>(info, "partConsumeEquip"), "btnCoin");
+        Assert.Equal("50", Text(coin, "textAmount")); // EquipLevelUpData: 401002 x50 and 301003 x1 to reach level 2
+
+        Tap(Field<LeanButton>(info, "btnLevelUp"));
+        Assert.True(Until(() => Text(info, "txtLevel") == "Level 2/10"), "the level-up did not land");
+        Assert.Equal((2, 2000 - 50, 5 - 1), (armor.level, Me.gold, Me.upgrade_material.equipment));
+
+        Tap(Field<LeanButton>(info, "btnFuse"));
+        var fuse = Shown<FuseItemPanel>();
+        var cells = UnityEngine.Object.FindObjectsOfType<BlacksmithCell>().Where(c => c.Data != null).ToList();
+        Assert.Equal(copies.Select(c => c.id).OrderBy(i => i), cells.Select(c => c.Data.SavedData.id).OrderBy(i => i));
+        foreach (var cell in cells) Tap(Field<Button>(cell, "btnClick"));
+        Tap(Field<LeanButton>(fuse, "btnFusion"));
+        var reveal = Shown<RewardFusePanel>();
+        var close = Field<GameObject>(reveal, "goTapToPlay");
+        Assert.True(Until(() => close.activeSelf), "the fusion did not play");
+        Tap(close.GetComponent<Button>());
+        Assert.Equal(2, armor.rarity);
+        Assert.DoesNotContain(Server.EquipsOf(Me), e => copies.Any(c => c.id == e.id));
+    }
+
+    // ---- I3: a chest opens from its panel into what its pack holds ----
+
+    [Fact]
+    public void ChestOpensIntoWhatItsPackHolds()
+    {
+        var inventory = Inventory(p => { foreach (var e in Server.EquipsOf(p)) e.is_new = false; });
+        Tap(Field<Button>(Field<FilterItem>(Field<InventoryFilter>(inventory, "inventoryFilter"), "filterSpecial"), "btnClick"));
+        TapCell(d => d.GameItemSaveData.id == 701001);
+        var pack = Shown<PackNormalItemInfoPanel>();
+        Assert.Equal(("Normal Chest", "Own: 1"), (Text(pack, "txtName"), Text(pack, "txtAmount")));
+        Assert.Equal(2, Field<Transform>(pack, "container").Cast<Transform>().Count(t => t.gameObject.activeSelf)); // gold and an armor piece
+
+        Tap(Field<Button>(pack, "btnOpen"));
+        var opened = Shown<BoxOpenPanel>(p => p.IsVisible);
+        Assert.Equal((0, 2000 + 200), (Server.Balance(Me, 701001), Me.gold));
+        Assert.Equal(2, Server.EquipsOf(Me).Count(e => e.ingame_id == 231001));
+    }
 }

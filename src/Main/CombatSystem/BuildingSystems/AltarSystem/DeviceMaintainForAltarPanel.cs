@@ -217,7 +217,7 @@ public class FuseItemPanel : BasePanel
     bool IsFuseMaterial(EquipmentDataModel saveData)
     {
         var isEquipByAnyChar = UserInventoryManager.Instance.EquipInventoryData.IsEquipByAnyChar(saveData);
-        return saveData != _equipmentData && saveData.ingame_id == _equipmentData.ingame_id &&
+        return saveData.id != _equipmentData.id && saveData.ingame_id == _equipmentData.ingame_id &&
                saveData.rarity == _equipmentData.rarity && !isEquipByAnyChar;
     }
 }
