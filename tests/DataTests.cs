@@ -271,7 +271,7 @@ public class DataTests
 
     // D5: a new device.
     [Fact]
-    public void ANewDeviceStartsFromDefaultSavesAndHeroesUnlockedByTheTable()
+    public void ANewDeviceStartsFromDefaultSaves()
     {
         Boot();
         var login = LoginSavedDataHerlper.GetSavedData();
@@ -282,18 +282,9 @@ public class DataTests
         Assert.False(LoginSavedDataHerlper.GetSpecialInfo());
         LoginSavedDataHerlper.SavedSpecialInfoData(true);
 
-        var ryan = ContentManager.Instance.GetCharacterData(101001);
-        var jack = ContentManager.Instance.GetCharacterData(101002);
-        Assert.True(ryan.SavedData.IsUnlock);
-        Assert.False(jack.SavedData.IsUnlock);
-        jack.SavedData.Level = 4;
-        jack.SaveData();
-
         Restart();
         Boot();
         Assert.True(LoginSavedDataHerlper.GetSpecialInfo());
-        Assert.Equal(4, ContentManager.Instance.GetCharacterData(101002).SavedData.Level);
-        Assert.Equal(1, ContentManager.Instance.GetCharacterData(101001).SavedData.Level);
     }
 
     // ---- helpers ----

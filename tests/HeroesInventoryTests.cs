@@ -87,9 +87,9 @@ public class HeroesInventoryTests
         var change = Field<LeanButton>(details, "btnChangeHero");
         Assert.Equal("Change Hero", change.GetComponent<TMPro.TMP_Text>().text);
         Tap(change);
-        Assert.True(Until(() => Hero(Me, 101002).shown), "Jack did not become the active hero");
+        Assert.True(Until(() => change.GetComponent<TMPro.TMP_Text>().text == "Selected"), "Jack did not become the active hero");
+        Assert.True(Hero(Me, 101002).shown);
         Assert.False(Hero(Me, 101001).shown);
-        Assert.Equal("Selected", change.GetComponent<TMPro.TMP_Text>().text);
         Assert.False(change.interactable);
     }
 

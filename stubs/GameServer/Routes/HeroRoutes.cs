@@ -98,12 +98,12 @@ namespace GameServer
                 var data = new JArray();
                 foreach (var e in pieces)
                 {
-                    s.Equips.Remove(e.id);
                     foreach (var (material, amount) in GameData.EquipDetach(e.ingame_id, e.level, e.rarity))
                     {
                         s.Give(q.Player, material, amount);
                         data.Add(new JObject { ["id"] = material, ["amount"] = amount });
                     }
+                    s.Equips.Remove(e.id);
                 }
                 return new JObject { ["data"] = data };
             });

@@ -247,8 +247,8 @@ namespace UnityEngine
             return l.ToArray();
         }
 
-        // Depth-first over this object and its children; inactive branches are skipped unless asked for.
-        // Unity's rule: the object itself is always searched; its children while active, or all when inactive ones are asked for.
+        // Depth-first over this object and its children. Unity's rule: the object itself is always searched, its children
+        // while active (inactive branches are skipped unless asked for).
         internal IEnumerable<GameObject> Walk(bool includeInactive)
         {
             yield return this;
