@@ -280,6 +280,22 @@ public class AccountTrackingTests
         Assert.Null(CheatData.OverrideLevelID);
     }
 
+    [Fact]
+    public void GameplayCheatsPutTheHeroInGodMode()
+    {
+        Tap(ToMainMenu().btnCampaign);
+        var chapter = Shown<ChapterSelectionWindow>().FirstItem;
+        Assert.True(Until(() => chapter.BtnPlay.gameObject.activeInHierarchy), "no play button");
+        Tap(chapter.BtnPlay);
+        Assert.True(Until(() => GameController.Instance is CampaignGameController c && c.GameControllerStates.LocalPlayer != null, 60), "the run did not start");
+        var hero = GameController.Instance.GameControllerStates.LocalPlayer;
+        var mods = Shown<ModConfigPanel>();
+        Tap(Field<CheatToggle>(mods, "toggleGodMode").Toggle);
+        Assert.True(hero.GodMode);
+        Tap(Field<CheatToggle>(mods, "toggleOneShot").Toggle);
+        Assert.True(hero.OneShotKill);
+    }
+
     // ---- U3: the settings window of the header bar: volumes, language, legal links ----
 
     [Fact]
@@ -333,15 +349,21 @@ public class AccountTrackingTests
         Assert.True(Until(() => !settings.IsVisible));
     }
 
-    // ---- the main menu's features that the remote config switches on (issue 20) ----
+    // ---- the main menu's features that the remote config switches on (issue 20), reached without an error ----
 
     [Fact]
     public void MainMenuShowsTheFeaturesTheRemoteConfigSwitchesOnToAMiraiPlayer()
     {
+        var errors = new List<string>();
+        Application.LogCallback onLog = (message, trace, type) => { if (type == LogType.Error || type == LogType.Exception) errors.Add(message + trace); };
+        Application.logMessageReceived += onLog;
         var menu = ToMainMenu(miraiId: "ann@account.test");
         foreach (var entry in new[] { "buttonOpenGuild", "panelGuildSeason", "buttonReferral", "buttonWorldBoss", "panelLunarCheckIn", "panelMysticalShop", "panelLunarEventShop" })
             Assert.True(Until(() => Field<Component>(menu, entry).gameObject.activeInHierarchy), entry + " does not show");
         Assert.False(Field<GameObject>(menu, "reneverseAd").activeInHierarchy); // an ad: off in the console
+        Application.logMessageReceived -= onLog;
+        // The game's own informational lines are logged as errors.
+        Assert.Empty(errors.Where(e => !e.StartsWith("Airbridge ID: ") && !e.StartsWith("ID AIR: ")));
     }
 
     // ---- helpers ----
