@@ -333,7 +333,7 @@ namespace UnityEngine
                     result = type == typeof(GameObject) ? (Object)g : g.GetComponent(type) ?? g.AddComponent(type);
                 }
             }
-            else result = Serial.Placeholder(type, leaf);
+            else result = Serial.Placeholder(type == typeof(Texture) ? typeof(Texture2D) : type, leaf); // an image imports as a Texture2D
             if (result != null && !type.IsInstanceOfType(result)) result = null;
             if (result != null) cache[ck] = result;
             return result;

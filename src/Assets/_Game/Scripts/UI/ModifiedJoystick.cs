@@ -45,7 +45,7 @@ public class ModifiedJoystick : Joystick
     public override void OnPointerUp(PointerEventData eventData)
     {
         isHolding = false;
-        base.OnPointerUp(eventData);
         OnPointerUpEvent.Invoke(this);
+        base.OnPointerUp(eventData);
     }
 }

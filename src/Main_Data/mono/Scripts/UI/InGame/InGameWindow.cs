@@ -70,12 +70,34 @@ public class InGameWindow : AWindowController<InGameWindowProperties>
     {
         base.AddListeners();
         foreach (var (id, listener) in Listeners()) APIEventManager.Dispatcher.RegisterListener(id, listener);
+        buttonMenu.onClick.AddListener(OnMenuClicked);
+        movementJoystick.OnDragEvent.AddListener(OnMovementDrag);
+        movementJoystick.OnPointerUpEvent.AddListener(OnMovementStop);
+        foreach (var joystick in activeSpellJoysticks.Append(normalSpellJoysticks))
+        {
+            joystick.OnPointerDownEvent.AddListener(OnSpellJoystickPointerDown);
+            joystick.OnDragEvent.AddListener(OnSpellJoystickDrag);
+            joystick.OnHoldEvent.AddListener(OnSpellJoystickPointHold);
+            joystick.OnPointerUpEvent.AddListener(OnSpellJoystickPointerUp);
+            joystick.OnClearEvent.AddListener(OnSpellJoystickClear);
+        }
     }
 
     protected override void RemoveListeners()
     {
         base.RemoveListeners();
         foreach (var (id, listener) in Listeners()) APIEventManager.Dispatcher.RemoveListener(id, listener);
+        buttonMenu.onClick.RemoveListener(OnMenuClicked);
+        movementJoystick.OnDragEvent.RemoveListener(OnMovementDrag);
+        movementJoystick.OnPointerUpEvent.RemoveListener(OnMovementStop);
+        foreach (var joystick in activeSpellJoysticks.Append(normalSpellJoysticks))
+        {
+            joystick.OnPointerDownEvent.RemoveListener(OnSpellJoystickPointerDown);
+            joystick.OnDragEvent.RemoveListener(OnSpellJoystickDrag);
+            joystick.OnHoldEvent.RemoveListener(OnSpellJoystickPointHold);
+            joystick.OnPointerUpEvent.RemoveListener(OnSpellJoystickPointerUp);
+            joystick.OnClearEvent.RemoveListener(OnSpellJoystickClear);
+        }
     }
 
     private (EventID, Action<object>)[] listeners;
