@@ -26,7 +26,7 @@ public class AdventureRunTests
     {
         var layout = OpenAdventure<AdventureDetailLayout1>(JungleClearedMainMenu(), 0);
         int energy = Me.energy, gold = Me.gold, gems = Me.gem;
-        layout.ButtonChallenge.onClick.Invoke();
+        Tap(layout.ButtonChallenge);
         AdventureGameController game = null;
         Assert.True(Until(() => (game = GameController.Instance as AdventureGameController) != null && Visible<BuffSelectingWindow>(), 60), "no starter buff to pick");
         Assert.Equal(energy - 5, Me.energy);
@@ -54,7 +54,7 @@ public class AdventureRunTests
         var info = Field<AdventureFloorInfo2>(layout, "info");
         Assert.True(Until(() => Text(info, "txtTitle") == "Trial 1"), "the trial is not shown");
         int energy = Me.energy;
-        Field<UnityEngine.UI.Button>(info, "btnChallenge").onClick.Invoke();
+        Tap(Field<UnityEngine.UI.Button>(info, "btnChallenge"));
         AdventureMode2GameplayController game = null;
         Assert.True(Until(() => (game = GameController.Instance as AdventureMode2GameplayController) != null
             && game.GameControllerStates.CurrentStates == GameStates.WaitForStart && Visible<InGameWindow>(), 60), "the trial did not start");
@@ -82,11 +82,8 @@ public class AdventureRunTests
     // The Adventure button, then the adventure's mode button: its detail layout, open.
     private static T OpenAdventure<T>(MainMenuWindow menu, int mode) where T : Component
     {
-        menu.btnAdventure.onClick.Invoke();
-        Assert.True(Until(() => Visible<AdventureWindow>()), "no adventure window");
-        var modes = Field<List<UnityEngine.UI.Button>>(Object.FindObjectOfType<AdventureWindow>(), "buttonModes");
-        modes[mode].onClick.Invoke();
-        Assert.True(Until(() => Visible<T>()), "no adventure layout");
-        return Object.FindObjectOfType<T>();
+        Tap(menu.btnAdventure);
+        Tap(Field<List<UnityEngine.UI.Button>>(Shown<AdventureWindow>(), "buttonModes")[mode]);
+        return Shown<T>();
     }
 }

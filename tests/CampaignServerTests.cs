@@ -1,42 +1,63 @@
+using System.Collections.Generic;
 using System.Linq;
-using GameServer;
+using UnityEngine;
 using Xunit;
 using static TestHost;
 
-// The campaign's view model against the server: dungeons and progress, games that cost energy and pay per floor, and
-// the first-clear reward of a dungeon and the next dungeon once all its floors are cleared.
+// C1: a chapter's first-clear reward in the campaign's chapter window: it waits for the chapter's last floor, then a tap
+// on it is paid once by the server; the cleared forest unlocks the next chapter.
 public class CampaignServerTests
 {
-    public CampaignServerTests() => Begin();
+    public CampaignServerTests()
+    {
+        Begin();
+        Start.Scenes.Install();
+    }
 
     [Fact]
-    public void GamesRecordTheFloorReachedAndTheFirstClearRewardWaitsForTheLastFloor()
+    public void ChapterRewardIsPaidOnceByATapWhenEveryFloorIsCleared()
+    {
+        var (forest, ice) = Chapters(floorsCleared: 10);
+        var reward = Reward(forest);
+        Assert.True(Field<GameObject>(reward, "objClaimable").activeSelf, "the reward is not claimable");
+        Assert.False(Field<TMPro.TMP_Text>(ice, "textLockStatus").gameObject.activeSelf, "the next chapter stays locked");
+        int gems = Me.gem;
+
+        Tap(Field<UnityEngine.UI.Button>(reward, "button"));
+        Assert.True(Until(() => Field<GameObject>(reward, "objClaimed").activeSelf), "the reward does not show claimed");
+        Assert.Equal(gems + 50, Me.gem);
+        Assert.Equal((10, 10), Server.DungeonProgress[(Me.id, 1)]);
+        Shown<RewardCollectedPopup>();
+
+        Tap(Field<UnityEngine.UI.Button>(reward, "button"));
+        EngineLoop.RunFrames(10);
+        Assert.Equal(gems + 50, Me.gem);
+    }
+
+    [Fact]
+    public void ChapterRewardWaitsForTheLastFloor()
+    {
+        var (forest, ice) = Chapters(floorsCleared: 9);
+        var reward = Reward(forest);
+        Assert.True(Field<GameObject>(reward, "objLocked").activeSelf, "the reward is not locked");
+        Assert.Equal("Clear 10 floors of Green Forest", Text(ice, "textLockStatus"));
+        int gems = Me.gem;
+        Tap(Field<UnityEngine.UI.Button>(reward, "button"));
+        EngineLoop.RunFrames(10);
+        Assert.Equal(gems, Me.gem);
+        Assert.Equal((9, 0), Server.DungeonProgress[(Me.id, 1)]);
+    }
+
+    // A returning player who has cleared that many floors of the forest opens the chapter window from the main menu's
+    // Campaign button: the forest's and the ice cave's chapters.
+    private static (ChapterSelectionItem, ChapterSelectionItem) Chapters(int floorsCleared)
     {
         LoginAsGuest();
-        var vm = APIManager.Data.GameViewModel;
-        Wait(vm.FetchAllDungeon());
-        Wait(vm.FetchDungeonUserData());
-        var forest = vm.GetDungeonConfigById(1);
-        Assert.Null(vm.GetDungeonProgress(1));
-
-        int energy = Me.energy, gold = Me.gold;
-        var game = Wait(vm.PostNewGame(1));
-        Assert.Equal(energy - forest.PlayCostItemAmount, Me.energy);
-        Wait(vm.PostEndGame(game.id, 4, TypeModeGame.CAMPAIGN));
-        Assert.Equal(gold + 4 * PlayRoutes.GoldPerFloor, Me.gold);
-        Wait(vm.FetchDungeonUserData());
-        Assert.Equal(4, vm.GetDungeonProgress(1).UnlockedLevel);
-        Assert.False(vm.CheckUnlockedDungeon(vm.GetDungeonConfigById(2)));
-        Refused(() => Wait(vm.ClaimDungeonFirstReward(1)));
-
-        game = Wait(vm.PostNewGame(1));
-        Wait(vm.PostEndGame(game.id, forest.FloorNum, TypeModeGame.CAMPAIGN));
-        Wait(vm.FetchDungeonUserData());
-        Assert.Equal(forest.FloorNum, vm.GetDungeonProgress(1).UnlockedLevel);
-        Assert.True(vm.CheckUnlockedDungeon(vm.GetDungeonConfigById(2)));
-        int gems = Me.gem;
-        Wait(vm.ClaimDungeonFirstReward(1));
-        Assert.Equal(gems + vm.GetAllDungeonReward(1).Single().FirstRewardValues.Single(), Me.gem);
-        Refused(() => Wait(vm.ClaimDungeonFirstReward(1)));
+        lock (Server) Server.DungeonProgress[(Me.id, 1)] = (floorsCleared, 0);
+        Tap(ToMainMenu().btnCampaign);
+        var items = Field<List<ChapterSelectionItem>>(Shown<ChapterSelectionWindow>(), "allItems");
+        return (items.Single(i => i.DungeonConfig.ID == 1), items.Single(i => i.DungeonConfig.ID == 2));
     }
+
+    private static ChapterRewardItem Reward(ChapterSelectionItem chapter) => Field<ChapterRewardItem[]>(chapter, "rewardItems").Single();
 }

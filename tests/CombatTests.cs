@@ -4,18 +4,19 @@ using System.Linq;
 using CombatSystem.Content;
 using CombatSystem.Core;
 using CombatSystem.GamePlay;
+using Game.Core;
 using Helper;
 using deVoid.UIFramework;
 using LevelEditor;
 using UnityEngine;
-using UnityEngine.SceneManagement;
+using UnityEngine.EventSystems;
 using Xunit;
 using static TestHost;
 using Object = UnityEngine.Object;
 
 // C1, C5-C9, K1-K6, A1 and a race run: runs played through the real controllers on the stand-in engine: the start's
-// scene table loads the gameplay scene from the main menu, and the test plays as the player does (joystick moves, spell
-// keys, buff and button taps).
+// scene table loads the gameplay scene from the main menu, and the test plays as the player does (the in-game window's
+// joysticks dragged, its spell buttons tapped or held, buff and button taps).
 public class CombatTests
 {
     private const int Coin = 401002;
@@ -72,7 +73,7 @@ public class CombatTests
         // The hero walks into the hole: he falls, declines the revive, and the run ends in defeat with floor 1 kept.
         var hole = Object.FindObjectOfType<DeadObstacleTrigger>().transform.position;
         Assert.True(WalkTo(hole, () => Visible<ReviveHeroWindow>()), "the revive offer did not show");
-        Field<UnityEngine.UI.Button>(Object.FindObjectOfType<ReviveHeroWindow>(), "buttonCancel").onClick.Invoke();
+        Tap(Field<UnityEngine.UI.Button>(Shown<ReviveHeroWindow>(), "buttonCancel"));
         Assert.True(Until(() => Visible<GameResultWindow>()), "no result window");
         Assert.Equal("Defeat", Text(Object.FindObjectOfType<GameResultWindow>(), "textGameResult"));
         Assert.True(Named(music.lastOneShot, "Defeat"), "the defeat theme did not play");
@@ -132,17 +133,52 @@ public class CombatTests
         Assert.InRange(Time.time - slowedAt, 7.5f, 8.5f);
     }
 
-    // On a fresh floor, as six shots cannot clear both of its waves (the floor stays in play through the reload).
+    // Held down, the shoot button fires shot after shot. On a fresh floor, as six shots cannot clear both of its waves
+    // (the floor stays in play through the reload).
     [Fact]
-    public void PistolUsesAmmoAndReloads()
+    public void PistolFiresWhileItsButtonIsHeldUsesItsAmmoAndReloads()
     {
         PlayFirstChapter(ToMainMenu());
         var pistol = Hero.NormalAttackSpell;
         Assert.Equal(6, pistol.CurrentAmmo);
-        Assert.True(Fight(() => pistol.CurrentAmmo == 5), "no shot");
-        Assert.True(Fight(() => pistol.State == SpellState.Reload), "the magazine did not run dry");
+        Assert.True(WalkTo(new Vector3(6, 0, 6)), "the hero did not get in range");
+        var shoot = Hud.ShootJoystick;
+        var finger = Finger(shoot, Aim(pistol));
+        ((IPointerDownHandler)shoot).OnPointerDown(finger);
+        Assert.True(Until(() => pistol.State == SpellState.Reload), "the magazine did not run dry");
+        ((IPointerUpHandler)shoot).OnPointerUp(finger);
         Assert.Equal(0, pistol.CurrentAmmo);
         Assert.True(Until(() => pistol.CurrentAmmo == 6 && pistol.State != SpellState.Reload), "no reload");
+        float at = Time.time;
+        Assert.True(Until(() => Time.time > at + 1));
+        Assert.Equal(6, pistol.CurrentAmmo);
+    }
+
+    // ---- C6: the movement joystick moves the hero while it is held and stops him when let go; the spell buttons show their icons ----
+
+    [Fact]
+    public void JoystickMovesTheHeroWhileHeldAndTheSpellButtonsShowTheirIcons()
+    {
+        var game = PlayFirstChapter(ToMainMenu());
+        Assert.Equal(2, SpellButtons().Count);
+        Assert.True(Until(() => SpellButtons().All(b => Field<UnityEngine.UI.Image>(b, "imageSpellIcon").sprite != null)), "a spell button shows no icon");
+
+        var from = Hero.Position;
+        Move(Vector3.forward);
+        Assert.True(Until(() => game.GameControllerStates.CurrentStates == GameStates.Running), "the first touch did not start the run");
+        float at = Time.time;
+        Assert.True(Until(() => Time.time > at + 0.5f));
+        Stop();
+        var to = Hero.Position;
+        Assert.InRange(to.z - from.z, 1, 4);
+        Assert.Equal(from.x, to.x, 2);
+        at = Time.time;
+        Assert.True(Until(() => Time.time > at + 0.5f));
+        Assert.Equal(to, Hero.Position);
+
+        Move(Vector3.right);
+        Assert.True(Until(() => Hero.Position.x > to.x + 1), "the hero did not turn right");
+        Stop();
     }
 
     // ---- K2: a spell played by the class its data names: Jack, given a shotgun, fires its pellets in a cone ----
@@ -150,20 +186,14 @@ public class CombatTests
     [Fact]
     public void JacksShotgunBlastFiresItsPelletsInACone()
     {
-        var menu = ToMainMenu();
-        var heroes = APIManager.Data.VmListHero;
-        HeroInfoViewModel jack = null;
-        Assert.True(Until(() => (jack = heroes.DictCachedHero.Values.FirstOrDefault(h => h.HeroData.ingame_id == 101002)) != null), "Jack is not listed");
-        int shotgunId = Server.AddEquip(Me, 201002, 1).id;
-        Wait(APIManager.Data.EquipmentViewModel.GetListEquipmentDataModelAsync(0, 50));
-        Run(jack.PostSelectThisHero());
-        heroes.SelectedHero = jack;
-        Run(jack.PostChangeWeapon(APIManager.Data.EquipmentViewModel.ListEquipmentDataModel.data.First(e => e.id == shotgunId)));
-
-        // Back to the main menu, as after a run: it shows the selected hero, whom the next run plays.
-        GameSceneManager.Instance.LoadScene(new SceneLoadParameters { SceneType = SceneNameType.MainMenu, ShowLoadingScreen = true, AutoHideLoadingScreen = true });
-        Assert.True(Until(() => !menu && Start.Program.MainMenuOpen()), "the main menu did not come back");
-        PlayFirstChapter(Object.FindObjectsOfType<MainMenuWindow>().First(w => w.IsVisible));
+        // A returning player who picked Jack on this device and gave him a shotgun, which the server keeps on him.
+        LoginAsGuest();
+        var jack = Server.HeroesOf(Me).Single(h => h.ingame_id == 101002);
+        lock (Server) jack.Equipped.Add(Server.AddEquip(Me, 201002, 1).id);
+        var device = Factory<StorageType, IStorage>.Get<StorageUserInfo>();
+        device.Get().SelectedHeroId = jack.id;
+        device.Save();
+        PlayFirstChapter(ToMainMenu());
         Assert.Equal(101002, Hero.CharData.CharID);
         var blast = Assert.IsType<CombatSystem.Scripts.ShotgunSpell>(Hero.NormalAttackSpell);
         Assert.True(WalkTo(new Vector3(6, 0, 8)), "the hero did not get in range");
@@ -215,11 +245,9 @@ public class CombatTests
     [Fact]
     public void RaceRunEndsWhenTheHeroFallsAndSendsItsScoreToTheEvent()
     {
-        LoginWithMirai("racer@petopia.io");
-        ToMainMenu();
-        Wait(APIManager.Data.EventViewModel.GetAllEvent());
-        var panel = new GameObject("RacingEventLeaderboardPanel").AddComponent<RacingEventLeaderboardPanel>();
-        Field<UnityEngine.UI.Button>(panel, "btnPlay").onClick.Invoke();
+        var menu = ToMainMenu(miraiId: "racer@petopia.io");
+        Tap(Field<UnityEngine.UI.Button>(menu, "buttonRacingEvent"));
+        Tap(Field<UnityEngine.UI.Button>(Field<RacingEventMainPanel>(Shown<RacingEventPopup>(), "panelMain"), "btnLetGo"));
         Assert.True(Until(() => GameController.Instance is EventRaceGameController c && c.GameControllerStates.CurrentStates == GameStates.WaitForStart, 60),
             "the race did not start");
 
@@ -240,7 +268,7 @@ public class CombatTests
     internal static string BuffName(BuffSelector card) => Field<TMPro.TMP_Text>(card, "textName").text;
 
     // Taps the buff card of that name.
-    internal static void Pick(string buff) => BuffCards().First(c => BuffName(c) == buff).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+    internal static void Pick(string buff) => Tap(BuffCards().First(c => BuffName(c) == buff).GetComponent<UnityEngine.UI.Button>());
 
     internal static IAttackableUnit Hero => GameController.Instance.GameControllerStates.LocalPlayer;
 
@@ -251,17 +279,52 @@ public class CombatTests
 
     private static bool Slowed(IAttackableUnit unit) => unit.CharacterBuff.Buffs.Any(b => b.BuffData.ID == 4 && !b.IsEnded);
 
-    // The movement joystick held in a direction, and let go (what the in-game window posts).
-    internal static void Move(Vector3 direction) => APIEventManager.Dispatcher.PostEvent(EventID.OnMovementInputHold, new Vector2(direction.x, direction.z).normalized);
+    // ---- the controls: the in-game window's joysticks, touched as the EventSystem hands them a finger's press, drag and release ----
 
-    internal static void Stop() => APIEventManager.Dispatcher.PostEvent(EventID.OnMovementInputUp);
+    internal static InGameWindow Hud => Object.FindObjectsOfType<InGameWindow>().FirstOrDefault(w => w.IsVisible);
 
-    // A spell key pressed and released.
+    // The spell buttons that show: the skill buttons and the shoot button.
+    internal static List<SpellJoyStick> SpellButtons() => Hud == null ? new List<SpellJoyStick>()
+        : Field<SpellJoyStick[]>(Hud, "activeSpellJoysticks").Append(Hud.ShootJoystick).Where(b => b.gameObject.activeInHierarchy).ToList();
+
+    // A finger on the stick, off its centre by the offset, in stick radii (the stick's radius is 50 points).
+    internal static PointerEventData Finger(Joystick stick, Vector2 offset) =>
+        new PointerEventData(EventSystem.current) { position = (Vector2)stick.transform.position + offset * 50 };
+
+    // The movement joystick pushed toward the direction: pressed, or dragged while the finger is on it. Nothing to touch
+    // while a window hides the in-game window.
+    internal static void Move(Vector3 direction)
+    {
+        var stick = Hud?.MoveJoystick;
+        if (stick == null || !stick.gameObject.activeInHierarchy) return;
+        var finger = Finger(stick, new Vector2(direction.x, direction.z).normalized * 0.8f);
+        if (stick.isHolding) ((IDragHandler)stick).OnDrag(finger);
+        else ((IPointerDownHandler)stick).OnPointerDown(finger);
+    }
+
+    // The finger lets go of the movement joystick.
+    internal static void Stop()
+    {
+        var stick = Hud?.MoveJoystick;
+        if (stick != null && stick.isHolding) ((IPointerUpHandler)stick).OnPointerUp(Finger(stick, Vector2.zero));
+    }
+
+    // Where a finger on the spell's button aims: at the nearest monster, pulled as far as it stands within the spell's
+    // range (the screen's up is the map's forward).
+    internal static Vector2 Aim(ISpell spell)
+    {
+        var target = Monsters().OrderBy(m => (m.Position - Hero.Position).sqrMagnitude).FirstOrDefault();
+        var d = target == null ? Vector3.forward : target.Position - Hero.Position;
+        return Vector2.ClampMagnitude(new Vector2(d.x, d.z) / spell.SpellData.CastRange, 1);
+    }
+
+    // A tap on the spell's button, aimed (off its centre, out of its dead zone).
     private static void Cast(ISpell spell)
     {
-        var slot = new InputCastSpellData { slot = Hero.Spells.First(s => s.Value == spell).Key };
-        APIEventManager.Dispatcher.PostEvent(EventID.OnKeyboardSpellInputDown, slot);
-        APIEventManager.Dispatcher.PostEvent(EventID.OnKeyboardSpellInputUp, slot);
+        var button = SpellButtons().Single(b => b.Spell == spell);
+        var finger = Finger(button, Aim(spell));
+        ((IPointerDownHandler)button).OnPointerDown(finger);
+        ((IPointerUpHandler)button).OnPointerUp(finger);
     }
 
     // Walks toward the point until the condition holds (by default: until the hero stands there).
@@ -317,23 +380,13 @@ public class CombatTests
 
     // ---- the way there ----
 
-    internal static MainMenuWindow ToMainMenu()
-    {
-        var tutorials = new UserTutorialSavedData();
-        tutorials.SaveAllTut(15);
-        LocalSaveManager.GetInstance().Save(tutorials);
-        SceneManager.LoadScene(nameof(SceneNameType.BeforeSplash));
-        var player = new Start.Player();
-        Assert.True(Until(() => { player.Tap(); return Start.Program.MainMenuOpen(); }, 60), "the main menu did not open");
-        return Object.FindObjectsOfType<MainMenuWindow>().First(w => w.IsVisible);
-    }
-
     // The Campaign button, then Play on the first chapter: the run stands ready for the first input.
-    private static CampaignGameController PlayFirstChapter(MainMenuWindow menu)
+    internal static CampaignGameController PlayFirstChapter(MainMenuWindow menu)
     {
-        menu.btnCampaign.onClick.Invoke();
-        Assert.True(Until(() => Visible<ChapterSelectionWindow>()), "no chapters");
-        Object.FindObjectOfType<ChapterSelectionWindow>().FirstItem.BtnPlay.onClick.Invoke();
+        Tap(menu.btnCampaign);
+        var play = Shown<ChapterSelectionWindow>().FirstItem.BtnPlay;
+        Assert.True(Until(() => play.gameObject.activeInHierarchy), "the first chapter shows no Play");
+        Tap(play);
         Assert.True(Until(() => GameController.Instance is CampaignGameController c && c.GameControllerStates.CurrentStates == GameStates.WaitForStart
             && Visible<InGameWindow>(), 60), "the run did not start");
         return (CampaignGameController)GameController.Instance;

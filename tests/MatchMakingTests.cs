@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using CombatSystem.Content;
-using Doozy.Runtime.UIManager.Containers;
 using Game.UI;
 using UnityEngine;
 using Xunit;
@@ -21,19 +20,17 @@ public class MatchMakingTests
     [Fact]
     public void FightQueuesThePlayerAndASecondPlayerMakesTheMatchThatLoadsThePvpArena()
     {
-        var menu = CombatTests.ToMainMenu();
+        var menu = ToMainMenu();
         var other = new OtherDevice("101002", "231001", true);
         Assert.True(Until(() => other.Found == "1/2"), "the other player is not queued");
         SceneNameType? requested = null;
         APIEventManager.Dispatcher.RegisterListener(EventID.SceneStartLoading, e => requested = ((SceneLoadParameters)e).SceneType);
 
-        Field<Button>(menu, "buttonPvp").onClick.Invoke();
-        var arena = Object.FindObjectOfType<ArenaWindow>();
-        Assert.True(arena != null && arena.gameObject.activeInHierarchy);
-        Field<Doozy.Runtime.UIManager.Components.UIToggle>(arena, "toggleCompetitor").OnPointerClick(null);
-        Field<Doozy.Runtime.UIManager.Components.UIButton>(arena, "buttonFight").onClickEvent.Invoke();
-        var matchMaking = Object.FindObjectOfType<MatchMakingPanel>();
-        Assert.True(matchMaking != null && matchMaking.gameObject.activeInHierarchy);
+        Tap(Field<Button>(menu, "buttonPvp"));
+        var arena = Shown<ArenaWindow>();
+        Tap(Field<Doozy.Runtime.UIManager.Components.UIToggle>(arena, "toggleCompetitor"));
+        Tap(Field<Doozy.Runtime.UIManager.Components.UIButton>(arena, "buttonFight"));
+        var matchMaking = Shown<MatchMakingPanel>();
 
         Assert.True(Until(() => APIManager.Data.ArenaViewModel.roomConnectData != null), "no match was made");
         Assert.True(Until(() => Text(matchMaking, "textPlayerFound") == "Player found 2/2"));
@@ -53,14 +50,15 @@ public class MatchMakingTests
     [Fact]
     public void APlayerWhoLeavesTheQueueIsNotMatched()
     {
-        var menu = CombatTests.ToMainMenu();
-        Field<Button>(menu, "buttonPvp").onClick.Invoke();
-        Field<Doozy.Runtime.UIManager.Components.UIButton>(Object.FindObjectOfType<ArenaWindow>(), "buttonFight").onClickEvent.Invoke();
-        var matchMaking = Object.FindObjectOfType<MatchMakingPanel>();
+        var menu = ToMainMenu();
+        Tap(Field<Button>(menu, "buttonPvp"));
+        Tap(Field<Doozy.Runtime.UIManager.Components.UIButton>(Shown<ArenaWindow>(), "buttonFight"));
+        var matchMaking = Shown<MatchMakingPanel>();
         Assert.True(Until(() => Text(matchMaking, "textPlayerFound") == "Player found 1/2"), "the player is not queued");
 
-        // Back out of the matchmaking view: the game leaves the queue, and the next player waits alone.
-        matchMaking.GetComponent<UIView>().Hide();
+        // The exit button backs out of the matchmaking view: the game leaves the queue, and the next player waits alone.
+        Tap(Field<Doozy.Runtime.UIManager.Components.UIButton>(matchMaking, "buttonExit"));
+        Assert.False(matchMaking.gameObject.activeInHierarchy);
         Assert.True(Until(() => Server.ArenaQueues[false].Count == 0), "the player is still queued");
         var other = new OtherDevice("101001", "201001", false);
         Assert.True(Until(() => other.Found == "1/2"), "the other player is not queued");

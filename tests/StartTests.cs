@@ -100,7 +100,8 @@ public class StartTests
         Assert.NotNull(ContentManager.Instance);
     }
 
-    // ---- S4: PlayGame loads the gameplay scene, whose controller starts the run once its singletons stand ----
+    // ---- S4: Play loads the gameplay scene, whose controller starts the run once its singletons stand; the HUD's pause
+    // button freezes the run under the pause window, and Continue lets it go on ----
 
     [Fact]
     public void PlayGameLoadsTheGameplaySceneWhichStartsTheRun()
@@ -109,29 +110,36 @@ public class StartTests
         Assert.NotNull(UnityEngine.Object.FindObjectOfType<GameplaySceneController>());
         Assert.Equal(1, game.DungeonSession.DungeonConfig.ID);
         Assert.Equal(1, game.DungeonSessionState.DungeonID);
+        CombatTests.Move(Vector3.forward);
+        Assert.True(Until(() => game.GameControllerStates.CurrentStates == GameStates.Running), "the first touch did not start the run");
+        CombatTests.Stop();
+
+        Tap(Field<Button>(CombatTests.Hud, "buttonMenu"));
+        var pause = Shown<GamePauseWindow>();
+        Assert.Equal(GameStates.Pause, game.GameControllerStates.CurrentStates);
+        var slime = CombatTests.Monsters().First();
+        var (at, where) = (Time.time, slime.Position);
+        EngineLoop.RunFrames(50);
+        Assert.Equal((at, where), (Time.time, slime.Position));
+
+        Tap(Field<Button>(pause, "buttonContinue"));
+        Assert.True(Until(() => !pause.IsVisible && game.GameControllerStates.CurrentStates == GameStates.Running), "the run did not go on");
+        Assert.True(Until(() => slime.Position != where), "the slime stands still");
     }
 
-    [Fact]
-    public void BuffSelectingWindowHandsThePickedBuffToTheGameAndCloses()
-    {
-        ToGameplay();
-        IDungeonBuffConfig picked = null;
-        var buffs = new IDungeonBuffConfig[]
-        {
-            new DungeonBuffConfig { BuffID = 1, Name = "Swift", Description = "Move faster", Level = 1 },
-            new DungeonBuffConfig { BuffID = 2, Name = "Tough", Description = "More health", Level = 2 },
-        };
-        var properties = new BuffSelectingWindowProperties(buffs, new IDungeonBuffConfig[0], 2, 5f, 10f, true, b => picked = b);
-        APIEventManager.Dispatcher.PostEvent(EventID.OpenWindow, new OpenWindowEventData(UINameType.BuffSelectingWindow, properties));
+    // ---- S4: Exit in the pause window ends the run: the game goes to the server, and the main menu opens ----
 
-        var window = UnityEngine.Object.FindObjectOfType<BuffSelectingWindow>();
-        Assert.True(window.IsVisible);
-        var cards = Field<List<BuffSelector>>(window, "cards").Where(c => c.gameObject.activeSelf).ToList();
-        Assert.Equal(new[] { "Swift", "Tough" }, cards.Select(c => Field<TMPro.TMP_Text>(c, "textName").text));
-        Assert.Equal("Lv.2", Field<TMPro.TMP_Text>(cards[1], "textLevel").text);
-        cards[1].GetComponent<Button>().onClick.Invoke();
-        Assert.Same(buffs[1], picked);
-        Assert.False(window.IsVisible);
+    [Fact]
+    public void ExitInThePauseWindowEndsTheRunAndReturnsToTheMainMenu()
+    {
+        var game = ToGameplay();
+        var record = Server.Games.Values.Single();
+        Assert.False(record.ended);
+        Tap(Field<Button>(CombatTests.Hud, "buttonMenu"));
+        Tap(Field<Button>(Shown<GamePauseWindow>(), "buttonExit"));
+        Assert.True(Until(() => GameSceneManager.Instance.CurrentActiveScene == SceneNameType.MainMenu && Start.Program.MainMenuOpen()), "the main menu did not open");
+        Assert.True(record.ended);
+        Assert.Equal(1, Time.timeScale);
     }
 
     // ---- the way there ----
@@ -155,14 +163,9 @@ public class StartTests
 
     private static CampaignGameController ToGameplay()
     {
-        ToMainMenu();
-        var gameView = APIManager.Data.GameViewModel;
-        gameView.SelectedDungeon = gameView.GetDungeonConfigById(1);
-        APIEventManager.Dispatcher.PostEvent(EventID.PlayGame, new PlayGameEventData(GameplayModes.Campaign, SceneNameType.GamePlay_Campaign));
-        Assert.True(Until(() => GameSceneManager.Instance.CurrentActiveScene == SceneNameType.GamePlay_Campaign), "the gameplay scene was not loaded");
-        Assert.True(Until(() => GameController.Instance is CampaignGameController c && c.DungeonSession.DungeonConfig != null),
-            "BeforeInitial did not run");
-        return (CampaignGameController)GameController.Instance;
+        var game = CombatTests.PlayFirstChapter(TestHost.ToMainMenu());
+        Assert.Equal(SceneNameType.GamePlay_Campaign, GameSceneManager.Instance.CurrentActiveScene);
+        return game;
     }
 
     private static bool Visible<T>() where T : Component

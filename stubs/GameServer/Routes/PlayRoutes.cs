@@ -38,13 +38,13 @@ namespace GameServer
             {
                 ["dungeon_data"] = new JArray(Dungeons.Select(d => new JObject
                 {
-                    ["id"] = d.id, ["dungeonID"] = d.id, ["name"] = d.name, ["description"] = d.name, ["iconPath"] = "", ["isListingOnUI"] = d.listed,
-                    ["unlockConditionID"] = d.id == 1 || !d.listed ? null : (JToken)(d.id - 1), ["playCostItem"] = Items.Energy.ToString(), ["playCostItemAmount"] = GameEnergy,
+                    ["id"] = d.id, ["dungeonID"] = d.id, ["name"] = d.name, ["description"] = d.name, ["iconPath"] = $"Icons/Dungeons/{d.id}", ["isListingOnUI"] = d.listed,
+                    ["unlockConditionID"] = !d.listed ? null : (JToken)(d.id - 1), ["playCostItem"] = Items.Energy.ToString(), ["playCostItemAmount"] = GameEnergy,
                     ["floorNum"] = d.floors, ["buffIds"] = new JArray(1, 2, 3), ["buffIDsPlus"] = new JArray(),
                     ["powerUp"] = 5, ["powerUpMaxFloor"] = d.id == TowerDungeon ? 0 : d.floors, ["experiencePerPower"] = 100, ["experiencePerGain"] = 20,
                     ["experiencePerGainType"] = "Percent", ["dungeonReviveConfigID"] = 1,
                 })),
-                ["dungeon_reward_data"] = new JArray(Dungeons.Where(d => d.id != TowerDungeon).Select(d => (d.id, 1, 50, 100))
+                ["dungeon_reward_data"] = new JArray(Dungeons.Where(d => d.id != TowerDungeon).Select(d => (d.id, d.floors, 50, 100))
                     .Concat(Enumerable.Range(1, Dungeon(TowerDungeon).floors).Select(f => (TowerDungeon, f, TowerGems(f), GoldPerFloor * f))).Select(x => new JObject
                 {
                     ["dungeonID"] = x.Item1, ["modeLevel"] = x.Item2, ["firstRewards"] = new JArray(Items.Gem.ToString()), ["firstRewardValues"] = new JArray(x.Item3), ["firstRewardsRarity"] = new JArray(0),
@@ -68,7 +68,8 @@ namespace GameServer
                     ["dungeon_id"] = kv.Key.dungeon, ["max_level"] = kv.Value.maxLevel, ["max_level_reward_claimed"] = kv.Value.rewardClaimed,
                     ["retry_count"] = q.Player.Count(RetryKey(kv.Key.dungeon)),
                 })),
-                ["dungeon_condition_unlocked"] = new JArray(s.DungeonProgress.Where(kv => kv.Key.user == q.Player.id && kv.Key.dungeon == 1 && kv.Value.maxLevel >= 10).Select(kv => 1)),
+                // Condition 0 (the first chapter's: none) every player meets; 1 once Green Forest's 10 floors are cleared.
+                ["dungeon_condition_unlocked"] = new JArray(s.DungeonProgress.Where(kv => kv.Key.user == q.Player.id && kv.Key.dungeon == 1 && kv.Value.maxLevel >= 10).Select(kv => 1).Prepend(0)),
             });
             r.Post("/v1/game/start", q =>
             {
