@@ -26,7 +26,7 @@ public class ReferralPanel : ScrollRowBasePanel<ReferralChildrenData, ItemUIRowR
         
         ListData = listReferral;
 
-        VmListReferralQuest.Bind(this, nameof(VmListReferralQuest), UpdateRewardReferral);
+        VmListReferralQuest.Bind(this, nameof(VmListReferralQuest.Value), UpdateRewardReferral);
         
         double cacheAmount = GuildTech.ReferralProfit;
         var convertedAmount = SdkGuildHelper.GetPriceString(cacheAmount, 9);
