@@ -286,7 +286,7 @@ namespace GameServer
             {
                 ["season"] = new JObject
                 {
-                    ["id"] = 1, ["code"] = SeasonCode, ["time_start"] = ServerState.TodayStart - 86400, ["time_end"] = ServerState.TodayStart + 6 * 86400,
+                    ["id"] = 1, ["code"] = SeasonCode, ["time_start"] = ServerState.TodayStart - 86400, ["time_end"] = s.EventsEnd,
                     ["show_time_start"] = ServerState.TodayStart - 86400, ["show_time_end"] = ServerState.TodayStart + 7 * 86400, ["play_cost_item"] = Items.Energy.ToString(), ["play_cost_item_amount"] = 5,
                 },
             });

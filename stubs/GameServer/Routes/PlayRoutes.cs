@@ -6,6 +6,12 @@ using Newtonsoft.Json.Linq;
 
 namespace GameServer
 {
+    public partial class ServerState
+    {
+        // When the race, survival and monster-defeat events and the world boss season end (they show a day longer); a test may end them sooner.
+        public long EventsEnd = TodayStart + 6 * 86400;
+    }
+
     // Rules: a campaign or event game costs 5 energy; ending it pays 10 gold per floor reached and keeps the best floor;
     // an event allows 5 games a day and ranks players by floor (then time); monster-defeat events count the kills sent
     // with campaign results of registered players; event and quest rewards are claimed once; the daily reward once a day.
@@ -214,14 +220,14 @@ namespace GameServer
                 {
                     ["EventID"] = MonsterEventId, ["EventName"] = "Jungle Defeat", ["MonsterID"] = MonsterId, ["BannerID"] = "banner_monster", ["GuildLvRequired"] = 0, ["RewardID"] = "md-reward",
                     ["ShortDescription"] = "Defeat jungle monsters", ["LongDescription"] = "Defeat as many jungle monsters as you can in the campaign.",
-                    ["DateTimeStart"] = EventStart, ["DateTimeEnd"] = EventEnd, ["ShowTimeStart"] = EventStart, ["ShowTimeEnd"] = EventEnd + 86400,
+                    ["DateTimeStart"] = EventStart, ["DateTimeEnd"] = s.EventsEnd, ["ShowTimeStart"] = EventStart, ["ShowTimeEnd"] = EventEnd + 86400,
                     ["PlayCostItem"] = Items.Energy.ToString(), ["PlayCostItemAmount"] = 0, ["ModeContain"] = new JArray("Campaign"),
                     ["rewards"] = new JArray(new JObject
                     {
                         ["EventID"] = MonsterEventId, ["RewardID"] = "md-reward", ["SlotRewardID"] = "1", ["Rank"] = 1, ["GuildTrophies"] = 10,
                         ["ItemRewards"] = new JArray(new JObject { ["ItemID"] = Items.Gem, ["ItemValue"] = 100, ["ItemRarity"] = 0 }), ["EquipmentRewards"] = new JArray(),
                     }),
-                    ["play_count"] = 0, ["claimed"] = q.Player.Claimed.Contains("event:" + MonsterEventId), ["is_end"] = false,
+                    ["play_count"] = 0, ["claimed"] = q.Player.Claimed.Contains("event:" + MonsterEventId), ["is_end"] = s.EventsEnd <= ServerState.Now,
                     ["extra_data"] = registered ? new JObject { ["monster_id"] = MonsterId, ["killed"] = kills[q.Player.id] } : null,
                 });
             });
@@ -431,7 +437,7 @@ namespace GameServer
         private static JObject EventJson(ServerState s, Player p, string id, string type) => new JObject
         {
             ["EventType"] = type, ["EventID"] = id, ["Description"] = type == "RaceEvent" ? "Reach the highest floor fastest" : "Survive as many floors as you can",
-            ["DateTimeStart"] = EventStart, ["DateTimeEnd"] = EventEnd, ["ShowTimeStart"] = EventStart, ["ShowTimeEnd"] = EventEnd + 86400,
+            ["DateTimeStart"] = EventStart, ["DateTimeEnd"] = s.EventsEnd, ["ShowTimeStart"] = EventStart, ["ShowTimeEnd"] = EventEnd + 86400,
             ["PlayCostItem"] = Items.Energy, ["PlayCostItemAmount"] = GameEnergy, ["DungeonID"] = 1, ["Limit"] = 5, ["LimitPer"] = "day",
             ["PlayCostForFreePlay"] = "", ["PlayCostForFreePlayAmount"] = 0, ["rewards"] = EventRewards(id),
             ["play_count"] = p.Count($"event:{id}:{ServerState.Today}"), ["claimed"] = p.Claimed.Contains("event:" + id),

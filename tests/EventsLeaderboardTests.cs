@@ -1,0 +1,78 @@
+using System;
+using System.Linq;
+using CombatSystem.GamePlay;
+using GameServer;
+using UnityEngine;
+using Xunit;
+using static CombatTests;
+using static TestHost;
+using Button = UnityEngine.UI.Button;
+using Object = UnityEngine.Object;
+
+// E1, E3, E5, E6: the events' and leaderboards' screens from the main menu, played by tapping; other players on a
+// leaderboard are the server stand-in's state.
+public class EventsLeaderboardTests
+{
+    public EventsLeaderboardTests() => Begin();
+
+    // ---- E1: a race from the race popup; its leaderboard page ranks the players; once the event ends, its reward is claimed once ----
+
+    [Fact]
+    public void RaceIsRankedAndItsRewardIsClaimedOnceTheEventEnds()
+    {
+        Rival("Ann", PlayRoutes.RaceEventId, floor: 3, time: 120);
+        Rival("Bob", PlayRoutes.RaceEventId, floor: 1, time: 60);
+        var menu = ToMainMenu(miraiId: "racer@petopia.io");
+        Tap(Field<Button>(menu, "buttonRacingEvent"));
+        var popup = Shown<RacingEventPopup>();
+        menu = Race(Field<Button>(Field<RacingEventMainPanel>(popup, "panelMain"), "btnLetGo"));
+
+        // Back in the main menu, the race button opens the leaderboard page: the player is third.
+        Tap(Field<Button>(menu, "buttonRacingEvent"));
+        var board = Shown<RacingEventLeaderboardPanel>();
+        Lists(board, "Ann", "Bob", Me.DisplayName);
+
+        // He races again; meanwhile the event ends. The race button now opens the result page, where he claims once.
+        menu = Race(Field<Button>(board, "btnPlay"), () => Server.EventsEnd = ServerState.Now - 1);
+        Tap(Field<Button>(menu, "buttonRacingEvent"));
+        var result = Shown<RacingEventResultPanel>();
+        Lists(result, "Ann", "Bob", Me.DisplayName);
+        int gems = Me.gem;
+        Tap(Field<Button>(result, "btnClaim"));
+        Assert.True(Until(() => !Field<Button>(result, "btnClaim").gameObject.activeSelf));
+        Assert.Equal(gems + 100, Me.gem);
+        Assert.Contains("event:" + PlayRoutes.RaceEventId, Me.Claimed);
+    }
+
+    // ---- the way there ----
+
+    // Another player, with his best run in the event.
+    private static void Rival(string name, string eventId, int floor, int time)
+    {
+        var p = Server.NewPlayer(null, null);
+        p.extra_data.nickname = name;
+        if (!Server.EventScores.TryGetValue(eventId, out var scores)) Server.EventScores[eventId] = scores = new System.Collections.Generic.Dictionary<int, (int, int, string)>();
+        scores[p.id] = (floor, time, "101001");
+    }
+
+    // Taps the button that starts a race; the hero walks into the hole and falls; the result's Home button leads back
+    // to the main menu (after the given change of the world, if any).
+    private static MainMenuWindow Race(Button start, Action meanwhile = null)
+    {
+        Tap(start);
+        Assert.True(Until(() => GameController.Instance is EventRaceGameController c && c.GameControllerStates.CurrentStates == GameStates.WaitForStart, 60), "the race did not start");
+        Assert.True(WalkTo(Object.FindObjectOfType<DeadObstacleTrigger>().transform.position, () => Visible<RacingEventGameResultWindow>()), "the race did not end");
+        meanwhile?.Invoke();
+        Tap(Field<Button>(Shown<RacingEventGameResultWindow>(), "buttonHome"));
+        return Shown<MainMenuWindow>();
+    }
+
+    // An event page lists these players' rows, top first.
+    private static void Lists(Component page, params string[] names)
+    {
+        var part = Field<EventLeaderboardPart>(Field<LeaderboardExtraData>(page, "leaderboardExtraData"), "eventLeaderBoardPart");
+        Func<string[]> rows = () => Field<EnhancedUI.EnhancedScroller.EnhancedScroller>(part, "scroller").Container.GetComponentsInChildren<RacingEventRank>().Select(r => Text(r, "txtPlayerName")).ToArray();
+        Until(() => rows().SequenceEqual(names));
+        Assert.Equal(names, rows());
+    }
+}
