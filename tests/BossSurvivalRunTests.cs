@@ -25,18 +25,17 @@ public class BossSurvivalRunTests : IDisposable
             (f.GetValue(null) as System.Collections.IDictionary)?.Clear();
     }
 
-    // ---- E2 in play: the survival run from the main menu's survival popup; its time goes to the event ----
+    // ---- E2: the survival run from the main menu's survival popup; its time goes to the event, whose leaderboard page ranks it ----
 
     [Fact]
-    public void SurvivalRunEndsWhenTheHeroFallsAndSendsItsTimeToTheEvent()
+    public void SurvivalRunEndsWhenTheHeroFallsAndIsRankedByFloorsSurvived()
     {
-        LoginWithMirai("survivor@petopia.io");
-        var menu = ToMainMenu();
-        Field<UnityEngine.UI.Button>(menu, "buttonSurvival").onClick.Invoke();
-        Assert.True(Until(() => Visible<SurvivalEventWindow>()), "no survival popup");
-        var popup = Object.FindObjectOfType<SurvivalEventWindow>();
-        var intro = Field<SurvivalEventMainPanel>(popup, "panelMain");
-        Field<UnityEngine.UI.Button>(intro, "btnLetGo").onClick.Invoke();
+        EventsLeaderboardTests.Rival("Ann", GameServer.PlayRoutes.SurvivalEventId, floor: 3, time: 400);
+        EventsLeaderboardTests.Rival("Bob", GameServer.PlayRoutes.SurvivalEventId, floor: 0, time: 30);
+        var menu = TestHost.ToMainMenu(miraiId: "survivor@petopia.io");
+        Tap(Field<UnityEngine.UI.Button>(menu, "buttonSurvival"));
+        var intro = Field<SurvivalEventMainPanel>(Shown<SurvivalEventWindow>(), "panelMain");
+        Tap(Field<UnityEngine.UI.Button>(intro, "btnLetGo"));
         Assert.True(Until(() => GameController.Instance is SurvivalGameController, 60), "the survival run did not start");
         var game = (SurvivalGameController)GameController.Instance;
 
@@ -51,12 +50,17 @@ public class BossSurvivalRunTests : IDisposable
         // The hero walks into the hole, declines the revive: the run's time goes to the event, and the result shows.
         var hole = Object.FindObjectOfType<DeadObstacleTrigger>().transform.position;
         Assert.True(WalkTo(hole, () => Visible<ReviveHeroWindow>()), "the revive offer did not show");
-        Field<UnityEngine.UI.Button>(Object.FindObjectOfType<ReviveHeroWindow>(), "buttonCancel").onClick.Invoke();
-        Assert.True(Until(() => Visible<RacingEventGameResultWindow>()), "no result window");
+        Tap(Field<UnityEngine.UI.Button>(Object.FindObjectOfType<ReviveHeroWindow>(), "buttonCancel"));
+        var result = Shown<RacingEventGameResultWindow>();
         Assert.True(Until(() => Server.EventScores.TryGetValue(GameServer.PlayRoutes.SurvivalEventId, out var s) && s.ContainsKey(Me.id)), "no score reached the event");
         var score = Server.EventScores[GameServer.PlayRoutes.SurvivalEventId][Me.id];
         Assert.Equal((1, (int)game.GameRecordController.TimeFinish, "101001"), (score.floor, score.time, score.hero));
         Assert.True(score.time > 0);
+
+        // Home; the survival button now opens the leaderboard page, which ranks the run between the two others.
+        Tap(Field<UnityEngine.UI.Button>(result, "buttonHome"));
+        Tap(Field<UnityEngine.UI.Button>(Shown<MainMenuWindow>(), "buttonSurvival"));
+        EventsLeaderboardTests.Lists(Shown<SurvivalEventLeaderboardPanel>(), "Ann", Me.DisplayName, "Bob");
     }
 
     // ---- G9 in play: the guild boss fight from the office's boss window; the damage dealt goes to the guild's ranking ----

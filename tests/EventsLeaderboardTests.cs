@@ -44,15 +44,73 @@ public class EventsLeaderboardTests
         Assert.Contains("event:" + PlayRoutes.RaceEventId, Me.Claimed);
     }
 
+    // ---- E3: a monster-defeat event is joined on its card; the slimes a tower run fells count; its leaderboard ranks the hunters ----
+
+    [Fact]
+    public void MonsterDefeatIsJoinedItsKillsCountedAndItsLeaderboardShown()
+    {
+        Hunter("Ann", 9);
+        Hunter("Bob", 1);
+        var menu = ToMainMenu(miraiId: "hunter@petopia.io");
+        Server.DungeonProgress[(Me.id, 1)] = (10, 10); // he has cleared the jungle: the tower is open to him
+        Tap(Field<Button>(menu, "buttonMonsterDefeat"));
+        var card = Shown<ItemUIMonsterDefeat>();
+        Tap(Field<Lean.Gui.LeanButton>(card, "btnJoin"));
+        Assert.Equal("Are you sure you want to join the Jungle Defeat mission", Confirm());
+        Assert.True(Until(() => Server.MonsterKills[PlayRoutes.MonsterEventId].ContainsKey(Me.id)), "not joined");
+
+        // Back in the main menu, a tower floor: the in-game bar counts the slimes he fells, and the server gets them.
+        Back();
+        Tap(Shown<MainMenuWindow>().btnAdventure);
+        Tap(Field<System.Collections.Generic.List<Button>>(Shown<AdventureWindow>(), "buttonModes")[0]);
+        Tap(Shown<AdventureDetailLayout1>().ButtonChallenge);
+        Assert.True(Until(() => Visible<BuffSelectingWindow>(), 60), "no starter buff to pick");
+        Pick("Swift");
+        var bar = Shown<ItemUIBarMonsterKilled>();
+        Assert.True(Fight(() => Visible<AdventureGameResultWindow>()), "the floor was not cleared");
+        int kills = int.Parse(Text(bar, "txtKilled"));
+        Assert.True(kills > 1);
+        Assert.True(Until(() => Server.MonsterKills[PlayRoutes.MonsterEventId][Me.id] == kills), "the kills did not reach the event");
+
+        // Home: the event's card shows his kills, and its leaderboard ranks him between the two others.
+        Tap(Field<Button>(Shown<AdventureGameResultWindow>(), "buttonHome"));
+        Shown<AdventureDetailLayout1>(); // the run leads back to the tower, and on back to the adventures and the main menu
+        Back();
+        Shown<AdventureWindow>();
+        Back();
+        Tap(Field<Button>(Shown<MainMenuWindow>(), "buttonMonsterDefeat"));
+        card = Shown<ItemUIMonsterDefeat>();
+        Assert.True(Until(() => Text(card, "txtKillValue") == "x" + kills), "the card does not show his kills");
+        Tap(card.transform.Find("btnLeaderboard").GetComponent<Button>());
+        var board = Shown<MonsterLeaderboardPopup>();
+        var scroller = Field<EnhancedUI.EnhancedScroller.EnhancedScroller>(board, "scroller");
+        Func<string[]> rows = () => scroller.Container.GetComponentsInChildren<ItemUIMonsterLeaderboard>().Select(r => Text(r, "txtUsername") + " " + Text(r, "txtMonsterKilled")).ToArray();
+        var expected = new[] { "Ann x9", $"{Me.DisplayName} x{kills}", "Bob x1" };
+        Until(() => rows().SequenceEqual(expected));
+        Assert.Equal(expected, rows());
+    }
+
     // ---- the way there ----
 
     // Another player, with his best run in the event.
-    private static void Rival(string name, string eventId, int floor, int time)
+    internal static void Rival(string name, string eventId, int floor, int time)
     {
         var p = Server.NewPlayer(null, null);
         p.extra_data.nickname = name;
         if (!Server.EventScores.TryGetValue(eventId, out var scores)) Server.EventScores[eventId] = scores = new System.Collections.Generic.Dictionary<int, (int, int, string)>();
         scores[p.id] = (floor, time, "101001");
+    }
+
+    // The header bar's back button.
+    private static void Back() => Tap(Field<HeaderBarComponent>(Shown<HeaderBarPanel>(), "headerBarComponent").BtnBack);
+
+    // Another player who has joined the monster-defeat event and felled that many slimes.
+    private static void Hunter(string name, int kills)
+    {
+        var p = Server.NewPlayer(null, null);
+        p.extra_data.nickname = name;
+        if (!Server.MonsterKills.TryGetValue(PlayRoutes.MonsterEventId, out var all)) Server.MonsterKills[PlayRoutes.MonsterEventId] = all = new System.Collections.Generic.Dictionary<int, int>();
+        all[p.id] = kills;
     }
 
     // Taps the button that starts a race; the hero walks into the hole and falls; the result's Home button leads back
@@ -68,7 +126,7 @@ public class EventsLeaderboardTests
     }
 
     // An event page lists these players' rows, top first.
-    private static void Lists(Component page, params string[] names)
+    internal static void Lists(Component page, params string[] names)
     {
         var part = Field<EventLeaderboardPart>(Field<LeaderboardExtraData>(page, "leaderboardExtraData"), "eventLeaderBoardPart");
         Func<string[]> rows = () => Field<EnhancedUI.EnhancedScroller.EnhancedScroller>(part, "scroller").Container.GetComponentsInChildren<RacingEventRank>().Select(r => Text(r, "txtPlayerName")).ToArray();

@@ -222,11 +222,11 @@ namespace GameServer
                     ["ShortDescription"] = "Defeat jungle monsters", ["LongDescription"] = "Defeat as many jungle monsters as you can in the campaign.",
                     ["DateTimeStart"] = EventStart, ["DateTimeEnd"] = s.EventsEnd, ["ShowTimeStart"] = EventStart, ["ShowTimeEnd"] = EventEnd + 86400,
                     ["PlayCostItem"] = Items.Energy.ToString(), ["PlayCostItemAmount"] = 0, ["ModeContain"] = new JArray("Campaign"),
-                    ["rewards"] = new JArray(new JObject
+                    ["rewards"] = new JArray(MonsterRewards.Select((x, i) => new JObject
                     {
-                        ["EventID"] = MonsterEventId, ["RewardID"] = "md-reward", ["SlotRewardID"] = "1", ["Rank"] = 1, ["GuildTrophies"] = 10,
-                        ["ItemRewards"] = new JArray(new JObject { ["ItemID"] = Items.Gem, ["ItemValue"] = 100, ["ItemRarity"] = 0 }), ["EquipmentRewards"] = new JArray(),
-                    }),
+                        ["EventID"] = MonsterEventId, ["RewardID"] = "md-reward", ["SlotRewardID"] = (i + 1).ToString(), ["Rank"] = i + 1, ["GuildTrophies"] = x.trophies,
+                        ["ItemRewards"] = new JArray(new JObject { ["ItemID"] = Items.Gem, ["ItemValue"] = x.gems, ["ItemRarity"] = 1 }), ["EquipmentRewards"] = new JArray(),
+                    })),
                     ["play_count"] = 0, ["claimed"] = q.Player.Claimed.Contains("event:" + MonsterEventId), ["is_end"] = s.EventsEnd <= ServerState.Now,
                     ["extra_data"] = registered ? new JObject { ["monster_id"] = MonsterId, ["killed"] = kills[q.Player.id] } : null,
                 });
@@ -245,7 +245,7 @@ namespace GameServer
                 var rank = MonsterRanks(s, q.Str("event_id")).FirstOrDefault(x => (int)x["user_id"] == q.Player.id) ?? throw ApiError.Bad("You have not joined this event");
                 if ((int)rank["extra_data"]["monster_defeated"]["killed"] == 0) throw ApiError.Bad("Defeat a monster first");
                 if (!q.Player.Claimed.Add("event:" + MonsterEventId)) throw ApiError.Bad("This event reward is already claimed");
-                s.Give(q.Player, Items.Gem, 100);
+                s.Give(q.Player, Items.Gem, MonsterRewards[Math.Min((int)rank["rank"], MonsterRewards.Length) - 1].gems);
                 rank["claimed"] = true;
                 return rank;
             });
@@ -374,7 +374,9 @@ namespace GameServer
             });
         }
 
-        public const int MonsterId = 103001;
+        // The monster-defeat event counts Green Slimes; its rewards by rank (the last one for every rank below).
+        public const int MonsterId = 501001;
+        private static readonly (int gems, int trophies)[] MonsterRewards = { (100, 10), (50, 5), (20, 2) };
         private static long EventStart => ServerState.TodayStart - 86400;
         private static long EventEnd => ServerState.TodayStart + 6 * 86400;
         private static readonly (int item, int amount)[] Wheel = { (Items.Gold, 300), (Items.Gem, 10), (Items.Energy, 10), (Items.Gold, 500), (Items.Gem, 30) };

@@ -25,7 +25,7 @@ public abstract class ViewModel : INotifyPropertyChanged
     }
 }
 
-/// A value fetched from the server on demand; owners bind to its changes and unbind when they close.
+/// A value fetched from the server on demand; owners bind to it (seeing the current value, then its changes) and unbind when they close.
 [Serializable]
 public class ViewModelFetch<T> : ViewModel
 {
@@ -71,6 +71,7 @@ public class ViewModelFetch<T> : ViewModel
         };
         bindings.Add((owner, propertyName, handler));
         PropertyChanged += handler;
+        onChanged(); // the owner first sees the value already fetched
     }
 
     public void UnBind(object owner)
