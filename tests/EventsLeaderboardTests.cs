@@ -72,15 +72,18 @@ public class EventsLeaderboardTests
         Assert.True(kills > 1);
         Assert.True(Until(() => Server.MonsterKills[PlayRoutes.MonsterEventId][Me.id] == kills), "the kills did not reach the event");
 
-        // Home: the event's card shows his kills, and its leaderboard ranks him between the two others.
+        // Home, and meanwhile the event ends: its card shows his kills; its leaderboard ranks him between the two others,
+        // and there he claims the second rank's reward, once.
         Tap(Field<Button>(Shown<AdventureGameResultWindow>(), "buttonHome"));
         Shown<AdventureDetailLayout1>(); // the run leads back to the tower, and on back to the adventures and the main menu
         Back();
         Shown<AdventureWindow>();
         Back();
+        Server.EventsEnd = ServerState.Now - 1;
         Tap(Field<Button>(Shown<MainMenuWindow>(), "buttonMonsterDefeat"));
         card = Shown<ItemUIMonsterDefeat>();
         Assert.True(Until(() => Text(card, "txtKillValue") == "x" + kills), "the card does not show his kills");
+        Assert.Equal("The event has ended", Text(card, "txtBtnJoinDisActive"));
         Tap(card.transform.Find("btnLeaderboard").GetComponent<Button>());
         var board = Shown<MonsterLeaderboardPopup>();
         var scroller = Field<EnhancedUI.EnhancedScroller.EnhancedScroller>(board, "scroller");
@@ -88,6 +91,13 @@ public class EventsLeaderboardTests
         var expected = new[] { "Ann x9", $"{Me.DisplayName} x{kills}", "Bob x1" };
         Until(() => rows().SequenceEqual(expected));
         Assert.Equal(expected, rows());
+        int gems = Me.gem;
+        var claim = Field<Lean.Gui.LeanButton>(board, "btnClaim");
+        Tap(claim);
+        Shown<RewardCollectedPopup>();
+        Assert.Equal(gems + 50, Me.gem);
+        Assert.False(claim.interactable);
+        Assert.Equal("Claimed", claim.transform.GetChild(1).GetComponent<TMPro.TMP_Text>().text);
     }
 
     // ---- the way there ----
