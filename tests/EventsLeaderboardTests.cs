@@ -100,13 +100,46 @@ public class EventsLeaderboardTests
         Assert.Equal("Claimed", claim.transform.GetChild(1).GetComponent<TMPro.TMP_Text>().text);
     }
 
+    // ---- E6: the personal leaderboard ranks the players; a row shows that player ----
+
+    [Fact]
+    public void PersonalLeaderboardRanksThePlayersAndShowsTheOneTapped()
+    {
+        Climber("Ann", dungeon: 2, floor: 3);
+        Climber("Bob", dungeon: 1, floor: 2);
+        var menu = ToMainMenu(miraiId: "leader@petopia.io");
+        Server.DungeonProgress[(Me.id, 1)] = (6, 0); // he has cleared six floors of the jungle
+        Tap(Field<Button>(menu, "buttonLeaderboard"));
+        var board = Field<CampaignLeaderboard>(Shown<PersonalLeaderboardWindow>(), "leaderboardCampaign");
+        var content = Field<LeaderboardCampaignBrowserScrollView>(board, "scrollView").Parameters.Content;
+        Func<string[]> rows = () => content.GetComponentsInChildren<PersonalLeaderBoardCampaignItem>().Select(r => Text(r, "textUserName")).ToArray();
+        var expected = new[] { "Ann", Me.DisplayName, "Bob" };
+        Until(() => rows().SequenceEqual(expected));
+        Assert.Equal(expected, rows());
+
+        // His own row shows first in the player panel; tapping Ann's row shows her there, with her rank.
+        var panel = Field<UserInfoViewPanel>(board, "userInfoViewPanel");
+        Assert.Equal(Me.DisplayName, Text(panel, "textUserName"));
+        Tap(Field<Button>(content.GetComponentsInChildren<PersonalLeaderBoardCampaignItem>()[0], "button"));
+        Assert.Equal("Ann", Text(panel, "textUserName"));
+        Assert.Equal("Hi! I'm Ann.", Field<TMPro.TMP_InputField>(panel, "inputDescription").text);
+        Assert.Equal(Field<Sprite[]>(Field<RankComponent>(panel, "rankComponent"), "ranksCup")[0], Field<UnityEngine.UI.Image>(Field<RankComponent>(panel, "rankComponent"), "imageRank").sprite);
+    }
+
     // ---- the way there ----
+
+    // Another player of that name.
+    private static GameServer.Player Other(string name)
+    {
+        var p = Server.NewPlayer(null, null);
+        p.name = p.extra_data.nickname = name;
+        return p;
+    }
 
     // Another player, with his best run in the event.
     internal static void Rival(string name, string eventId, int floor, int time)
     {
-        var p = Server.NewPlayer(null, null);
-        p.extra_data.nickname = name;
+        var p = Other(name);
         if (!Server.EventScores.TryGetValue(eventId, out var scores)) Server.EventScores[eventId] = scores = new System.Collections.Generic.Dictionary<int, (int, int, string)>();
         scores[p.id] = (floor, time, "101001");
     }
@@ -117,10 +150,16 @@ public class EventsLeaderboardTests
     // Another player who has joined the monster-defeat event and felled that many slimes.
     private static void Hunter(string name, int kills)
     {
-        var p = Server.NewPlayer(null, null);
-        p.extra_data.nickname = name;
+        var p = Other(name);
         if (!Server.MonsterKills.TryGetValue(PlayRoutes.MonsterEventId, out var all)) Server.MonsterKills[PlayRoutes.MonsterEventId] = all = new System.Collections.Generic.Dictionary<int, int>();
         all[p.id] = kills;
+    }
+
+    // Another player, with his best floor in the campaign.
+    private static void Climber(string name, int dungeon, int floor)
+    {
+        var p = Other(name);
+        Server.DungeonProgress[(p.id, dungeon)] = (floor, 0);
     }
 
     // Taps the button that starts a race; the hero walks into the hole and falls; the result's Home button leads back

@@ -358,7 +358,10 @@ namespace GameServer
                 var rows = s.DungeonProgress.GroupBy(kv => kv.Key.user).Where(g => s.Players.ContainsKey(g.Key))
                     .Select(g => g.OrderByDescending(kv => kv.Key.dungeon).ThenByDescending(kv => kv.Value.maxLevel).First())
                     .OrderByDescending(kv => kv.Key.dungeon).ThenByDescending(kv => kv.Value.maxLevel).ToList();
-                var list = rows.Select((kv, i) => LeaderRow(s, kv.Key.user, i + 1, new JObject { ["max_campaign_dungeon_id"] = kv.Key.dungeon, ["max_floor_highest"] = kv.Value.maxLevel })).ToList();
+                var list = rows.Select((kv, i) => LeaderRow(s, kv.Key.user, i + 1, new JObject
+                {
+                    ["max_campaign_dungeon_id"] = kv.Key.dungeon, ["max_floor_highest"] = kv.Value.maxLevel, ["hero"] = LeaderHero(s, s.HeroesOf(s.Players[kv.Key.user]).FirstOrDefault(h => h.shown)),
+                })).ToList();
                 return new JObject { ["listRanks"] = new JArray(list), ["userRank"] = list.FirstOrDefault(x => (int)x["user_id"] == q.Player.id) };
             });
             r.Get("/v1/leaderboard/hero", q =>
@@ -368,7 +371,7 @@ namespace GameServer
                 var list = rows.Select((h, i) => LeaderRow(s, h.owner_id, i + 1, new JObject
                 {
                     ["owner_id"] = h.owner_id, ["level"] = h.level, ["hero_id"] = h.id,
-                    ["hero"] = new JObject { ["id"] = h.id, ["ingame_id"] = h.ingame_id.ToString(), ["equipped"] = new JArray() },
+                    ["hero"] = LeaderHero(s, h),
                 })).ToList();
                 return new JObject { ["listRanks"] = new JArray(list), ["userRank"] = list.FirstOrDefault(x => (int)x["user_id"] == q.Player.id) };
             });
@@ -481,6 +484,16 @@ namespace GameServer
                 ["rank"] = i + 1, ["user"] = s.RankUser(kv.Key), ["guild"] = s.RankGuild(kv.Key), ["time"] = kv.Value.time, ["challenge_id"] = challengeId, ["hero_id"] = kv.Value.hero,
             }).ToList();
         }
+
+        // A leaderboard row's hero: the hero and what he wears.
+        private static JObject LeaderHero(ServerState s, Hero h) => h == null ? null : new JObject
+        {
+            ["id"] = h.id, ["ingame_id"] = h.ingame_id.ToString(),
+            ["equipped"] = new JArray(h.Equipped.Where(s.Equips.ContainsKey).Select(id => s.Equips[id]).Select(e => new JObject
+            {
+                ["id"] = e.id, ["equipment_id"] = e.ingame_id, ["hero_id"] = h.id, ["equipment"] = new JObject { ["ingame_id"] = e.ingame_id.ToString(), ["rarity"] = e.rarity },
+            })),
+        };
 
         private static JObject LeaderRow(ServerState s, int userId, int rank, JObject extra)
         {
