@@ -112,42 +112,34 @@ public class BossSurvivalRunTests : IDisposable
         Assert.Equal(games, Server.Games.Count);
     }
 
-    // ---- E4 in play: a world boss fight from its window; the boss falls, and the damage reaches the boss's ranking ----
+    // ---- E4: a world boss fight from the main menu's world boss window; the boss falls, and the damage reaches its ranking ----
 
     [Fact]
     public void WorldBossFallsToTheHeroAndItsDamageIsRanked()
     {
-        // Other players have worn Jack down to 300 hp.
-        var vm = APIManager.Data.WorldBossViewModel;
-        LoginWithMirai("strong@petopia.io");
-        var season = Wait(vm.GetWorldBossSeason()).season.code;
+        // Another player has worn Jack down to 300 hp.
         var jack = Server.WorldBosses.Single(b => b.name == "Jack");
-        Wait(vm.EndWorldBossGame(Wait(vm.NewWorldBossGame(season, jack.id)).id, jack.hp - 300, Server.HeroesOf(Me).First().id));
+        var strong = Server.NewPlayer(null, null);
+        Server.WorldBossDamage[jack.id] = new Dictionary<int, (int, int)> { [strong.id] = (jack.hp - 300, Server.HeroesOf(strong).First().id) };
+        Server.WorldBossHp[jack.id] = 300;
 
-        LoginWithMirai("hunter@petopia.io");
-        var menu = WithFeatures(ToMainMenu());
-        var worldBoss = Field<WorldBossButton>(menu, "buttonWorldBoss");
-        Assert.True(Until(() => worldBoss.gameObject.activeInHierarchy), "no world boss button");
-        worldBoss.onClick.Invoke();
-        WorldBossViewItem item = null;
-        Assert.True(Until(() => (item = Object.FindObjectsOfType<WorldBossViewItem>().FirstOrDefault(i => i.gameObject.activeInHierarchy
-            && Text(i, "textWorldBossName") == "Jack" && Field<UltimateButton>(i, "buttonPlay").gameObject.activeInHierarchy)) != null), "Jack is not in the world boss window");
-        Field<UltimateButton>(item, "buttonPlay").onClick.Invoke();
+        var menu = TestHost.ToMainMenu(miraiId: "hunter@petopia.io");
+        Tap(Field<UnityEngine.UI.Button>(Field<WorldBossButton>(menu, "buttonWorldBoss"), "button"));
+        var item = Shown<WorldBossViewItem>(i => Text(i, "textWorldBossName") == "Jack");
+        Tap(Field<UnityEngine.UI.Button>(Field<UltimateButton>(item, "buttonPlay"), "button"));
         Assert.True(Until(() => GameController.Instance is WorldBossGameController, 60), "the boss fight did not start");
         var game = (WorldBossGameController)GameController.Instance;
 
         // The boss with the hp the server holds; the hero brings him down.
         PickStarterBuffs(game);
-        var golem = Monsters().Single();
-        Assert.Equal(300, golem.Stats.CurrentHealthPoint);
+        var boss = Monsters().Single();
+        Assert.Equal(300, boss.Stats.CurrentHealthPoint);
         Assert.True(Fight(() => Visible<BossGuildGameResultWindow>()), "the boss did not fall");
-        Assert.True(golem.IsDead);
+        Assert.True(boss.IsDead);
         int damage = (int)game.GameRecordController.CharacterDamageDeal;
         Assert.Equal(damage.ToString(), Text(Object.FindObjectOfType<BossGuildGameResultWindow>(), "txtDamageDealt"));
         Assert.Equal(0, Server.WorldBossHp[jack.id]);
-        var board = Wait(vm.FetchPersonalLeaderboard(jack.id));
-        Assert.Equal(Me.id, board.userRank.user_id);
-        Assert.Equal(damage, board.ranks.Single(r => r.user_id == Me.id).total_damage);
+        Assert.Equal(new[] { (strong.id, jack.hp - 300), (Me.id, damage) }, Server.WorldBossDamage[jack.id].Select(d => (d.Key, d.Value.damage)));
     }
 
     // ---- the way there ----

@@ -25,6 +25,8 @@ namespace GameServer
         public const int WorldBossPlaysPerDay = 5, GuildBossPlaysPerDay = 3, GuildBossHp = 50000, RequestTimeout = 86400;
         // The dungeons the fights are played in: the guild boss's, and the world boss's by boss id (WorldBossDungeon + id).
         public const int GuildBossDungeon = 11001, WorldBossDungeon = 12000;
+        // The character the world boss window shows for each boss: the one its fight's map (1002) holds, the Forest Golem.
+        public const int WorldBossCharacter = 503001;
 
         private static readonly (int level, int trophies, int gem, int slot, int maxUserDonate)[] Levels = { (1, 0, 0, 10, 100), (2, 500, 100, 15, 150), (3, 1500, 300, 20, 200) };
         private static readonly (string item, int quantity)[] DonateConfig = { (Items.Gem.ToString(), 10), (Items.Gold.ToString(), 100) };
@@ -312,7 +314,7 @@ namespace GameServer
                     ["all_boss"] = new JArray(s.WorldBosses.Select(b => new JObject
                     {
                         ["id"] = b.id, ["boss_name"] = b.name, ["code"] = SeasonCode, ["hp"] = b.hp, ["reset_time_day"] = 1, ["boss_banner"] = "", ["dungeon_i_d"] = WorldBossDungeon + b.id,
-                        ["limit_per_day"] = WorldBossPlaysPerDay, ["buff_time"] = 0, ["lock_description"] = "", ["order"] = b.order, ["in_game_world_boss_id"] = b.id,
+                        ["limit_per_day"] = WorldBossPlaysPerDay, ["buff_time"] = 0, ["lock_description"] = "", ["order"] = b.order, ["in_game_world_boss_id"] = WorldBossCharacter,
                     })),
                     ["user_data"] = new JObject { ["date"] = ServerState.TodayStart, ["count"] = q.Player.Count("worldboss:" + ServerState.Today) },
                 };
