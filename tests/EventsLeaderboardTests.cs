@@ -100,6 +100,33 @@ public class EventsLeaderboardTests
         Assert.Equal("Claimed", claim.transform.GetChild(1).GetComponent<TMPro.TMP_Text>().text);
     }
 
+    // ---- E5: once the world boss season has ended, the world boss button shows the player's ranking reward; he claims it ----
+
+    [Fact]
+    public void EndedWorldBossSeasonShowsTheRankingRewardAndItIsClaimed()
+    {
+        Server.EventsEnd = ServerState.Now - 1; // the season has ended (it shows a day longer)
+        var menu = ToMainMenu(miraiId: "champion@petopia.io");
+        int jack = Server.WorldBosses.Single(b => b.name == "Jack").id;
+        var ann = Other("Ann");
+        Server.WorldBossDamage[jack] = new System.Collections.Generic.Dictionary<int, (int, int)>
+            { [ann.id] = (8000, Server.HeroesOf(ann).First().id), [Me.id] = (5000, Server.HeroesOf(Me).First().id) };
+
+        Tap(Field<Button>(Field<WorldBossButton>(menu, "buttonWorldBoss"), "button"));
+        var popup = Shown<EventLeaderboardRewardPopup>();
+        Assert.Equal(("World Boss/ Jack", "2", Me.DisplayName, "Claim (1)"), (Text(popup, "textTitle"), Text(popup, "textRank"), Text(popup, "textTargetName"), Text(popup, "textClaim")));
+        var rows = Field<Transform>(popup, "contentHolder").GetComponentInChildren<WorldBossPersonalLeaderboardScrollView>().Parameters.Content;
+        Assert.True(Until(() => rows.GetComponentsInChildren<WorldBossPersonalLeaderboardBrowserItem>()
+            .Where(r => Field<CanvasGroup>(r, "canvasGroup").alpha > 0).Select(r => Text(r, "textUsername")).SequenceEqual(new[] { "Ann", Me.DisplayName })),
+            "the ranking does not show");
+
+        int gems = Me.gem;
+        Tap(Field<Button>(popup, "buttonClaim"));
+        Shown<RewardCollectedPopup>();
+        Assert.Equal(gems + 100, Me.gem);
+        Assert.Contains("wb-personal:" + jack, Me.Claimed);
+    }
+
     // ---- E6: the personal leaderboard ranks the players; a row shows that player ----
 
     [Fact]

@@ -509,7 +509,7 @@ namespace GameServer
         // Rank 1 earns 300 gems and 30 trophies, the others 100 gems and 10 trophies.
         private static JObject WbReward(int boss, int rank) => new JObject
         {
-            ["id"] = rank == 1 ? 1 : 2, ["rank"] = rank == 1 ? "1" : "2+", ["item_ids"] = Items.Gem.ToString(), ["item_values"] = rank == 1 ? "300" : "100", ["item_rarities"] = "0",
+            ["id"] = rank == 1 ? 1 : 2, ["rank"] = rank == 1 ? "1" : "2+", ["item_ids"] = Items.Gem.ToString(), ["item_values"] = rank == 1 ? "300" : "100", ["item_rarities"] = "1",
             ["equipment_ids"] = "", ["equipment_values"] = "", ["equiment_rarities"] = "", ["trophies"] = rank == 1 ? 30 : 10, ["boss_order"] = boss,
         };
 
