@@ -127,6 +127,35 @@ public class EventsLeaderboardTests
         Assert.Contains("wb-personal:" + jack, Me.Claimed);
     }
 
+    // ---- E5: once a monster-defeat event has ended, the main menu shows its ranking reward; the player claims it ----
+
+    [Fact]
+    public void EndedMonsterDefeatShowsItsRankingRewardInTheMainMenu()
+    {
+        Hunter("Ann", 9);
+        Server.EventsEnd = ServerState.Now - 1;
+        var menu = ToMainMenu(miraiId: "hunter@petopia.io");
+        Server.MonsterKills[PlayRoutes.MonsterEventId][Me.id] = 4; // he had joined and felled four slimes before the end
+
+        // He looks at the event, goes back, and opens and closes the race popup: the main menu, shown again, shows the reward.
+        Tap(Field<Button>(menu, "buttonMonsterDefeat"));
+        Assert.True(Until(() => Text(Shown<ItemUIMonsterDefeat>(), "txtBtnJoinDisActive") == "The event has ended"));
+        Back();
+        Tap(Field<Button>(Shown<MainMenuWindow>(), "buttonRacingEvent"));
+        Tap(Field<Button>(Shown<RacingEventResultPanel>(), "btnClose"));
+        var popup = Shown<EventLeaderboardRewardPopup>();
+        Assert.Equal(("Monster Defeat", "2", Me.DisplayName), (Text(popup, "textTitle"), Text(popup, "textRank"), Text(popup, "textTargetName")));
+        var rows = Field<Transform>(popup, "contentHolder").GetComponentInChildren<EnhancedUI.EnhancedScroller.EnhancedScroller>().Container;
+        Assert.True(Until(() => rows.GetComponentsInChildren<ItemUIMonsterLeaderboard>().Select(r => Text(r, "txtUsername")).SequenceEqual(new[] { "Ann", Me.DisplayName })),
+            "the ranking does not show");
+
+        int gems = Me.gem;
+        Tap(Field<Button>(popup, "buttonClaim"));
+        Shown<RewardCollectedPopup>();
+        Assert.Equal(gems + 50, Me.gem);
+        Assert.Contains("event:" + PlayRoutes.MonsterEventId, Me.Claimed);
+    }
+
     // ---- E6: the personal leaderboard ranks the players; a row shows that player ----
 
     [Fact]

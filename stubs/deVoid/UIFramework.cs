@@ -44,7 +44,7 @@ namespace deVoid.UIFramework
         // Transitions are plain references (no prefab sets them here); null means show/hide at once.
         protected ATransitionComponent animIn;
         protected ATransitionComponent animOut;
-        private TProps properties;
+        [SerializeField] private TProps properties;
 
         public string ScreenId { get; set; }
         public bool IsVisible { get; private set; }
@@ -53,7 +53,8 @@ namespace deVoid.UIFramework
         public Action<IUIScreenController> CloseRequest { get; set; }
         public Action<IUIScreenController> ScreenDestroyed { get; set; }
 
-        // Unity always deserializes the prefab's properties object; here a default one is made on first use.
+        // Unity always deserializes the prefab's properties object (a layout may set its window settings, e.g. isPopup); a
+        // screen without one gets a default one on first use.
         protected TProps Properties
         {
             get
