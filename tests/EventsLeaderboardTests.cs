@@ -44,6 +44,17 @@ public class EventsLeaderboardTests
         Assert.Contains("event:" + PlayRoutes.RaceEventId, Me.Claimed);
     }
 
+    [Fact]
+    public void GuestCannotStartARace()
+    {
+        var menu = TestHost.ToMainMenu();
+        Tap(Field<Button>(menu, "buttonRacingEvent"));
+        Tap(Field<Button>(Field<RacingEventMainPanel>(Shown<RacingEventPopup>(), "panelMain"), "btnLetGo"));
+        EngineLoop.RunFrames(100);
+        Assert.Empty(Server.Games);
+        Assert.Null(GameController.Instance);
+    }
+
     // ---- E3: a monster-defeat event is joined on its card; the slimes a tower run fells count; its leaderboard ranks the hunters ----
 
     [Fact]
