@@ -44,7 +44,7 @@ namespace deVoid.UIFramework
         // Transitions are plain references (no prefab sets them here); null means show/hide at once.
         protected ATransitionComponent animIn;
         protected ATransitionComponent animOut;
-        [SerializeField] private TProps properties;
+        [SerializeField] private TProps properties = CreateDefaultProperties();
 
         public string ScreenId { get; set; }
         public bool IsVisible { get; private set; }
