@@ -190,7 +190,7 @@ public class EventsLeaderboardTests
         Tap(Field<Button>(content.GetComponentsInChildren<PersonalLeaderBoardCampaignItem>()[0], "button"));
         Assert.Equal("Ann", Text(panel, "textUserName"));
         Assert.Equal("Hi! I'm Ann.", Field<TMPro.TMP_InputField>(panel, "inputDescription").text);
-        Assert.Equal(Field<Sprite[]>(Field<RankComponent>(panel, "rankComponent"), "ranksCup")[0], Field<UnityEngine.UI.Image>(Field<RankComponent>(panel, "rankComponent"), "imageRank").sprite);
+        Assert.Equal("Cup1", Field<UnityEngine.UI.Image>(Field<RankComponent>(panel, "rankComponent"), "imageRank").sprite.name, ignoreCase: true);
     }
 
     // ---- the way there ----
