@@ -155,7 +155,8 @@ public class EventsLeaderboardTests
         Tap(Field<Button>(Shown<MainMenuWindow>(), "buttonRacingEvent"));
         Tap(Field<Button>(Shown<RacingEventResultPanel>(), "btnClose"));
         var popup = Shown<EventLeaderboardRewardPopup>();
-        Assert.Equal(("Monster Defeat", "2", Me.DisplayName), (Text(popup, "textTitle"), Text(popup, "textRank"), Text(popup, "textTargetName")));
+        Assert.True(Until(() => Text(popup, "textRank") == "2"), "his rank does not show"); // once the event's ranking is fetched
+        Assert.Equal(("Monster Defeat", Me.DisplayName), (Text(popup, "textTitle"), Text(popup, "textTargetName")));
         var rows = Field<Transform>(popup, "contentHolder").GetComponentInChildren<EnhancedUI.EnhancedScroller.EnhancedScroller>().Container;
         Assert.True(Until(() => rows.GetComponentsInChildren<ItemUIMonsterLeaderboard>().Select(r => Text(r, "txtUsername")).SequenceEqual(new[] { "Ann", Me.DisplayName })),
             "the ranking does not show");
