@@ -25,6 +25,8 @@ namespace GameServer
         public const int WorldBossPlaysPerDay = 5, GuildBossPlaysPerDay = 3, GuildBossHp = 50000, RequestTimeout = 86400;
         // The dungeons the fights are played in: the guild boss's, and the world boss's by boss id (WorldBossDungeon + id).
         public const int GuildBossDungeon = 11001, WorldBossDungeon = 12000;
+        // The character the world boss window shows for each boss: the one its fight's map (1002) holds, the Forest Golem.
+        public const int WorldBossCharacter = 503001;
 
         private static readonly (int level, int trophies, int gem, int slot, int maxUserDonate)[] Levels = { (1, 0, 0, 10, 100), (2, 500, 100, 15, 150), (3, 1500, 300, 20, 200) };
         private static readonly (string item, int quantity)[] DonateConfig = { (Items.Gem.ToString(), 10), (Items.Gold.ToString(), 100) };
@@ -286,7 +288,7 @@ namespace GameServer
             {
                 ["season"] = new JObject
                 {
-                    ["id"] = 1, ["code"] = SeasonCode, ["time_start"] = ServerState.TodayStart - 86400, ["time_end"] = ServerState.TodayStart + 6 * 86400,
+                    ["id"] = 1, ["code"] = SeasonCode, ["time_start"] = ServerState.TodayStart - 86400, ["time_end"] = s.EventsEnd,
                     ["show_time_start"] = ServerState.TodayStart - 86400, ["show_time_end"] = ServerState.TodayStart + 7 * 86400, ["play_cost_item"] = Items.Energy.ToString(), ["play_cost_item_amount"] = 5,
                 },
             });
@@ -312,7 +314,7 @@ namespace GameServer
                     ["all_boss"] = new JArray(s.WorldBosses.Select(b => new JObject
                     {
                         ["id"] = b.id, ["boss_name"] = b.name, ["code"] = SeasonCode, ["hp"] = b.hp, ["reset_time_day"] = 1, ["boss_banner"] = "", ["dungeon_i_d"] = WorldBossDungeon + b.id,
-                        ["limit_per_day"] = WorldBossPlaysPerDay, ["buff_time"] = 0, ["lock_description"] = "", ["order"] = b.order, ["in_game_world_boss_id"] = b.id,
+                        ["limit_per_day"] = WorldBossPlaysPerDay, ["buff_time"] = 0, ["lock_description"] = "", ["order"] = b.order, ["in_game_world_boss_id"] = WorldBossCharacter,
                     })),
                     ["user_data"] = new JObject { ["date"] = ServerState.TodayStart, ["count"] = q.Player.Count("worldboss:" + ServerState.Today) },
                 };
@@ -507,7 +509,7 @@ namespace GameServer
         // Rank 1 earns 300 gems and 30 trophies, the others 100 gems and 10 trophies.
         private static JObject WbReward(int boss, int rank) => new JObject
         {
-            ["id"] = rank == 1 ? 1 : 2, ["rank"] = rank == 1 ? "1" : "2+", ["item_ids"] = Items.Gem.ToString(), ["item_values"] = rank == 1 ? "300" : "100", ["item_rarities"] = "0",
+            ["id"] = rank == 1 ? 1 : 2, ["rank"] = rank == 1 ? "1" : "2+", ["item_ids"] = Items.Gem.ToString(), ["item_values"] = rank == 1 ? "300" : "100", ["item_rarities"] = "1",
             ["equipment_ids"] = "", ["equipment_values"] = "", ["equiment_rarities"] = "", ["trophies"] = rank == 1 ? 30 : 10, ["boss_order"] = boss,
         };
 

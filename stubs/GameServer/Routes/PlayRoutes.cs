@@ -6,6 +6,12 @@ using Newtonsoft.Json.Linq;
 
 namespace GameServer
 {
+    public partial class ServerState
+    {
+        // When the race, survival and monster-defeat events and the world boss season end (they show a day longer); a test may end them sooner.
+        public long EventsEnd = TodayStart + 6 * 86400;
+    }
+
     // Rules: a campaign or event game costs 5 energy; ending it pays 10 gold per floor reached and keeps the best floor;
     // an event allows 5 games a day and ranks players by floor (then time); monster-defeat events count the kills sent
     // with campaign results of registered players; event and quest rewards are claimed once; the daily reward once a day.
@@ -215,14 +221,14 @@ namespace GameServer
                 {
                     ["EventID"] = MonsterEventId, ["EventName"] = "Jungle Defeat", ["MonsterID"] = MonsterId, ["BannerID"] = "banner_monster", ["GuildLvRequired"] = 0, ["RewardID"] = "md-reward",
                     ["ShortDescription"] = "Defeat jungle monsters", ["LongDescription"] = "Defeat as many jungle monsters as you can in the campaign.",
-                    ["DateTimeStart"] = EventStart, ["DateTimeEnd"] = EventEnd, ["ShowTimeStart"] = EventStart, ["ShowTimeEnd"] = EventEnd + 86400,
+                    ["DateTimeStart"] = EventStart, ["DateTimeEnd"] = s.EventsEnd, ["ShowTimeStart"] = EventStart, ["ShowTimeEnd"] = EventEnd + 86400,
                     ["PlayCostItem"] = Items.Energy.ToString(), ["PlayCostItemAmount"] = 0, ["ModeContain"] = new JArray("Campaign"),
-                    ["rewards"] = new JArray(new JObject
+                    ["rewards"] = new JArray(MonsterRewards.Select((x, i) => new JObject
                     {
-                        ["EventID"] = MonsterEventId, ["RewardID"] = "md-reward", ["SlotRewardID"] = "1", ["Rank"] = 1, ["GuildTrophies"] = 10,
-                        ["ItemRewards"] = new JArray(new JObject { ["ItemID"] = Items.Gem, ["ItemValue"] = 100, ["ItemRarity"] = 0 }), ["EquipmentRewards"] = new JArray(),
-                    }),
-                    ["play_count"] = 0, ["claimed"] = q.Player.Claimed.Contains("event:" + MonsterEventId), ["is_end"] = false,
+                        ["EventID"] = MonsterEventId, ["RewardID"] = "md-reward", ["SlotRewardID"] = (i + 1).ToString(), ["Rank"] = i + 1, ["GuildTrophies"] = x.trophies,
+                        ["ItemRewards"] = new JArray(new JObject { ["ItemID"] = Items.Gem, ["ItemValue"] = x.gems, ["ItemRarity"] = 1 }), ["EquipmentRewards"] = new JArray(),
+                    })),
+                    ["play_count"] = 0, ["claimed"] = q.Player.Claimed.Contains("event:" + MonsterEventId), ["is_end"] = s.EventsEnd <= ServerState.Now,
                     ["extra_data"] = registered ? new JObject { ["monster_id"] = MonsterId, ["killed"] = kills[q.Player.id] } : null,
                 });
             });
@@ -240,7 +246,7 @@ namespace GameServer
                 var rank = MonsterRanks(s, q.Str("event_id")).FirstOrDefault(x => (int)x["user_id"] == q.Player.id) ?? throw ApiError.Bad("You have not joined this event");
                 if ((int)rank["extra_data"]["monster_defeated"]["killed"] == 0) throw ApiError.Bad("Defeat a monster first");
                 if (!q.Player.Claimed.Add("event:" + MonsterEventId)) throw ApiError.Bad("This event reward is already claimed");
-                s.Give(q.Player, Items.Gem, 100);
+                s.Give(q.Player, Items.Gem, MonsterRewards[Math.Min((int)rank["rank"], MonsterRewards.Length) - 1].gems);
                 rank["claimed"] = true;
                 return rank;
             });
@@ -356,7 +362,10 @@ namespace GameServer
                 var rows = s.DungeonProgress.GroupBy(kv => kv.Key.user).Where(g => s.Players.ContainsKey(g.Key))
                     .Select(g => g.OrderByDescending(kv => kv.Key.dungeon).ThenByDescending(kv => kv.Value.maxLevel).First())
                     .OrderByDescending(kv => kv.Key.dungeon).ThenByDescending(kv => kv.Value.maxLevel).ToList();
-                var list = rows.Select((kv, i) => LeaderRow(s, kv.Key.user, i + 1, new JObject { ["max_campaign_dungeon_id"] = kv.Key.dungeon, ["max_floor_highest"] = kv.Value.maxLevel })).ToList();
+                var list = rows.Select((kv, i) => LeaderRow(s, kv.Key.user, i + 1, new JObject
+                {
+                    ["max_campaign_dungeon_id"] = kv.Key.dungeon, ["max_floor_highest"] = kv.Value.maxLevel, ["hero"] = LeaderHero(s, s.HeroesOf(s.Players[kv.Key.user]).FirstOrDefault(h => h.shown)),
+                })).ToList();
                 return new JObject { ["listRanks"] = new JArray(list), ["userRank"] = list.FirstOrDefault(x => (int)x["user_id"] == q.Player.id) };
             });
             r.Get("/v1/leaderboard/hero", q =>
@@ -366,13 +375,15 @@ namespace GameServer
                 var list = rows.Select((h, i) => LeaderRow(s, h.owner_id, i + 1, new JObject
                 {
                     ["owner_id"] = h.owner_id, ["level"] = h.level, ["hero_id"] = h.id,
-                    ["hero"] = new JObject { ["id"] = h.id, ["ingame_id"] = h.ingame_id.ToString(), ["equipped"] = new JArray() },
+                    ["hero"] = LeaderHero(s, h),
                 })).ToList();
                 return new JObject { ["listRanks"] = new JArray(list), ["userRank"] = list.FirstOrDefault(x => (int)x["user_id"] == q.Player.id) };
             });
         }
 
-        public const int MonsterId = 103001;
+        // The monster-defeat event counts Green Slimes; its rewards by rank (the last one for every rank below).
+        public const int MonsterId = 501001;
+        private static readonly (int gems, int trophies)[] MonsterRewards = { (100, 10), (50, 5), (20, 2) };
         // The lunar check-in's seventh day also gives a hero.
         private const int LunarHero = 101002;
         private static long EventStart => ServerState.TodayStart - 86400;
@@ -439,7 +450,7 @@ namespace GameServer
         private static JObject EventJson(ServerState s, Player p, string id, string type) => new JObject
         {
             ["EventType"] = type, ["EventID"] = id, ["Description"] = type == "RaceEvent" ? "Reach the highest floor fastest" : "Survive as many floors as you can",
-            ["DateTimeStart"] = EventStart, ["DateTimeEnd"] = EventEnd, ["ShowTimeStart"] = EventStart, ["ShowTimeEnd"] = EventEnd + 86400,
+            ["DateTimeStart"] = EventStart, ["DateTimeEnd"] = s.EventsEnd, ["ShowTimeStart"] = EventStart, ["ShowTimeEnd"] = EventEnd + 86400,
             ["PlayCostItem"] = Items.Energy, ["PlayCostItemAmount"] = GameEnergy, ["DungeonID"] = 1, ["Limit"] = 5, ["LimitPer"] = "day",
             ["PlayCostForFreePlay"] = "", ["PlayCostForFreePlayAmount"] = 0, ["rewards"] = EventRewards(id),
             ["play_count"] = p.Count($"event:{id}:{ServerState.Today}"), ["claimed"] = p.Claimed.Contains("event:" + id),
@@ -481,6 +492,16 @@ namespace GameServer
                 ["rank"] = i + 1, ["user"] = s.RankUser(kv.Key), ["guild"] = s.RankGuild(kv.Key), ["time"] = kv.Value.time, ["challenge_id"] = challengeId, ["hero_id"] = kv.Value.hero,
             }).ToList();
         }
+
+        // A leaderboard row's hero: the hero and what he wears.
+        private static JObject LeaderHero(ServerState s, Hero h) => h == null ? null : new JObject
+        {
+            ["id"] = h.id, ["ingame_id"] = h.ingame_id.ToString(),
+            ["equipped"] = new JArray(h.Equipped.Where(s.Equips.ContainsKey).Select(id => s.Equips[id]).Select(e => new JObject
+            {
+                ["id"] = e.id, ["equipment_id"] = e.ingame_id, ["hero_id"] = h.id, ["equipment"] = new JObject { ["ingame_id"] = e.ingame_id.ToString(), ["rarity"] = e.rarity },
+            })),
+        };
 
         private static JObject LeaderRow(ServerState s, int userId, int rank, JObject extra)
         {
