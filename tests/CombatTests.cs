@@ -176,9 +176,15 @@ public class CombatTests
         Assert.True(Until(() => Time.time > at + 0.5f));
         Assert.Equal(to, Hero.Position);
 
+        // Pressed, then dragged to the right: the stick's arrow shows and points there, until the finger lets go.
+        Move(Vector3.forward);
         Move(Vector3.right);
+        var arrow = Field<UnityEngine.UI.Image>(Hud.MoveJoystick.GetComponent<JoyStickHighlightDirectFeedback>(), "directImage");
+        Assert.True(arrow.gameObject.activeSelf);
+        Assert.Equal(270, arrow.rectTransform.eulerAngles.z, 1);
         Assert.True(Until(() => Hero.Position.x > to.x + 1), "the hero did not turn right");
         Stop();
+        Assert.False(arrow.gameObject.activeSelf);
     }
 
     // ---- K2: a spell played by the class its data names: Jack, given a shotgun, fires its pellets in a cone ----

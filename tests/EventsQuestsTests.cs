@@ -417,6 +417,10 @@ public class EventsQuestsTests
         Tap(panel.transform.Find("button").GetComponent<UnityEngine.UI.Button>());
         var mystical = Shown<MysticalShopPopup>();
         var item = Shown<ItemUISpecialShopEvent>(i => Text(i, "txtLimit").EndsWith("1/1"));
+        // U4: the item's icon shows what the server says of it.
+        Tap(Field<RewardCell>(item, "itemReward").GetComponent<UnityEngine.UI.Button>());
+        var detail = Shown<ItemDetailPopup>();
+        Assert.Equal(("Hero Upgrade", "Hero Upgrade used across Petopia."), (Text(detail, "txtName"), Text(detail, "txtDes")));
         int gems = Me.gem;
         Tap(Field<Lean.Gui.LeanButton>(item, "btnBuy"));
         Tap(Field<UnityEngine.UI.Button>(Shown<RewardCollectedPopup>(), "btnClose"));
@@ -435,6 +439,13 @@ public class EventsQuestsTests
         Tap(Field<UnityEngine.UI.Button>(Shown<RewardCollectedPopup>(), "btnClose"));
         Assert.Equal(5, Me.extra_data.envelope);
         Assert.True(Until(() => Text(lunar, "txtToken") == "5"));
+
+        // Its guide closes the shop and brings back the event's intro, whose close goes back to the shop.
+        Tap(lunar.transform.Find("btnGuide").GetComponent<UnityEngine.UI.Button>());
+        var intro = Shown<LunarEventTriggerPopup>();
+        Assert.False(lunar.IsVisible);
+        Tap(intro.transform.Find("btnClose").GetComponent<UnityEngine.UI.Button>());
+        Assert.True(Until(() => lunar.IsVisible), "the shop did not come back");
     }
 
     // Whether a toast shows this message.

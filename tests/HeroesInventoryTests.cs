@@ -91,6 +91,16 @@ public class HeroesInventoryTests
         Assert.True(Hero(Me, 101002).shown);
         Assert.False(Hero(Me, 101001).shown);
         Assert.False(change.interactable);
+
+        // The hero's name and a stat's button tell what they are; the stats button lists every stat.
+        Tap(info.transform.Find("btnSeeHeroName").GetComponent<Button>());
+        var about = Shown<HeroStatDetailPanel>();
+        Assert.Equal(("Jack", "A street brawler with a shotgun."), (Text(about, "txtTitle"), Text(about, "txtDes")));
+        Tap(Field<GameObject>(Field<List<ItemUIStatRow>>(info, "heroStatItems")[2], "btnStatDesc").GetComponent<Button>());
+        Assert.Equal(("Defense", "Damage taken is reduced"), (Text(about, "txtTitle"), Text(about, "txtDes")));
+        Tap(info.transform.Find("btnSeeHeroStat").GetComponent<Button>());
+        var all = Field<ItemUIStatRow[]>(Shown<HeroStatOverviewPanel>(), "heroStatItems");
+        Assert.Equal(new[] { "780", "43", "15", "5.0%", "5.0%", "4.5" }, all.Take(6).Select(r => Text(r, "textStatValue"))); // evade, crit, speed too
     }
 
     // ---- H3: a level-up and a rarity-up spend what the upgrade data says; one is refused for want of materials ----
