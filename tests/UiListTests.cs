@@ -154,10 +154,17 @@ public class UiListTests
         Assert.True(Until(() => content.gameObject.activeSelf && Text(toast, "txtContentPrefab") == "Pass jungle dungeon floor to unlock this feature"));
         Assert.True(Until(() => !content.gameObject.activeSelf), "the toast stays");
 
+        // The fetch asks for the loading screen and lets it go once done, then the chapter window opens (heard on the
+        // game's event bus: on a fast reply the screen shows and hides within one frame).
+        var loading = new List<bool>();
+        Action<object> show = e => { if (((OpenWindowEventData)e).windowType == UINameType.ApiLoadingScreen) loading.Add(true); };
+        Action<object> hide = e => { if (((CloseWindowEventData)e).windowType == UINameType.ApiLoadingScreen) loading.Add(false); };
+        APIEventManager.Dispatcher.RegisterListener(EventID.OpenWindow, show);
+        APIEventManager.Dispatcher.RegisterListener(EventID.CloseWindow, hide);
         Tap(menu.btnCampaign);
-        var loading = Shown<LoadingScreen>(s => s.ScreenId == nameof(UINameType.ApiLoadingScreen));
         Shown<ChapterSelectionWindow>();
-        Assert.True(Until(() => !loading.IsVisible));
+        Assert.Equal(new[] { true, false }, loading);
+        Assert.False(Start.Player.Covered());
     }
 
     private static ConfirmPopup Dialog(string message)
