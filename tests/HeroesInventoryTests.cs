@@ -92,10 +92,12 @@ public class HeroesInventoryTests
         Assert.False(Hero(Me, 101001).shown);
         Assert.False(change.interactable);
 
-        // The hero's name and a stat's button tell what they are; the stats button lists every stat.
+        // The hero's name and a stat's button tell what they are, until a tap closes it; the stats button lists every stat.
         Tap(info.transform.Find("btnSeeHeroName").GetComponent<Button>());
         var about = Shown<HeroStatDetailPanel>();
         Assert.Equal(("Jack", "A street brawler with a shotgun."), (Text(about, "txtTitle"), Text(about, "txtDes")));
+        Tap(about.transform.Find("btnTapToClose").GetComponent<Button>());
+        Assert.False(about.gameObject.activeSelf);
         Tap(Field<GameObject>(Field<List<ItemUIStatRow>>(info, "heroStatItems")[2], "btnStatDesc").GetComponent<Button>());
         Assert.Equal(("Defense", "Damage taken is reduced"), (Text(about, "txtTitle"), Text(about, "txtDes")));
         Tap(info.transform.Find("btnSeeHeroStat").GetComponent<Button>());
