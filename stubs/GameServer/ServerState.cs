@@ -108,10 +108,10 @@ namespace GameServer
 
     public class GuildRecord
     {
-        public string id, name, symbol = "symbol_1", description = "", image = "guild_1";
+        public string id, symbol = "symbol_1", description = "", image = "guild_1";
         public int owner_id, trophy, coin_donated, gem_donated, level = 1;
         public List<int> Members = new List<int>();
-        public List<int> JoinRequests = new List<int>();
+        public string name => Mirai.GuildTechServer.Guild(id)?.name;
         public Dictionary<int, int> BossHp = new Dictionary<int, int>();
         public Dictionary<int, Dictionary<int, int>> BossDamage = new Dictionary<int, Dictionary<int, int>>();
     }
@@ -153,7 +153,7 @@ namespace GameServer
 
         public ServerState()
         {
-            // A player who exists before anyone logs in: owner of the referral code "PETOPIA" and a join request to each guild.
+            // A player who exists before anyone logs in: owner of the referral code "PETOPIA".
             var petopia = NewPlayer(null, null);
             petopia.extra_data.nickname = "Petopia";
             petopia.ref_code = "PETOPIA";

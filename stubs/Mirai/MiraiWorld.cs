@@ -182,7 +182,7 @@ namespace Mirai
         public static Task CreateGuild(string name, double slotPrice, object metadata, float txGuildOwnerShare, ProfitPercentConfig profitPercentConfig) => MiraiWorld.Run(() =>
         {
             var me = MiraiWorld.RequireFree();
-            MiraiWorld.CheckGuildFields(null, name, slotPrice, profitPercentConfig);
+            MiraiWorld.CheckGuildFields(null, name, slotPrice, MiraiWorld.Stored(profitPercentConfig));
             long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
             string id = "guild" + (++MiraiWorld.Serial);
             var g = new MiraiWorld.Guild
@@ -193,7 +193,7 @@ namespace Mirai
                     maxMembers = MiraiWorld.MaxMembers, metadata = metadata == null ? new JObject() : JToken.FromObject(metadata),
                     numberAllowUpdate = 3, startAllowUpdateTimestamp = now, endAllowUpdateTimestamp = now + 30L * 24 * 3600,
                     owner = new GuildData.GuildOwner { userId = me.profile.userId, verifiedSocial = me.social },
-                    ProfitPercentConfig = profitPercentConfig
+                    ProfitPercentConfig = MiraiWorld.Stored(profitPercentConfig)
                 }
             };
             MiraiWorld.Guilds.Add(g);
@@ -346,7 +346,7 @@ namespace Mirai
                 var g = Owned(out var me);
                 var d = g.data;
                 string newName = string.IsNullOrWhiteSpace(name) ? d.name : name.Trim();
-                var config = profitPercentConfig ?? d.ProfitPercentConfig;
+                var config = MiraiWorld.Stored(profitPercentConfig ?? d.ProfitPercentConfig);
                 MiraiWorld.CheckGuildFields(g, newName, slotPrice, config);
                 bool splitChanged = config.GuildOwnerPercent != d.ProfitPercentConfig.GuildOwnerPercent || config.SharesOwnerPercent != d.ProfitPercentConfig.SharesOwnerPercent;
                 if (splitChanged)
@@ -405,19 +405,6 @@ namespace Mirai
             public Task<List<RequestJoinGuild>> ListRequestsJoinGuild() =>
                 MiraiWorld.Run(() => Owned(out _).requests.Where(r => r.status == "pending").ToList());
 
-            // The owner lets a requester in on a new seat (the game approves on its own server; tests call this).
-            public Task ApproveRequestJoinGuild(string requestId) => MiraiWorld.Run(() =>
-            {
-                var g = Owned(out var me);
-                var request = g.requests.FirstOrDefault(r => r._id == requestId && r.status == "pending") ?? throw new DappException("Join request not found");
-                var user = MiraiWorld.Accounts[request.user];
-                if (MiraiWorld.GuildOf(user) != null || MiraiWorld.ListingOf(user) != null) throw new DappException("The user already has a guild seat");
-                if (MiraiWorld.Seats(g) >= g.data.maxMembers) throw new DappException("Guild is full");
-                request.status = "approved";
-                MiraiWorld.Join(g, user);
-                MiraiWorld.Record(g, user, "approve", 1, 0, null);
-            });
-
             private static MiraiWorld.Guild Mine() => MiraiWorld.Me == null ? null : MiraiWorld.GuildOf(MiraiWorld.Me);
 
             private static MiraiWorld.Guild Member(out MiraiWorld.Acc me)
@@ -473,6 +460,8 @@ namespace Mirai
             { "members", "Members" }, { "seat_price", "Seat Price" }, { "fractions", "Fractions" }
         };
 
+        // The leaderboards the game server scores (GuildTechServer.Board).
+        public static readonly Dictionary<string, Func<string, double>> ServerScores = new Dictionary<string, Func<string, double>>();
         public static readonly Dictionary<string, Acc> Accounts = new Dictionary<string, Acc>();
         public static readonly List<Guild> Guilds = new List<Guild>();
         public static Acc Me;
@@ -488,9 +477,12 @@ namespace Mirai
             GuildTech.Reset();
         }
 
+        // The SDK's calls and the game server's (GuildTechServer, on the server's threads) take turns.
+        public static object Gate = new object();
+
         public static Task<T> Run<T>(Func<T> body)
         {
-            try { return Task.FromResult(body()); }
+            try { lock (Gate) return Task.FromResult(body()); }
             catch (Exception e) { return Task.FromException<T>(e); }
         }
 
@@ -576,6 +568,7 @@ namespace Mirai
 
         public static double Score(Guild g, string board)
         {
+            if (ServerScores.TryGetValue(board, out var score)) return score(g.data._id);
             switch (board)
             {
                 case "seat_price": return Seats(g) >= g.data.maxMembers ? g.data.slotPrice : SeatPrice(g);
@@ -601,6 +594,11 @@ namespace Mirai
             rewardShareForMembers = d.ProfitPercentConfig.SharesOwnerPercent,
             guildOwnerShare = d.ProfitPercentConfig.SharesOwnerPercent >= 1 ? 0 : d.ProfitPercentConfig.GuildOwnerPercent / (1 - d.ProfitPercentConfig.SharesOwnerPercent)
         };
+
+        // The split as the backend keeps it: the SDK sends each share as a single-precision JSON number and reads it back.
+        public static ProfitPercentConfig Stored(ProfitPercentConfig c) => c == null ? null : new ProfitPercentConfig(Json(c.GuildOwnerPercent), Json(c.SharesOwnerPercent));
+
+        private static double Json(double share) => JToken.Parse(Newtonsoft.Json.JsonConvert.SerializeObject((float)share)).Value<double>();
 
         public static MiraiUserRef Ref(Acc a) => new MiraiUserRef { _id = a.profile.userId, userId = a.profile.userId, address = a.profile.address };
 

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Mirai;
 using Newtonsoft.Json.Linq;
 
 namespace GameServer
@@ -9,19 +10,21 @@ namespace GameServer
     public partial class ServerState
     {
         public readonly (int id, string name, int hp, int order)[] WorldBosses = { (1, "Jack", 100000, 1), (2, "Ly", 150000, 2) };
-        // Join requests the master answered: (guild, player) -> accepted, and when it was rejected; players kicked per guild.
+        // Join requests the master answered: (guild, player) -> accepted, and when; players kicked per guild.
         public readonly Dictionary<(string guild, int user), (bool accepted, long at)> JoinAnswers = new Dictionary<(string, int), (bool, long)>();
         public readonly HashSet<(string guild, int user)> Kicked = new HashSet<(string, int)>();
     }
 
-    // Guild membership is the Mirai SDK's; the game server records a player in a guild the first time he uses that
-    // guild's own features (its office members page, a donation, quests, bosses). The first such player is its master.
+    // The guilds are Mirai's (one backend, Mirai.GuildTechServer): a guild's name and master, its members (the players
+    // holding its seats) and the join requests sent through the SDK are read from there; the game server keeps the rest
+    // and writes back what Mirai shows: the master's answers to the requests, a kicked member's seat, the level, the
+    // donations in the guild's history, and the season's leaderboard, scored by trophies.
     // An accepted join request lets the player buy a seat (rejected: he may ask again after the request timeout); a kicked
     // player keeps a banned guild profile and cannot come back into that guild.
     // A donation of N gems (or gold) gives N / 10 (N / 100) trophies to the guild, up to the level's daily cap per player.
     public static class GuildRoutes
     {
-        public const string SeasonCode = "wb-s1";
+        public const string SeasonCode = "wb-s1", SeasonBoard = "gs-1";
         public const int WorldBossPlaysPerDay = 5, GuildBossPlaysPerDay = 3, GuildBossHp = 50000, RequestTimeout = 86400;
         // The dungeons the fights are played in: the guild boss's, and the world boss's by boss id (WorldBossDungeon + id).
         public const int GuildBossDungeon = 11001, WorldBossDungeon = 12000;
@@ -32,6 +35,8 @@ namespace GameServer
         public static void Map(Routes r)
         {
             var s = r.State;
+            GuildTechServer.Gate = s;
+            GuildTechServer.Board(SeasonBoard, "Season 1", id => s.Guilds.TryGetValue(id, out var g) ? g.trophy : 0);
 
             r.Get("/v1/guild/{guildId}", q => GuildJson(s, GuildOf(s, q.Player, q.Route("guildId")), q.Player));
             r.Post("/v1/guild/update", q =>
@@ -49,7 +54,7 @@ namespace GameServer
             r.Get("/v1/guild/{guildId}/members", q =>
             {
                 var g = GuildOf(s, q.Player, q.Route("guildId"));
-                if (q.QueryBool("is_office_page") == true) Enroll(s, q.Player, g);
+                if (q.QueryBool("is_office_page") == true) CheckMember(s, q.Player, g);
                 return new JArray(g.Members.Where(s.Players.ContainsKey).Select(id => s.Players[id]).Select(p =>
                 {
                     var card = s.UserCard(p);
@@ -71,7 +76,7 @@ namespace GameServer
             r.Post("/v1/guild/donate", q =>
             {
                 var g = GuildOf(s, q.Player, q.Need("guild_id"));
-                Enroll(s, q.Player, g);
+                CheckMember(s, q.Player, g);
                 string item = q.Need("item_id");
                 int amount = q.Int("amount");
                 var config = DonateConfig.FirstOrDefault(d => d.item == item);
@@ -88,6 +93,7 @@ namespace GameServer
                 p.GuildTrophy += trophies;
                 p.DonatedToday += trophies;
                 p.DonateDate = ServerState.Now;
+                GuildTechServer.GameEvent(g.id, p.mirai_id, "donate", new { item_id = item, amount });
                 var json = GuildJson(s, g);
                 ((JObject)json["extra_data"])["donate"] = new JObject { ["date"] = p.DonateDate, ["trophy_amount"] = p.DonatedToday };
                 return json;
@@ -100,6 +106,7 @@ namespace GameServer
                 if (g.trophy < next.trophies) throw ApiError.Bad($"The guild needs {next.trophies} trophies");
                 s.Spend(q.Player, Items.Gem, next.gem);
                 g.level++;
+                GuildTechServer.SetMetadata(g.id, "level", g.level);
                 return GuildJson(s, g);
             });
             r.Post("/v1/guild/kick", q =>
@@ -114,13 +121,15 @@ namespace GameServer
                 m.user_guild_profile = profile;
                 s.Kicked.Add((g.id, m.id));
                 Leave(g, m);
+                GuildTechServer.Kick(g.id, m.mirai_id);
+                GuildTechServer.GameEvent(g.id, m.mirai_id, "kick");
                 return true;
             });
             r.Get("/v1/guild/{guildId}/join-requests", q =>
             {
                 var g = GuildOf(s, q.Player, q.Route("guildId"));
                 int page = Math.Max(1, q.QueryInt("page", 1)), limit = Math.Max(1, q.QueryInt("limit", 100));
-                var users = g.JoinRequests.Where(s.Players.ContainsKey).Select(id => s.Players[id]).ToList();
+                var users = Requesters(s, g).ToList();
                 return new JObject
                 {
                     ["total"] = users.Count,
@@ -136,16 +145,17 @@ namespace GameServer
                 var g = Master(s, q.Player, q.Need("guild_id"));
                 var m = Requester(s, g, q.Int("user_id"));
                 if (m.GuildId != null) throw ApiError.Bad("This player is already in a guild");
-                g.JoinRequests.Remove(m.id);
+                GuildTechServer.Answer(g.id, m.mirai_id, true);
+                GuildTechServer.GameEvent(g.id, m.mirai_id, "approve");
                 s.JoinAnswers[(g.id, m.id)] = (true, ServerState.Now);
                 return true;
             });
             r.Post("/v1/guild/join-requests/reject", q =>
             {
                 var g = Master(s, q.Player, q.Need("guild_id"));
-                int id = Requester(s, g, q.Int("user_id")).id;
-                g.JoinRequests.Remove(id);
-                s.JoinAnswers[(g.id, id)] = (false, ServerState.Now);
+                var m = Requester(s, g, q.Int("user_id"));
+                GuildTechServer.Answer(g.id, m.mirai_id, false);
+                s.JoinAnswers[(g.id, m.id)] = (false, ServerState.Now);
                 return true;
             });
             // No request: no state. Pending, accepted, or rejected with the seconds left before asking again.
@@ -153,7 +163,7 @@ namespace GameServer
             {
                 var g = GuildOf(s, q.Player, q.Route("guildId"));
                 bool answered = s.JoinAnswers.TryGetValue((g.id, q.Player.id), out var answer);
-                string status = g.JoinRequests.Contains(q.Player.id) ? "pending" : !answered ? null : answer.accepted ? "accepted" : "rejected";
+                string status = Requesters(s, g).Contains(q.Player) ? "pending" : !answered ? null : answer.accepted ? "accepted" : "rejected";
                 long remain = status == "rejected" ? Math.Max(0, answer.at + RequestTimeout - ServerState.Now) : 0;
                 return new JObject
                 {
@@ -165,7 +175,7 @@ namespace GameServer
             r.Get("/v1/guild/{guildId}/quests", q =>
             {
                 var g = GuildOf(s, q.Player, q.Route("guildId"));
-                Enroll(s, q.Player, g);
+                CheckMember(s, q.Player, g);
                 return new JArray(GuildQuests.Select(x =>
                 {
                     int done = Math.Min(x.quantity, GuildQuestProgress(q.Player, x.id));
@@ -185,7 +195,7 @@ namespace GameServer
             r.Post("/v1/guild/quests/claim", q =>
             {
                 var g = GuildOf(s, q.Player, q.Need("guild_id"));
-                Enroll(s, q.Player, g);
+                CheckMember(s, q.Player, g);
                 var x = GuildQuests.FirstOrDefault(gq => gq.id == q.Str("quest_id"));
                 if (x.id == null) throw ApiError.NotFound("Quest not found");
                 if (GuildQuestProgress(q.Player, x.id) < x.quantity) throw ApiError.Bad("This quest is not finished yet");
@@ -200,7 +210,7 @@ namespace GameServer
             r.Get("/v1/guild/{guildId}/bosses", q =>
             {
                 var g = GuildOf(s, q.Player, q.Route("guildId"));
-                Enroll(s, q.Player, g);
+                CheckMember(s, q.Player, g);
                 int hp = g.BossHp.TryGetValue(1, out var h) ? h : GuildBossHp;
                 var top = Damage(g, 1).OrderByDescending(kv => kv.Value).FirstOrDefault();
                 return new JObject
@@ -265,7 +275,7 @@ namespace GameServer
             r.Get("/v1/guild-season", q => new JArray(new JObject
             {
                 ["id"] = 1, ["time_start"] = DateTime.UtcNow.Date.AddDays(-7), ["time_end"] = DateTime.UtcNow.Date.AddDays(21), ["description"] = "Bring trophies to your guild.",
-                ["name"] = "Season 1", ["reward_fiat"] = 100, ["leaderboard_id"] = "gs-1",
+                ["name"] = "Season 1", ["reward_fiat"] = 100, ["leaderboard_id"] = SeasonBoard,
             }));
             r.Get("/v1/guild-season/{seasonId}/leaderboard", q =>
             {
@@ -398,28 +408,34 @@ namespace GameServer
         private static int GuildQuestProgress(Player p, string id)
             => id == "gq-donate" ? (p.DonateDate >= ServerState.TodayStart && p.DonatedToday > 0 ? 1 : 0) : p.Count("guildboss:" + ServerState.Today);
 
-        // A guild the game server has not seen yet is created on first mention, by its founder's game right after he made it
-        // (a player already in a guild is not its founder); the Petopia account asks to join it.
+        // The guild as Mirai holds it, with the game server's record of it: its master is the player of the Mirai owner, its
+        // members the players holding its seats (but those kicked from it).
         private static GuildRecord GuildOf(ServerState s, Player caller, string id)
         {
             if (string.IsNullOrEmpty(id)) throw ApiError.Bad("'guild_id' is required");
-            if (!s.Guilds.TryGetValue(id, out var g))
-            {
-                s.Guilds[id] = g = new GuildRecord { id = id, name = "Guild " + id, owner_id = caller?.GuildId == null ? caller?.id ?? 0 : 0 };
-                g.JoinRequests.Add(1);
-            }
+            var mirai = GuildTechServer.Guild(id) ?? throw ApiError.NotFound("Guild not found");
+            if (!s.Guilds.TryGetValue(id, out var g)) s.Guilds[id] = g = new GuildRecord { id = id };
+            g.owner_id = PlayerOfMirai(s, mirai.owner.userId)?.id ?? 0;
+            var seats = GuildTechServer.Seats(id);
+            foreach (var p in g.Members.Select(s.PlayerById).Where(p => !seats.Contains(p.mirai_id)).ToList()) Leave(g, p);
+            foreach (var p in seats.Select(u => PlayerOfMirai(s, u)).Where(p => p != null && p.GuildId != g.id && !s.Kicked.Contains((g.id, p.id)))) Join(s, g, p);
             return g;
         }
 
-        private static void Join(GuildRecord g, Player p)
+        private static Player PlayerOfMirai(ServerState s, string miraiId) => s.Players.Values.FirstOrDefault(p => p.mirai_id == miraiId);
+
+        // The players whose request to join the guild, sent through Mirai, waits for the master's answer.
+        private static IEnumerable<Player> Requesters(ServerState s, GuildRecord g)
+            => GuildTechServer.Requests(g.id).Where(r => r.status == "pending").Select(r => PlayerOfMirai(s, r.user)).Where(p => p != null);
+
+        private static void Join(ServerState s, GuildRecord g, Player p)
         {
-            if (g.owner_id == 0 && g.Members.Count == 0) g.owner_id = p.id;
+            if (p.GuildId != null && s.Guilds.TryGetValue(p.GuildId, out var old)) Leave(old, p);
             p.GuildId = g.id;
             p.GuildRole = p.id == g.owner_id ? "GUILD_MASTER" : "MEMBER";
             p.JoinedGuildAt = ServerState.Now;
             p.GuildTrophy = 0;
             g.Members.Add(p.id);
-            g.JoinRequests.Remove(p.id);
         }
 
         private static void Leave(GuildRecord g, Player p)
@@ -428,11 +444,10 @@ namespace GameServer
             p.GuildId = p.GuildRole = null;
         }
 
-        private static void Enroll(ServerState s, Player p, GuildRecord g)
+        private static void CheckMember(ServerState s, Player p, GuildRecord g)
         {
             if (s.Kicked.Contains((g.id, p.id))) throw ApiError.Bad("You have been kicked from this guild");
-            if (p.GuildId == null) Join(g, p);
-            else if (p.GuildId != g.id) throw ApiError.Bad("You are not a member of this guild");
+            if (p.GuildId != g.id) throw ApiError.Bad("You are not a member of this guild");
         }
 
         private static GuildRecord Master(ServerState s, Player p, string guildId)
@@ -443,7 +458,7 @@ namespace GameServer
         }
 
         private static Player Requester(ServerState s, GuildRecord g, int userId)
-            => g.JoinRequests.Contains(userId) && s.Players.TryGetValue(userId, out var p) ? p : throw ApiError.NotFound("No such join request");
+            => Requesters(s, g).FirstOrDefault(p => p.id == userId) ?? throw ApiError.NotFound("No such join request");
 
         private static (int level, int trophies, int gem, int slot, int maxUserDonate) Level(GuildRecord g) => Levels.First(l => l.level == g.level);
 
