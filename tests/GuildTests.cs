@@ -79,6 +79,53 @@ public class GuildTests : IDisposable
         Assert.Equal(Me.id, requests.Single().id);
     }
 
+    // G3: the master finds the request another player sent through Mirai in the office and approves it: the game server
+    // and Mirai hold the answer, the guild's history tells it, and the requester may now buy a seat.
+    [Fact]
+    public void MasterApprovesJoinRequestInTheOffice()
+    {
+        string guild = GuildMadeBy("ann@petopia.io", "Dragon Riders");
+        As("bob@petopia.io", () => Wait(SdkGuildHelper.RequestJoinGuild(guild)));
+        var hub = Hub("ann@petopia.io");
+        var office = Office(hub);
+        Tap(Field<Button>(Field<List<BaseTabBarItem>>(Field<StaticTabBar>(office, "tabBar"), "items")[1], "button")); // Join requests
+        var requests = Field<JoinRequestHolder>(office, "guildJoinRequestHolder");
+        JoinRequestMemberItem bob = null;
+        Assert.True(Until(() => (bob = Cells<JoinRequestMemberItem>(requests).SingleOrDefault()) != null), Dump());
+        string name = Text(bob, "textUsername");
+        Tap(Field<Button>(Field<UltimateButton>(bob, "buttonApprove"), "button"));
+
+        Assert.True(Until(() => toasts.Contains("Approved request from " + name)), Dump());
+        var request = GuildTechServer.Requests(guild).Single();
+        Assert.Equal("approved", request.status);
+        Assert.True(Server.JoinAnswers[(guild, Server.Players.Values.Single(p => p.mirai_id == request.user).id)].accepted);
+        TapTab(hub, "History");
+        Assert.True(Until(() => Texts(Field<GuildHistory>(hub, "guildHistory")).Any(t => t.Contains("join request has been"))), Dump());
+    }
+
+    // G3: the master opens a member's profile in the office and kicks him: he loses his Mirai seat and leaves the guild
+    // on the game server, which keeps him out.
+    [Fact]
+    public void MasterKicksMemberFromTheOffice()
+    {
+        string guild = GuildMadeBy("ann@petopia.io", "Dragon Riders");
+        string bob = null;
+        As("bob@petopia.io", () => { Wait(SdkGuildHelper.BuySlot(guild)); bob = GuildTech.User.userId; });
+        var office = Office(Hub("ann@petopia.io"));
+        var members = Field<GuildOfficeMemberHolder>(office, "guildOfficeMemberHolder");
+        GuildMemberItem member = null;
+        Assert.True(Until(() => (member = Cells<GuildMemberItem>(members).FirstOrDefault(m => Text(m, "textMemberRole") == "Member (Kickable)")) != null), Dump());
+        string name = Text(member, "textMemberName");
+        Tap(Field<GameObject>(member, "objBtnOption").GetComponent<Button>());
+        Tap(Field<Button>(Field<UltimateButton>(Shown<UserInfoPanel>(), "buttonKick"), "button"));
+        Tap(Button(Shown<GuildKickMemberPopup>(), "buttonConfirm"));
+
+        Assert.True(Until(() => toasts.Contains(name + " has been kicked")), Dump());
+        Assert.Equal(new[] { Server.Players.Values.Single(p => p.mirai_id == bob).id }, Server.Kicked.Where(k => k.guild == guild).Select(k => k.user));
+        Assert.DoesNotContain(bob, GuildTechServer.Seats(guild));
+        Assert.True(Until(() => Cells<GuildMemberItem>(members).Count == 1), Dump());
+    }
+
     // ---- the way in ----
 
     // The player signs in with his Mirai ID and taps the main menu's Guild button.
@@ -128,6 +175,16 @@ public class GuildTests : IDisposable
     // The shown cells of type T under root (a cell that made its canvas group transparent holds nothing).
     private static List<T> Cells<T>(Component root) where T : Component =>
         root.GetComponentsInChildren<T>().Where(c => c.gameObject.activeInHierarchy && c.GetComponentsInChildren<CanvasGroup>().All(g => g.alpha > 0)).ToList();
+
+    // The hub's Office tab: the office once it shows the player's guild.
+    private static GuildOffice Office(GuildWindow hub)
+    {
+        TapTab(hub, "Office");
+        var office = Field<GuildOffice>(hub, "guildOffice");
+        var detail = Field<GuildOfficeDetail>(office, "guildOfficeDetail");
+        Assert.True(Until(() => Texts(detail).Contains(GuildTech.MyGuild.Data.name)), "no office");
+        return office;
+    }
 
     private static void TapTab(Component tabs, string title)
     {
