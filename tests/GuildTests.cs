@@ -126,6 +126,50 @@ public class GuildTests : IDisposable
         Assert.True(Until(() => Cells<GuildMemberItem>(members).Count == 1), Dump());
     }
 
+    // G4: the master donates gems from the office: the game server takes the gems and raises the guild's trophies, and
+    // the donation shows in the guild's history on Mirai.
+    [Fact]
+    public void DonationRaisesTheGuildsTrophiesAndShowsInItsHistory()
+    {
+        string guild = GuildMadeBy("ann@petopia.io", "Dragon Riders");
+        var hub = Hub("ann@petopia.io");
+        var detail = Field<GuildOfficeDetail>(Office(hub), "guildOfficeDetail");
+        int gems = Me.gem;
+        Tap(Field<Button>(detail, "buttonAddTrophies"));
+        var donate = Shown<GuildDonateWindow>();
+        Type(Field<TMP_InputField>(donate, "textCurrentDonateAmount"), "50");
+        Tap(Field<Lean.Gui.LeanButton>(donate, "buttonDonate"));
+        Tap(Field<Button>(Shown<TrophyRewardPopup>(), "btnClose"));
+
+        Assert.True(Until(() => Text(detail, "textResourceTrophy") == "5"), Dump());
+        Assert.Equal((5, gems - 50), (Server.Guilds[guild].trophy, Me.gem));
+        TapTab(hub, "History");
+        Assert.True(Until(() => Texts(Field<GuildHistory>(hub, "guildHistory")).Any(t => t.Contains("has donated  <color=#0082FF>50 Diamonds"))), Dump());
+    }
+
+    // G5: the master renames the guild from the settings window and, with the trophies of level 2, levels it up: the
+    // game server answers with the new name, and Mirai's guild shows the new level in the office.
+    [Fact]
+    public void MasterRenamesAndLevelsUpTheGuild()
+    {
+        string guild = GuildMadeBy("ann@petopia.io", "Dragon Riders");
+        var basic = Field<GuildDetailBasicInfo>(Field<GuildOfficeDetail>(Office(Hub("ann@petopia.io")), "guildOfficeDetail"), "guildDetailBasicInfo");
+        Server.Guilds[guild].trophy = 500; // what level 2 asks for, brought by the members
+        Tap(Field<Button>(basic, "buttonViewSettings"));
+        var settings = Shown<GuildSettingWindow>();
+        Type(Field<TMP_InputField>(settings, "inputFieldGuildName"), "Dragon Lords");
+        Tap(Button(settings, "buttonSave"));
+        Assert.True(Until(() => Text(basic, "textGuildName") == "Dragon Lords"), Dump());
+        Assert.Equal("Dragon Lords", Run(APIGame.GetGuildInfo(guild)).name);
+
+        var levelUp = Field<Button>(basic, "buttonLevelUp");
+        Assert.True(Until(() => levelUp.interactable), Dump()); // the office, refreshed after the rename, shows the trophies
+        Tap(levelUp);
+        Tap(Field<Lean.Gui.LeanButton>(Shown<LevelUpGuildWindow>(), "buttonLevelUp"));
+        Assert.True(Until(() => Text(basic, "textGuildLevel") == "2"), Dump());
+        Assert.Equal(2, Server.Guilds[guild].level);
+    }
+
     // ---- the way in ----
 
     // The player signs in with his Mirai ID and taps the main menu's Guild button.
