@@ -170,6 +170,44 @@ public class GuildTests : IDisposable
         Assert.Equal(2, Server.Guilds[guild].level);
     }
 
+    // G6: once the master has approved his request, a player buys a seat and two fractions from the hub, then sells one
+    // back from his profile's shares; his seat stays listed there with the guild.
+    [Fact]
+    public void PlayerBuysSeatAndFractionsAndSellsOne()
+    {
+        string guild = GuildMadeBy("ann@petopia.io", "Dragon Riders");
+        As("bob@petopia.io", () => Wait(SdkGuildHelper.RequestJoinGuild(guild)));
+        int bob = Server.Players.Values.Single(p => p.mirai_id == GuildTechServer.Requests(guild).Single().user).id;
+        As("ann@petopia.io", () => Wait(APIManager.Data.GuildViewModel.ApproveJoinRequest(guild, bob, true)));
+        var hub = Hub("bob@petopia.io");
+        var detail = Field<GuildBrowserDetail>(Field<GuildBrowser>(hub, "guildBrowser"), "guildBrowserDetail");
+        var buySeat = Field<Button>(detail, "buttonBuySlot");
+        Assert.True(Until(() => buySeat.gameObject.activeInHierarchy), Dump());
+        Tap(buySeat);
+        Tap(Button(Shown<GuildBuySeatWindow>(), "buttonConfirm"));
+        Assert.True(Until(() => GuildTechServer.Seats(guild).Contains(GuildTech.User.userId)), Dump());
+
+        var buyFractions = Field<Button>(detail, "buttonBuyGuildShare");
+        Assert.True(Until(() => buyFractions.gameObject.activeInHierarchy), Dump());
+        Tap(buyFractions);
+        var fractions = Shown<GuildSellBuyFractionWindow>();
+        Type(Field<TMP_InputField>(fractions, "inputFactionCount"), "2");
+        Tap(Field<Lean.Gui.LeanButton>(fractions, "buttonConfirm"));
+        Assert.True(Until(() => Wait(GuildTech.GetMyShareOfGuild(guild)) == 2), Dump());
+
+        TapTab(hub, "Profile");
+        var shares = Field<GuildProfileMySharesTab>(Field<GuildUserProfile>(hub, "guildUserProfile"), "mySharesTab");
+        GuildShareItem held = null;
+        Assert.True(Until(() => (held = Cells<GuildShareItem>(Field<GuildShareBrowserScrollView>(shares, "shareBrowserScrollView")).SingleOrDefault()) != null), Dump());
+        Tap(Field<Button>(held, "buttonSell"));
+        fractions = Shown<GuildSellBuyFractionWindow>();
+        Type(Field<TMP_InputField>(fractions, "inputFactionCount"), "1");
+        Tap(Field<Lean.Gui.LeanButton>(fractions, "buttonConfirm"));
+        Assert.True(Until(() => Wait(GuildTech.GetMyShareOfGuild(guild)) == 1), Dump());
+        var seat = Field<GuildShareItem>(shares, "myGuildItem");
+        Assert.True(Until(() => seat.gameObject.activeInHierarchy && Text(seat, "textGuildName") == "Dragon Riders" && Text(held, "textGuildShareQuantity") == "1", 20), Dump());
+    }
+
     // ---- the way in ----
 
     // The player signs in with his Mirai ID and taps the main menu's Guild button.
