@@ -208,6 +208,60 @@ public class GuildTests : IDisposable
         Assert.True(Until(() => seat.gameObject.activeInHierarchy && Text(seat, "textGuildName") == "Dragon Riders" && Text(held, "textGuildShareQuantity") == "1", 20), Dump());
     }
 
+    // G7: the master opens the guild chat from the office and sends a message: it is listed after a member's earlier one.
+    [Fact]
+    public void ChatListsTheMembersMessages()
+    {
+        string guild = GuildMadeBy("ann@petopia.io", "Dragon Riders");
+        As("bob@petopia.io", () => { Wait(SdkGuildHelper.BuySlot(guild)); Wait(SdkGuildHelper.SendChat("Hi all")); });
+        var office = Office(Hub("ann@petopia.io"));
+        Tap(Field<Button>(office, "buttonChat"));
+        var chat = Shown<GuildChatWindow>();
+        Assert.True(Until(() => Texts(chat).Contains("Hi all")), Dump());
+        Type(Field<TMP_InputField>(chat, "inputChat"), "Hello guild");
+        Tap(Field<Button>(chat, "buttonSendChat"));
+
+        Assert.True(Until(() => Texts(chat).Where(t => t == "Hi all" || t == "Hello guild").SequenceEqual(new[] { "Hi all", "Hello guild" })), Dump() + string.Join("|", Texts(chat)));
+    }
+
+    // G8: after donating today, the master claims the guild's donation quest from the office's quest window: the game
+    // server pays its gems and the guild its trophies.
+    [Fact]
+    public void DonorClaimsTheGuildQuest()
+    {
+        string guild = GuildMadeBy("ann@petopia.io", "Dragon Riders");
+        As("ann@petopia.io", () => Wait(APIManager.Data.GuildViewModel.DonateGuild(guild, "402001", 10)));
+        Tap(Field<Button>(Field<GuildOfficeDetail>(Office(Hub("ann@petopia.io")), "guildOfficeDetail"), "buttonGuildQuest"));
+        var quests = Shown<GuildQuestWindow>();
+        GuildQuestViewItem donate = null;
+        Assert.True(Until(() => (donate = Cells<GuildQuestViewItem>(quests).FirstOrDefault(q => Text(q, "textTitle") == "Donate to your guild")) != null), Dump());
+        int gems = Me.gem;
+        Tap(Field<Button>(Field<UltimateButton>(donate, "button"), "button"));
+
+        Assert.True(Until(() => Me.gem == gems + 30), Dump());
+        Assert.Equal(1 + 5, Server.Guilds[guild].trophy);
+    }
+
+    // G10: the season window's leaderboard ranks the guilds by the trophies the game server holds, not by their members.
+    [Fact]
+    public void SeasonLeaderboardRanksGuildsByTrophies()
+    {
+        string dragons = GuildMadeBy("ann@petopia.io", "Dragon Riders");
+        As("ann@petopia.io", () => Wait(APIManager.Data.GuildViewModel.DonateGuild(dragons, "402001", 100)));
+        string wolves = GuildMadeBy("cid@petopia.io", "Sea Wolves");
+        As("bob@petopia.io", () => Wait(SdkGuildHelper.BuySlot(wolves)));
+        var season = Field<ButtonGuildSeason>(ToMainMenu(miraiId: "dan@petopia.io"), "panelGuildSeason");
+        Assert.True(Until(() => season.gameObject.activeInHierarchy), "no guild season button");
+        Tap(Field<Lean.Gui.LeanButton>(season, "btnClick"));
+        var window = Shown<GuildSeasonWindow>();
+        Assert.True(Until(() => Field<List<Lean.Gui.LeanToggle>>(window, "listToggleTab")[0].On)); // the overview shows first
+        Tap(window.transform.Find("tabs/leaderboard").GetComponent<Lean.Gui.LeanButton>());
+
+        var board = Field<LeaderboardGuildSeasonPanel>(window, "panelLeaderboard");
+        Assert.True(Until(() => Cells<ItemUIRowGuildSeason>(board).Count == 2 && Cells<ItemUIRowGuildSeason>(board).All(r => Text(r, "txtTrophies") != "")), Dump());
+        Assert.Equal(new[] { ("Dragon Riders", "10"), ("Sea Wolves", "0") }, Cells<ItemUIRowGuildSeason>(board).Select(r => (Text(r, "txtGuildName"), Text(r, "txtTrophies"))));
+    }
+
     // ---- the way in ----
 
     // The player signs in with his Mirai ID and taps the main menu's Guild button.

@@ -20,6 +20,8 @@ namespace Lean.Gui
     public class LeanToggle : MonoBehaviour
     {
         [SerializeField] private bool on;
+        // Turning on turns off the toggles beside it (under the same parent): one tab of a group at a time.
+        [SerializeField] private bool turnOffSiblings;
 
         public UnityEvent OnOn = new UnityEvent();
 
@@ -29,6 +31,9 @@ namespace Lean.Gui
         {
             if (on) return;
             on = true;
+            if (turnOffSiblings && transform.parent != null)
+                foreach (Transform sibling in transform.parent)
+                    if (sibling != transform) sibling.GetComponent<LeanToggle>()?.TurnOff();
             OnOn.Invoke();
         }
 
