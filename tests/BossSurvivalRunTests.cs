@@ -10,8 +10,8 @@ using static CombatTests;
 using static TestHost;
 using Object = UnityEngine.Object;
 
-// E2, G9, E4 in play: a survival run, a guild boss fight and a world boss fight, each started from its launcher in the
-// main menu and played to its result, which reaches the server stand-in.
+// E2, E4 in play: a survival run and a world boss fight, each started from its launcher in the main menu and played to
+// its result, which reaches the server stand-in (the guild boss fight is GuildTests').
 public class BossSurvivalRunTests : IDisposable
 {
     private bool featuresOn;
@@ -59,55 +59,6 @@ public class BossSurvivalRunTests : IDisposable
         Assert.True(score.time > 0);
     }
 
-    // ---- G9 in play: the guild boss fight from the office's boss window; the damage dealt goes to the guild's ranking ----
-
-    [Fact]
-    public void GuildBossFightEndsWhenTheHeroFallsAndRanksItsDamage()
-    {
-        string guildId = GuildMadeBy("ann@guild.test");
-        Assert.Equal("3/3", Text(OpenGuildBossWindow(), "textTicket"));
-        var boss = Object.FindObjectsOfType<GuildBossViewItem>().Single(i => i.gameObject.activeInHierarchy);
-        Field<UltimateButton>(boss, "buttonPlay").onClick.Invoke();
-        Assert.True(Until(() => GameController.Instance is GuildBossGameController, 60), "the boss fight did not start");
-        var game = (GuildBossGameController)GameController.Instance;
-
-        // The boss alone, with the guild's boss hp from the server; three starter buffs.
-        PickStarterBuffs(game);
-        var golem = Monsters().Single();
-        Assert.Equal("Forest Golem", golem.Name);
-        Assert.Equal(GameServer.GuildRoutes.GuildBossHp, golem.Stats.CurrentHealthPoint);
-
-        // The hero fights on until the golem fells him, then declines the revive: his damage goes to the guild's ranking.
-        Assert.True(Fight(() => Visible<ReviveHeroWindow>()), "the hero did not fall");
-        Field<UnityEngine.UI.Button>(Object.FindObjectOfType<ReviveHeroWindow>(), "buttonCancel").onClick.Invoke();
-        Assert.True(Until(() => Visible<BossGuildGameResultWindow>()), "no result window");
-        int damage = (int)game.GameRecordController.CharacterDamageDeal;
-        Assert.True(damage > 0);
-        Assert.Equal(damage.ToString(), Text(Object.FindObjectOfType<BossGuildGameResultWindow>(), "txtDamageDealt"));
-        Assert.Equal(GameServer.GuildRoutes.GuildBossHp - damage, Server.Guilds[guildId].BossHp[1]);
-        var ranking = Wait(APIManager.Data.GuildViewModel.GetGuildBossLeaderboard(guildId, GameServer.GuildRoutes.GuildBossDungeon)).leaderboard.Single();
-        Assert.Equal((Me.id, damage), (ranking.user.id, ranking.total_damage));
-    }
-
-    // ---- G9: a member who has used his three fights of the day finds the boss locked, and the server refuses a fourth ----
-
-    [Fact]
-    public void GuildBossIsLockedWhenTheDaysTicketsAreUsed()
-    {
-        Wait(APIManager.Data.GuildViewModel.GetGuildBosses(GuildMadeBy("ann@guild.test"))); // what the office's boss button fetches
-        for (int i = 0; i < GameServer.GuildRoutes.GuildBossPlaysPerDay; i++)
-            Wait(APIManager.Data.GuildViewModel.PostNewGuildBossGame(GameServer.GuildRoutes.GuildBossDungeon)); // what each Play sends
-        int games = Server.Games.Count;
-
-        var window = OpenGuildBossWindow(playable: false);
-        Assert.Equal("0/3", Text(window, "textTicket"));
-        var boss = Object.FindObjectsOfType<GuildBossViewItem>().Single(i => i.gameObject.activeInHierarchy);
-        Assert.False(Field<UltimateButton>(boss, "buttonPlay").gameObject.activeInHierarchy);
-        Assert.True(Field<UltimateButton>(boss, "buttonLock").gameObject.activeInHierarchy);
-        Refused(() => Wait(APIManager.Data.GuildViewModel.PostNewGuildBossGame(GameServer.GuildRoutes.GuildBossDungeon)));
-        Assert.Equal(games, Server.Games.Count);
-    }
-
     // ---- E4 in play: a world boss fight from its window; the boss falls, and the damage reaches the boss's ranking ----
 
     [Fact]
@@ -147,33 +98,6 @@ public class BossSurvivalRunTests : IDisposable
     }
 
     // ---- the way there ----
-
-    // The player, logged in with his Mirai ID, has made a guild (as the hub's create window does); answers its id.
-    private static string GuildMadeBy(string email)
-    {
-        LoginWithMirai(email);
-        Wait(SdkGuildHelper.CreateGuild("Dragon Riders", 10, new GuildInfoMetadata { description = "We fly.", level = 1 }, 0.1f, 0.1f));
-        return GuildTech.MyGuild.Data._id;
-    }
-
-    // The main menu's guild button, the hub's office tab, its boss button: the boss window with the boss's cell (its Play
-    // button shown when the player may fight).
-    private GuildBossWindow OpenGuildBossWindow(bool playable = true)
-    {
-        var menu = WithFeatures(ToMainMenu());
-        var guild = Field<UnityEngine.UI.Button>(menu, "buttonOpenGuild");
-        Assert.True(Until(() => guild.gameObject.activeInHierarchy), "no guild button");
-        guild.onClick.Invoke();
-        GuildWindow hub = null;
-        Assert.True(Until(() => (hub = Object.FindObjectsOfType<GuildWindow>().FirstOrDefault(w => w.IsVisible)) != null), "no guild hub");
-        Field<TabBar>(hub, "tabBar").SelectTab(2, true);
-        var office = Field<GuildOfficeDetail>(Field<GuildOffice>(hub, "guildOffice"), "guildOfficeDetail");
-        Assert.True(Until(() => office.gameObject.activeInHierarchy));
-        Field<UnityEngine.UI.Button>(office, "buttonGuildBoss").onClick.Invoke();
-        Assert.True(Until(() => Object.FindObjectsOfType<GuildBossViewItem>().Any(i => i.gameObject.activeInHierarchy
-            && Field<UltimateButton>(i, playable ? "buttonPlay" : "buttonLock").gameObject.activeInHierarchy)), "no boss cell");
-        return Object.FindObjectsOfType<GuildBossWindow>().Single(w => w.IsVisible);
-    }
 
     // The remote config turns the guild and world boss features on (the game's defaults keep them off); the main menu,
     // opened again, shows their buttons. The config goes back to the game's defaults when the test ends.

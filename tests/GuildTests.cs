@@ -6,6 +6,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static CombatTests;
 using static TestHost;
 using Object = UnityEngine.Object;
 
@@ -262,6 +263,66 @@ public class GuildTests : IDisposable
         Assert.Equal(new[] { ("Dragon Riders", "10"), ("Sea Wolves", "0") }, Cells<ItemUIRowGuildSeason>(board).Select(r => (Text(r, "txtGuildName"), Text(r, "txtTrophies"))));
     }
 
+    // G9: the master fights the guild boss from the office's boss window until the boss fells his hero; the damage he
+    // dealt shows in the result and lowers the boss's hp, and ranks him in the guild's boss ranking.
+    [Fact]
+    public void GuildBossFightEndsWhenTheHeroFallsAndRanksItsDamage()
+    {
+        string guild = GuildMadeBy("ann@petopia.io", "Dragon Riders");
+        var window = BossWindow(Hub("ann@petopia.io"));
+        Assert.Equal("3/3", Text(window, "textTicket"));
+        Tap(Field<Button>(Field<UltimateButton>(Cells<GuildBossViewItem>(window).Single(), "buttonPlay"), "button"));
+        Assert.True(Until(() => CombatSystem.GamePlay.GameController.Instance is CombatSystem.GamePlay.GuildBossGameController, 60), "the boss fight did not start");
+        var game = (CombatSystem.GamePlay.GuildBossGameController)CombatSystem.GamePlay.GameController.Instance;
+
+        // The boss alone, with the guild's boss hp from the server; three starter buffs.
+        PickStarterBuffs(game);
+        var golem = Monsters().Single();
+        Assert.Equal("Forest Golem", golem.Name);
+        Assert.Equal(GameServer.GuildRoutes.GuildBossHp, golem.Stats.CurrentHealthPoint);
+
+        // The hero fights on until the golem fells him, then declines the revive.
+        Assert.True(Fight(() => Visible<ReviveHeroWindow>()), "the hero did not fall");
+        Tap(Field<Button>(Object.FindObjectOfType<ReviveHeroWindow>(), "buttonCancel"));
+        Assert.True(Until(() => Visible<BossGuildGameResultWindow>()), "no result window");
+        int damage = (int)game.GameRecordController.CharacterDamageDeal;
+        Assert.True(damage > 0);
+        Assert.Equal(damage.ToString(), Text(Object.FindObjectOfType<BossGuildGameResultWindow>(), "txtDamageDealt"));
+        Assert.Equal(GameServer.GuildRoutes.GuildBossHp - damage, Server.Guilds[guild].BossHp[1]);
+        var ranking = Wait(APIManager.Data.GuildViewModel.GetGuildBossLeaderboard(guild, GameServer.GuildRoutes.GuildBossDungeon)).leaderboard.Single();
+        Assert.Equal((Me.id, damage), (ranking.user.id, ranking.total_damage));
+    }
+
+    // G9: a member who has used his three fights of the day finds the boss locked (the server refuses a fourth), and the
+    // boss's ranking, opened from its cell, lists the damage he dealt.
+    [Fact]
+    public void GuildBossIsLockedWhenTheDaysTicketsAreUsed()
+    {
+        string guild = GuildMadeBy("ann@petopia.io", "Dragon Riders");
+        As("ann@petopia.io", () =>
+        {
+            var vm = APIManager.Data.GuildViewModel;
+            Wait(vm.GetGuildBosses(guild)); // what the office's boss button fetches
+            for (int i = 0; i < GameServer.GuildRoutes.GuildBossPlaysPerDay; i++)
+                Wait(vm.PostEndGameBossGuild(Wait(vm.PostNewGuildBossGame(GameServer.GuildRoutes.GuildBossDungeon)).id, 400)); // each fight, played
+        });
+        int games = Server.Games.Count;
+
+        var window = BossWindow(Hub("ann@petopia.io"));
+        Assert.Equal("0/3", Text(window, "textTicket"));
+        var boss = Cells<GuildBossViewItem>(window).Single();
+        Assert.False(Field<UltimateButton>(boss, "buttonPlay").gameObject.activeInHierarchy);
+        Assert.True(Field<UltimateButton>(boss, "buttonLock").gameObject.activeInHierarchy);
+        Refused(() => Wait(APIManager.Data.GuildViewModel.PostNewGuildBossGame(GameServer.GuildRoutes.GuildBossDungeon)));
+        Assert.Equal(games, Server.Games.Count);
+
+        Tap(Field<Button>(boss, "buttonLeaderboard"));
+        var ranking = Shown<GuildBossRankingRewardWindow>();
+        GuildBossRankingItem row = null;
+        Assert.True(Until(() => (row = Cells<GuildBossRankingItem>(Field<GuildBossRankingScrollView>(ranking, "rankingScrollView")).SingleOrDefault()) != null), Dump());
+        Assert.Equal("Boss Damage 1200", Text(row, "textBossDamage"));
+    }
+
     // ---- the way in ----
 
     // The player signs in with his Mirai ID and taps the main menu's Guild button.
@@ -320,6 +381,30 @@ public class GuildTests : IDisposable
         var detail = Field<GuildOfficeDetail>(office, "guildOfficeDetail");
         Assert.True(Until(() => Texts(detail).Contains(GuildTech.MyGuild.Data.name)), "no office");
         return office;
+    }
+
+    // The office's boss button: the boss window with the boss's cell.
+    private static GuildBossWindow BossWindow(GuildWindow hub)
+    {
+        Tap(Field<Button>(Field<GuildOfficeDetail>(Office(hub), "guildOfficeDetail"), "buttonGuildBoss"));
+        var window = Shown<GuildBossWindow>();
+        Assert.True(Until(() => Cells<GuildBossViewItem>(window).Count == 1), "no boss cell");
+        return window;
+    }
+
+    // Taps a card of each of the three starter-buff offers; the run then stands ready for the player's first touch.
+    private static void PickStarterBuffs(CombatSystem.GamePlay.CampaignGameController game)
+    {
+        var names = new List<string>();
+        for (int i = 0; i < 3; i++)
+        {
+            BuffSelector card = null;
+            Assert.True(Until(() => game.DungeonPlayerSession.CollectedBuffs.Count() == i && Visible<BuffSelectingWindow>()
+                && (card = BuffCards().FirstOrDefault(c => !names.Contains(BuffName(c)))) != null), "no buff offer");
+            names.Add(BuffName(card));
+            Tap(card.GetComponent<Button>());
+        }
+        Assert.True(Until(() => game.GameControllerStates.CurrentStates == GameStates.WaitForStart && Visible<InGameWindow>()), "the run did not stand ready");
     }
 
     private static void TapTab(Component tabs, string title)

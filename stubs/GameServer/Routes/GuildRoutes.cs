@@ -28,6 +28,8 @@ namespace GameServer
         public const int WorldBossPlaysPerDay = 5, GuildBossPlaysPerDay = 3, GuildBossHp = 50000, RequestTimeout = 86400;
         // The dungeons the fights are played in: the guild boss's, and the world boss's by boss id (WorldBossDungeon + id).
         public const int GuildBossDungeon = 11001, WorldBossDungeon = 12000;
+        // The guild boss's character (the Forest Golem its dungeon's level spawns), which the boss window renders.
+        public const int GuildBossCharacter = 503001;
 
         private static readonly (int level, int trophies, int gem, int slot, int maxUserDonate)[] Levels = { (1, 0, 0, 10, 100), (2, 500, 100, 15, 150), (3, 1500, 300, 20, 200) };
         private static readonly (string item, int quantity)[] DonateConfig = { (Items.Gem.ToString(), 10), (Items.Gold.ToString(), 100) };
@@ -225,7 +227,7 @@ namespace GameServer
                         },
                     }),
                     ["guild_boss_play_count"] = new JObject { ["data"] = new JArray(new JObject { ["guild_boss_id"] = 1, ["count"] = q.Player.Count("guildboss:" + ServerState.Today) }) },
-                    ["boss_datas"] = new JArray(new JObject { ["id"] = "gb-1", ["boss_name"] = "Jack", ["boss_id"] = "gb-1", ["unlock_level_guild"] = 1, ["boss_banner"] = "", ["limit_per_day"] = GuildBossPlaysPerDay, ["in_game_guild_boss_i_d"] = 1 }),
+                    ["boss_datas"] = new JArray(new JObject { ["id"] = "gb-1", ["boss_name"] = "Jack", ["boss_id"] = "gb-1", ["unlock_level_guild"] = 1, ["boss_banner"] = "", ["limit_per_day"] = GuildBossPlaysPerDay, ["in_game_guild_boss_i_d"] = GuildBossCharacter }),
                 };
             });
             r.Get("/v1/guild/{guildId}/bosses/{dungeonId}/leaderboard", q =>
