@@ -39,6 +39,7 @@ public class GuildTests : IDisposable
     {
         var hub = Hub("ann@petopia.io");
         var browser = Field<GuildBrowser>(hub, "guildBrowser");
+        Assert.True(Until(() => Field<GameObject>(browser, "goEmptyList").activeInHierarchy), "no empty list"); // no guild yet
         Tap(Field<Button>(browser, "buttonCreateGuild"));
         var create = Shown<CreateGuildWindow>();
         Tap(Button(create, "buttonCreate"));
@@ -209,6 +210,28 @@ public class GuildTests : IDisposable
         Assert.True(Until(() => seat.gameObject.activeInHierarchy && Text(seat, "textGuildName") == "Dragon Riders" && Text(held, "textGuildShareQuantity") == "1", 20), Dump());
     }
 
+    // G6: a member puts his seat on sale from his profile: the seat waits on Mirai at his price, and he has left the
+    // guild on the game server.
+    [Fact]
+    public void MemberListsHisSeatForSaleFromTheProfile()
+    {
+        string guild = GuildMadeBy("ann@petopia.io", "Dragon Riders");
+        As("bob@petopia.io", () => Wait(SdkGuildHelper.BuySlot(guild)));
+        var hub = Hub("bob@petopia.io");
+        TapTab(hub, "Profile");
+        var seat = Field<GuildShareItem>(Field<GuildProfileMySharesTab>(Field<GuildUserProfile>(hub, "guildUserProfile"), "mySharesTab"), "myGuildItem");
+        Assert.True(Until(() => seat.gameObject.activeInHierarchy && Text(seat, "textGuildName") == "Dragon Riders"), Dump());
+        Tap(Field<Button>(seat, "buttonSell"));
+        Assert.StartsWith("Selling your Guild seat means losing all your trophies", Confirm());
+        var sell = Shown<SellSlotGuildWindow>();
+        Type(Field<TMP_InputField>(sell, "inputSlotPrice"), "0.002");
+        Tap(Button(sell, "buttonConfirm"));
+        Assert.Equal("Selling Seats is considered quitting the Guild, do you agree?", Confirm());
+
+        Assert.True(Until(() => Wait(GuildTech.GetSlotsOnSaleOfGuild(guild)).SingleOrDefault()?.price == 0.002), Dump());
+        Assert.True(Until(() => Me.GuildId == null), Dump());
+    }
+
     // G7: the master opens the guild chat from the office and sends a message: it is listed after a member's earlier one.
     [Fact]
     public void ChatListsTheMembersMessages()
@@ -374,17 +397,17 @@ public class GuildTests : IDisposable
         root.GetComponentsInChildren<T>().Where(c => c.gameObject.activeInHierarchy && c.GetComponentsInChildren<CanvasGroup>().All(g => g.alpha > 0)).ToList();
 
     // The hub's Office tab: the office once it shows the player's guild.
-    private static GuildOffice Office(GuildWindow hub)
+    private GuildOffice Office(GuildWindow hub)
     {
         TapTab(hub, "Office");
         var office = Field<GuildOffice>(hub, "guildOffice");
         var detail = Field<GuildOfficeDetail>(office, "guildOfficeDetail");
-        Assert.True(Until(() => Texts(detail).Contains(GuildTech.MyGuild.Data.name)), "no office");
+        Assert.True(Until(() => Texts(detail).Contains(GuildTech.MyGuild.Data.name)), "no office " + Dump());
         return office;
     }
 
     // The office's boss button: the boss window with the boss's cell.
-    private static GuildBossWindow BossWindow(GuildWindow hub)
+    private GuildBossWindow BossWindow(GuildWindow hub)
     {
         Tap(Field<Button>(Field<GuildOfficeDetail>(Office(hub), "guildOfficeDetail"), "buttonGuildBoss"));
         var window = Shown<GuildBossWindow>();
@@ -410,7 +433,7 @@ public class GuildTests : IDisposable
     private static void TapTab(Component tabs, string title)
     {
         TabBarItem tab = null;
-        Assert.True(Until(() => (tab = tabs.GetComponentsInChildren<TabBarItem>().FirstOrDefault(t => Text(t, "textTitle") == title)) != null), "no tab " + title);
+        Assert.True(Until(() => (tab = tabs.GetComponentsInChildren<TabBarItem>().FirstOrDefault(t => Text(t, "textTitle") == title)) != null), "no tab " + title + ": " + string.Join(",", tabs.GetComponentsInChildren<TabBarItem>(true).Select(t => Text(t, "textTitle") + ":" + t.gameObject.activeInHierarchy)) + " " + tabs.gameObject.activeInHierarchy);
         Tap(Field<Button>(tab, "button"));
     }
 

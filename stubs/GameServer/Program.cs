@@ -124,6 +124,7 @@ namespace GameServer
                     req.Player = State.PlayerByToken(Regex.Replace(ctx.Request.Headers["Authorization"].ToString(), "^Bearer\\s+", ""));
                     if (auth && req.Player == null) throw new ApiError(401, "Unauthorized: missing or unknown access token");
                     if (req.Player != null) State.Regenerate(req.Player);
+                    if (req.Player != null) GuildRoutes.Sync(State, req.Player);
                     reply = new { status = true, message = "", error_code = (string)null, data = handler(req) };
                 }
             }

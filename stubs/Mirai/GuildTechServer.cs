@@ -18,6 +18,9 @@ namespace Mirai
         // The Mirai users holding a seat of the guild (not the seats on sale).
         public static List<string> Seats(string guildId) => Locked(() => Find(guildId)?.members.ToList() ?? new List<string>());
 
+        // The guild where the user holds a seat; null when he holds none.
+        public static string GuildOfUser(string userId) => Locked(() => MiraiWorld.Guilds.FirstOrDefault(g => g.members.Contains(userId))?.data._id);
+
         // The requests to join the guild, each with its status (pending, approved, rejected, cancelled).
         public static List<RequestJoinGuild> Requests(string guildId) => Locked(() => Find(guildId)?.requests.ToList() ?? new List<RequestJoinGuild>());
 

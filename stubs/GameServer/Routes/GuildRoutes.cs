@@ -424,6 +424,14 @@ namespace GameServer
             return g;
         }
 
+        // The caller's guild as Mirai holds his seat, seen on each of his calls (Routes): he joins the guild of his seat and
+        // leaves the one he no longer holds a seat in.
+        public static void Sync(ServerState s, Player p)
+        {
+            string seat = p.mirai_id == null ? null : GuildTechServer.GuildOfUser(p.mirai_id);
+            if (seat != p.GuildId) GuildOf(s, p, seat ?? p.GuildId);
+        }
+
         private static Player PlayerOfMirai(ServerState s, string miraiId) => s.Players.Values.FirstOrDefault(p => p.mirai_id == miraiId);
 
         // The players whose request to join the guild, sent through Mirai, waits for the master's answer.
