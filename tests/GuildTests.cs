@@ -15,9 +15,10 @@ using Object = UnityEngine.Object;
 // stand-ins' state, made through the same game calls their own game would make.
 public class GuildTests : IDisposable
 {
-    public void Dispose() => System.IO.File.WriteAllText("/tmp/guild/last.log", Dump() + "\n=====\n" + console); // DEV
+    public void Dispose() => System.IO.File.AppendAllText("/tmp/guild/all-" + Environment.ProcessId + ".log", "\n#################### TEST END " + string.Join("|", toasts) + " Me=" + (GuildTech.User?.userId) + "\n" + string.Join("\n", log) + "\n=====\n" + console); // DEV
 
     private readonly List<string> toasts = new List<string>();
+    private readonly List<string> opened = new List<string>(); // DEV
     private readonly List<string> log = new List<string>();
     private readonly System.IO.StringWriter console = new System.IO.StringWriter(); // DEV
 
@@ -25,7 +26,8 @@ public class GuildTests : IDisposable
     {
         Begin();
         Console.SetOut(console); // DEV
-        APIEventManager.Dispatcher.RegisterListener(EventID.OpenWindow, o => { if (((OpenWindowEventData)o).properties is ToastProperties t) toasts.Add(t.txtContent); });
+        APIEventManager.Dispatcher.RegisterListener(EventID.OpenWindow, o => { if (((OpenWindowEventData)o).properties is ToastProperties t) toasts.Add(t.txtContent); opened.Add(((OpenWindowEventData)o).windowType + "@" + Time.frameCount); }); // DEV opened
+        APIEventManager.Dispatcher.RegisterListener(EventID.CloseWindow, o => opened.Add("close " + ((CloseWindowEventData)o).windowType + "@" + Time.frameCount)); // DEV
         Application.logMessageReceived += (m, s, t) => { if (t == LogType.Error || t == LogType.Exception) log.Add(m + "\n" + s); };
         // A fresh game process: SdkGuildHelper's caches (guilds, users, configs) start empty.
         foreach (var f in typeof(SdkGuildHelper).GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public))
@@ -40,6 +42,7 @@ public class GuildTests : IDisposable
         var hub = Hub("ann@petopia.io");
         var browser = Field<GuildBrowser>(hub, "guildBrowser");
         Assert.True(Until(() => Field<GameObject>(browser, "goEmptyList").activeInHierarchy), "no empty list"); // no guild yet
+        EngineLoop.RunFrames(30); // the player reads it
         Tap(Field<Button>(browser, "buttonCreateGuild"));
         var create = Shown<CreateGuildWindow>();
         Tap(Button(create, "buttonCreate"));
@@ -144,6 +147,7 @@ public class GuildTests : IDisposable
         Tap(Field<Button>(Shown<TrophyRewardPopup>(), "btnClose"));
 
         Assert.True(Until(() => Text(detail, "textResourceTrophy") == "5"), Dump());
+        Assert.True(hub.gameObject.activeInHierarchy, string.Join(" ", opened) + " now " + Time.frameCount + " layers: " + string.Join(" ; ", Object.FindObjectsOfType<deVoid.UIFramework.WindowUILayer>().Select(l => l.CurrentWindow?.ScreenId + " hist " + string.Join(",", ((System.Collections.IEnumerable)Field<object>(l, "windowHistory")).Cast<object>().Select(e => ((deVoid.UIFramework.IWindowController)Field<object>(e, "Screen")).ScreenId))))); // DEV
         Assert.Equal((5, gems - 50), (Server.Guilds[guild].trophy, Me.gem));
         TapTab(hub, "History");
         Assert.True(Until(() => Texts(Field<GuildHistory>(hub, "guildHistory")).Any(t => t.Contains("has donated  <color=#0082FF>50 Diamonds"))), Dump());
@@ -353,7 +357,7 @@ public class GuildTests : IDisposable
     {
         var menu = ToMainMenu(miraiId: miraiId);
         var guild = Field<Button>(menu, "buttonOpenGuild");
-        Assert.True(Until(() => guild.gameObject.activeInHierarchy, 5), "no guild button " + Newtonsoft.Json.JsonConvert.SerializeObject(Field<object>(menu, "_feaConfig")) + " " + APIManager.Data.VmMyInfo.MyInfo?.mirai_id + " " + APIManager.Config.Environment + " active " + guild.gameObject.activeSelf + " parent " + guild.transform.parent?.gameObject.activeInHierarchy + " menu " + menu.gameObject.activeInHierarchy);
+        Assert.True(Until(() => guild.gameObject.activeInHierarchy), "no guild button");
         Tap(guild);
         return Shown<GuildWindow>();
     }

@@ -44,9 +44,11 @@ namespace BestHTTP
 
         public void AddHeader(string name, string value) { headers.Add(new KeyValuePair<string, string>(name, value)); }
 
-        // Answers the body of a 2xx response; anything else throws AsyncHTTPException (status 0 when no answer came).
+        // Answers the body of a 2xx response; anything else throws AsyncHTTPException (status 0 when no answer came). The
+        // answer comes back later, never within the call (as BestHTTP's callbacks come on a later frame), however fast the server.
         public async Task<string> GetAsStringAsync(CancellationToken token = default)
         {
+            await Task.Yield();
             using (var message = new HttpRequestMessage(new HttpMethod(MethodType.ToString().ToUpperInvariant()), Uri))
             {
                 if (RawData != null) message.Content = new ByteArrayContent(RawData);

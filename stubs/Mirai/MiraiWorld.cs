@@ -471,8 +471,7 @@ namespace Mirai
         {
             Accounts.Clear();
             Guilds.Clear();
-            Me = null;
-            Serial = 0;
+            Me = null; // Serial goes on: the backend's ids never come back (a game's caches keyed by them stay apart)
             MiraiID.Reset();
             GuildTech.Reset();
         }
