@@ -13,21 +13,15 @@ using Object = UnityEngine.Object;
 // G1-G10 from the start: a player signs in with his Mirai ID, taps the main menu's Guild button and works the guild's
 // screens by tapping; the game server and the Mirai stand-ins hold one backend. Other players' doings come in as the
 // stand-ins' state, made through the same game calls their own game would make.
-public class GuildTests : IDisposable
+public class GuildTests
 {
-    public void Dispose() => System.IO.File.AppendAllText("/tmp/guild/all-" + Environment.ProcessId + ".log", "\n#################### TEST END " + string.Join("|", toasts) + " Me=" + (GuildTech.User?.userId) + "\n" + string.Join("\n", log) + "\n=====\n" + console); // DEV
-
     private readonly List<string> toasts = new List<string>();
-    private readonly List<string> opened = new List<string>(); // DEV
     private readonly List<string> log = new List<string>();
-    private readonly System.IO.StringWriter console = new System.IO.StringWriter(); // DEV
 
     public GuildTests()
     {
         Begin();
-        Console.SetOut(console); // DEV
-        APIEventManager.Dispatcher.RegisterListener(EventID.OpenWindow, o => { if (((OpenWindowEventData)o).properties is ToastProperties t) toasts.Add(t.txtContent); opened.Add(((OpenWindowEventData)o).windowType + "@" + Time.frameCount); }); // DEV opened
-        APIEventManager.Dispatcher.RegisterListener(EventID.CloseWindow, o => opened.Add("close " + ((CloseWindowEventData)o).windowType + "@" + Time.frameCount)); // DEV
+        APIEventManager.Dispatcher.RegisterListener(EventID.OpenWindow, o => { if (((OpenWindowEventData)o).properties is ToastProperties t) toasts.Add(t.txtContent); });
         Application.logMessageReceived += (m, s, t) => { if (t == LogType.Error || t == LogType.Exception) log.Add(m + "\n" + s); };
         // A fresh game process: SdkGuildHelper's caches (guilds, users, configs) start empty.
         foreach (var f in typeof(SdkGuildHelper).GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public))
@@ -47,7 +41,7 @@ public class GuildTests : IDisposable
         var create = Shown<CreateGuildWindow>();
         Tap(Button(create, "buttonCreate"));
         Assert.Contains("Guild name cannot be empty", toasts);
-        Field<TMP_InputField>(create, "inputFieldGuildName").text = "Dragon Riders";
+        Type(Field<TMP_InputField>(create, "inputFieldGuildName"), "Dragon Riders");
         Tap(Button(create, "buttonCreate"));
 
         var mine = Field<GuildBrowserItem>(browser, "currentGuildItem");
@@ -57,7 +51,7 @@ public class GuildTests : IDisposable
         Assert.Equal("10 %", Text(detail, "textGuildMasterEarning"));
         TapTab(hub, "History");
         var history = Field<GuildHistory>(hub, "guildHistory");
-        Assert.True(Until(() => Texts(history).Any(t => t.Contains("Dragon Riders</color> has been created by"))), Dump() + string.Join(" | ", Texts(history)) + history.gameObject.activeInHierarchy);
+        Assert.True(Until(() => Texts(history).Any(t => t.Contains("Dragon Riders</color> has been created by"))), Dump());
     }
 
     // G2: another player finds the guild by its name in the hub and asks to join it; the game server sees the request
@@ -147,7 +141,6 @@ public class GuildTests : IDisposable
         Tap(Field<Button>(Shown<TrophyRewardPopup>(), "btnClose"));
 
         Assert.True(Until(() => Text(detail, "textResourceTrophy") == "5"), Dump());
-        Assert.True(hub.gameObject.activeInHierarchy, string.Join(" ", opened) + " now " + Time.frameCount + " layers: " + string.Join(" ; ", Object.FindObjectsOfType<deVoid.UIFramework.WindowUILayer>().Select(l => l.CurrentWindow?.ScreenId + " hist " + string.Join(",", ((System.Collections.IEnumerable)Field<object>(l, "windowHistory")).Cast<object>().Select(e => ((deVoid.UIFramework.IWindowController)Field<object>(e, "Screen")).ScreenId))))); // DEV
         Assert.Equal((5, gems - 50), (Server.Guilds[guild].trophy, Me.gem));
         TapTab(hub, "History");
         Assert.True(Until(() => Texts(Field<GuildHistory>(hub, "guildHistory")).Any(t => t.Contains("has donated  <color=#0082FF>50 Diamonds"))), Dump());
@@ -211,7 +204,7 @@ public class GuildTests : IDisposable
         Tap(Field<Lean.Gui.LeanButton>(fractions, "buttonConfirm"));
         Assert.True(Until(() => Wait(GuildTech.GetMyShareOfGuild(guild)) == 1), Dump());
         var seat = Field<GuildShareItem>(shares, "myGuildItem");
-        Assert.True(Until(() => seat.gameObject.activeInHierarchy && Text(seat, "textGuildName") == "Dragon Riders" && Text(held, "textGuildShareQuantity") == "1", 20), Dump());
+        Assert.True(Until(() => seat.gameObject.activeInHierarchy && Text(seat, "textGuildName") == "Dragon Riders" && Text(held, "textGuildShareQuantity") == "1"), Dump());
     }
 
     // G6: a member puts his seat on sale from his profile: the seat waits on Mirai at his price, and he has left the
@@ -249,7 +242,7 @@ public class GuildTests : IDisposable
         Type(Field<TMP_InputField>(chat, "inputChat"), "Hello guild");
         Tap(Field<Button>(chat, "buttonSendChat"));
 
-        Assert.True(Until(() => Texts(chat).Where(t => t == "Hi all" || t == "Hello guild").SequenceEqual(new[] { "Hi all", "Hello guild" })), Dump() + string.Join("|", Texts(chat)));
+        Assert.True(Until(() => Texts(chat).Where(t => t == "Hi all" || t == "Hello guild").SequenceEqual(new[] { "Hi all", "Hello guild" })), Dump());
     }
 
     // G8: after donating today, the master claims the guild's donation quest from the office's quest window: the game
@@ -318,6 +311,23 @@ public class GuildTests : IDisposable
         Assert.Equal(GameServer.GuildRoutes.GuildBossHp - damage, Server.Guilds[guild].BossHp[1]);
         var ranking = Wait(APIManager.Data.GuildViewModel.GetGuildBossLeaderboard(guild, GameServer.GuildRoutes.GuildBossDungeon)).leaderboard.Single();
         Assert.Equal((Me.id, damage), (ranking.user.id, ranking.total_damage));
+    }
+
+    // G3: a kicked member who buys a seat again is kept out by the game server: his hub offers no office.
+    [Fact]
+    public void KickedMemberIsKeptOut()
+    {
+        string guild = GuildMadeBy("ann@petopia.io", "Dragon Riders");
+        int bob = 0;
+        As("bob@petopia.io", () => { Wait(SdkGuildHelper.BuySlot(guild)); bob = Run(APIManager.Data.VmMyInfo.FetchMyInfo()).id; });
+        As("ann@petopia.io", () => Wait(APIManager.Data.GuildViewModel.PostKickMember(guild, bob, "No trophies")));
+        As("bob@petopia.io", () => Wait(SdkGuildHelper.BuySlot(guild)));
+        var hub = Hub("bob@petopia.io");
+
+        Assert.True(Until(() => hub.GetComponentsInChildren<TabBarItem>().Select(t => Text(t, "textTitle")).SequenceEqual(new[] { "Leaderboard", "Profile" })), Dump());
+        Assert.True(Me.user_guild_profile.Value<bool>("is_banned"));
+        Assert.Null(Me.GuildId);
+        Refused(() => Wait(APIManager.Data.GuildViewModel.GetGuildQuestData(guild)));
     }
 
     // G9: a member who has used his three fights of the day finds the boss locked (the server refuses a fourth), and the

@@ -168,7 +168,8 @@ namespace Mirai
         public static Task<List<LeaderboardData>> GetLeaderboards() =>
             MiraiWorld.Run(() => MiraiWorld.Boards.Select(b => new LeaderboardData { _id = b.Key, name = b.Value }).ToList());
 
-        // Scores come from the guilds' own data: members (also for leaderboard ids this SDK does not know), seat price, fractions.
+        // Scores come from the guilds' own data: members (also for leaderboard ids this SDK does not know), seat price, fractions;
+        // a leaderboard the game server scores (GuildTechServer.Board) from what it holds.
         public static Task<GuildScoresDTO> GetGuildScores(string leaderboardId, string name, int page, int limit, SortType sortType) => MiraiWorld.Run(() =>
         {
             var scored = MiraiWorld.Guilds
