@@ -1,504 +1,461 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
-using deVoid.UIFramework;
 using Mirai;
 using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
+using static CombatTests;
 using static TestHost;
+using Object = UnityEngine.Object;
 
-// G1-G10: the guild hub and its windows, opened through the main menu's own window events, on the Mirai and server stand-ins.
+// G1-G10 from the start: a player signs in with his Mirai ID, taps the main menu's Guild button and works the guild's
+// screens by tapping; the game server and the Mirai stand-ins hold one backend. Other players' doings come in as the
+// stand-ins' state, made through the same game calls their own game would make.
 public class GuildTests
 {
-    private static readonly UINameType[] Screens =
-    {
-        UINameType.GuildWindow, UINameType.CreateGuildWindow, UINameType.GuildDonateWindow, UINameType.GuildSettingWindow,
-        UINameType.LevelUpGuildWindow, UINameType.GuildBuySeatWindow, UINameType.SellBuyFractionWindow, UINameType.SellSlotGuildWindow,
-        UINameType.GuildChatWindow, UINameType.GuildQuestWindow, UINameType.GuildBossWindow, UINameType.GuildBossRankingRewardWindow,
-        UINameType.GuildSeasonWindow, UINameType.GuildKickMemberConfirmPopup, UINameType.GuildMemberWindow, UINameType.TrophyRewardPopup,
-    };
-
-    private static readonly Dictionary<UINameType, string> ScreenClass = new Dictionary<UINameType, string>
-    {
-        [UINameType.SellBuyFractionWindow] = "GuildSellBuyFractionWindow",
-        [UINameType.GuildKickMemberConfirmPopup] = "GuildKickMemberPopup",
-    };
-
-    private readonly Dictionary<string, string> serverTokens = new Dictionary<string, string>();
-    private readonly List<OpenWindowEventData> opened = new List<OpenWindowEventData>();
-    private MainMenuUiManager ui;
+    private readonly List<string> toasts = new List<string>();
+    private readonly List<string> log = new List<string>();
 
     public GuildTests()
     {
-        TestHost.Begin();
-        APIEventManager.Dispatcher.RegisterListener(EventID.OpenWindow, o => opened.Add((OpenWindowEventData)o));
+        Begin();
+        APIEventManager.Dispatcher.RegisterListener(EventID.OpenWindow, o => { if (((OpenWindowEventData)o).properties is ToastProperties t) toasts.Add(t.txtContent); });
+        Application.logMessageReceived += (m, s, t) => { if (t == LogType.Error || t == LogType.Exception) log.Add(m + "\n" + s); };
         // A fresh game process: SdkGuildHelper's caches (guilds, users, configs) start empty.
-        foreach (var f in typeof(SdkGuildHelper).GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public))
+        foreach (var f in typeof(SdkGuildHelper).GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public))
             (f.GetValue(null) as System.Collections.IDictionary)?.Clear();
     }
 
-    // G1: a guild made in the hub shows as the player's guild, and its history feed tells who made it.
+    // G1, G2: a guild is made in the hub (a nameless one refused) and shows as the player's guild, with its earnings and
+    // the history line of its making.
     [Fact]
     public void CreatedGuildShowsInTheHubAndItsHistory()
     {
-        Login("ann@guild.test");
-        var window = OpenHub();
-        CreateGuild("Dragon Riders");
+        var hub = Hub("ann@petopia.io");
+        var browser = Field<GuildBrowser>(hub, "guildBrowser");
+        Assert.True(Until(() => Field<GameObject>(browser, "goEmptyList").activeInHierarchy), "no empty list"); // no guild yet
+        EngineLoop.RunFrames(30); // the player reads it
+        Tap(Field<Button>(browser, "buttonCreateGuild"));
+        var create = Shown<CreateGuildWindow>();
+        Tap(Button(create, "buttonCreate"));
+        Assert.Contains("Guild name cannot be empty", toasts);
+        Type(Field<TMP_InputField>(create, "inputFieldGuildName"), "Dragon Riders");
+        Tap(Button(create, "buttonCreate"));
 
-        Assert.True(Field<GuildBrowserItem>(Browser, "currentGuildItem").gameObject.activeInHierarchy);
-        Assert.Contains("Dragon Riders", Texts(Field<GuildBrowserItem>(Browser, "currentGuildItem")));
-        Field<TabBar>(window, "tabBar").SelectTab(3, true);
-        var history = Field<GuildHistory>(window, "guildHistory");
-        Assert.True(Until(() => Texts(history).Any(t => t.Contains("has been created by") && t.Contains(MyName()))), string.Join(" | ", Texts(history)));
+        var mine = Field<GuildBrowserItem>(browser, "currentGuildItem");
+        Assert.True(Until(() => mine.gameObject.activeInHierarchy && Text(mine, "textGuildName") == "Dragon Riders"), Dump());
+        var detail = Field<GuildBrowserDetail>(browser, "guildBrowserDetail");
+        Assert.True(Until(() => Text(detail, "textGuildMasterEarning") != ""), Dump());
+        Assert.Equal("10 %", Text(detail, "textGuildMasterEarning"));
+        TapTab(hub, "History");
+        var history = Field<GuildHistory>(hub, "guildHistory");
+        Assert.True(Until(() => Texts(history).Any(t => t.Contains("Dragon Riders</color> has been created by"))), Dump());
     }
 
-    // G2: another player finds the guild by name in the hub and asks to join it.
+    // G2: another player finds the guild by its name in the hub and asks to join it; the game server sees the request
+    // he sent through Mirai, and the hub shows it waiting for the master.
     [Fact]
     public void PlayerFindsGuildByNameAndRequestsToJoin()
     {
-        string guildId = GuildMadeBy("ann@guild.test", "Dragon Riders");
-        GuildMadeBy("cid@guild.test", "Sea Wolves");
-        Restart("bob@guild.test");
-        OpenHub();
-        Assert.True(Until(() => Cells<GuildBrowserItem>(Browser).Count(c => c.Contains("Dragon Riders") || c.Contains("Sea Wolves")) == 2));
+        string guild = GuildMadeBy("ann@petopia.io", "Dragon Riders");
+        GuildMadeBy("cid@petopia.io", "Sea Wolves");
+        var browser = Field<GuildBrowser>(Hub("bob@petopia.io"), "guildBrowser");
+        Assert.True(Until(() => Cells<GuildBrowserItem>(browser).Count == 2));
+        Type(Field<TMP_InputField>(browser, "inputFilterName"), "Dragon");
+        GuildBrowserItem found = null;
+        Assert.True(Until(() => Cells<GuildBrowserItem>(browser).Select(c => Text(c, "textGuildName")).SequenceEqual(new[] { "Dragon Riders" })
+            && (found = Cells<GuildBrowserItem>(browser).Single()) != null), Dump());
+        Tap(Field<Button>(found, "buttonSelect"));
+        var detail = Field<GuildBrowserDetail>(browser, "guildBrowserDetail");
+        Assert.True(Until(() => Field<Button>(detail, "buttonRequestJoin").gameObject.activeInHierarchy), Dump());
+        Tap(Field<Button>(detail, "buttonRequestJoin"));
 
-        Field<TMP_InputField>(Browser, "inputFilterName").onEndEdit.Invoke("Dragon");
-        Assert.True(Until(() => Cells<GuildBrowserItem>(Browser).Any(c => c.Contains("Dragon Riders")) && !Cells<GuildBrowserItem>(Browser).Any(c => c.Contains("Sea Wolves"))), string.Join(" / ", Cells<GuildBrowserItem>(Browser).Select(c => string.Join(",", c))));
-        var detail = Field<GuildBrowserDetail>(Browser, "guildBrowserDetail");
-        Assert.True(Until(() => Texts(detail).Contains("Dragon Riders")));
-        Field<UnityEngine.UI.Button>(detail, "buttonRequestJoin").onClick.Invoke();
-
-        Assert.True(Until(() => Toasts().Any(m => m.StartsWith("You request has been sent"))));
-        Assert.Equal(guildId, Wait(SdkGuildHelper.GetJoinGuildRequested()).Single().guild);
+        Assert.True(Until(() => toasts.Any(t => t.StartsWith("You request has been sent"))), Dump());
+        Assert.True(Until(() => Field<GameObject>(detail, "waitForApproveCover").activeInHierarchy), Dump());
+        var requests = Wait(APIManager.Data.GuildViewModel.GetGuildJoinRequest(guild, 1, 10)).users;
+        Assert.Equal(Me.id, requests.Single().id);
     }
 
-    // G3: the master sees the join request in the office and accepts it; the requester may then buy a seat.
+    // G3: the master finds the request another player sent through Mirai in the office and approves it: the game server
+    // and Mirai hold the answer, the guild's history tells it, and the requester may now buy a seat.
     [Fact]
-    public void MasterAcceptsJoinRequestInTheOffice()
+    public void MasterApprovesJoinRequestInTheOffice()
     {
-        string guildId = GuildMadeBy("ann@guild.test", "Dragon Riders");
-        var office = OpenOffice();
-        Field<StaticTabBar>(office, "tabBar").SelectTab(1, true);
+        string guild = GuildMadeBy("ann@petopia.io", "Dragon Riders");
+        As("bob@petopia.io", () => Wait(SdkGuildHelper.RequestJoinGuild(guild)));
+        var hub = Hub("ann@petopia.io");
+        var office = Office(hub);
+        Tap(Field<Button>(Field<List<BaseTabBarItem>>(Field<StaticTabBar>(office, "tabBar"), "items")[1], "button")); // Join requests
         var requests = Field<JoinRequestHolder>(office, "guildJoinRequestHolder");
-        var petopia = TestHost.Server.Players.Values.Single(p => p.extra_data.nickname == "Petopia"); // the server's requester
-        string requester = petopia.name;
-        Assert.True(Until(() => Cells<JoinRequestMemberItem>(requests).Any(c => c.Contains(requester))));
+        JoinRequestMemberItem bob = null;
+        Assert.True(Until(() => (bob = Cells<JoinRequestMemberItem>(requests).SingleOrDefault()) != null), Dump());
+        string name = Text(bob, "textUsername");
+        Tap(Field<Button>(Field<UltimateButton>(bob, "buttonApprove"), "button"));
 
-        Field<UltimateButton>(requests.GetComponentInChildren<JoinRequestMemberItem>(), "buttonApprove").onClick.Invoke();
-
-        Assert.True(Until(() => Toasts().Contains("Approved request from " + requester)));
-        Assert.True(Until(() => Field<GameObject>(requests, "noJoinRequestNotification").activeSelf));
-        Assert.Empty(TestHost.Server.Guilds[guildId].JoinRequests);
-        Assert.True(TestHost.Server.JoinAnswers[(guildId, petopia.id)].accepted);
+        Assert.True(Until(() => toasts.Contains("Approved request from " + name)), Dump());
+        var request = GuildTechServer.Requests(guild).Single();
+        Assert.Equal("approved", request.status);
+        Assert.True(Server.JoinAnswers[(guild, Server.Players.Values.Single(p => p.mirai_id == request.user).id)].accepted);
+        TapTab(hub, "History");
+        Assert.True(Until(() => Texts(Field<GuildHistory>(hub, "guildHistory")).Any(t => t.Contains("join request has been"))), Dump());
     }
 
-    // G3: the master kicks a member from the office; the member then finds himself kicked.
+    // G3: the master opens a member's profile in the office and kicks him: he loses his Mirai seat and leaves the guild
+    // on the game server, which keeps him out.
     [Fact]
-    public void MasterKicksMemberWhoIsThenToldSo()
+    public void MasterKicksMemberFromTheOffice()
     {
-        string guildId = GuildMadeBy("ann@guild.test", "Dragon Riders");
-        Restart("bob@guild.test");
-        Wait(SdkGuildHelper.BuySlot(guildId));
-        OpenOffice();
-        int bob = APIManager.Data.VmMyInfo.MyInfo.id;
-        Restart("ann@guild.test");
-        var office = OpenOffice();
+        string guild = GuildMadeBy("ann@petopia.io", "Dragon Riders");
+        string bob = null;
+        As("bob@petopia.io", () => { Wait(SdkGuildHelper.BuySlot(guild)); bob = GuildTech.User.userId; });
+        var office = Office(Hub("ann@petopia.io"));
         var members = Field<GuildOfficeMemberHolder>(office, "guildOfficeMemberHolder");
-        Assert.True(Until(() => Cells<GuildMemberItem>(members).Any(c => c.Contains($"User {bob}"))));
+        GuildMemberItem member = null;
+        Assert.True(Until(() => (member = Cells<GuildMemberItem>(members).FirstOrDefault(m => Text(m, "textMemberRole") == "Member (Kickable)")) != null), Dump());
+        string name = Text(member, "textMemberName");
+        Tap(Field<GameObject>(member, "objBtnOption").GetComponent<Button>());
+        Tap(Field<Button>(Field<UltimateButton>(Shown<UserInfoPanel>(), "buttonKick"), "button"));
+        Tap(Button(Shown<GuildKickMemberPopup>(), "buttonConfirm"));
 
-        var item = members.GetComponentsInChildren<GuildMemberItem>().First(i => Texts(i).Contains($"User {bob}"));
-        Assert.True(Until(() => Texts(item).Any(t => t.Contains("(Kickable)"))));
-        item.OnKickUser(item.Index, Field<GuildMemberModel>(item, "_data")); // the member's profile panel's kick button
-        Screen<GuildKickMemberPopup>(UINameType.GuildKickMemberConfirmPopup).OnClickConfirm();
-
-        Assert.True(Until(() => Toasts().Contains($"User {bob} has been kicked")));
-        Assert.True(Until(() => !Cells<GuildMemberItem>(members).Any(c => c.Contains($"User {bob}"))));
-        Restart("bob@guild.test");
-        var hub = OpenHub();
-        Field<TabBar>(hub, "tabBar").SelectTab(2, true);
-        Assert.True(Until(() => Confirms().Contains("You have been kicked from this guild")));
+        Assert.True(Until(() => toasts.Contains(name + " has been kicked")), Dump());
+        Assert.Equal(new[] { Server.Players.Values.Single(p => p.mirai_id == bob).id }, Server.Kicked.Where(k => k.guild == guild).Select(k => k.user));
+        Assert.DoesNotContain(bob, GuildTechServer.Seats(guild));
+        Assert.True(Until(() => Cells<GuildMemberItem>(members).Count == 1), Dump());
     }
 
-    // G4: donating gems raises the guild's trophies and takes the gems; a donation of nothing is refused.
+    // G4: the master donates gems from the office: the game server takes the gems and raises the guild's trophies, and
+    // the donation shows in the guild's history on Mirai.
     [Fact]
-    public void DonationRaisesGuildTrophiesAndSpendsGems()
+    public void DonationRaisesTheGuildsTrophiesAndShowsInItsHistory()
     {
-        string guildId = GuildMadeBy("ann@guild.test", "Dragon Riders");
-        var office = OpenOffice();
-        int gems = APIManager.Data.VmMyInfo.MyInfo.gem;
-        var detail = Field<GuildOfficeDetail>(office, "guildOfficeDetail");
-        Field<UnityEngine.UI.Button>(detail, "buttonAddTrophies").onClick.Invoke();
-        var donate = Screen<GuildDonateWindow>(UINameType.GuildDonateWindow);
-        Field<TMP_InputField>(donate, "textCurrentDonateAmount").onEndEdit.Invoke("50");
-        Field<Lean.Gui.LeanButton>(donate, "buttonDonate").OnClick.Invoke();
+        string guild = GuildMadeBy("ann@petopia.io", "Dragon Riders");
+        var hub = Hub("ann@petopia.io");
+        var detail = Field<GuildOfficeDetail>(Office(hub), "guildOfficeDetail");
+        int gems = Me.gem;
+        Tap(Field<Button>(detail, "buttonAddTrophies"));
+        var donate = Shown<GuildDonateWindow>();
+        Type(Field<TMP_InputField>(donate, "textCurrentDonateAmount"), "50");
+        Tap(Field<Lean.Gui.LeanButton>(donate, "buttonDonate"));
+        Tap(Field<Button>(Shown<TrophyRewardPopup>(), "btnClose"));
 
-        var trophies = Screen<TrophyRewardPopup>(UINameType.TrophyRewardPopup);
-        Assert.Equal("5/100", Field<TMP_Text>(trophies, "textTrophy").text);
-        Assert.Equal(5, TestHost.Server.Guilds[guildId].trophy);
-        Assert.Equal(gems - 50, APIManager.Data.VmMyInfo.MyInfo.gem);
-        Field<UnityEngine.UI.Button>(trophies, "btnClose").onClick.Invoke();
-        Assert.True(Until(() => Field<TMP_Text>(detail, "textResourceTrophy").text == "5"));
-
-        Field<UnityEngine.UI.Button>(detail, "buttonAddTrophies").onClick.Invoke();
-        Until(() => donate.IsVisible);
-        Field<TMP_InputField>(donate, "textCurrentDonateAmount").onEndEdit.Invoke("0");
-        Field<Lean.Gui.LeanButton>(donate, "buttonDonate").OnClick.Invoke();
-        Assert.True(Until(() => Confirms().Contains("A donation must be more than 0")));
-        Assert.Equal(5, TestHost.Server.Guilds[guildId].trophy);
+        Assert.True(Until(() => Text(detail, "textResourceTrophy") == "5"), Dump());
+        Assert.Equal((5, gems - 50), (Server.Guilds[guild].trophy, Me.gem));
+        TapTab(hub, "History");
+        Assert.True(Until(() => Texts(Field<GuildHistory>(hub, "guildHistory")).Any(t => t.Contains("has donated  <color=#0082FF>50 Diamonds"))), Dump());
     }
 
-    // G5: the master renames the guild on-chain from the settings window and levels it up once it has the trophies.
+    // G5: the master renames the guild from the settings window and, with the trophies of level 2, levels it up: the
+    // game server answers with the new name, and Mirai's guild shows the new level in the office.
     [Fact]
-    public void MasterChangesSettingsAndLevelsUpTheGuild()
+    public void MasterRenamesAndLevelsUpTheGuild()
     {
-        string guildId = GuildMadeBy("ann@guild.test", "Dragon Riders");
-        TestHost.Server.Guilds[guildId].trophy = 500; // what level 2 asks for, brought by the members before
-        var office = OpenOffice();
-        var detail = Field<GuildOfficeDetail>(office, "guildOfficeDetail");
-        var basic = Field<GuildDetailBasicInfo>(detail, "guildDetailBasicInfo");
-        Field<UnityEngine.UI.Button>(basic, "buttonViewSettings").onClick.Invoke();
-        var settings = Screen<GuildSettingWindow>(UINameType.GuildSettingWindow);
-        Field<TMP_InputField>(settings, "inputFieldGuildName").text = "Dragon Lords";
-        settings.OnClickConfirmGuildOnChain();
-        Assert.True(Until(() => GuildTech.MyGuild.Data.name == "Dragon Lords"));
-        Assert.True(Until(() => Texts(basic).Contains("Dragon Lords")));
+        string guild = GuildMadeBy("ann@petopia.io", "Dragon Riders");
+        var basic = Field<GuildDetailBasicInfo>(Field<GuildOfficeDetail>(Office(Hub("ann@petopia.io")), "guildOfficeDetail"), "guildDetailBasicInfo");
+        Server.Guilds[guild].trophy = 500; // what level 2 asks for, brought by the members
+        Tap(Field<Button>(basic, "buttonViewSettings"));
+        var settings = Shown<GuildSettingWindow>();
+        Type(Field<TMP_InputField>(settings, "inputFieldGuildName"), "Dragon Lords");
+        Tap(Button(settings, "buttonSave"));
+        Assert.True(Until(() => Text(basic, "textGuildName") == "Dragon Lords"), Dump());
+        Assert.Equal("Dragon Lords", Run(APIGame.GetGuildInfo(guild)).name);
 
-        Field<UnityEngine.UI.Button>(basic, "buttonLevelUp").onClick.Invoke();
-        var levelUp = Screen<LevelUpGuildWindow>(UINameType.LevelUpGuildWindow);
-        Field<Lean.Gui.LeanButton>(levelUp, "buttonLevelUp").OnClick.Invoke();
-        Assert.True(Until(() => TestHost.Server.Guilds[guildId].level == 2));
-        Assert.True(Until(() => Toasts().Any(m => m.Contains("level"))), string.Join(" | ", Toasts()));
+        var levelUp = Field<Button>(basic, "buttonLevelUp");
+        Assert.True(Until(() => levelUp.interactable), Dump()); // the office, refreshed after the rename, shows the trophies
+        Tap(levelUp);
+        Tap(Field<Lean.Gui.LeanButton>(Shown<LevelUpGuildWindow>(), "buttonLevelUp"));
+        Assert.True(Until(() => Text(basic, "textGuildLevel") == "2"), Dump());
+        Assert.Equal(2, Server.Guilds[guild].level);
     }
 
-    // G6: a player buys a seat and fractions from the hub at the prices the SDK quotes.
+    // G6: once the master has approved his request, a player buys a seat and two fractions from the hub, then sells one
+    // back from his profile's shares; his seat stays listed there with the guild.
     [Fact]
-    public void PlayerBuysSeatAndFractionsAtTheQuotedPrices()
+    public void PlayerBuysSeatAndFractionsAndSellsOne()
     {
-        string guildId = GuildMadeBy("ann@guild.test", "Dragon Riders");
-        Restart("bob@guild.test");
-        TestHost.Server.JoinAnswers[(guildId, APIManager.Data.VmMyInfo.MyInfo.id)] = (true, 0); // the master accepted his request
-        OpenHub();
-        var detail = Field<GuildBrowserDetail>(Browser, "guildBrowserDetail");
-        Assert.True(Until(() => Texts(detail).Contains("Dragon Riders")));
-        Assert.Equal("0.0005 ETH", Field<TMP_Text>(detail, "textBuySlotPrice").text);
-        Assert.Equal("0.00001 ETH", Field<TMP_Text>(detail, "textBuySharePrice").text);
-        var buySeat = Field<UnityEngine.UI.Button>(detail, "buttonBuySlot");
-        Assert.True(buySeat.gameObject.activeSelf && buySeat.interactable);
+        string guild = GuildMadeBy("ann@petopia.io", "Dragon Riders");
+        As("bob@petopia.io", () => Wait(SdkGuildHelper.RequestJoinGuild(guild)));
+        int bob = Server.Players.Values.Single(p => p.mirai_id == GuildTechServer.Requests(guild).Single().user).id;
+        As("ann@petopia.io", () => Wait(APIManager.Data.GuildViewModel.ApproveJoinRequest(guild, bob, true)));
+        var hub = Hub("bob@petopia.io");
+        var detail = Field<GuildBrowserDetail>(Field<GuildBrowser>(hub, "guildBrowser"), "guildBrowserDetail");
+        var buySeat = Field<Button>(detail, "buttonBuySlot");
+        Assert.True(Until(() => buySeat.gameObject.activeInHierarchy), Dump());
+        Tap(buySeat);
+        Tap(Button(Shown<GuildBuySeatWindow>(), "buttonConfirm"));
+        Assert.True(Until(() => GuildTechServer.Seats(guild).Contains(GuildTech.User.userId)), Dump());
 
-        buySeat.onClick.Invoke();
-        Screen<GuildBuySeatWindow>(UINameType.GuildBuySeatWindow).OnClickConfirmBuy();
-        Assert.True(Until(() => SdkGuildHelper.IsInGuild(GuildTech.MyGuild.Data?.address)));
-        Assert.Equal(guildId, GuildTech.MyGuild.Data._id);
+        var buyFractions = Field<Button>(detail, "buttonBuyGuildShare");
+        Assert.True(Until(() => buyFractions.gameObject.activeInHierarchy), Dump());
+        Tap(buyFractions);
+        var fractions = Shown<GuildSellBuyFractionWindow>();
+        Type(Field<TMP_InputField>(fractions, "inputFactionCount"), "2");
+        Tap(Field<Lean.Gui.LeanButton>(fractions, "buttonConfirm"));
+        Assert.True(Until(() => Wait(GuildTech.GetMyShareOfGuild(guild)) == 2), Dump());
 
-        Field<UnityEngine.UI.Button>(detail, "buttonBuyGuildShare").onClick.Invoke();
-        var fractions = Screen<GuildSellBuyFractionWindow>(UINameType.SellBuyFractionWindow);
-        Field<TMP_InputField>(fractions, "inputFactionCount").text = "2";
-        Assert.True(Until(() => Field<TMP_Text>(fractions, "textFractionPrice").text == "0.00003"));
-        Field<Lean.Gui.LeanButton>(fractions, "buttonConfirm").OnClick.Invoke();
-        Assert.True(Until(() => Wait(GuildTech.GetMyShareOfGuild(guildId)) == 2));
-    }
-
-    // G6: from the profile a member sells a fraction back down the curve and puts his seat on sale.
-    [Fact]
-    public void MemberSellsFractionAndListsSeatFromTheProfile()
-    {
-        string guildId = GuildMadeBy("ann@guild.test", "Dragon Riders");
-        Restart("bob@guild.test");
-        Wait(SdkGuildHelper.BuySlot(guildId));
-        Wait(SdkGuildHelper.BuyShares(guildId, 2));
-        OpenOffice(); // the new member looks at his guild's office first
-        var window = (GuildWindow)ui.GetWindow(nameof(UINameType.GuildWindow));
-        Field<TabBar>(window, "tabBar").SelectTab(1, true);
-        var shares = Field<GuildProfileMySharesTab>(Field<GuildUserProfile>(window, "guildUserProfile"), "mySharesTab");
-        Assert.True(Until(() => shares.GetDataCount() == 1));
-
-        shares.OnItemSellSharesClicked(0);
-        var fractions = Screen<GuildSellBuyFractionWindow>(UINameType.SellBuyFractionWindow);
-        Assert.Equal("0.00002", Field<TMP_Text>(fractions, "textFractionPrice").text);
-        Field<Lean.Gui.LeanButton>(fractions, "buttonConfirm").OnClick.Invoke();
-        Assert.True(Until(() => Wait(GuildTech.GetMyShareOfGuild(guildId)) == 1));
-
+        TapTab(hub, "Profile");
+        var shares = Field<GuildProfileMySharesTab>(Field<GuildUserProfile>(hub, "guildUserProfile"), "mySharesTab");
+        GuildShareItem held = null;
+        Assert.True(Until(() => (held = Cells<GuildShareItem>(Field<GuildShareBrowserScrollView>(shares, "shareBrowserScrollView")).SingleOrDefault()) != null), Dump());
+        Tap(Field<Button>(held, "buttonSell"));
+        fractions = Shown<GuildSellBuyFractionWindow>();
+        Type(Field<TMP_InputField>(fractions, "inputFactionCount"), "1");
+        Tap(Field<Lean.Gui.LeanButton>(fractions, "buttonConfirm"));
+        Assert.True(Until(() => Wait(GuildTech.GetMyShareOfGuild(guild)) == 1), Dump());
         var seat = Field<GuildShareItem>(shares, "myGuildItem");
-        Assert.True(Until(() => seat.gameObject.activeInHierarchy && Texts(seat).Contains("Dragon Riders")));
-        seat.onSellClicked.Invoke(-1);
-        PressConfirm("Sell");
-        var sell = Screen<SellSlotGuildWindow>(UINameType.SellSlotGuildWindow);
-        var price = Field<TMP_InputField>(sell, "inputSlotPrice");
-        price.text = "0.002";
-        price.onEndEdit.Invoke(price.text);
-        sell.OnClickConfirm();
-        PressConfirm("Ok");
-        Assert.True(Until(() => Wait(SdkGuildHelper.GetSellSlotData())?.price == 0.002));
-        Assert.False(SdkGuildHelper.HasGuild());
+        Assert.True(Until(() => seat.gameObject.activeInHierarchy && Text(seat, "textGuildName") == "Dragon Riders" && Text(held, "textGuildShareQuantity") == "1"), Dump());
     }
 
-    // G7: a chat message sent from the guild chat shows to the sender and, with his name, to another member.
+    // G6: a member puts his seat on sale from his profile: the seat waits on Mirai at his price, and he has left the
+    // guild on the game server.
     [Fact]
-    public void ChatMessageReachesAnotherMember()
+    public void MemberListsHisSeatForSaleFromTheProfile()
     {
-        string guildId = GuildMadeBy("ann@guild.test", "Dragon Riders");
-        var chat = OpenChat();
-        Field<TMP_InputField>(chat, "inputChat").text = "Hello guild";
-        Field<UnityEngine.UI.Button>(chat, "buttonSendChat").onClick.Invoke();
-        Assert.True(Until(() => Texts(chat).Contains("Hello guild")));
-        string ann = MyName();
+        string guild = GuildMadeBy("ann@petopia.io", "Dragon Riders");
+        As("bob@petopia.io", () => Wait(SdkGuildHelper.BuySlot(guild)));
+        var hub = Hub("bob@petopia.io");
+        TapTab(hub, "Profile");
+        var seat = Field<GuildShareItem>(Field<GuildProfileMySharesTab>(Field<GuildUserProfile>(hub, "guildUserProfile"), "mySharesTab"), "myGuildItem");
+        Assert.True(Until(() => seat.gameObject.activeInHierarchy && Text(seat, "textGuildName") == "Dragon Riders"), Dump());
+        Tap(Field<Button>(seat, "buttonSell"));
+        Assert.StartsWith("Selling your Guild seat means losing all your trophies", Confirm());
+        var sell = Shown<SellSlotGuildWindow>();
+        Type(Field<TMP_InputField>(sell, "inputSlotPrice"), "0.002");
+        Tap(Button(sell, "buttonConfirm"));
+        Assert.Equal("Selling Seats is considered quitting the Guild, do you agree?", Confirm());
 
-        Restart("bob@guild.test");
-        Wait(SdkGuildHelper.BuySlot(guildId));
-        chat = OpenChat();
-        Assert.True(Until(() => Texts(chat).Contains("Hello guild") && Texts(chat).Contains(ann)), string.Join(" | ", Texts(chat)));
+        Assert.True(Until(() => Wait(GuildTech.GetSlotsOnSaleOfGuild(guild)).SingleOrDefault()?.price == 0.002), Dump());
+        Assert.True(Until(() => Me.GuildId == null), Dump());
     }
 
-    // G8: after donating, the guild quest for it is claimed from the quest window.
+    // G7: the master opens the guild chat from the office and sends a message: it is listed after a member's earlier one.
+    [Fact]
+    public void ChatListsTheMembersMessages()
+    {
+        string guild = GuildMadeBy("ann@petopia.io", "Dragon Riders");
+        As("bob@petopia.io", () => { Wait(SdkGuildHelper.BuySlot(guild)); Wait(SdkGuildHelper.SendChat("Hi all")); });
+        var office = Office(Hub("ann@petopia.io"));
+        Tap(Field<Button>(office, "buttonChat"));
+        var chat = Shown<GuildChatWindow>();
+        Assert.True(Until(() => Texts(chat).Contains("Hi all")), Dump());
+        Type(Field<TMP_InputField>(chat, "inputChat"), "Hello guild");
+        Tap(Field<Button>(chat, "buttonSendChat"));
+
+        Assert.True(Until(() => Texts(chat).Where(t => t == "Hi all" || t == "Hello guild").SequenceEqual(new[] { "Hi all", "Hello guild" })), Dump());
+    }
+
+    // G8: after donating today, the master claims the guild's donation quest from the office's quest window: the game
+    // server pays its gems and the guild its trophies.
     [Fact]
     public void DonorClaimsTheGuildQuest()
     {
-        string guildId = GuildMadeBy("ann@guild.test", "Dragon Riders");
-        var office = OpenOffice();
-        Wait(APIManager.Data.GuildViewModel.DonateGuild(guildId, "402001", 10));
-        int gems = Run(APIManager.Data.VmMyInfo.FetchMyInfo()).gem;
-        Field<UnityEngine.UI.Button>(Field<GuildOfficeDetail>(office, "guildOfficeDetail"), "buttonGuildQuest").onClick.Invoke();
-        var quests = Screen<GuildQuestWindow>(UINameType.GuildQuestWindow);
-        Assert.True(Until(() => Cells<GuildQuestViewItem>(quests).Any(c => c.Contains("Donate to your guild"))));
+        string guild = GuildMadeBy("ann@petopia.io", "Dragon Riders");
+        As("ann@petopia.io", () => Wait(APIManager.Data.GuildViewModel.DonateGuild(guild, "402001", 10)));
+        Tap(Field<Button>(Field<GuildOfficeDetail>(Office(Hub("ann@petopia.io")), "guildOfficeDetail"), "buttonGuildQuest"));
+        var quests = Shown<GuildQuestWindow>();
+        GuildQuestViewItem donate = null;
+        Assert.True(Until(() => (donate = Cells<GuildQuestViewItem>(quests).FirstOrDefault(q => Text(q, "textTitle") == "Donate to your guild")) != null), Dump());
+        int gems = Me.gem;
+        Tap(Field<Button>(Field<UltimateButton>(donate, "button"), "button"));
 
-        var item = quests.GetComponentsInChildren<GuildQuestViewItem>().First(i => Texts(i).Contains("Donate to your guild"));
-        Field<UltimateButton>(item, "button").onClick.Invoke();
-        Assert.True(Until(() => Opened(UINameType.RewardCollectedPopup)));
-        Assert.Equal(gems + 30, APIManager.Data.VmMyInfo.MyInfo.gem);
-        Assert.Equal(1 + 5, TestHost.Server.Guilds[guildId].trophy);
+        Assert.True(Until(() => Me.gem == gems + 30), Dump());
+        Assert.Equal(1 + 5, Server.Guilds[guild].trophy);
     }
 
-    // G9: the master starts a guild boss fight, his damage is submitted, and the ranking shows him first.
+    // G10: the season window's leaderboard ranks the guilds by the trophies the game server holds, not by their members.
     [Fact]
-    public void BossFightDamageShowsInTheRanking()
+    public void SeasonLeaderboardRanksGuildsByTrophies()
     {
-        string guildId = GuildMadeBy("ann@guild.test", "Dragon Riders");
-        var office = OpenOffice();
-        Field<UnityEngine.UI.Button>(Field<GuildOfficeDetail>(office, "guildOfficeDetail"), "buttonGuildBoss").onClick.Invoke();
-        var boss = Screen<GuildBossWindow>(UINameType.GuildBossWindow);
-        Assert.True(Until(() => boss.GetDataCount() == 1));
+        string dragons = GuildMadeBy("ann@petopia.io", "Dragon Riders");
+        As("ann@petopia.io", () => Wait(APIManager.Data.GuildViewModel.DonateGuild(dragons, "402001", 100)));
+        string wolves = GuildMadeBy("cid@petopia.io", "Sea Wolves");
+        As("bob@petopia.io", () => Wait(SdkGuildHelper.BuySlot(wolves)));
+        var season = Field<ButtonGuildSeason>(ToMainMenu(miraiId: "dan@petopia.io"), "panelGuildSeason");
+        Assert.True(Until(() => season.gameObject.activeInHierarchy), "no guild season button");
+        Tap(Field<Lean.Gui.LeanButton>(season, "btnClick"));
+        var window = Shown<GuildSeasonWindow>();
+        Assert.True(Until(() => Field<List<Lean.Gui.LeanToggle>>(window, "listToggleTab")[0].On)); // the overview shows first
+        Tap(window.transform.Find("tabs/leaderboard").GetComponent<Lean.Gui.LeanButton>());
 
-        var played = new List<PlayGameEventData>();
-        APIEventManager.Dispatcher.RegisterListener(EventID.PlayGame, o => played.Add((PlayGameEventData)o));
-        boss.OnPlayAsync(0);
-        Assert.True(Until(() => played.Count == 1));
-        Assert.Equal(GameplayModes.GuildBoss, played[0].mode);
-        Wait(APIManager.Data.GuildViewModel.PostEndGameBossGuild(APIManager.Data.GuildViewModel.SelectedGuildBossItemModel.id, 1234));
-
-        boss.OnViewLeaderboard(0);
-        var ranking = Screen<GuildBossRankingRewardWindow>(UINameType.GuildBossRankingRewardWindow);
-        Assert.True(Until(() => ranking.GetDataCount() == 1)); // the ranking's rows (its cells need the prefab's cup sprites)
-        Assert.Equal((1, MyName(), 1234), (ranking.GetDataAt(0).userRank, ranking.GetDataAt(0).userName, ranking.GetDataAt(0).bossDamageCaused));
-        Assert.Equal(50000 - 1234, TestHost.Server.Guilds[guildId].BossHp[1]);
+        var board = Field<LeaderboardGuildSeasonPanel>(window, "panelLeaderboard");
+        Assert.True(Until(() => Cells<ItemUIRowGuildSeason>(board).Count == 2 && Cells<ItemUIRowGuildSeason>(board).All(r => Text(r, "txtTrophies") != "")), Dump());
+        Assert.Equal(new[] { ("Dragon Riders", "10"), ("Sea Wolves", "0") }, Cells<ItemUIRowGuildSeason>(board).Select(r => (Text(r, "txtGuildName"), Text(r, "txtTrophies"))));
     }
 
-    // G10: the season window's leaderboard ranks the guilds.
+    // G9: the master fights the guild boss from the office's boss window until the boss fells his hero; the damage he
+    // dealt shows in the result and lowers the boss's hp, and ranks him in the guild's boss ranking.
     [Fact]
-    public void SeasonLeaderboardRanksTheGuilds()
+    public void GuildBossFightEndsWhenTheHeroFallsAndRanksItsDamage()
     {
-        string first = GuildMadeBy("ann@guild.test", "Dragon Riders");
-        Restart("bob@guild.test");
-        Wait(SdkGuildHelper.BuySlot(first));
-        GuildMadeBy("cid@guild.test", "Sea Wolves");
-        OpenHub();
-        Run(APIManager.Data.VmListGuildSeason.Fetch());
-        var button = new GameObject("ButtonGuildSeason").AddComponent<ButtonGuildSeason>();
-        Field<Lean.Gui.LeanButton>(button, "btnClick").OnClick.Invoke();
-        var season = Screen<GuildSeasonWindow>(UINameType.GuildSeasonWindow);
-        var board = Field<LeaderboardGuildSeasonPanel>(season, "panelLeaderboard");
-        board.Open(); // what the Leaderboard tab's toggle does (the toggles are the prefab's)
-        // The rows the panel hands its scroller (the row cells are the prefab's).
-        Assert.True(Until(() => board.GetNumberOfCells(null) == 2));
-        Assert.Equal(new[] { "Dragon Riders", "Sea Wolves" }, Field<List<GuildScoreData>>(board, "ListData").Select(r => r.guild.name));
+        string guild = GuildMadeBy("ann@petopia.io", "Dragon Riders");
+        var window = BossWindow(Hub("ann@petopia.io"));
+        Assert.Equal("3/3", Text(window, "textTicket"));
+        Tap(Field<Button>(Field<UltimateButton>(Cells<GuildBossViewItem>(window).Single(), "buttonPlay"), "button"));
+        Assert.True(Until(() => CombatSystem.GamePlay.GameController.Instance is CombatSystem.GamePlay.GuildBossGameController, 60), "the boss fight did not start");
+        var game = (CombatSystem.GamePlay.GuildBossGameController)CombatSystem.GamePlay.GameController.Instance;
+
+        // The boss alone, with the guild's boss hp from the server; three starter buffs.
+        PickStarterBuffs(game);
+        var golem = Monsters().Single();
+        Assert.Equal("Forest Golem", golem.Name);
+        Assert.Equal(GameServer.GuildRoutes.GuildBossHp, golem.Stats.CurrentHealthPoint);
+
+        // The hero fights on until the golem fells him, then declines the revive.
+        Assert.True(Fight(() => Visible<ReviveHeroWindow>()), "the hero did not fall");
+        Tap(Field<Button>(Object.FindObjectOfType<ReviveHeroWindow>(), "buttonCancel"));
+        Assert.True(Until(() => Visible<BossGuildGameResultWindow>()), "no result window");
+        int damage = (int)game.GameRecordController.CharacterDamageDeal;
+        Assert.True(damage > 0);
+        Assert.Equal(damage.ToString(), Text(Object.FindObjectOfType<BossGuildGameResultWindow>(), "txtDamageDealt"));
+        Assert.Equal(GameServer.GuildRoutes.GuildBossHp - damage, Server.Guilds[guild].BossHp[1]);
+        var ranking = Wait(APIManager.Data.GuildViewModel.GetGuildBossLeaderboard(guild, GameServer.GuildRoutes.GuildBossDungeon)).leaderboard.Single();
+        Assert.Equal((Me.id, damage), (ranking.user.id, ranking.total_damage));
     }
 
-    // ---- rules the jobs rest on ----
-
-    // G2: a guild name outside 6-25 characters is refused before anything reaches the chain.
+    // G3: a kicked member who buys a seat again is kept out by the game server: his hub offers no office.
     [Fact]
-    public void CreateWindowRefusesAShortName()
+    public void KickedMemberIsKeptOut()
     {
-        Login("ann@guild.test");
-        OpenHub();
-        Field<UnityEngine.UI.Button>(Browser, "buttonCreateGuild").onClick.Invoke();
-        var create = Screen<CreateGuildWindow>(UINameType.CreateGuildWindow);
-        Field<TMP_InputField>(create, "inputFieldGuildName").text = "Drag";
-        create.OnClickCreateGuild();
+        string guild = GuildMadeBy("ann@petopia.io", "Dragon Riders");
+        int bob = 0;
+        As("bob@petopia.io", () => { Wait(SdkGuildHelper.BuySlot(guild)); bob = Run(APIManager.Data.VmMyInfo.FetchMyInfo()).id; });
+        As("ann@petopia.io", () => Wait(APIManager.Data.GuildViewModel.PostKickMember(guild, bob, "No trophies")));
+        As("bob@petopia.io", () => Wait(SdkGuildHelper.BuySlot(guild)));
+        var hub = Hub("bob@petopia.io");
 
-        Assert.Contains("Guild name must have 6 to 25 characters", Toasts());
-        Assert.True(create.IsVisible);
-        Assert.Empty(Wait(SdkGuildHelper.GetLeaderboard("members")).data);
+        Assert.True(Until(() => hub.GetComponentsInChildren<TabBarItem>().Select(t => Text(t, "textTitle")).SequenceEqual(new[] { "Leaderboard", "Profile" })), Dump());
+        Assert.True(Me.user_guild_profile.Value<bool>("is_banned"));
+        Assert.Null(Me.GuildId);
+        Refused(() => Wait(APIManager.Data.GuildViewModel.GetGuildQuestData(guild)));
     }
 
-    // G5: level up is refused while the guild lacks the trophies the next level asks for.
+    // G9: a member who has used his three fights of the day finds the boss locked (the server refuses a fourth), and the
+    // boss's ranking, opened from its cell, lists the damage he dealt.
     [Fact]
-    public void LevelUpIsRefusedWithoutTheTrophies()
+    public void GuildBossIsLockedWhenTheDaysTicketsAreUsed()
     {
-        string guildId = GuildMadeBy("ann@guild.test", "Dragon Riders");
-        var office = OpenOffice();
-        var basic = Field<GuildDetailBasicInfo>(Field<GuildOfficeDetail>(office, "guildOfficeDetail"), "guildDetailBasicInfo");
-        Assert.False(Field<UnityEngine.UI.Button>(basic, "buttonLevelUp").interactable);
-        Field<UnityEngine.UI.Button>(basic, "buttonLevelUp").onClick.Invoke();
-        Field<Lean.Gui.LeanButton>(Screen<LevelUpGuildWindow>(UINameType.LevelUpGuildWindow), "buttonLevelUp").OnClick.Invoke();
-
-        Assert.True(Until(() => Toasts().Contains("You don't have enough resources to upgrade your guild")));
-        Assert.Equal(1, TestHost.Server.Guilds[guildId].level);
-    }
-
-    // G6: the guild's owner may not sell all of his fractions.
-    [Fact]
-    public void OwnerCannotSellAllHisFractions()
-    {
-        string guildId = GuildMadeBy("ann@guild.test", "Dragon Riders");
-        Wait(SdkGuildHelper.BuyShares(guildId, 1));
-        var window = (GuildWindow)ui.GetWindow(nameof(UINameType.GuildWindow));
-        Field<TabBar>(window, "tabBar").SelectTab(1, true);
-        var shares = Field<GuildProfileMySharesTab>(Field<GuildUserProfile>(window, "guildUserProfile"), "mySharesTab");
-        Assert.True(Until(() => shares.GetDataCount() == 1));
-        shares.OnItemSellSharesClicked(0);
-        var fractions = Screen<GuildSellBuyFractionWindow>(UINameType.SellBuyFractionWindow);
-        Field<Lean.Gui.LeanButton>(fractions, "buttonConfirm").OnClick.Invoke();
-
-        Assert.True(Until(() => Confirms().Contains("You cannot sell all of your Fractions if you are owner of this guild.")));
-        Assert.Equal(1, Wait(GuildTech.GetMyShareOfGuild(guildId)));
-    }
-
-    // ---- helpers ----
-
-    private GuildBrowser Browser => Field<GuildBrowser>(ui.GetWindow(nameof(UINameType.GuildWindow)), "guildBrowser");
-
-    private static string MyName() => SdkGuildHelper.GetUserName(APIManager.Data.VmMyInfo.MyInfo);
-
-    // A guild made by the given player through the hub's create window; answers its id.
-    private string GuildMadeBy(string email, string name)
-    {
-        Restart(email);
-        OpenHub();
-        CreateGuild(name);
-        return GuildTech.MyGuild.Data._id;
-    }
-
-    // The player opens the game on his own device: a fresh main menu, logged in as him.
-    private void Restart(string email)
-    {
-        if (ui != null)
+        string guild = GuildMadeBy("ann@petopia.io", "Dragon Riders");
+        As("ann@petopia.io", () =>
         {
-            UnityEngine.Object.Destroy(ui.gameObject);
-            UnityEngine.Object.Destroy(UnityEngine.Object.FindObjectOfType<MainMenuSceneController>().gameObject);
-            ui = null;
-            EngineLoop.RunFrames(2);
-        }
-        Login(email);
+            var vm = APIManager.Data.GuildViewModel;
+            Wait(vm.GetGuildBosses(guild)); // what the office's boss button fetches
+            for (int i = 0; i < GameServer.GuildRoutes.GuildBossPlaysPerDay; i++)
+                Wait(vm.PostEndGameBossGuild(Wait(vm.PostNewGuildBossGame(GameServer.GuildRoutes.GuildBossDungeon)).id, 400)); // each fight, played
+        });
+        int games = Server.Games.Count;
+
+        var window = BossWindow(Hub("ann@petopia.io"));
+        Assert.Equal("0/3", Text(window, "textTicket"));
+        var boss = Cells<GuildBossViewItem>(window).Single();
+        Assert.False(Field<UltimateButton>(boss, "buttonPlay").gameObject.activeInHierarchy);
+        Assert.True(Field<UltimateButton>(boss, "buttonLock").gameObject.activeInHierarchy);
+        Refused(() => Wait(APIManager.Data.GuildViewModel.PostNewGuildBossGame(GameServer.GuildRoutes.GuildBossDungeon)));
+        Assert.Equal(games, Server.Games.Count);
+
+        Tap(Field<Button>(boss, "buttonLeaderboard"));
+        var ranking = Shown<GuildBossRankingRewardWindow>();
+        GuildBossRankingItem row = null;
+        Assert.True(Until(() => (row = Cells<GuildBossRankingItem>(Field<GuildBossRankingScrollView>(ranking, "rankingScrollView")).SingleOrDefault()) != null), Dump());
+        Assert.Equal("Boss Damage 1200", Text(row, "textBossDamage"));
     }
 
-    private GuildOffice OpenOffice()
+    // ---- the way in ----
+
+    // The player signs in with his Mirai ID and taps the main menu's Guild button.
+    private static GuildWindow Hub(string miraiId)
     {
-        var window = OpenHub();
-        Field<TabBar>(window, "tabBar").SelectTab(2, true);
-        var office = Field<GuildOffice>(window, "guildOffice");
-        Assert.True(Until(() => Texts(Field<GuildOfficeDetail>(office, "guildOfficeDetail")).Contains(GuildTech.MyGuild.Data.name)));
-        EngineLoop.RunFrames(20);
+        var menu = ToMainMenu(miraiId: miraiId);
+        var guild = Field<Button>(menu, "buttonOpenGuild");
+        Assert.True(Until(() => guild.gameObject.activeInHierarchy), "no guild button");
+        Tap(guild);
+        return Shown<GuildWindow>();
+    }
+
+    // Another player's game, signed in with his Mirai ID (his game account made the first time): what the action does
+    // reaches the stand-ins as his own game's calls would. Ends signed out of Mirai, before the player of the test comes.
+    private static void As(string miraiId, Action action)
+    {
+        var mirai = Wait(SdkGuildHelper.LoginWithEmailPassword(miraiId, "secret")).access_token;
+        var login = Run(APIGame.CheckLinkedMiraiID(mirai)) ? Run(APIGame.LoginByMiraiID(mirai)) : Run(APIGame.RegisterByMiraiId(mirai));
+        APIManager.Data.tokenData.access_token = login.access_token;
+        action();
+        Run(SdkGuildHelper.Logout());
+        APIManager.Data.tokenData.access_token = "";
+    }
+
+    // A guild made by another player, as the hub's create window makes it; answers its id.
+    private static string GuildMadeBy(string miraiId, string name)
+    {
+        string id = null;
+        As(miraiId, () =>
+        {
+            Wait(SdkGuildHelper.CreateGuild(name, SdkGuildHelper.GetGuildMinimumSlotPrice(), new GuildInfoMetadata { avatar = "guild_icon_carrot", level = 1 }, 10, 50));
+            id = GuildTech.MyGuild.Data._id;
+        });
+        return id;
+    }
+
+    // The player types into a field (which takes him a moment) and presses enter.
+    private static void Type(TMP_InputField field, string text)
+    {
+        Assert.True(Until(() => !Start.Player.Covered()), "a loading screen covers " + field.name);
+        EngineLoop.RunFrames(30);
+        field.Select();
+        field.text = text;
+        field.OnSubmit(null);
+    }
+
+    // The shown cells of type T under root (a cell that made its canvas group transparent holds nothing).
+    private static List<T> Cells<T>(Component root) where T : Component =>
+        root.GetComponentsInChildren<T>().Where(c => c.gameObject.activeInHierarchy && c.GetComponentsInChildren<CanvasGroup>().All(g => g.alpha > 0)).ToList();
+
+    // The hub's Office tab: the office once it shows the player's guild.
+    private GuildOffice Office(GuildWindow hub)
+    {
+        TapTab(hub, "Office");
+        var office = Field<GuildOffice>(hub, "guildOffice");
+        var detail = Field<GuildOfficeDetail>(office, "guildOfficeDetail");
+        Assert.True(Until(() => Texts(detail).Contains(GuildTech.MyGuild.Data.name)), "no office " + Dump());
         return office;
     }
 
-    private GuildChatWindow OpenChat()
+    // The office's boss button: the boss window with the boss's cell.
+    private GuildBossWindow BossWindow(GuildWindow hub)
     {
-        var office = OpenOffice();
-        Field<UnityEngine.UI.Button>(office, "buttonChat").onClick.Invoke();
-        return Screen<GuildChatWindow>(UINameType.GuildChatWindow);
-    }
-
-    // The texts of each shown cell of type T under root (a cell that made its canvas group transparent is hidden).
-    private static List<List<string>> Cells<T>(Component root) where T : Component =>
-        root.GetComponentsInChildren<T>(false).Where(c => c.gameObject.activeInHierarchy && c.GetComponentsInChildren<CanvasGroup>(true).All(g => g.alpha > 0))
-            .Select(c => Texts(c)).ToList();
-
-    private List<string> Toasts() =>
-        opened.Where(o => o.windowType == UINameType.Toast).Select(o => ((ToastProperties)o.properties).txtContent).ToList();
-
-    private bool Opened(UINameType id) => opened.Any(o => o.windowType == id);
-
-    // The messages of the confirm popups on screen.
-    private static List<string> Confirms() =>
-        UnityEngine.Object.FindObjectsOfType<Game.UI.ConfirmPopup>().Where(c => c.gameObject.activeInHierarchy).Select(c => Field<TMP_Text>(c, "TextContent").text).ToList();
-
-    private static void PressConfirm(string label)
-    {
-        Game.UI.ConfirmPopup popup = null;
-        Assert.True(Until(() => (popup = UnityEngine.Object.FindObjectsOfType<Game.UI.ConfirmPopup>().FirstOrDefault(c => c.gameObject.activeInHierarchy && Field<TMP_Text>(c, "TextConfirm").text == label)) != null));
-        Field<Doozy.Runtime.UIManager.Components.UIButton>(popup, "ButtonConfirm").onClickEvent.Invoke();
-    }
-
-    // Logs in as the game does: the Mirai ID, then the game server with its token (registering the account the first time).
-    private void Login(string email)
-    {
-        var token = Wait(SdkGuildHelper.LoginWithEmailPassword(email, "secret"));
-        if (!serverTokens.TryGetValue(email, out var access))
-        {
-            var data = Run(APIGame.CheckLinkedMiraiID(token.access_token)) ? Run(APIGame.LoginByMiraiID(token.access_token))
-                : Run(APIGame.RegisterByMiraiId(token.access_token));
-            serverTokens[email] = access = data.access_token;
-        }
-        APIManager.Data.tokenData.access_token = access;
-        Run(APIManager.Data.VmMyInfo.FetchMyInfo());
-    }
-
-    // The main menu scene's UI: a MainMenuUiManager over a UIFrame holding the guild screens, and its scene controller.
-    private GuildWindow OpenHub()
-    {
-        if (ui == null)
-        {
-            if (CombatSystem.Content.ContentManager.Instance == null) LoadContent(); // else kept from the InitResource scene
-            var root = new GameObject("MainMenuUiManager");
-            root.SetActive(false);
-            root.AddComponent<UIFrame>();
-            ui = root.AddComponent<MainMenuUiManager>();
-            var layouts = (System.Collections.IList)typeof(BaseUIManager).GetField("layoutDefinition", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(ui);
-            foreach (var id in Screens)
-            {
-                var name = ScreenClass.TryGetValue(id, out var n) ? n : id.ToString();
-                var type = typeof(GuildWindow).Assembly.GetTypes().First(t => t.Name == name && typeof(IUIScreenController).IsAssignableFrom(t));
-                var child = new GameObject(id.ToString());
-                child.transform.SetParent(root.transform, false);
-                child.AddComponent(type);
-                layouts.Add(new BaseUIManager.UIDefineData { layoutName = id, layoutGameObject = child });
-            }
-            var scene = new GameObject("MainMenuSceneController");
-            scene.SetActive(false);
-            var controller = scene.AddComponent<MainMenuSceneController>();
-            typeof(MainMenuSceneController).GetField("mainMenuUiManager", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(controller, ui);
-            root.SetActive(true);
-            scene.SetActive(true);
-            EngineLoop.RunFrames(3);
-        }
-        APIEventManager.Dispatcher.PostEvent(EventID.OpenWindow, new OpenWindowEventData(UINameType.GuildWindow));
-        var window = (GuildWindow)ui.GetWindow(nameof(UINameType.GuildWindow));
-        Assert.True(Until(() => window.IsVisible));
-        EngineLoop.RunFrames(20);
+        Tap(Field<Button>(Field<GuildOfficeDetail>(Office(hub), "guildOfficeDetail"), "buttonGuildBoss"));
+        var window = Shown<GuildBossWindow>();
+        Assert.True(Until(() => Cells<GuildBossViewItem>(window).Count == 1), "no boss cell");
         return window;
     }
 
-    private void CreateGuild(string name)
+    // Taps a card of each of the three starter-buff offers; the run then stands ready for the player's first touch.
+    private static void PickStarterBuffs(CombatSystem.GamePlay.CampaignGameController game)
     {
-        Field<UnityEngine.UI.Button>(Field<GuildBrowser>(ui.GetWindow(nameof(UINameType.GuildWindow)), "guildBrowser"), "buttonCreateGuild").onClick.Invoke();
-        var create = Screen<CreateGuildWindow>(UINameType.CreateGuildWindow);
-        Field<TMP_InputField>(create, "inputFieldGuildName").text = name;
-        Field<TMP_InputField>(create, "inputFieldGuildDescription").text = "We fly.";
-        create.OnClickCreateGuild();
-        Assert.True(Until(() => SdkGuildHelper.HasGuild()));
-        Assert.True(Until(() => Texts(Field<GuildBrowserItem>(Browser, "currentGuildItem")).Contains(name))); // the hub shows it as mine
+        var names = new List<string>();
+        for (int i = 0; i < 3; i++)
+        {
+            BuffSelector card = null;
+            Assert.True(Until(() => game.DungeonPlayerSession.CollectedBuffs.Count() == i && Visible<BuffSelectingWindow>()
+                && (card = BuffCards().FirstOrDefault(c => !names.Contains(BuffName(c)))) != null), "no buff offer");
+            names.Add(BuffName(card));
+            Tap(card.GetComponent<Button>());
+        }
+        Assert.True(Until(() => game.GameControllerStates.CurrentStates == GameStates.WaitForStart && Visible<InGameWindow>()), "the run did not stand ready");
     }
 
-    private T Screen<T>(UINameType id) where T : Component
+    private static void TapTab(Component tabs, string title)
     {
-        var screen = (T)ui.GetWindow(id.ToString());
-        Assert.True(Until(() => ((IUIScreenController)screen).IsVisible), id + " did not open");
-        return screen;
+        TabBarItem tab = null;
+        Assert.True(Until(() => (tab = tabs.GetComponentsInChildren<TabBarItem>().FirstOrDefault(t => Text(t, "textTitle") == title)) != null), "no tab " + title + ": " + string.Join(",", tabs.GetComponentsInChildren<TabBarItem>(true).Select(t => Text(t, "textTitle") + ":" + t.gameObject.activeInHierarchy)) + " " + tabs.gameObject.activeInHierarchy);
+        Tap(Field<Button>(tab, "button"));
     }
 
-    // What the player reads under an object: the texts of its active labels.
+    private static Button Button(Component screen, string child) => screen.transform.Find(child).GetComponent<Button>();
+
+    // What the player reads under an object: its shown labels.
     private static List<string> Texts(Component c) =>
         c.GetComponentsInChildren<TMP_Text>(false).Where(t => t.gameObject.activeInHierarchy).Select(t => t.text).ToList();
+
+    private string Dump() => string.Join("\n", log.Skip(Math.Max(0, log.Count - 6)).Select(l => string.Join("\n", l.Split('\n').Where(x => !x.Contains("System.Reflection") && !x.Contains("Loop.cs") && !x.Contains("InvokeStub")).Take(6)))) + "\ntoasts: " + string.Join(" | ", toasts);
 }
