@@ -272,8 +272,9 @@ public class GuildTests
         string wolves = GuildMadeBy("cid@petopia.io", "Sea Wolves");
         As("bob@petopia.io", () => Wait(SdkGuildHelper.BuySlot(wolves)));
         var season = Field<ButtonGuildSeason>(ToMainMenu(miraiId: "dan@petopia.io"), "panelGuildSeason");
-        Assert.True(Until(() => season.gameObject.activeInHierarchy), "no guild season button");
-        Tap(Field<Lean.Gui.LeanButton>(season, "btnClick"));
+        var open = Field<Lean.Gui.LeanButton>(season, "btnClick");
+        Assert.True(Until(() => season.gameObject.activeInHierarchy && open.interactable), "no open guild season button"); // once the season's dates are checked
+        Tap(open);
         var window = Shown<GuildSeasonWindow>();
         Assert.True(Until(() => Field<List<Lean.Gui.LeanToggle>>(window, "listToggleTab")[0].On)); // the overview shows first
         Tap(window.transform.Find("tabs/leaderboard").GetComponent<Lean.Gui.LeanButton>());
