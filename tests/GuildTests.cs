@@ -125,6 +125,22 @@ public class GuildTests
         Assert.True(Until(() => Cells<GuildMemberItem>(members).Count == 1), Dump());
     }
 
+    // E6: a member's profile opens from his card in the office.
+    [Fact]
+    public void MemberProfileOpensFromTheOffice()
+    {
+        string guild = GuildMadeBy("ann@petopia.io", "Dragon Riders");
+        As("bob@petopia.io", () => Wait(SdkGuildHelper.BuySlot(guild)));
+        var members = Field<GuildOfficeMemberHolder>(Office(Hub("ann@petopia.io")), "guildOfficeMemberHolder");
+        GuildMemberItem member = null;
+        Assert.True(Until(() => (member = Cells<GuildMemberItem>(members).FirstOrDefault(m => Text(m, "textMemberRole") == "Member (Kickable)")) != null), Dump());
+        string name = Text(member, "textMemberName");
+        Tap(Field<GameObject>(member, "objBtnOption").GetComponent<Button>());
+        Tap(Shown<UserInfoPanel>().transform.Find("buttonProfile").GetComponent<Button>());
+
+        Assert.Contains(name, Texts(Shown<OtherUserProfilePopup>()));
+    }
+
     // G4: the master donates gems from the office: the game server takes the gems and raises the guild's trophies, and
     // the donation shows in the guild's history on Mirai.
     [Fact]

@@ -1,7 +1,7 @@
 // Stand-in for Unity's UnityEngine.Events (UnityEvent, UnityAction); the engine is not available here.
 // A layout's stored calls (Unity's persistent listeners) are written in its prefab json as
 // "onClick": {"calls": [{"target": {"$ref": "path"}, "method": "Name", "argument": value}]}: the method is found on the
-// target object or its components; it takes the stored argument where one is given, else the event's own arguments.
+// target object or its components (public or not, as Unity finds it); it takes the stored argument where one is given, else the event's own arguments.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -26,7 +26,7 @@ namespace UnityEngine.Events
         {
             var owners = target is GameObject go ? new object[] { go }.Concat(go.GetComponents<Component>()) : new object[] { target };
             foreach (var owner in owners.Where(o => o != null))
-                foreach (var m in owner.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public).Where(m => m.Name == method))
+                foreach (var m in owner.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Where(m => m.Name == method))
                 {
                     var ps = m.GetParameters();
                     object[] values;
