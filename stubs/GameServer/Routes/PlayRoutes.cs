@@ -68,7 +68,8 @@ namespace GameServer
                     ["dungeon_id"] = kv.Key.dungeon, ["max_level"] = kv.Value.maxLevel, ["max_level_reward_claimed"] = kv.Value.rewardClaimed,
                     ["retry_count"] = q.Player.Count(RetryKey(kv.Key.dungeon)),
                 })),
-                ["dungeon_condition_unlocked"] = new JArray(s.DungeonProgress.Where(kv => kv.Key.user == q.Player.id && kv.Key.dungeon == 1 && kv.Value.maxLevel >= 10).Select(kv => 1)),
+                // -1: the condition of a dungeon that names none (the game reads a missing unlockConditionID as -1), always met.
+                ["dungeon_condition_unlocked"] = new JArray(s.DungeonProgress.Where(kv => kv.Key.user == q.Player.id && kv.Key.dungeon == 1 && kv.Value.maxLevel >= 10).Select(kv => 1).Prepend(-1)),
             });
             r.Post("/v1/game/start", q =>
             {

@@ -229,7 +229,7 @@ namespace CombatSystem.GamePlay
 
         void GetDealerLister(DealerItem obj)
         {
-            if (obj.ItemId == 11)
+            if (obj.ItemId == coinId)
             {
                 CoinDropControl?.AddTotal(obj.Amount);
             }

@@ -198,6 +198,7 @@ namespace CombatSystem.GamePlay
 
         protected override void ChangeStateToEnd()
         {
+            LootSystem?.ActiveForestDealerView(false);
             if (DungeonPlayerSession.CurrentDungeonFloor == DungeonSession.DungeonConfig.FloorNum)
             {
                 // Dungeon start again
@@ -876,9 +877,9 @@ namespace CombatSystem.GamePlay
                 
                 ShowGameSuccess();
             }
-            else
+            else if (!DetectAndShowBuffSelection())
             {
-                DetectAndShowBuffSelection();
+                LootSystem?.ActiveForestDealerView(true);
             } 
         }
         
