@@ -48,6 +48,47 @@ public class CombatContentTests
         Assert.Contains(game.LootSystem.GetTotalCoinClaim() - coins, pieces.Select(p => p.Amount));
     }
 
+    // ---- C9: a revive paid with diamonds: the hero comes back and the server spends the diamonds ----
+
+    [Fact]
+    public void ReviveWithDiamondsBringsTheHeroBackAndSpendsThemOnTheServer()
+    {
+        var game = PlayFirstChapter(TestHost.ToMainMenu());
+        int gems = Me.gem;
+        var fallen = Hero;
+        var hole = Object.FindObjectOfType<DeadObstacleTrigger>().transform.position;
+        Assert.True(WalkTo(hole, () => Visible<ReviveHeroWindow>()), "the revive offer did not show");
+        var revive = Shown<ReviveHeroWindow>();
+        Assert.Equal("x10", Text(revive, "textItemAmount"));
+        Tap(Field<Button>(revive, "buttonUseItem"));
+        Assert.True(Until(() => Hero != null && Hero != fallen && Visible<InGameWindow>()), "the hero did not come back");
+        Assert.Equal(gems - 10, Me.gem);
+    }
+
+    // ---- C2: a sweep of the tower floor uses the turns it sweeps: the floor detail counts them down ----
+
+    [Fact]
+    public void SweepUsesItsTurnsAndTheFloorDetailCountsThemDown()
+    {
+        LoginAsGuest();
+        lock (Server)
+        {
+            Server.DungeonProgress[(Me.id, 1)] = (10, 10);
+            Server.DungeonProgress[(Me.id, GameServer.PlayRoutes.TowerDungeon)] = (1, 1);
+        }
+        var menu = TestHost.ToMainMenu();
+        Tap(menu.btnAdventure);
+        Tap(Field<System.Collections.Generic.List<Button>>(Shown<AdventureWindow>(), "buttonModes")[0]);
+        var detail = Field<AdventureLayout1FloorDetail>(Shown<AdventureDetailLayout1>(), "floorDetail");
+        var notice = Field<TMPro.TMP_Text>(detail, "textPopupNotify");
+        System.Func<string> turns = () => System.Text.RegularExpressions.Regex.Match(notice.text, @"^Remaining Sweep Count: <color=#\w+>(\d+)</color>").Groups[1].Value;
+        Assert.True(Until(() => turns() == "3"), "no three turns: " + notice.text);
+        Tap(Field<Button>(detail, "buttonSweep"));
+        Assert.True(Until(() => turns() == "0"), "the turns were not counted down: " + notice.text);
+        for (int i = 0; i < 600; i++) EngineLoop.RunFrame(); // the reset timer redraws the notice every second
+        Assert.Equal("0", turns());
+    }
+
     // ---- the way there ----
 
     // The Campaign button, the first chapter, its Play button: the run stands ready for the first input.

@@ -722,7 +722,7 @@ namespace CombatSystem.GamePlay
             LoseGame();
         }
 
-        void OnUseItemRevive(Dictionary<int, uint> itemNeed)
+        async void OnUseItemRevive(Dictionary<int, uint> itemNeed)
         {
             var reviveConfig = ContentManager.Instance.GetDungeonReviveConfig(DungeonSession.DungeonConfig.DungeonReviveConfigID);
 
@@ -732,6 +732,7 @@ namespace CombatSystem.GamePlay
             var removeItemSuccess = AdventureHelper.RemoveAdventureResource(itemIds.ToArray(), itemVals.ToArray(), UserInventoryManager.Instance);
             if (removeItemSuccess)
             {
+                await APIManager.Data.GameViewModel.PostRevive();
                 ReviveHeroJob(reviveConfig.PayReviveHealthPercent);
             }
             else
