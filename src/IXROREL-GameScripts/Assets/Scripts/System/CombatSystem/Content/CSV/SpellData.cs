@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using CombatSystem.Core;
 using UnityEngine;
 
@@ -24,7 +25,6 @@ namespace CombatSystem.Content.CSV
         public SpellActionFlag ActionFlags { get; set; }
         public SpellSlotType SpellSlotType { get; set; }
         public ApplyEffectType ApplyEffectType { get; set; }
-        public ISpellRangeIndicatorConfig[] RangeIndicatorConfig { get; set; }
         public string CustomSpellAction { get; set; }
         public string OverrideLogicScript { get; set; }
         public bool IsSupportHoldingLogic { get; set; }
@@ -112,6 +112,20 @@ namespace CombatSystem.Content.CSV
         public string AdditionalData { get; set; }
 
         IHitStackData ISpellData.HitStackData => null;
+
+        // The range indicators shown one after another while the spell is cast, as shape:radius cells ("Circle:2;Circle:2").
+        public string RangeIndicators { get; set; }
+        private ISpellRangeIndicatorConfig[] rangeIndicatorConfig;
+
+        ISpellRangeIndicatorConfig[] ISpellData.RangeIndicatorConfig
+        {
+            get => rangeIndicatorConfig ??= CsvAdditionalData.Parse(RangeIndicators).Select(cell => (ISpellRangeIndicatorConfig)new SpellRangeIndicator
+            {
+                ShapeType = (SpellRangeIndicatorShapeType)System.Enum.Parse(typeof(SpellRangeIndicatorShapeType), cell.label),
+                Radius = float.Parse(cell.value, System.Globalization.CultureInfo.InvariantCulture),
+            }).ToArray();
+            set => rangeIndicatorConfig = value;
+        }
 
         // Only an aimed spell (target, location or direction) shows an indicator while the joystick is dragged.
         bool ISpellData.NonTargetingIndicate =>
