@@ -21,7 +21,7 @@ public class CombatContentTests
     [Fact]
     public void ForestDealerStandsOnAFloorWithoutLevelUpAndItsWheelGivesCoins()
     {
-        var game = PlayFirstChapter(TestHost.ToMainMenu());
+        var game = PlayFirstChapter(ToMainMenu());
         Assert.True(Fight(() => Visible<BuffSelectingWindow>()), "no buff to pick");
         Tap(BuffCards().First().GetComponent<Button>());
         Assert.True(Until(() => game.GameControllerStates.CurrentStates == GameStates.LevelCleared));
@@ -53,7 +53,7 @@ public class CombatContentTests
     [Fact]
     public void ReviveWithDiamondsBringsTheHeroBackAndSpendsThemOnTheServer()
     {
-        var game = PlayFirstChapter(TestHost.ToMainMenu());
+        var game = PlayFirstChapter(ToMainMenu());
         int gems = Me.gem;
         var fallen = Hero;
         var hole = Object.FindObjectOfType<DeadObstacleTrigger>().transform.position;
@@ -89,17 +89,62 @@ public class CombatContentTests
         Assert.Equal("0", turns());
     }
 
+    // ---- K2: a hero casts his own skills: Jack's pumpkin head circles him, bites a monster and rains fire ----
+
+    [Fact]
+    public void JackSendsHisPumpkinHeadAroundHimAndAtHisEnemies()
+    {
+        var game = PlayWith(101002);
+        var skills = Field<SpellJoyStick[]>(Hud, "activeSpellJoysticks").Select(b => b.Spell).ToList();
+        Assert.Equal(new[] { "JackSkill01", "JackSkill02", "JackSkill03" }, skills.Select(s => s.GetType().Name));
+        Assert.Contains(Hero.Spells.Values, s => s is CombatSystem.Scripts.Headshot);
+
+        // Near the slimes (the first touch starts the run): the head bites one of them and hangs on.
+        Assert.True(WalkTo(new Vector3(6, 0, 7)), "Jack did not get near");
+        Cast(skills[1]);
+        Assert.True(Until(() => Projectiles(skills[1]).Any(p => p.ProjectileScript is CombatSystem.Scripts.AttachTargetProjectile && Monsters().Contains(p.Target))), "the head bit no monster");
+
+        // Fire rains around him for two seconds, a drop each quarter of a second.
+        Cast(skills[2]);
+        var drops = new System.Collections.Generic.HashSet<uint>(); // by game id: the pool hands the same objects back
+        Assert.True(Until(() => { drops.UnionWith(Projectiles(skills[2]).Select(p => p.GameID)); return skills[2].State == SpellState.Cooldown; }), "the fire rain did not end");
+        Assert.InRange(drops.Count, 6, 7);
+
+        // Two heads circle Jack at the orbit's first radius; his own head is gone meanwhile.
+        Cast(skills[0]);
+        Assert.True(Until(() => Projectiles(skills[0]).Count(p => p.ProjectileScript is CombatSystem.Scripts.OrbitProjectile) == 2), "no heads circle Jack");
+        Assert.True(Until(() => Projectiles(skills[0]).All(p => Mathf.Abs(Flat(p.Position - Hero.Position) - 1.5f) < 0.1f)), "the heads do not circle at 1.5");
+        Assert.False(Hero.BodyPartManager.GetBodyPart("Head").activeSelf);
+    }
+
     // ---- the way there ----
 
-    // The Campaign button, the first chapter, its Play button: the run stands ready for the first input.
-    internal static CampaignGameController PlayFirstChapter(MainMenuWindow menu)
+    // The player owns only the given hero, who plays the first chapter.
+    private static CampaignGameController PlayWith(int hero)
     {
-        Tap(menu.btnCampaign);
-        var chapter = Shown<ChapterSelectionWindow>().FirstItem;
-        Assert.True(Until(() => chapter.BtnPlay.gameObject.activeInHierarchy), "no Play on the chapter");
-        Tap(chapter.BtnPlay);
-        Assert.True(Until(() => GameController.Instance is CampaignGameController c && c.GameControllerStates.CurrentStates == GameStates.WaitForStart
-            && Visible<InGameWindow>(), 60), "the run did not start");
-        return (CampaignGameController)GameController.Instance;
+        LoginAsGuest();
+        lock (Server)
+        {
+            foreach (var h in Server.HeroesOf(Me).ToList()) Server.Heroes.Remove(h.id);
+            Server.AddHero(Me, hero);
+        }
+        var game = PlayFirstChapter(ToMainMenu());
+        Assert.Equal(hero, Hero.CharData.CharID);
+        return game;
     }
+
+    // A tap on the spell's button once it takes one, aimed at the nearest monster.
+    private static void Cast(ISpell spell)
+    {
+        Assert.True(Until(spell.CanBeInteracted), spell.SpellData.Name + " takes no touch"); // one of Jack's skills at a time
+        var button = SpellButtons().Single(b => b.Spell == spell);
+        var finger = Finger(button, Aim(spell));
+        ((UnityEngine.EventSystems.IPointerDownHandler)button).OnPointerDown(finger);
+        ((UnityEngine.EventSystems.IPointerUpHandler)button).OnPointerUp(finger);
+    }
+
+    private static System.Collections.Generic.List<ISpellProjectile> Projectiles(ISpell spell) =>
+        GameSpawnManager.Instance.FindAllGameObjects().OfType<ISpellProjectile>().Where(p => p.OriginSpell == spell && p.IsAlive()).ToList();
+
+    private static float Flat(Vector3 v) => new Vector2(v.x, v.z).magnitude;
 }
