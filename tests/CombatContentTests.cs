@@ -117,6 +117,71 @@ public class CombatContentTests
         Assert.False(Hero.BodyPartManager.GetBodyPart("Head").activeSelf);
     }
 
+    // ---- K2: monsters cast their own skills: Ice Cave's first floor, where the pumpkin hops, the potato's roots lash, the
+    // pine nut hides and bursts, and the big slime splits in two when it falls ----
+
+    [Fact]
+    public void IceCaveMonstersHopLashBurstAndSplit()
+    {
+        LoginAsGuest();
+        lock (Server) Server.DungeonProgress[(Me.id, 1)] = (10, 10);
+        Tap(ToMainMenu().btnCampaign);
+        var cave = Shown<ChapterSelectionWindow>().GetComponentsInChildren<ChapterSelectionItem>().Single(c => c.DungeonConfig?.Name == "Ice Cave");
+        Assert.True(Until(() => cave.BtnPlay.gameObject.activeInHierarchy), "Ice Cave shows no Play");
+        Tap(cave.BtnPlay);
+        Assert.True(Until(() => GameController.Instance is CampaignGameController c && c.GameControllerStates.CurrentStates == GameStates.WaitForStart && Visible<InGameWindow>(), 60), "the run did not start");
+        var game = (CampaignGameController)GameController.Instance;
+        Assert.Equal(new[] { "Pine Nut", "Potato", "Pumme" }, Monsters().Select(m => m.Name).OrderBy(n => n));
+        var pumme = Monsters().Single(m => m.Name == "Pumme");
+        var hide = Monsters().Single(m => m.Name == "Pine Nut").Spells.Values.OfType<CombatSystem.Scripts.PineNutsSkill2>().Single();
+        var roots = Monsters().Single(m => m.Name == "Potato").NormalAttackSpell;
+        var start = pumme.Position;
+        bool lashed = false, hid = false;
+        Assert.True(Fight(() =>
+        {
+            lashed |= Projectiles(roots).Any(p => p.Data.Name == "Roots");
+            hid |= hide.State == SpellState.Casting;
+            return game.DungeonPlayerSession.CurrentWave == 1;
+        }), "the first wave did not fall");
+        Assert.True(lashed, "the potato's roots did not lash");
+        Assert.True(hid, "the pine nut did not hide and burst");
+        Assert.NotEqual(start, pumme.Position); // it cannot walk: it hops
+
+        IAttackableUnit big = null;
+        Assert.True(Until(() => (big = Monsters().SingleOrDefault(m => m.Name == "Big Slime")) != null), "no big slime");
+        Assert.True(Fight(() => big.IsDead), "the big slime did not fall");
+        Assert.True(Until(() => Monsters().Count(m => m.Name == "Green Slime") == 2), "the big slime did not split");
+    }
+
+    // ---- K2: a boss casts its own skills: the Mad Pine Tree on the tower's last floor swipes and sows pine nuts ----
+
+    [Fact]
+    public void MadPineTreeSwipesAndSowsPineNuts()
+    {
+        LoginAsGuest();
+        lock (Server)
+        {
+            Server.DungeonProgress[(Me.id, 1)] = (10, 10);
+            Server.DungeonProgress[(Me.id, GameServer.PlayRoutes.TowerDungeon)] = (3, 3);
+        }
+        Tap(ToMainMenu().btnAdventure);
+        Tap(Field<System.Collections.Generic.List<Button>>(Shown<AdventureWindow>(), "buttonModes")[0]);
+        Tap(Shown<AdventureDetailLayout1>().ButtonChallenge);
+        AdventureGameController game = null;
+        Assert.True(Until(() => (game = GameController.Instance as AdventureGameController) != null && Visible<BuffSelectingWindow>(), 60), "no starter buff to pick");
+        Assert.Equal(3, game.DungeonPlayerSession.CurrentDungeonFloor);
+        Tap(BuffCards().First().GetComponent<Button>());
+        Assert.True(Until(() => game.GameControllerStates.CurrentStates == GameStates.WaitForStart && Visible<InGameWindow>()), "the run did not start");
+
+        var tree = Monsters().Single();
+        Assert.Equal("Mad Pine Tree", tree.Name);
+        Assert.Equal(new[] { "MadPineTreeSkill3", "MadPineTreeSkill1", "MadPineTreeSkill2" }, tree.Spells.Values.Select(s => s.GetType().Name));
+        Move(Vector3.forward);
+        Assert.True(Until(() => tree.NormalAttackSpell.State == SpellState.Cooldown), "the tree did not swipe");
+        Stop();
+        Assert.True(Until(() => Monsters().Count(m => m.Name == "Pine Nut") == 2), "the tree sowed no pine nuts");
+    }
+
     // ---- the way there ----
 
     // The player owns only the given hero, who plays the first chapter.
