@@ -1,4 +1,5 @@
 using System.Linq;
+using CombatSystem.Content;
 using CombatSystem.Core;
 using CombatSystem.GamePlay;
 using UnityEngine;
@@ -175,11 +176,44 @@ public class CombatContentTests
 
         var tree = Monsters().Single();
         Assert.Equal("Mad Pine Tree", tree.Name);
-        Assert.Equal(new[] { "MadPineTreeSkill3", "MadPineTreeSkill1", "MadPineTreeSkill2" }, tree.Spells.Values.Select(s => s.GetType().Name));
+        Assert.Equal(new[] { "MadPineTreeSkill3", "MadPineTreeSkill1", "MadPineTreeSkill2", "MadPineTreeSkill4" }, tree.Spells.Values.Select(s => s.GetType().Name));
         Move(Vector3.forward);
         Assert.True(Until(() => tree.NormalAttackSpell.State == SpellState.Cooldown), "the tree did not swipe");
         Stop();
         Assert.True(Until(() => Monsters().Count(m => m.Name == "Pine Nut") == 2), "the tree sowed no pine nuts");
+    }
+
+    // ---- K2: the data names every skill class where the game uses it, and each name is played by its class ----
+
+    [Fact]
+    public void EverySkillClassIsNamedByASkillThatARunMeets()
+    {
+        PlayFirstChapter(ToMainMenu());
+        var content = ContentManager.Instance.Storage;
+        var named = content.SpellDatas.Values.Where(d => !string.IsNullOrEmpty(d.OverrideLogicScript)).ToList();
+
+        // Each name makes its own class, and every skill class is named (the bases Spell, PassiveSpell and the elemental
+        // balls' BaseElementalSkill aside).
+        Assert.All(named, d => Assert.Equal(d.OverrideLogicScript, SpellCreator.CreateSpell(Hero, d).GetType().Name));
+        var classes = typeof(Spell).Assembly.GetTypes().Where(t => typeof(Spell).IsAssignableFrom(t) && t != typeof(Spell)
+            && t != typeof(PassiveSpell) && t != typeof(CombatSystem.Scripts.BaseElementalSkill)).Select(t => t.Name);
+        Assert.Equal(classes.OrderBy(n => n), named.Select(d => d.OverrideLogicScript).Distinct().OrderBy(n => n));
+
+        // Each named skill is a hero's, a monster's or a boss's, a weapon's, or the sub-skill another names.
+        var used = content.CharacterDatas.Values.Where(c => c.CharacterType == CharacterType.Champion)
+            .SelectMany(c => (c.ActiveSpellsID ?? new int[0]).Concat(c.PassiveSpellsID ?? new int[0]).Append(c.NormalAttackSpellID))
+            .Concat(content.MonsterDatas.Values.SelectMany(m => (m.OverrideActiveSkillIDs ?? new int[0]).Concat(m.OverridePassiveSkillIDs ?? new int[0])
+                .Append(content.CharacterDatas[m.CharacterID].NormalAttackSpellID)))
+            .Concat(content.EquipmentDataDatas.Values.SelectMany(e => new[] { e.PrimarySpellID, e.OptionalSpellID }))
+            .Concat(content.SpellDatas.Values.SelectMany(d => d.AdditionalDatas).Where(a => a.label == "subSpellId" || a.label == "id_spell1").Select(a => int.Parse(a.value)))
+            .ToHashSet();
+        Assert.All(named, d => Assert.Contains(d.SpellID, used));
+
+        // Each monster stands on a floor's map, or a skill brings it.
+        var onFloors = content.DungeonFloorConfigs.Values.SelectMany(f => f).SelectMany(f => f.MapIDs)
+            .SelectMany(map => content.SpawningAreaConfigs[content.LevelMapConfigs[map].SpawningGroupID]).SelectMany(a => a.MonsterIDs)
+            .Concat(content.SpellDatas.Values.SelectMany(d => d.AdditionalDatas).Where(a => a.label == "monster_id").Select(a => int.Parse(a.value)));
+        Assert.Equal(content.MonsterDatas.Keys.OrderBy(id => id), onFloors.Distinct().OrderBy(id => id));
     }
 
     // ---- the way there ----

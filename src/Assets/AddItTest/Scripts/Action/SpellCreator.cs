@@ -127,6 +127,8 @@ namespace CombatSystem.GamePlay
                     return new MadPineTreeSkill1(owner, data, equipment);
                 case "MadPineTreeSkill2":
                     return new MadPineTreeSkill2(owner, data, equipment);
+                case "MadPineTreeSkill4":
+                    return new MadPineTreeSkill4(owner, data, equipment);
                 case "BomeGranadeSkill2":
                     return new BomeGranadeSkill2(owner, data, equipment);
                 case "BomeGranadeSkill3":
