@@ -216,6 +216,32 @@ public class CombatContentTests
         Assert.Equal(content.MonsterDatas.Keys.OrderBy(id => id), onFloors.Distinct().OrderBy(id => id));
     }
 
+    // ---- A1: the main menu plays its theme, and its buttons click ----
+
+    [Fact]
+    public void MainMenuPlaysItsThemeAndItsButtonsClick()
+    {
+        var menu = ToMainMenu();
+        var music = Field<AudioSource>(BGMManager.Instance, "audioSource");
+        Assert.True(Until(() => music.isPlaying && string.Equals(music.clip?.name, "MainMenu", System.StringComparison.OrdinalIgnoreCase)), "the main menu's theme does not play");
+        var (_, sounds) = Record();
+        Tap(menu.btnCampaign);
+        Assert.True(Until(() => sounds.Contains("click")), "the button did not click");
+    }
+
+    // ---- K5, A1: a run shows the effects and plays the sounds its data names: the monsters' appearance, the shots and
+    // their hits, the deaths and the collected coin ----
+
+    [Fact]
+    public void RunShowsTheEffectsAndPlaysTheSoundsItsDataNames()
+    {
+        var game = PlayFirstChapter(ToMainMenu());
+        var (effects, sounds) = Record();
+        Assert.True(Fight(() => game.GameControllerStates.CurrentStates == GameStates.LevelCleared || Visible<BuffSelectingWindow>()), "the floor was not cleared");
+        Assert.Superset(new System.Collections.Generic.HashSet<string> { "Monster Appear Portal", "Monster Appear", "Hit", "Drop Collected" }, effects);
+        Assert.Superset(new System.Collections.Generic.HashSet<string> { "shot", "death" }, sounds);
+    }
+
     // ---- the way there ----
 
     // The player owns only the given hero, who plays the first chapter.
@@ -244,6 +270,22 @@ public class CombatContentTests
 
     private static System.Collections.Generic.List<ISpellProjectile> Projectiles(ISpell spell) =>
         GameSpawnManager.Instance.FindAllGameObjects().OfType<ISpellProjectile>().Where(p => p.OriginSpell == spell && p.IsAlive()).ToList();
+
+    // What shows and plays from now on: the visual effects' names, and the clips the sound effects' handlers were given
+    // (named as Resources keys them: in lower case).
+    private static (System.Collections.Generic.HashSet<string> effects, System.Collections.Generic.HashSet<string> sounds) Record()
+    {
+        var effects = new System.Collections.Generic.HashSet<string>();
+        var sounds = new System.Collections.Generic.HashSet<string>();
+        EngineLoop.Register(() =>
+        {
+            effects.UnionWith(Object.FindObjectsOfType<VfxHandler>().Where(v => v.CurrentModel != null).Select(v => v.Name));
+            sounds.UnionWith(Object.FindObjectsOfType<CombatSystem.GamePlay.SfxHandler>(true).Select(h => Field<AudioSource>(h, "audioSource").clip)
+                .Where(clip => clip != null).Select(clip => clip.name));
+            return true;
+        });
+        return (effects, sounds);
+    }
 
     private static float Flat(Vector3 v) => new Vector2(v.x, v.z).magnitude;
 }
