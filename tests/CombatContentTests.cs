@@ -118,6 +118,30 @@ public class CombatContentTests
         Assert.False(Hero.BodyPartManager.GetBodyPart("Head").activeSelf);
     }
 
+    // ---- K2: every other hero plays his own skills: his skill buttons hold them, a touch casts each, his passive stands ----
+
+    [Theory]
+    [InlineData(101003, "BlockShield", new[] { "BuckSkill2", "BuckSkill3" })]
+    [InlineData(101004, "BodyShield", new[] { "BufenoSkill01", "BufenoSkill02", "BufenoSkill03" })]
+    [InlineData(101005, "BaseStackBuffPassiveSpell", new[] { "CackingSpikeSpell", "CackingSkill04" })]
+    [InlineData(101006, "FireBall", new[] { "FireFoxDash", "FirefoxSkill2", "FirefoxSkill2_New" })]
+    [InlineData(101007, "ShockBall", new[] { "LySkill1", "LySkill2", "LySkill3" })]
+    [InlineData(101008, "IceBall", new[] { "LunaSkill1", "LunaSkill2", "LunaSkill3" })]
+    [InlineData(101009, "PoisonBall", new[] { "BomeGranadeSkill2", "BomeGranadeSkill3" })]
+    public void EveryHeroCastsHisOwnSkills(int hero, string passive, string[] classes)
+    {
+        PlayWith(hero);
+        Assert.Contains(Hero.Spells.Values, s => s.GetType().Name == passive);
+        var skills = SpellButtons().Where(b => b != Hud.ShootJoystick).Select(b => b.Spell).ToList();
+        Assert.Equal(classes, skills.Select(s => s.GetType().Name));
+        Assert.True(WalkTo(new Vector3(6, 0, 7)), "the hero did not get near");
+        foreach (var skill in skills)
+        {
+            Cast(skill);
+            Assert.True(Until(() => skill.State != SpellState.Ready), skill.SpellData.Name + " was not cast");
+        }
+    }
+
     // ---- K2: monsters cast their own skills: Ice Cave's first floor, where the pumpkin hops, the potato's roots lash, the
     // pine nut hides and bursts, and the big slime splits in two when it falls ----
 
@@ -261,7 +285,7 @@ public class CombatContentTests
     // A tap on the spell's button once it takes one, aimed at the nearest monster.
     private static void Cast(ISpell spell)
     {
-        Assert.True(Until(spell.CanBeInteracted), spell.SpellData.Name + " takes no touch"); // one of Jack's skills at a time
+        Assert.True(Until(spell.CanBeInteracted), spell.SpellData.Name + " takes no touch"); // a skill may hold the others back
         var button = SpellButtons().Single(b => b.Spell == spell);
         var finger = Finger(button, Aim(spell));
         ((UnityEngine.EventSystems.IPointerDownHandler)button).OnPointerDown(finger);
