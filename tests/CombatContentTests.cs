@@ -142,6 +142,26 @@ public class CombatContentTests
         }
     }
 
+    // ---- K2: a weapon's skill comes with the weapon: Ryan with the NFT uzi fires its three-bullet burst ----
+
+    [Fact]
+    public void RyanWithTheUziFiresItsBurst()
+    {
+        LoginAsGuest();
+        lock (Server)
+        {
+            var ryan = Server.HeroesOf(Me).First();
+            ryan.Equipped.Clear();
+            ryan.Equipped.Add(Server.AddEquip(Me, 201005, 1).id);
+        }
+        PlayFirstChapter(ToMainMenu());
+        var burst = Assert.IsType<CombatSystem.Scripts.NFTUziSpell>(Hero.NormalAttackSpell);
+        Assert.Same(burst, Hud.ShootJoystick.Spell);
+        var bullets = new System.Collections.Generic.HashSet<uint>();
+        Assert.True(Fight(() => { bullets.UnionWith(Projectiles(burst).Select(p => p.GameID)); return burst.CurrentAmmo == 17; }), "the uzi did not fire");
+        Assert.True(Until(() => { bullets.UnionWith(Projectiles(burst).Select(p => p.GameID)); return bullets.Count == 3; }), "no burst of three");
+    }
+
     // ---- K2: monsters cast their own skills: Ice Cave's first floor, where the pumpkin hops, the potato's roots lash, the
     // pine nut hides and bursts, and the big slime splits in two when it falls ----
 
