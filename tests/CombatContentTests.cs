@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using CombatSystem.Content;
 using CombatSystem.Core;
@@ -13,8 +14,6 @@ using Object = UnityEngine.Object;
 // names (heroes', monsters', bosses', weapons' and passive skills), their effects and sounds, a paid revive, the sweep count.
 public class CombatContentTests
 {
-    private const int Coin = 401002;
-
     public CombatContentTests() => Begin();
 
     // ---- C7: a floor that brings no level-up brings the Forest Dealer; its wheel gives the coins it lands on ----
@@ -54,7 +53,7 @@ public class CombatContentTests
     [Fact]
     public void ReviveWithDiamondsBringsTheHeroBackAndSpendsThemOnTheServer()
     {
-        var game = PlayFirstChapter(ToMainMenu());
+        PlayFirstChapter(ToMainMenu());
         int gems = Me.gem;
         var fallen = Hero;
         var hole = Object.FindObjectOfType<DeadObstacleTrigger>().transform.position;
@@ -77,9 +76,8 @@ public class CombatContentTests
             Server.DungeonProgress[(Me.id, 1)] = (10, 10);
             Server.DungeonProgress[(Me.id, GameServer.PlayRoutes.TowerDungeon)] = (1, 1);
         }
-        var menu = TestHost.ToMainMenu();
-        Tap(menu.btnAdventure);
-        Tap(Field<System.Collections.Generic.List<Button>>(Shown<AdventureWindow>(), "buttonModes")[0]);
+        Tap(ToMainMenu().btnAdventure);
+        Tap(Field<List<Button>>(Shown<AdventureWindow>(), "buttonModes")[0]);
         var detail = Field<AdventureLayout1FloorDetail>(Shown<AdventureDetailLayout1>(), "floorDetail");
         var notice = Field<TMPro.TMP_Text>(detail, "textPopupNotify");
         System.Func<string> turns = () => System.Text.RegularExpressions.Regex.Match(notice.text, @"^Remaining Sweep Count: <color=#\w+>(\d+)</color>").Groups[1].Value;
@@ -95,7 +93,7 @@ public class CombatContentTests
     [Fact]
     public void JackSendsHisPumpkinHeadAroundHimAndAtHisEnemies()
     {
-        var game = PlayWith(101002);
+        PlayWith(101002);
         var skills = Field<SpellJoyStick[]>(Hud, "activeSpellJoysticks").Select(b => b.Spell).ToList();
         Assert.Equal(new[] { "JackSkill01", "JackSkill02", "JackSkill03" }, skills.Select(s => s.GetType().Name));
         Assert.Contains(Hero.Spells.Values, s => s is CombatSystem.Scripts.Headshot);
@@ -107,7 +105,7 @@ public class CombatContentTests
 
         // Fire rains around him for two seconds, a drop each quarter of a second.
         Cast(skills[2]);
-        var drops = new System.Collections.Generic.HashSet<uint>(); // by game id: the pool hands the same objects back
+        var drops = new HashSet<uint>(); // by game id: the pool hands the same objects back
         Assert.True(Until(() => { drops.UnionWith(Projectiles(skills[2]).Select(p => p.GameID)); return skills[2].State == SpellState.Cooldown; }), "the fire rain did not end");
         Assert.InRange(drops.Count, 6, 7);
 
@@ -157,7 +155,7 @@ public class CombatContentTests
         PlayFirstChapter(ToMainMenu());
         var burst = Assert.IsType<CombatSystem.Scripts.NFTUziSpell>(Hero.NormalAttackSpell);
         Assert.Same(burst, Hud.ShootJoystick.Spell);
-        var bullets = new System.Collections.Generic.HashSet<uint>();
+        var bullets = new HashSet<uint>();
         Assert.True(Fight(() => { bullets.UnionWith(Projectiles(burst).Select(p => p.GameID)); return burst.CurrentAmmo == 17; }), "the uzi did not fire");
         Assert.True(Until(() => { bullets.UnionWith(Projectiles(burst).Select(p => p.GameID)); return bullets.Count == 3; }), "no burst of three");
     }
@@ -210,7 +208,7 @@ public class CombatContentTests
             Server.DungeonProgress[(Me.id, GameServer.PlayRoutes.TowerDungeon)] = (3, 3);
         }
         Tap(ToMainMenu().btnAdventure);
-        Tap(Field<System.Collections.Generic.List<Button>>(Shown<AdventureWindow>(), "buttonModes")[0]);
+        Tap(Field<List<Button>>(Shown<AdventureWindow>(), "buttonModes")[0]);
         Tap(Shown<AdventureDetailLayout1>().ButtonChallenge);
         AdventureGameController game = null;
         Assert.True(Until(() => (game = GameController.Instance as AdventureGameController) != null && Visible<BuffSelectingWindow>(), 60), "no starter buff to pick");
@@ -282,14 +280,14 @@ public class CombatContentTests
         var game = PlayFirstChapter(ToMainMenu());
         var (effects, sounds) = Record();
         Assert.True(Fight(() => game.GameControllerStates.CurrentStates == GameStates.LevelCleared || Visible<BuffSelectingWindow>()), "the floor was not cleared");
-        Assert.Superset(new System.Collections.Generic.HashSet<string> { "Monster Appear Portal", "Monster Appear", "Hit", "Drop Collected" }, effects);
-        Assert.Superset(new System.Collections.Generic.HashSet<string> { "shot", "death" }, sounds);
+        Assert.Superset(new HashSet<string> { "Monster Appear Portal", "Monster Appear", "Hit", "Drop Collected" }, effects);
+        Assert.Superset(new HashSet<string> { "shot", "death" }, sounds);
     }
 
     // ---- the way there ----
 
     // The player owns only the given hero, who plays the first chapter.
-    private static CampaignGameController PlayWith(int hero)
+    private static void PlayWith(int hero)
     {
         LoginAsGuest();
         lock (Server)
@@ -297,9 +295,8 @@ public class CombatContentTests
             foreach (var h in Server.HeroesOf(Me).ToList()) Server.Heroes.Remove(h.id);
             Server.AddHero(Me, hero);
         }
-        var game = PlayFirstChapter(ToMainMenu());
+        PlayFirstChapter(ToMainMenu());
         Assert.Equal(hero, Hero.CharData.CharID);
-        return game;
     }
 
     // A tap on the spell's button once it takes one, aimed at the nearest monster.
@@ -312,15 +309,15 @@ public class CombatContentTests
         ((UnityEngine.EventSystems.IPointerUpHandler)button).OnPointerUp(finger);
     }
 
-    private static System.Collections.Generic.List<ISpellProjectile> Projectiles(ISpell spell) =>
+    private static List<ISpellProjectile> Projectiles(ISpell spell) =>
         GameSpawnManager.Instance.FindAllGameObjects().OfType<ISpellProjectile>().Where(p => p.OriginSpell == spell && p.IsAlive()).ToList();
 
     // What shows and plays from now on: the visual effects' names, and the clips the sound effects' handlers were given
     // (named as Resources keys them: in lower case).
-    private static (System.Collections.Generic.HashSet<string> effects, System.Collections.Generic.HashSet<string> sounds) Record()
+    private static (HashSet<string> effects, HashSet<string> sounds) Record()
     {
-        var effects = new System.Collections.Generic.HashSet<string>();
-        var sounds = new System.Collections.Generic.HashSet<string>();
+        var effects = new HashSet<string>();
+        var sounds = new HashSet<string>();
         EngineLoop.Register(() =>
         {
             effects.UnionWith(Object.FindObjectsOfType<VfxHandler>().Where(v => v.CurrentModel != null).Select(v => v.Name));
