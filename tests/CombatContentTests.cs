@@ -70,15 +70,7 @@ public class CombatContentTests
     [Fact]
     public void SweepUsesItsTurnsAndTheFloorDetailCountsThemDown()
     {
-        LoginAsGuest();
-        lock (Server)
-        {
-            Server.DungeonProgress[(Me.id, 1)] = (10, 10);
-            Server.DungeonProgress[(Me.id, GameServer.PlayRoutes.TowerDungeon)] = (1, 1);
-        }
-        Tap(ToMainMenu().btnAdventure);
-        Tap(Field<List<Button>>(Shown<AdventureWindow>(), "buttonModes")[0]);
-        var detail = Field<AdventureLayout1FloorDetail>(Shown<AdventureDetailLayout1>(), "floorDetail");
+        var detail = Field<AdventureLayout1FloorDetail>(OpenTower(1), "floorDetail");
         var notice = Field<TMPro.TMP_Text>(detail, "textPopupNotify");
         System.Func<string> turns = () => System.Text.RegularExpressions.Regex.Match(notice.text, @"^Remaining Sweep Count: <color=#\w+>(\d+)</color>").Groups[1].Value;
         Assert.True(Until(() => turns() == "3"), "no three turns: " + notice.text);
@@ -201,15 +193,7 @@ public class CombatContentTests
     [Fact]
     public void MadPineTreeSwipesAndSowsPineNuts()
     {
-        LoginAsGuest();
-        lock (Server)
-        {
-            Server.DungeonProgress[(Me.id, 1)] = (10, 10);
-            Server.DungeonProgress[(Me.id, GameServer.PlayRoutes.TowerDungeon)] = (3, 3);
-        }
-        Tap(ToMainMenu().btnAdventure);
-        Tap(Field<List<Button>>(Shown<AdventureWindow>(), "buttonModes")[0]);
-        Tap(Shown<AdventureDetailLayout1>().ButtonChallenge);
+        Tap(OpenTower(3).ButtonChallenge);
         AdventureGameController game = null;
         Assert.True(Until(() => (game = GameController.Instance as AdventureGameController) != null && Visible<BuffSelectingWindow>(), 60), "no starter buff to pick");
         Assert.Equal(3, game.DungeonPlayerSession.CurrentDungeonFloor);
@@ -297,6 +281,21 @@ public class CombatContentTests
         }
         PlayFirstChapter(ToMainMenu());
         Assert.Equal(hero, Hero.CharData.CharID);
+    }
+
+    // A player who has cleared the jungle (which opens the adventures) and the tower's first floors: the Adventure button,
+    // then the tower's, which shows its last cleared floor.
+    private static AdventureDetailLayout1 OpenTower(int clearedFloors)
+    {
+        LoginAsGuest();
+        lock (Server)
+        {
+            Server.DungeonProgress[(Me.id, 1)] = (10, 10);
+            Server.DungeonProgress[(Me.id, GameServer.PlayRoutes.TowerDungeon)] = (clearedFloors, clearedFloors);
+        }
+        Tap(ToMainMenu().btnAdventure);
+        Tap(Field<List<Button>>(Shown<AdventureWindow>(), "buttonModes")[0]);
+        return Shown<AdventureDetailLayout1>();
     }
 
     // A tap on the spell's button once it takes one, aimed at the nearest monster.
