@@ -221,7 +221,7 @@ public class CombatTests
         PlayFirstChapter(ToMainMenu());
         VfxManager.Instance.VisualizeVfx(2, new Vector3(3, 0, 4), Quaternion.identity);
         VfxHandler vfx = null;
-        Assert.True(Until(() => (vfx = Object.FindObjectsOfType<VfxHandler>().FirstOrDefault(v => v.CurrentModel != null)) != null), "no effect");
+        Assert.True(Until(() => (vfx = Object.FindObjectsOfType<VfxHandler>().FirstOrDefault(v => v.CurrentModel != null && v.Name == "Explosion")) != null), "no effect");
         Assert.Equal("Explosion", vfx.Name);
         Assert.Equal(new Vector3(3, 0, 4), vfx.Position);
         Assert.StartsWith("Explosion", vfx.CurrentModel.name);

@@ -198,6 +198,7 @@ namespace CombatSystem.GamePlay
 
         protected override void ChangeStateToEnd()
         {
+            LootSystem?.ActiveForestDealerView(false);
             if (DungeonPlayerSession.CurrentDungeonFloor == DungeonSession.DungeonConfig.FloorNum)
             {
                 // Dungeon start again
@@ -721,7 +722,7 @@ namespace CombatSystem.GamePlay
             LoseGame();
         }
 
-        void OnUseItemRevive(Dictionary<int, uint> itemNeed)
+        async void OnUseItemRevive(Dictionary<int, uint> itemNeed)
         {
             var reviveConfig = ContentManager.Instance.GetDungeonReviveConfig(DungeonSession.DungeonConfig.DungeonReviveConfigID);
 
@@ -731,6 +732,7 @@ namespace CombatSystem.GamePlay
             var removeItemSuccess = AdventureHelper.RemoveAdventureResource(itemIds.ToArray(), itemVals.ToArray(), UserInventoryManager.Instance);
             if (removeItemSuccess)
             {
+                await APIManager.Data.GameViewModel.PostRevive();
                 ReviveHeroJob(reviveConfig.PayReviveHealthPercent);
             }
             else
@@ -876,9 +878,9 @@ namespace CombatSystem.GamePlay
                 
                 ShowGameSuccess();
             }
-            else
+            else if (!DetectAndShowBuffSelection())
             {
-                DetectAndShowBuffSelection();
+                LootSystem?.ActiveForestDealerView(true);
             } 
         }
         
