@@ -264,7 +264,7 @@ public class AccountTrackingTests
         Tap(DebugButton("buttonHeroCheat"));
         var heroes = Shown<HeroCheatPanel>().GetComponentsInChildren<CheatToggle>().Where(t => t.Label.StartsWith("Character: ")).ToArray();
         Assert.Equal(ContentManager.Instance.Storage.CharacterDatas.Count, heroes.Length);
-        var other = heroes.First(t => !t.Toggle.isOn);
+        var other = heroes.First(t => !t.Toggle.isOn && heroes.Count(h => h.Label == t.Label) == 1); // a name no other character bears
         Tap(other.Toggle);
         Assert.Equal(ContentManager.Instance.Storage.CharacterDatas.Single(c => "Character: " + c.Value.CharacterName == other.Label).Key,
             Resources.Load<ScriptableObjectArchitecture.IntVariable>("Scriptable/Variables/CharacterId").Value);
