@@ -103,7 +103,7 @@ public class BossSurvivalRunTests
             Assert.True(Until(() => game.DungeonPlayerSession.CollectedBuffs.Count() == i && Visible<BuffSelectingWindow>()
                 && (card = BuffCards().FirstOrDefault(c => !names.Contains(BuffName(c)))) != null), "no buff offer");
             names.Add(BuffName(card));
-            card.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            Tap(card.GetComponent<UnityEngine.UI.Button>());
         }
         Assert.True(Until(() => game.GameControllerStates.CurrentStates == GameStates.WaitForStart && Visible<InGameWindow>()), "the run did not stand ready");
         return names;

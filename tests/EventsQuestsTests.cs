@@ -137,7 +137,13 @@ public class EventsQuestsTests
         var menu = ToMainMenu(miraiId: "friend@petopia.io");
         Tap(Field<UnityEngine.UI.Button>(menu, "buttonReferral"));
         Assert.StartsWith("Please connect your Mirai Wallet", Confirm());
-        Wait(SdkGuildHelper.LinkAddress()); // the wallet, linked in the Mirai app (the profile panel's connect button is the account screens')
+        // The wallet is linked from the profile panel's connect button.
+        Tap(Field<UnityEngine.UI.Button>(menu, "buttonUserInfo"));
+        var profile = Shown<PanelUserProfiler>();
+        var connect = Field<UnityEngine.UI.Button>(profile, "btnConnectWallet");
+        Tap(connect);
+        Assert.True(Until(() => !connect.gameObject.activeSelf), "the wallet was not linked");
+        Tap(Field<UnityEngine.UI.Button>(profile, "btnClose"));
         Tap(Field<UnityEngine.UI.Button>(menu, "buttonReferral"));
         var window = Shown<ReferralProgramWindow>();
         string mine = null;
