@@ -94,7 +94,7 @@ public class BossSurvivalRunTests
     // ---- playing ----
 
     // Taps a card of each of the three starter-buff offers; answers the buffs' names.
-    private static List<string> PickStarterBuffs(CampaignGameController game)
+    internal static List<string> PickStarterBuffs(CampaignGameController game)
     {
         var names = new List<string>();
         for (int i = 0; i < 3; i++)

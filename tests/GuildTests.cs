@@ -313,7 +313,7 @@ public class GuildTests
         var game = (CombatSystem.GamePlay.GuildBossGameController)CombatSystem.GamePlay.GameController.Instance;
 
         // The boss alone, with the guild's boss hp from the server; three starter buffs.
-        PickStarterBuffs(game);
+        BossSurvivalRunTests.PickStarterBuffs(game);
         var golem = Monsters().Single();
         Assert.Equal("Forest Golem", golem.Name);
         Assert.Equal(GameServer.GuildRoutes.GuildBossHp, golem.Stats.CurrentHealthPoint);
@@ -444,21 +444,6 @@ public class GuildTests
         var window = Shown<GuildBossWindow>();
         Assert.True(Until(() => Cells<GuildBossViewItem>(window).Count == 1), "no boss cell");
         return window;
-    }
-
-    // Taps a card of each of the three starter-buff offers; the run then stands ready for the player's first touch.
-    private static void PickStarterBuffs(CombatSystem.GamePlay.CampaignGameController game)
-    {
-        var names = new List<string>();
-        for (int i = 0; i < 3; i++)
-        {
-            BuffSelector card = null;
-            Assert.True(Until(() => game.DungeonPlayerSession.CollectedBuffs.Count() == i && Visible<BuffSelectingWindow>()
-                && (card = BuffCards().FirstOrDefault(c => !names.Contains(BuffName(c)))) != null), "no buff offer");
-            names.Add(BuffName(card));
-            Tap(card.GetComponent<Button>());
-        }
-        Assert.True(Until(() => game.GameControllerStates.CurrentStates == GameStates.WaitForStart && Visible<InGameWindow>()), "the run did not stand ready");
     }
 
     private static void TapTab(Component tabs, string title)
