@@ -21,18 +21,25 @@ namespace GameServer
             return null;
         });
 
-        // The rows of a table folder: each asset is one row, or a collection holding its rows in an array.
-        private static IEnumerable<JObject> Rows(string table)
+        private static readonly System.Collections.Concurrent.ConcurrentDictionary<string, List<JObject>> Tables =
+            new System.Collections.Concurrent.ConcurrentDictionary<string, List<JObject>>();
+
+        // The rows of a table folder, read once: each asset is one row, or a collection holding its rows in an array.
+        private static List<JObject> Rows(string table) => Tables.GetOrAdd(table, Read);
+
+        private static List<JObject> Read(string table)
         {
+            var list = new List<JObject>();
             var dir = Folder.Value == null ? null : Path.Combine(Folder.Value, table);
-            if (dir == null || !Directory.Exists(dir)) yield break;
+            if (dir == null || !Directory.Exists(dir)) return list;
             foreach (var file in Directory.GetFiles(dir, "*.json").OrderBy(f => f, StringComparer.Ordinal))
             {
                 var asset = JObject.Parse(File.ReadAllText(file));
                 var rows = asset.Properties().Select(p => p.Value).OfType<JArray>().FirstOrDefault(a => a.First is JObject);
-                if (rows == null) yield return asset;
-                else foreach (var row in rows.OfType<JObject>()) yield return row;
+                if (rows == null) list.Add(asset);
+                else list.AddRange(rows.OfType<JObject>());
             }
+            return list;
         }
 
         // A field as the assets write it: a property's backing field or a plain field.
