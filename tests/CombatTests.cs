@@ -397,9 +397,4 @@ public class CombatTests
             && Visible<InGameWindow>(), 60), "the run did not start");
         return (CampaignGameController)GameController.Instance;
     }
-
-    internal static bool Visible<T>() where T : Component
-    {
-        return Object.FindObjectsOfType<T>().Any(c => c.gameObject.activeInHierarchy && (!(c is IUIScreenController s) || s.IsVisible));
-    }
 }

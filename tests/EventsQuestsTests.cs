@@ -273,7 +273,4 @@ public class EventsQuestsTests
     // Whether a toast shows this message.
     private static bool ToastShows(string message)
         => UnityEngine.Object.FindObjectsOfType<Toast>().Any(t => t.GetComponentsInChildren<TMPro.TMP_Text>().Any(x => x.text == message));
-
-    // The texts of all the labels under an object, hidden ones too.
-    private static List<string> Texts(Component c) => c.GetComponentsInChildren<TMPro.TMP_Text>(true).Select(t => t.text).ToList();
 }

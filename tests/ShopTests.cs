@@ -262,7 +262,4 @@ public class ShopTests
     private static void TapTab(SpeicalOfferWindow offers, string tab) => Tap(offers.transform.Find("Tabs/" + tab + "/button").GetComponent<Button>());
 
     private static DailyPackItem PackItem(SpeicalOfferWindow offers, string id) => Shown<DailyPackItem>(p => p.itemData?.Id == id);
-
-    // The texts of all the labels under an object, hidden ones too.
-    private static List<string> Texts(Component c) => c.GetComponentsInChildren<TMP_Text>(true).Select(t => t.text).ToList();
 }

@@ -170,9 +170,4 @@ public class StartTests
         Assert.Equal(SceneNameType.GamePlay_Campaign, GameSceneManager.Instance.CurrentActiveScene);
         return game;
     }
-
-    private static bool Visible<T>() where T : Component
-    {
-        return UnityEngine.Object.FindObjectsOfType<T>().Any(c => c.gameObject.activeInHierarchy && (!(c is IUIScreenController s) || s.IsVisible));
-    }
 }
