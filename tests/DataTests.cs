@@ -109,7 +109,7 @@ public class DataTests
         Assert.Equal(2, hearts); // a quarter of the mobs would, but a floor drops at most two
 
         var dealer = loot.GetForestDealer(1);
-        var picks = Enumerable.Range(0, 400).Select(_ => dealer.GetDealer()).GroupBy(d => d.Amount).ToDictionary(g => g.Key, g => g.Count());
+        var picks = Enumerable.Range(0, 2000).Select(_ => dealer.GetDealer()).GroupBy(d => d.Amount).ToDictionary(g => g.Key, g => g.Count());
         Assert.Equal(new[] { 50, 100, 200 }, picks.Keys.OrderBy(k => k)); // coins, the prize the loot system takes
         Assert.True(picks[50] > picks[100] && picks[100] > picks[200]); // weights 50 / 30 / 20
 
