@@ -45,12 +45,13 @@ public class AdventureRunTests
         Assert.Equal(gold + 10, Me.gold);
     }
 
-    // ---- C3: a timed trial: skills locked, cleared within the limit; the server ranks the time it took ----
+    // ---- C3: a timed trial: skills locked, cleared within the limit; the server ranks the time it took (and counts the
+    // slimes it fells for the monster-defeat event he has joined) ----
 
     [Fact]
     public void TrialIsClearedWithinItsTimeLimitAndTheServerRanksItsTime()
     {
-        var layout = OpenAdventure<AdventureDetailLayout2>(JungleClearedMainMenu(), 1);
+        var layout = OpenAdventure<AdventureDetailLayout2>(JungleClearedMainMenu(joinedMonsterDefeat: true), 1);
         var info = Field<AdventureFloorInfo2>(layout, "info");
         Assert.True(Until(() => Text(info, "txtTitle") == "Trial 1"), "the trial is not shown");
         int energy = Me.energy;
@@ -67,15 +68,18 @@ public class AdventureRunTests
         Assert.InRange(record.time, 1, GameServer.PlayRoutes.TrialTimeLimit);
         Assert.Equal(1, game.Rank);
         Assert.Equal("1", Text(result, "txtChallenge"));
+        Assert.True(Server.MonsterKills[GameServer.PlayRoutes.MonsterEventId][Me.id] > 1, "the trial's kills did not reach the event");
     }
 
     // ---- the way there ----
 
-    // A returning player who has cleared the jungle (dungeon 1's ten floors), which unlocks the adventures.
-    private static MainMenuWindow JungleClearedMainMenu()
+    // A returning player who has cleared the jungle (dungeon 1's ten floors), which unlocks the adventures; he may have
+    // joined the monster-defeat event.
+    private static MainMenuWindow JungleClearedMainMenu(bool joinedMonsterDefeat = false)
     {
         LoginAsGuest();
         lock (Server) Server.DungeonProgress[(Me.id, 1)] = (10, 10);
+        if (joinedMonsterDefeat) lock (Server) Server.MonsterKills[GameServer.PlayRoutes.MonsterEventId] = new Dictionary<int, int> { [Me.id] = 0 };
         return ToMainMenu();
     }
 

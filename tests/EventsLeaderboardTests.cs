@@ -55,7 +55,7 @@ public class EventsLeaderboardTests
         Assert.Null(GameController.Instance);
     }
 
-    // ---- E3: a monster-defeat event is joined on its card; the slimes a tower run fells count; its leaderboard ranks the hunters ----
+    // ---- E3: a monster-defeat event of adventure runs is joined on its card; the slimes a tower run fells count; its leaderboard ranks the hunters ----
 
     [Fact]
     public void MonsterDefeatIsJoinedItsKillsCountedAndItsLeaderboardShown()
@@ -66,6 +66,7 @@ public class EventsLeaderboardTests
         Server.DungeonProgress[(Me.id, 1)] = (10, 10); // he has cleared the jungle: the tower is open to him
         Tap(Field<Button>(menu, "buttonMonsterDefeat"));
         var card = Shown<ItemUIMonsterDefeat>();
+        Assert.Equal("Defeat as many jungle monsters as you can in adventure runs.", Text(card, "txtGuideInfo"));
         Tap(Field<Lean.Gui.LeanButton>(card, "btnJoin"));
         Assert.Equal("Are you sure you want to join the Jungle Defeat mission", Confirm());
         Assert.True(Until(() => Server.MonsterKills[PlayRoutes.MonsterEventId].ContainsKey(Me.id)), "not joined");
@@ -78,6 +79,7 @@ public class EventsLeaderboardTests
         Assert.True(Until(() => Visible<BuffSelectingWindow>(), 60), "no starter buff to pick");
         Pick("Swift");
         var bar = Shown<ItemUIBarMonsterKilled>();
+        Assert.True(Until(() => Text(bar, "txtKilled") == "0"), "the kill bar does not show");
         Assert.True(Fight(() => Visible<AdventureGameResultWindow>()), "the floor was not cleared");
         int kills = int.Parse(Text(bar, "txtKilled"));
         Assert.True(kills > 1);

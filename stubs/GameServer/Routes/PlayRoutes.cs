@@ -14,7 +14,7 @@ namespace GameServer
 
     // Rules: a campaign or event game costs 5 energy; ending it pays 10 gold per floor reached and keeps the best floor;
     // an event allows 5 games a day and ranks players by floor (then time); monster-defeat events count the kills sent
-    // with campaign results of registered players; event and quest rewards are claimed once; the daily reward once a day.
+    // with adventure results of registered players; event and quest rewards are claimed once; the daily reward once a day.
     public static class PlayRoutes
     {
         public const int GameEnergy = 5, GoldPerFloor = 10;
@@ -92,9 +92,7 @@ namespace GameServer
                 var key = (q.Player.id, game.dungeon_id);
                 var progress = s.DungeonProgress.TryGetValue(key, out var p) ? p : (0, 0);
                 s.DungeonProgress[key] = (Math.Max(progress.Item1, floor), progress.Item2);
-                foreach (var kill in q.Get<JArray>("monster_defeated") ?? new JArray())
-                    if (s.MonsterKills.TryGetValue(MonsterEventId, out var kills) && kills.ContainsKey(q.Player.id) && (int)kill["monster_id"] == MonsterId)
-                        kills[q.Player.id] += (int)kill["killed"];
+                CountKills(s, q);
                 return GameJson(s, game, floor);
             });
             r.Post("/v1/game/revive", q => { s.Spend(q.Player, Items.Gem, 10); return true; });
@@ -157,6 +155,7 @@ namespace GameServer
                 int time = q.Int("time");
                 if (time > TrialTimeLimit) throw ApiError.Bad("The challenge's time limit has passed");
                 game.ended = true;
+                CountKills(s, q);
                 q.Player.AddCount("adventure:games");
                 if (!s.AdventureRanks.TryGetValue(game.challenge_id, out var ranks)) s.AdventureRanks[game.challenge_id] = ranks = new Dictionary<int, (long, int)>();
                 if (!ranks.TryGetValue(q.Player.id, out var best) || time < best.time) ranks[q.Player.id] = (time, q.Int("hero_id"));
@@ -220,9 +219,9 @@ namespace GameServer
                 return new JArray(new JObject
                 {
                     ["EventID"] = MonsterEventId, ["EventName"] = "Jungle Defeat", ["MonsterID"] = MonsterId, ["BannerID"] = "banner_monster", ["GuildLvRequired"] = 0, ["RewardID"] = "md-reward",
-                    ["ShortDescription"] = "Defeat jungle monsters", ["LongDescription"] = "Defeat as many jungle monsters as you can in the campaign.",
+                    ["ShortDescription"] = "Defeat jungle monsters in adventure runs", ["LongDescription"] = "Defeat as many jungle monsters as you can in adventure runs.",
                     ["DateTimeStart"] = EventStart, ["DateTimeEnd"] = s.EventsEnd, ["ShowTimeStart"] = EventStart, ["ShowTimeEnd"] = EventEnd + 86400,
-                    ["PlayCostItem"] = Items.Energy.ToString(), ["PlayCostItemAmount"] = 0, ["ModeContain"] = new JArray("Campaign"),
+                    ["PlayCostItem"] = Items.Energy.ToString(), ["PlayCostItemAmount"] = 0, ["ModeContain"] = new JArray("Adventure"),
                     ["rewards"] = new JArray(MonsterRewards.Select((x, i) => new JObject
                     {
                         ["EventID"] = MonsterEventId, ["RewardID"] = "md-reward", ["SlotRewardID"] = (i + 1).ToString(), ["Rank"] = i + 1, ["GuildTrophies"] = x.trophies,
@@ -474,6 +473,14 @@ namespace GameServer
             var scores = s.EventScores.TryGetValue(eventId, out var found) ? found : new Dictionary<int, (int floor, int time, string hero)>();
             return new JArray(scores.Where(kv => s.Players.ContainsKey(kv.Key)).OrderByDescending(kv => kv.Value.floor).ThenBy(kv => kv.Value.time).ThenBy(kv => kv.Key)
                 .Select((kv, i) => RankRow(s, eventId, kv.Key, i + 1, kv.Value.time, new JObject { ["hero_id"] = kv.Value.hero, ["finished"] = true, ["floor"] = kv.Value.floor })));
+        }
+
+        // The kills a run's end sends count for a player who has joined the monster-defeat event (the game tallies them in adventure runs).
+        private static void CountKills(ServerState s, Req q)
+        {
+            foreach (var kill in q.Get<JArray>("monster_defeated") ?? new JArray())
+                if (s.MonsterKills.TryGetValue(MonsterEventId, out var kills) && kills.ContainsKey(q.Player.id) && (int)kill["monster_id"] == MonsterId)
+                    kills[q.Player.id] += (int)kill["killed"];
         }
 
         private static JArray MonsterRanks(ServerState s, string eventId)
