@@ -105,6 +105,26 @@ public class HeroesInventoryTests
         Assert.Equal(new[] { "780", "43", "15", "5.0%", "5.0%", "4.5" }, all.Take(6).Select(r => Text(r, "textStatValue"))); // evade, crit, speed too
     }
 
+    // ---- H1: the hero chosen in the roster plays the next run, with his own skills ----
+
+    [Fact]
+    public void ChosenHeroPlaysTheNextRun()
+    {
+        var menu = MainMenu();
+        Tap(Field<Button>(menu, "buttonHeroes"));
+        var details = Details(Shown<ListHeroWindow>(), "Jack");
+        var change = Field<LeanButton>(details, "btnChangeHero");
+        Tap(change);
+        Assert.True(Until(() => !change.interactable), "Jack did not become the active hero");
+        Tap(Field<Button>(details, "buttonClose"));
+        Tap(Field<Button>(Shown<ListHeroWindow>(w => w.IsVisible), "buttonClose"));
+
+        CombatTests.PlayFirstChapter(menu);
+        Assert.Equal(101002, CombatTests.Hero.CharData.CharID);
+        Assert.Equal(new[] { "JackSkill01", "JackSkill02", "JackSkill03" },
+            Field<SpellJoyStick[]>(CombatTests.Hud, "activeSpellJoysticks").Select(b => b.Spell.GetType().Name));
+    }
+
     // ---- H3: a level-up and a rarity-up spend what the upgrade data says; one is refused for want of materials ----
 
     [Fact]

@@ -77,6 +77,7 @@ public class Character3dRenderer : MonoBehaviour
     void OnHeroInfoPropertyChanged(object sender, PropertyChangedEventArgs e)
     {
         Debug.LogError("Property change : " + e.PropertyName);
+        characterIdVariable.Value = VmListHero.SelectedHero.HeroData?.ingame_id ?? -1;
         ReloadHeroSelected();
     }
 
