@@ -108,6 +108,20 @@ public class CombatContentTests
         Assert.False(Hero.BodyPartManager.GetBodyPart("Head").activeSelf);
     }
 
+    // ---- K2: Jack's fire rain hurts the monsters its drops land on ----
+
+    [Fact]
+    public void JacksFireRainHurtsTheMonstersItLandsOn()
+    {
+        PlayWith(101002);
+        var rain = Field<SpellJoyStick[]>(Hud, "activeSpellJoysticks")[2].Spell;
+        Assert.True(WalkTo(new Vector3(6, 0, 7)), "Jack did not get near");
+        var hp = Monsters().ToDictionary(m => m, m => m.Stats.CurrentHealthPoint);
+        Cast(rain);
+        Assert.True(Until(() => rain.State == SpellState.Cooldown), "the fire rain did not end");
+        Assert.Contains(hp.Keys, m => m.Stats.CurrentHealthPoint < hp[m]);
+    }
+
     // ---- K2: every other hero plays his own skills: his skill buttons hold them, a touch casts each, his passive stands ----
 
     [Theory]
