@@ -204,7 +204,7 @@ public class EventsQuestsTests
         return Shown<RewardCollectedPopup>();
     }
 
-    // ---- M2: the main menu's Lunar check-in opens its day cells; today's day is claimed, the next waits ----
+    // ---- M2: the main menu's Lunar check-in opens its day cells; today's day is claimed, the next counts down ----
 
     [Fact]
     public void LunarCheckInDayIsClaimed()
@@ -223,7 +223,13 @@ public class EventsQuestsTests
 
         Assert.Contains("200", Texts(Shown<RewardCollectedPopup>()));
         Assert.Equal(gold + 200, Me.gold);
-        Assert.True(Until(() => popup.GetComponentsInChildren<ItemUICheckInLunar>().All(d => !Field<Lean.Gui.LeanButton>(d, "btnClick").interactable)));
+        Tap(Field<UnityEngine.UI.Button>(Shown<RewardCollectedPopup>(), "btnClose"));
+        // The next day counts down to tomorrow; a tap on it says it is not time yet, and the server refuses it too.
+        Assert.True(Until(() => (days = popup.GetComponentsInChildren<ItemUICheckInLunar>()).Length == 7 && Field<GameObject>(days[1], "objBarTime").activeSelf));
+        Assert.Equal(new[] { false, true, false, false, false, false, false }, days.Select(d => Field<Lean.Gui.LeanButton>(d, "btnClick").interactable));
+        Assert.True(Until(() => System.Text.RegularExpressions.Regex.IsMatch(Text(days[1], "txtTime"), @"^(2[0-3]|[01]\d):[0-5]\d:[0-5]\d$")));
+        Tap(Field<Lean.Gui.LeanButton>(days[1], "btnClick"));
+        Assert.True(Until(() => ToastShows("It's not time to check-in yet!")));
         Refused(() => Run(APIGame.CheckInLunarEvent(GameServer.PlayRoutes.LunarEventId, 2)));
     }
 

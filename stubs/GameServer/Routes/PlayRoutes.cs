@@ -564,7 +564,7 @@ namespace GameServer
                 {
                     ["ID"] = day, ["heroId"] = day == 7 ? LunarHero.ToString() : null, ["Day"] = day, ["SpecialDay"] = day == 7,
                     ["ItemRewards"] = new JArray(new JObject { ["ItemID"] = Items.Gold, ["ItemValue"] = 200 * day, ["ItemRarity"] = 0 }), ["EquipmentRewards"] = new JArray(),
-                    ["IsClaimed"] = day <= done, ["CanClaim"] = !today && day == done + 1, ["CanClaimAt"] = today && day == done + 1 ? ServerState.TodayStart + 86400 : 0,
+                    ["IsClaimed"] = day <= done, ["CanClaim"] = day == done + 1, ["CanClaimAt"] = today && day == done + 1 ? ServerState.TodayStart + 86400 : 0,
                 })),
             };
         }
