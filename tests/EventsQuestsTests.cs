@@ -267,6 +267,9 @@ public class EventsQuestsTests
         Tap(Field<UnityEngine.UI.Button>(Shown<RewardCollectedPopup>(), "btnClose"));
         Assert.Equal(5, Me.extra_data.envelope);
         Assert.True(Until(() => Text(lunar, "txtToken") == "5"));
+        // Its pager's next page holds the last two of the twelve items.
+        Tap(Field<Lean.Gui.LeanButton>(Field<PageUIComponent>(lunar, "pageComponent"), "btnNext"));
+        Assert.True(Until(() => lunar.GetComponentsInChildren<ItemUISpecialShopEvent>().Select(i => Text(i, "txtPrice")).SequenceEqual(new[] { "55", "60" })));
 
         // Its guide closes the shop and brings back the event's intro, whose close goes back to the shop.
         Tap(lunar.transform.Find("btnGuide").GetComponent<UnityEngine.UI.Button>());

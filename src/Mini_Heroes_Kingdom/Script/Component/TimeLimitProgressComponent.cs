@@ -33,7 +33,7 @@ using UnityEngine.UI;
             {
                 _currentPage = 0;
                 int totalItem = (int)instantiateData[0];
-                _maxPage = totalItem / 10;
+                _maxPage = (totalItem + 9) / 10;
                 _listItemPage = new List<ItemUIPageIndex>();
                 List<int> listPageTmp = new List<int>();
                 for (int i = 0; i < _maxPage; i++)
