@@ -124,10 +124,11 @@ public class EventsQuestsTests
         Assert.True(Until(() => !TestHost.Server.Mails.ContainsKey(mail.id)));
     }
 
-    // ---- Q5: with a Mirai ID and wallet, the referral window's invite tab takes an inviter's code (a bad code and one's own refused) ----
+    // ---- Q5: with a Mirai ID and wallet, the referral window's Referral tab shows the invite milestones, a reached one claimed once
+    // by a tap; the Invite tab takes an inviter's code (a bad code and one's own refused) and lists the player's own quests ----
 
     [Fact]
-    public void ReferralCodeIsEnteredOnTheInviteTab()
+    public void ReferralMilestoneIsClaimedAndAnInvitersCodeIsEnteredOnTheInviteTab()
     {
         var inviter = LoginWithMirai("inviter@petopia.io");
         string code = Me.ref_code;
@@ -135,6 +136,7 @@ public class EventsQuestsTests
         PlayerPrefs.DeleteAll();
         APIManager.ClearLogout();
         var menu = ToMainMenu(miraiId: "friend@petopia.io");
+        TestHost.Server.NewPlayer(null, null).ref_from_user_id = Me.id.ToString(); // a player this one invited: the server's record is the test's input
         Tap(Field<UnityEngine.UI.Button>(menu, "buttonReferral"));
         Assert.StartsWith("Please connect your Mirai Wallet", Confirm());
         // The wallet is linked from the profile panel's connect button.
@@ -148,6 +150,23 @@ public class EventsQuestsTests
         var window = Shown<ReferralProgramWindow>();
         string mine = null;
         Assert.True(Until(() => (mine = Text(Field<ReferralPanel>(window, "panelReferral"), "txtReferralCode")) != ""));
+        var milestone = Field<ItemUIReferralMilestone>(Field<ReferralPanel>(window, "panelReferral"), "itemMilestoneReward");
+        var rewards = Field<ItemUIReferralReward[]>(milestone, "arrMilestoneReward");
+        Assert.True(Until(() => Field<Lean.Gui.LeanButton>(rewards[0], "btnClaim").interactable));
+        Assert.Equal("Invite 10 friends", Text(rewards[3], "txtMilestoneReward"));
+        Assert.Equal(new[] { "50", "200", "400", "1,000" }, rewards.Select(r => Text(Field<RewardItem>(r, "itemReward"), "txtAmount")));
+        Assert.Equal(0.25f, Field<UnityEngine.UI.Image>(milestone, "sliderProgress").fillAmount);
+        Assert.False(Field<Lean.Gui.LeanButton>(rewards[1], "btnClaim").interactable);
+        int gems = Me.gem;
+        Tap(Field<Lean.Gui.LeanButton>(rewards[0], "btnClaim"));
+        var reward = Shown<RewardCollectedPopup>();
+        Assert.Contains("50", Texts(reward));
+        Tap(Field<UnityEngine.UI.Button>(reward, "btnClose"));
+        Assert.Equal(gems + 50, Me.gem);
+        Assert.True(Field<GameObject>(Field<RewardItem>(rewards[0], "itemReward"), "objClaimed").activeSelf);
+        Assert.False(Field<Lean.Gui.LeanButton>(rewards[0], "btnClaim").interactable);
+        Refused(() => Run(APIGame.ClaimReferralQuest("ref-1")));
+
         Tap(window.transform.Find("Tabs/Invite").GetComponent<Lean.Gui.LeanButton>());
         var invite = Shown<InviteReferralPanel>();
         Assert.True(Until(() => Text(invite, "txtInviterName") == "Empty"));
@@ -161,7 +180,24 @@ public class EventsQuestsTests
         Assert.Equal($"You have entered the {code} code successfully", Confirm());
         Assert.True(Until(() => Text(invite, "txtInviterName") == inviter.Name));
         Assert.Equal(inviter.id.ToString(), Me.ref_from_user_id);
+
+        // Opened again with an inviter and 3 campaign games played (the server's record is the test's input), the tab lists
+        // the player's own quest, claimed once by its labelled button.
+        Me.AddCount("games", 3);
+        Tap(window.transform.Find("Tabs/Referral").GetComponent<Lean.Gui.LeanButton>());
+        Tap(window.transform.Find("Tabs/Invite").GetComponent<Lean.Gui.LeanButton>());
+        var quest = Shown<ItemUIReferralQuest>(q => QuestLabelShows(q, "Claim"));
+        Assert.Equal(new[] { "Finish 3 campaign games" }, UnityEngine.Object.FindObjectsOfType<ItemUIReferralQuest>().Select(q => Text(q, "txtTaskName")));
+        int gold = Me.gold;
+        Tap(Field<UltimateButton>(quest, "button").GetComponent<UnityEngine.UI.Button>());
+        Assert.Contains("500", Texts(Shown<RewardCollectedPopup>()));
+        Assert.Equal(gold + 500, Me.gold);
+        quest = Shown<ItemUIReferralQuest>(q => QuestLabelShows(q, "Claimed"));
+        Assert.False(Field<UltimateButton>(quest, "button").GetComponent<UnityEngine.UI.Button>().interactable);
     }
+
+    private static bool QuestLabelShows(ItemUIReferralQuest quest, string label)
+        => Field<UltimateButton>(quest, "button") is var button && Text(button, "text") == label && Field<TMPro.TMP_Text>(button, "text").gameObject.activeInHierarchy;
 
     private static void EnterCode(InviteReferralPanel panel, string code)
     {

@@ -49,6 +49,7 @@ public class UltimateButton : MonoBehaviour
         CurrentState = state;
         Btn.interactable = interactable;
         if (imageBackground == null) return;
+        imageBackground.gameObject.SetActive(true);
         var look = looks.Find(l => l.state == state);
         if (look != null && look.sprite != null) imageBackground.sprite = look.sprite;
         imageBackground.color = look != null ? look.color : IsGrey(state) ? Color.gray : Color.white;
@@ -56,7 +57,9 @@ public class UltimateButton : MonoBehaviour
 
     public void SetText(string value)
     {
-        if (text != null) text.text = value;
+        if (text == null) return;
+        text.gameObject.SetActive(true);
+        text.text = value;
     }
 
     private static bool IsGrey(State state)

@@ -115,7 +115,7 @@ namespace GameServer
             {
                 var quest = ReferralQuests.FirstOrDefault(x => x.id == q.Str("quest_id")) ?? throw ApiError.NotFound("Quest not found");
                 if (q.Player.Claimed.Contains("referral:" + quest.id)) throw ApiError.Bad("This quest reward is already claimed");
-                if (Invited(s, q.Player) < quest.quantity) throw ApiError.Bad("This quest is not finished yet");
+                if (Done(s, q.Player, quest) < quest.quantity) throw ApiError.Bad("This quest is not finished yet");
                 q.Player.Claimed.Add("referral:" + quest.id);
                 return ServerState.GiftList(new[] { s.Give(q.Player, quest.item, quest.amount) });
             });
@@ -178,25 +178,31 @@ namespace GameServer
 
         private static int Invited(ServerState s, Player p) => s.Players.Values.Count(x => x.ref_from_user_id == p.id.ToString());
 
-        private class RefQuest { public string id, text; public int quantity, item, amount; }
+        // The "Referral" quests are the inviter's milestones (players invited); the others are the invited player's own quests.
+        private class RefQuest { public string id, type, text; public int quantity, item, amount; }
 
         private static readonly RefQuest[] ReferralQuests =
         {
-            new RefQuest { id = "ref-1", text = "Invite 1 friend", quantity = 1, item = Items.Gem, amount = 50 },
-            new RefQuest { id = "ref-3", text = "Invite 3 friends", quantity = 3, item = Items.Gem, amount = 200 },
+            new RefQuest { id = "ref-1", type = "Referral", text = "Invite 1 friend", quantity = 1, item = Items.Gem, amount = 50 },
+            new RefQuest { id = "ref-3", type = "Referral", text = "Invite 3 friends", quantity = 3, item = Items.Gem, amount = 200 },
+            new RefQuest { id = "ref-5", type = "Referral", text = "Invite 5 friends", quantity = 5, item = Items.Gem, amount = 400 },
+            new RefQuest { id = "ref-10", type = "Referral", text = "Invite 10 friends", quantity = 10, item = Items.Gem, amount = 1000 },
+            new RefQuest { id = "ref-play", type = "Campaign", text = "Finish 3 campaign games", quantity = 3, item = Items.Gold, amount = 500 },
         };
+
+        private static int Done(ServerState s, Player p, RefQuest x) => x.type == "Referral" ? Invited(s, p) : p.Count("games");
 
         private static JObject ReferralQuestJson(ServerState s, Player p, RefQuest x)
         {
-            int done = Math.Min(Invited(s, p), x.quantity);
+            int done = Math.Min(Done(s, p, x), x.quantity);
             bool claimed = p.Claimed.Contains("referral:" + x.id);
             return new JObject
             {
-                ["id"] = x.id, ["can_claim"] = !claimed && done >= x.quantity, ["claimed"] = claimed, ["ingame_event"] = "invite_friend", ["processed"] = done,
-                ["quantity"] = x.quantity, ["data_event"] = "referral", ["type"] = "Energy",
+                ["id"] = x.id, ["can_claim"] = done >= x.quantity, ["claimed"] = claimed, ["ingame_event"] = "invite_friend", ["processed"] = done,
+                ["quantity"] = x.quantity, ["data_event"] = "referral", ["type"] = x.type,
                 ["data"] = new JObject
                 {
-                    ["quest_id"] = x.id, ["type"] = "Energy", ["description_vi"] = x.text, ["description_eng"] = x.text, ["ingame_event"] = "invite_friend",
+                    ["quest_id"] = x.id, ["type"] = x.type, ["description_vi"] = x.text, ["description_eng"] = x.text, ["ingame_event"] = "invite_friend",
                     ["data_event"] = "referral", ["process"] = x.quantity,
                     ["items"] = new JArray(new JObject { ["id"] = x.item.ToString(), ["value"] = x.amount, ["rarity"] = 0 }),
                 },
