@@ -27,8 +27,32 @@ namespace UnityEngine.EventSystems
         protected override void OnEnable() { base.OnEnable(); current = this; }
         protected override void OnDisable() { systems.Remove(this); base.OnDisable(); }
 
-        // Nothing is drawn here, so a screen-space ray hits nothing.
-        public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults) { raycastResults.Clear(); }
+        private GameObject pressed;
+
+        // Nothing is drawn here, so no ray finds what lies under the pointer: while it is down, it lies over what its
+        // press reached and that object's parents.
+        public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
+        {
+            raycastResults.Clear();
+            for (var t = pressed != null ? pressed.transform : null; t != null; t = t.parent) raycastResults.Add(new RaycastResult { gameObject = t.gameObject });
+        }
+
+        // A finger (the left mouse button) goes down on the object at its position, and the press goes to the first of it
+        // and its parents that takes one, as the input module hands it on; the finger lifts from there (not in Unity).
+        public void Press(GameObject target, PointerEventData eventData)
+        {
+            pressed = target;
+            Input.mousePosition = eventData.position;
+            Input.SetMouseButton(0, true);
+            target.GetComponentInParent<IPointerDownHandler>()?.OnPointerDown(eventData);
+        }
+
+        public void Release(PointerEventData eventData)
+        {
+            Input.SetMouseButton(0, false);
+            if (pressed != null) pressed.GetComponentInParent<IPointerUpHandler>()?.OnPointerUp(eventData);
+            pressed = null;
+        }
     }
 
     public class BaseEventData
