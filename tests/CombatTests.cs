@@ -160,7 +160,7 @@ public class CombatTests
     public void JoystickMovesTheHeroWhileHeldAndTheSpellButtonsShowTheirIcons()
     {
         var game = PlayFirstChapter(ToMainMenu());
-        Assert.Equal(2, SpellButtons().Count);
+        Assert.Equal(4, SpellButtons().Count); // Ryan's three skills and the shoot button
         Assert.True(Until(() => SpellButtons().All(b => Field<UnityEngine.UI.Image>(b, "imageSpellIcon").sprite != null)), "a spell button shows no icon");
 
         var from = Hero.Position;
