@@ -39,7 +39,7 @@ public class HeroesInventoryTests
     private static string NameAndLevel(ItemUISlotHero slot) => Text(slot, "txtName") + " " + Text(slot, "txtLevel");
 
     // A hero's details, opened by tapping its slot in the roster.
-    private static HeroSelectionWindow Details(ListHeroWindow roster, string name)
+    internal static HeroSelectionWindow Details(ListHeroWindow roster, string name)
     {
         Tap(Slots(roster, "posContainHeroUnlock").First(s => Text(s, "txtName") == name).GetComponent<Button>());
         return Shown<HeroSelectionWindow>(w => w.IsVisible);
@@ -48,7 +48,7 @@ public class HeroesInventoryTests
     // A tab of the details: 0 info, 1 inventory, 2 upgrade, 3 skills.
     private static T Tab<T>(HeroSelectionWindow details, int index) where T : BasePanel
     {
-        Tap(Field<List<LeanToggle>>(details, "listToggleTab")[index].GetComponent<LeanButton>());
+        Tap(Field<List<LeanToggle>>(details, "listToggleTab")[index].GetComponent<Button>());
         return Shown<T>();
     }
 
