@@ -3,11 +3,14 @@ using System.Collections.Generic;
 using System.Linq;
 using CombatSystem.Content;
 using CombatSystem.Core;
+using CombatSystem.GamePlay;
 using Doozy.Runtime.UIManager.Components;
 using Doozy.Runtime.UIManager.Containers;
 using Game.UI;
 using GameServer;
+using Lean.Gui;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 using static TestHost;
 using Button = UnityEngine.UI.Button;
@@ -266,29 +269,145 @@ public class RentingTutorialTests
         Assert.IsNotType<Tutorial2>(tut.CurTutActive);
     }
 
-    // ---- T3: a main-menu guide (heroes) is shown and advanced by the player's taps ----
+    // ---- T2: played as its steps ask, the skip never tapped: each hint moves on when the player does what it says, the
+    // gate lets the hero through once the floor is cleared, the next floor is won, the reward shows and the main menu opens ----
+
+    // The hint of the step that shows now: its mask, with that text.
+    private static bool Hint(E_TutMask mask, string text)
+    {
+        var tut = TutorialSystem.Instance.UITutorial.dicTuts[mask];
+        return tut.gameObject.activeSelf && tut.txtDesc.text == text;
+    }
+
+    // A finger pressed on a control and lifted, each in a frame of its own, while the screen takes input.
+    private static void Press(Component control)
+    {
+        Assert.True(Until(() => EventSystem.current != null), "the screen takes no input");
+        var finger = new PointerEventData(EventSystem.current) { position = control.transform.position };
+        EventSystem.current.Press(control.gameObject, finger);
+        EngineLoop.RunFrame();
+        EventSystem.current.Release(finger);
+        EngineLoop.RunFrame();
+    }
+
+    // A tap anywhere, once the screen takes input.
+    private static void TapScreen()
+    {
+        Assert.True(Until(() => EventSystem.current != null), "the screen takes no input");
+        Input.SetMouseButton(0, true);
+        EngineLoop.RunFrame();
+        Input.SetMouseButton(0, false);
+        EngineLoop.RunFrame();
+    }
 
     [Fact]
-    public void HeroGuideIsShownAndAdvanced()
+    public void FirstBattlePlayedAsItsStepsAskEndsThroughTheGateAndOpensTheMainMenu()
     {
-        TestHost.Server.NewPlayer(PetopiaExtentions.DeviceID, null).game_feature_unlocked.Add(5); // heroes unlocked
+        // As the start goes but for its skips: guest login, accept and tap to play; the intro video plays to its end.
+        Start.Scenes.Install();
+        UnityEngine.SceneManagement.SceneManager.LoadScene(nameof(SceneNameType.BeforeSplash));
+        var login = Shown<LoginPanel>();
+        Tap(Field<Button>(login, "btnLoginAsGuest"));
+        Tap(Field<Button>(Field<GuestNoticePanel>(login, "panelGuestNotice"), "btnAccept"));
+        Tap(Field<Button>(Shown<TapToPlayPanel>(), "btnTapToPlay"));
+        var tut = TutorialSystem.Instance;
+
+        Assert.True(Until(() => Hint(E_TutMask.Cirle_right, "Hold a direction button to move your hero"), 60), "no move step");
+        var hud = CombatTests.Hud;
+        Press(hud.MoveJoystick.transform.GetChild(0)); // the stick's background
+        Assert.False(Hint(E_TutMask.Cirle_right, "Hold a direction button to move your hero"));
+        Assert.Empty(CombatTests.Monsters());
+        Assert.True(CombatTests.WalkTo(tut.TriggerPos.position, () => Hint(E_TutMask.Cirle_left, "Tap to shoot enemies")), "the monsters did not come");
+        Press(hud.ShootJoystick);
+
+        // Each skill step comes with the next wave and stills the screen until its hint shows.
+        foreach (var (button, skill, text) in new[] {
+            (hud.WeaponJoystick, "Grenade", "When activated, it throws a bomb that deals 200% damage to enemies caught in the explosion"),
+            (hud.Skill1Joystick, "Fury Dash", "Fury Dash: Dash moves in the target direction and creates a streak of fire"),
+            (hud.UltimateSkillJoystic, "Super Hero Landing", "Super Hero Landing: Creates an explosion that knocks out nearby enemies and increase in movement speed") })
+        {
+            Assert.True(CombatTests.Fight(() => EventSystem.current == null), "no wave for " + skill);
+            Assert.True(Until(() => Hint(E_TutMask.Cirle_left, text)), "no step for " + skill);
+            Assert.Equal(skill, button.Spell.SpellData.Name);
+            Press(button);
+        }
+
+        Assert.True(CombatTests.Fight(() => Hint(E_TutMask.Rect_bottom, "Move to gate to go next level")), "the floor was not cleared");
+        TapScreen();
+        var gate = MapController.Instance.ExitGate.ExitPoint.position;
+        Assert.True(CombatTests.WalkTo(gate, () => Hint(E_TutMask.Rect_bottom, "Defeat  all enemies to clear the campaign")), "no second floor");
+        TapScreen();
+        Assert.True(tut.IsCompleteTut(E_Tutorial.Tutorial2));
+        Assert.True(CombatTests.Fight(() => MapController.Instance.ExitGate.IsOpen), "the second floor was not cleared");
+        Assert.True(CombatTests.WalkTo(gate, () => Visible<RewardHeroWindow>()), "the gate gave no reward");
+
+        var reward = Shown<RewardHeroWindow>();
+        Assert.Equal("Ryan", Text(reward, "txtName"));
+        Assert.True(Until(() => reward.CanClose));
+        Tap(Field<Button>(reward, "btnClose"));
+        Assert.True(Until(Start.Program.MainMenuOpen, 60), "the main menu did not open");
+        Assert.True(Until(() => tut.UITutorial.campaignFeatureTut.activeSelf), "the campaign guide did not show");
+        Assert.Equal(new[] { 1, 2 }, LocalSaveManager.GetInstance().LoadData<UserTutorialSavedData>("user_tutorial_key").tutIds);
+    }
+
+    // ---- T3: the hero guide runs by the player's taps to its saved end; then the adventure guide leads to Adventure ----
+
+    [Fact]
+    public void HeroGuideRunsToItsSavedEndAndTheAdventureGuideOpensAdventure()
+    {
         Saved(E_Tutorial.Tutorial1, E_Tutorial.Tutorial2, E_Tutorial.Tutorial3);
+        LoginAsGuest();
+        lock (TestHost.Server) TestHost.Server.DungeonProgress[(Me.id, 1)] = (10, 0); // the jungle cleared: heroes and adventures unlocked
         var menu = ToMainMenu(ignoreTutorial: false);
-        var ui = TutorialSystem.Instance.UITutorial;
+        var tut = TutorialSystem.Instance;
+        var ui = tut.UITutorial;
         Assert.True(Until(() => ui.heroIconFeatureTut.activeSelf), "the hero guide did not show");
-        Assert.IsType<Tutorial4>(TutorialSystem.Instance.CurTutActive);
+        Assert.IsType<Tutorial4>(tut.CurTutActive);
 
         Tap(ui.bgr);
-        var mask = ui.dicTuts[E_TutMask.Rect_top_right];
         Assert.False(ui.heroIconFeatureTut.activeSelf);
-        Assert.True(mask.gameObject.activeSelf);
-        Assert.Equal("Unlock the Hero feature", mask.txtDesc.text);
-        Assert.True(mask.txtOption.activeSelf);
-        Assert.Equal(2, TutorialSystem.Instance.CurStep());
+        Assert.True(Hint(E_TutMask.Rect_top_right, "Unlock the Hero feature"));
+        Assert.True(ui.dicTuts[E_TutMask.Rect_top_right].txtOption.activeSelf);
 
         Tap(menu.btnHeroes);
-        Assert.False(mask.gameObject.activeSelf);
-        Assert.False(ui.hand.activeSelf);
-        Assert.False(TutorialSystem.Instance.IsCompleteTut(E_Tutorial.Tutorial4));
+        Assert.False(Hint(E_TutMask.Rect_top_right, "Unlock the Hero feature"));
+        var roster = Shown<ListHeroWindow>();
+        var details = HeroesInventoryTests.Details(roster, "Ryan");
+        Assert.True(Until(() => Hint(E_TutMask.Rect_top_left, "Upgrade Hero to increase Power")), "no upgrade step");
+        Tap(details.PosToggleUpgradeHero.GetComponent<Button>());
+        Assert.True(Until(() => Hint(E_TutMask.Rect_top_left, "Tap to level up Hero")), "no level-up step");
+        Tap(Field<LeanButton>(Shown<HeroUpgradeSheet>(), "btnLevelUp"));
+        Assert.True(Until(() => TestHost.Server.HeroesOf(Me).Single(h => h.ingame_id == 101001).level == 2), "the hero did not level up");
+        Assert.True(Until(() => Hint(E_TutMask.Rect_top_left, "Hero Inventory")), "no inventory step");
+        Tap(details.PosToggleInventory.GetComponent<Button>());
+        Assert.True(Until(() => Hint(E_TutMask.Rect_top_left, "Equip new item to increase Power")), "no equip step");
+        Tap(Shown<HeroInventorySheet>().SecondEquip);
+        Assert.True(Until(() => tut.IsCompleteTut(E_Tutorial.Tutorial4)), "the hero guide did not end");
+        Assert.Equal(new[] { 1, 2, 3, 4 }, LocalSaveManager.GetInstance().LoadData<UserTutorialSavedData>("user_tutorial_key").tutIds);
+
+        // Back on the main menu, the adventure guide points at Adventure, which opens.
+        Tap(Field<Button>(details, "buttonClose"));
+        Tap(Field<Button>(roster, "buttonClose"));
+        Assert.True(Until(() => ui.adventureFeatureTut.activeSelf), "the adventure guide did not show");
+        Tap(ui.bgr);
+        Assert.True(Hint(E_TutMask.Rect_top_left, "Adventure"));
+        Tap(menu.btnAdventure);
+        Assert.False(Hint(E_TutMask.Rect_top_left, "Adventure"));
+        Shown<AdventureWindow>();
+    }
+
+    // Before the jungle is cleared Adventure stays locked, and its guide does not point at it.
+    [Fact]
+    public void AdventureGuideWaitsUntilAdventureOpens()
+    {
+        Saved(E_Tutorial.Tutorial1, E_Tutorial.Tutorial2, E_Tutorial.Tutorial3, E_Tutorial.Tutorial4);
+        LoginAsGuest();
+        lock (TestHost.Server) TestHost.Server.DungeonProgress[(Me.id, 1)] = (9, 0);
+        var menu = ToMainMenu(ignoreTutorial: false);
+        EngineLoop.RunFrames(10);
+        Assert.False(TutorialSystem.Instance.UITutorial.adventureFeatureTut.activeSelf);
+        Tap(menu.btnAdventure);
+        EngineLoop.RunFrames(10);
+        Assert.False(Visible<AdventureWindow>());
     }
 }
