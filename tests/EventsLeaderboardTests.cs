@@ -134,7 +134,7 @@ public class EventsLeaderboardTests
         int gems = Me.gem;
         Tap(Field<Button>(popup, "buttonClaim"));
         Shown<RewardCollectedPopup>();
-        Assert.Equal(gems + 100, Me.gem);
+        Assert.Equal((gems + 100, 10), (Me.gem, Me.GuildTrophy)); // the second rank's gems and trophies
         Assert.Contains("wb-personal:" + jack, Me.Claimed);
     }
 
@@ -164,7 +164,7 @@ public class EventsLeaderboardTests
         int gems = Me.gem;
         Tap(Field<Button>(popup, "buttonClaim"));
         Shown<RewardCollectedPopup>();
-        Assert.Equal(gems + 50, Me.gem);
+        Assert.Equal((gems + 50, 5), (Me.gem, Me.GuildTrophy)); // the second rank's gems and trophies
         Assert.Contains("event:" + PlayRoutes.MonsterEventId, Me.Claimed);
     }
 

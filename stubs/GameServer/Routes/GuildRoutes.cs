@@ -395,6 +395,7 @@ namespace GameServer
                 var mine = WbPersonal(s, boss).FirstOrDefault(x => (int)x["user_id"] == q.Player.id) ?? throw ApiError.Bad("You have not fought this boss");
                 if (!q.Player.Claimed.Add("wb-personal:" + boss)) throw ApiError.Bad("This reward is already claimed");
                 s.Give(q.Player, Items.Gem, (int)mine["rank"] == 1 ? 300 : 100);
+                s.Give(q.Player, Items.GuildTrophy, (int)mine["reward"]["trophies"]);
                 return true;
             });
             r.Post("/v1/world-boss/reward/guild/claim", q =>

@@ -246,7 +246,9 @@ namespace GameServer
                 var rank = MonsterRanks(s, q.Str("event_id")).FirstOrDefault(x => (int)x["user_id"] == q.Player.id) ?? throw ApiError.Bad("You have not joined this event");
                 if ((int)rank["extra_data"]["monster_defeated"]["killed"] == 0) throw ApiError.Bad("Defeat a monster first");
                 if (!q.Player.Claimed.Add("event:" + MonsterEventId)) throw ApiError.Bad("This event reward is already claimed");
-                s.Give(q.Player, Items.Gem, MonsterRewards[Math.Min((int)rank["rank"], MonsterRewards.Length) - 1].gems);
+                var reward = MonsterRewards[Math.Min((int)rank["rank"], MonsterRewards.Length) - 1];
+                s.Give(q.Player, Items.Gem, reward.gems);
+                s.Give(q.Player, Items.GuildTrophy, reward.trophies);
                 rank["claimed"] = true;
                 return rank;
             });
