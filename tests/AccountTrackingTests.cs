@@ -34,7 +34,7 @@ public class AccountTrackingTests
     {
         var panel = OpenProfile(ToMainMenu(miraiId: "ann@account.test"));
         var name = Field<TMP_InputField>(panel, "ipfUserName");
-        var before = Me.name;
+        var before = Me.DisplayName;
         Assert.Equal(before, name.text);
         Assert.StartsWith("Mirai ID: ", Text(panel, "txtMiraiId"));
         Assert.False(Field<Button>(panel, "btnConnectMiraiId").gameObject.activeInHierarchy);

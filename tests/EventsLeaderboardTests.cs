@@ -196,11 +196,11 @@ public class EventsLeaderboardTests
 
     // ---- the way there ----
 
-    // Another player of that name.
+    // Another player, renamed so in his game (the profile panel sets the nickname).
     private static GameServer.Player Other(string name)
     {
         var p = Server.NewPlayer(null, null);
-        p.name = p.extra_data.nickname = name;
+        p.extra_data.nickname = name;
         return p;
     }
 

@@ -202,7 +202,6 @@ namespace GameServer
         public Player NewPlayer(string deviceId, string miraiToken)
         {
             var p = new Player { id = NewId(), guest_id = deviceId, MiraiToken = miraiToken, gold = 2000, gem = 200, energy = 100 };
-            p.name = $"User {p.id}";
             p.last_update_energy = (int)Now;
             p.upgrade_material = new PlayerMaterials { hero = 5, weapon = 5, equipment = 5 };
             p.boxes.Add(new PlayerBox { id = 701001, amount = 1 });
