@@ -268,15 +268,23 @@ public class GuildTests
     {
         string guild = GuildMadeBy("ann@petopia.io", "Dragon Riders");
         As("ann@petopia.io", () => Wait(APIManager.Data.GuildViewModel.DonateGuild(guild, "402001", 10)));
-        Tap(Field<Button>(Field<GuildOfficeDetail>(Office(Hub("ann@petopia.io")), "guildOfficeDetail"), "buttonGuildQuest"));
-        var quests = Shown<GuildQuestWindow>();
-        GuildQuestViewItem donate = null;
-        Assert.True(Until(() => (donate = Cells<GuildQuestViewItem>(quests).FirstOrDefault(q => Text(q, "textTitle") == "Donate to your guild")) != null), Dump());
+        var donate = DonateQuest("ann@petopia.io");
         int gems = Me.gem;
         Tap(Field<Button>(Field<UltimateButton>(donate, "button"), "button"));
 
         Assert.True(Until(() => Me.gem == gems + 30), Dump());
         Assert.Equal(1 + 5, Server.Guilds[guild].trophy);
+    }
+
+    // G8: before donating today, the donate quest's Go To leads to the guild (not to a shop).
+    [Fact]
+    public void DonateQuestLeadsToTheGuild()
+    {
+        GuildMadeBy("ann@petopia.io", "Dragon Riders");
+        Tap(Field<Button>(Field<UltimateButton>(DonateQuest("ann@petopia.io"), "button"), "button"));
+
+        Assert.True(Until(() => !Visible<GuildQuestWindow>() && !Start.Player.Covered()), Dump()); // what it leads to has loaded
+        Assert.True(Visible<GuildWindow>() && !Visible<EnergyPurchaseWindow>(), Dump());
     }
 
     // G10: the season window's leaderboard ranks the guilds by the trophies the game server holds, not by their members.
@@ -435,6 +443,16 @@ public class GuildTests
         var detail = Field<GuildOfficeDetail>(office, "guildOfficeDetail");
         Assert.True(Until(() => Texts(detail).Contains(GuildTech.MyGuild.Data.name)), "no office " + Dump());
         return office;
+    }
+
+    // The office's quest button: the quest window's donate quest.
+    private GuildQuestViewItem DonateQuest(string miraiId)
+    {
+        Tap(Field<Button>(Field<GuildOfficeDetail>(Office(Hub(miraiId)), "guildOfficeDetail"), "buttonGuildQuest"));
+        var quests = Shown<GuildQuestWindow>();
+        GuildQuestViewItem donate = null;
+        Assert.True(Until(() => (donate = Cells<GuildQuestViewItem>(quests).FirstOrDefault(q => Text(q, "textTitle") == "Donate to your guild")) != null), Dump());
+        return donate;
     }
 
     // The office's boss button: the boss window with the boss's cell.

@@ -191,7 +191,7 @@ namespace GameServer
                         {
                             ["id"] = x.id, ["quest_id"] = x.id, ["description_vi"] = x.text, ["description_eng"] = x.text, ["item_id"] = Items.Gem.ToString(), ["item_value"] = 30, ["item_rarity"] = 0,
                             ["equipment_id"] = "", ["equipment_value"] = 0, ["equipment_rarity"] = 0, ["quantity"] = x.quantity, ["trophies"] = 5, ["event_quantity"] = x.quantity,
-                            ["ingame_event"] = x.id, ["data_event"] = "guild", ["type"] = "Energy",
+                            ["ingame_event"] = x.id, ["data_event"] = "guild", ["type"] = "Guild",
                         },
                     };
                 }));
