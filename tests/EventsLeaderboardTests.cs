@@ -213,7 +213,7 @@ public class EventsLeaderboardTests
     }
 
     // The header bar's back button.
-    private static void Back() => Tap(Field<HeaderBarComponent>(Shown<HeaderBarPanel>(), "headerBarComponent").BtnBack);
+    internal static void Back() => Tap(Field<HeaderBarComponent>(Shown<HeaderBarPanel>(), "headerBarComponent").BtnBack);
 
     // Another player who has joined the monster-defeat event and felled that many slimes.
     private static void Hunter(string name, int kills)

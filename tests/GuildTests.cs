@@ -287,6 +287,47 @@ public class GuildTests
         Assert.True(Visible<GuildWindow>() && !Visible<EnergyPurchaseWindow>(), Dump());
     }
 
+    // E5: once the world boss and guild seasons have ended, a guild master claims his own world boss reward, then his
+    // guild's from the guilds' ranking (the game server gives him the gems, and the trophies to him and to his guild,
+    // once); then the season window's overview ends the guild season: its popup ranks the guilds by those trophies.
+    [Fact]
+    public void MasterClaimsTheWorldBossRewardsThenEndsTheGuildSeason()
+    {
+        string guild = GuildMadeBy("ann@petopia.io", "Dragon Riders");
+        GuildMadeBy("cid@petopia.io", "Sea Wolves");
+        Server.EventsEnd = Server.SeasonEnd = GameServer.ServerState.Now - 1;
+        var menu = ToMainMenu(miraiId: "ann@petopia.io");
+        int jack = Server.WorldBosses.Single(b => b.name == "Jack").id;
+        Server.WorldBossDamage[jack] = new Dictionary<int, (int, int)> { [Me.id] = (5000, Server.HeroesOf(Me).First().id) };
+        Tap(Field<Button>(Field<WorldBossButton>(menu, "buttonWorldBoss"), "button"));
+        var popup = Shown<EventLeaderboardRewardPopup>();
+        Assert.Equal("Claim (2)", Text(popup, "textClaim")); // his reward and his guild's
+        Tap(Field<Button>(popup, "buttonClaim"));
+        Tap(Field<Button>(Shown<RewardCollectedPopup>(), "btnClose"));
+        Tap(Field<Button>(Shown<TrophyRewardPopup>(), "btnClose"));
+
+        Assert.True(Until(() => popup.IsVisible && Text(popup, "textSubtitle") == "Guild Ranking Reward"), Dump());
+        Assert.Equal(("Dragon Riders", "1", "Claim (1)"), (Text(popup, "textTargetName"), Text(popup, "textRank"), Text(popup, "textClaim")));
+        var rows = Field<Transform>(popup, "contentHolder").GetComponentInChildren<WorldBossGuildLeaderboardScrollView>().Parameters.Content;
+        Assert.True(Until(() => Cells<WorldBossLeaderboardBrowserItem>(rows).Select(r => Text(r, "textGuildName")).SequenceEqual(new[] { "Dragon Riders" })), Dump());
+        Tap(Field<Button>(popup, "buttonClaim"));
+        Tap(Field<Button>(Shown<TrophyRewardPopup>(), "btnClose"));
+        Assert.Contains("wb-guild:" + jack, Me.Claimed);
+        Assert.Equal((30 + 30, 30 + 30), (Server.Guilds[guild].trophy, Me.GuildTrophy)); // the first rank's, his and his guild's
+
+        EventsLeaderboardTests.Back(); // from the world boss window under the popups
+        var season = Field<ButtonGuildSeason>(Shown<MainMenuWindow>(), "panelGuildSeason");
+        Assert.True(Until(() => Field<GameObject>(season, "objHolderEndSeason").activeSelf), "the season does not end");
+        Tap(Field<Lean.Gui.LeanButton>(season, "btnClick"));
+        Tap(Shown<OverviewGuildSeasonPanel>().transform.Find("btnEndSeason").GetComponent<Lean.Gui.LeanButton>());
+        Assert.True(Until(() => popup.IsVisible && Text(popup, "textClaim") == "Close"), Dump());
+        rows = Field<Transform>(popup, "contentHolder").GetComponentInChildren<EnhancedUI.EnhancedScroller.EnhancedScroller>().Container;
+        Assert.True(Until(() => Cells<ItemUIGuildSeasonEndRow>(rows).Select(r => (Text(r, "txtGuildName"), Text(r, "txtGuildTrophy"))).SequenceEqual(new[] { ("Dragon Riders", "60"), ("Sea Wolves", "0") })), Dump());
+        Assert.True(Until(() => Text(popup, "textTargetName") == "Dragon Riders"), Dump());
+        Assert.Equal(("Guild Season 1", "1"), (Text(popup, "textTitle"), Text(popup, "textRank")));
+        Assert.False(Field<GameObject>(popup, "trophiesReward").activeSelf); // no longer the world boss popup's
+    }
+
     // G10: the season window's leaderboard ranks the guilds by the trophies the game server holds, not by their members.
     [Fact]
     public void SeasonLeaderboardRanksGuildsByTrophies()

@@ -13,6 +13,8 @@ namespace GameServer
         // Join requests the master answered: (guild, player) -> accepted, and when; players kicked per guild.
         public readonly Dictionary<(string guild, int user), (bool accepted, long at)> JoinAnswers = new Dictionary<(string, int), (bool, long)>();
         public readonly HashSet<(string guild, int user)> Kicked = new HashSet<(string, int)>();
+        // When the guild season starts and ends; a test may end it sooner.
+        public long SeasonStart = TodayStart - 7 * 86400, SeasonEnd = TodayStart + 21 * 86400;
     }
 
     // The guilds are Mirai's (one backend, Mirai.GuildTechServer): a guild's name and master, its members (the players
@@ -278,7 +280,7 @@ namespace GameServer
             // ---- guild seasons: guilds ranked by trophies, players by the trophies they brought ----
             r.Get("/v1/guild-season", q => new JArray(new JObject
             {
-                ["id"] = 1, ["time_start"] = DateTime.UtcNow.Date.AddDays(-7), ["time_end"] = DateTime.UtcNow.Date.AddDays(21), ["description"] = "Bring trophies to your guild.",
+                ["id"] = 1, ["time_start"] = DateTimeOffset.FromUnixTimeSeconds(s.SeasonStart).UtcDateTime, ["time_end"] = DateTimeOffset.FromUnixTimeSeconds(s.SeasonEnd).UtcDateTime, ["description"] = "Bring trophies to your guild.",
                 ["name"] = "Season 1", ["reward_fiat"] = 100, ["leaderboard_id"] = SeasonBoard,
             }));
             r.Get("/v1/guild-season/{seasonId}/leaderboard", q =>

@@ -45,6 +45,7 @@ public class EventLeaderboardRewardPopup : AWindowController<EventLeaderboardRew
     private int currentPage = 1;
     private int maxPages = 1;
     private bool isClaiming;
+    private string layoutClaimText;
 
     private IEventLeaderboardRewardPopupController Controller => Properties?.controller;
 
@@ -77,6 +78,13 @@ public class EventLeaderboardRewardPopup : AWindowController<EventLeaderboardRew
         textTitle.text = data?.Title ?? "";
         textSubtitle.text = data?.Subtitle ?? "";
         textTableTitle.text = data?.TableTitle ?? "";
+        // What an earlier event showed goes: each controller sets only what its own event has.
+        layoutClaimText ??= textClaim.text;
+        SetClaimButtonText(layoutClaimText);
+        SetRankComponent(0);
+        SetTextCurrentTargetName(null);
+        ShowTrophiesRewards(false);
+        ShowCurrentRewardedItem(null);
         if (Controller == null) return;
         Controller.Delegate = this;
         try
