@@ -115,7 +115,7 @@ public class CombatContentTests
     [InlineData(101004, "BodyShield", new[] { "BufenoSkill01", "BufenoSkill02", "BufenoSkill03" })]
     [InlineData(101005, "BaseStackBuffPassiveSpell", new[] { "CackingSpikeSpell", "CackingSkill04" })]
     [InlineData(101006, "FireBall", new[] { "FireFoxDash", "FirefoxSkill2", "FirefoxSkill2_New" })]
-    [InlineData(101007, "ShockBall", new[] { "LySkill1", "LySkill2", "LySkill3" })]
+    [InlineData(103001, "ShockBall", new[] { "LySkill1", "LySkill2", "LySkill3" })]
     [InlineData(101008, "IceBall", new[] { "LunaSkill1", "LunaSkill2", "LunaSkill3" })]
     [InlineData(101009, "PoisonBall", new[] { "BomeGranadeSkill2", "BomeGranadeSkill3" })]
     public void EveryHeroCastsHisOwnSkills(int hero, string passive, string[] classes)

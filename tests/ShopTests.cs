@@ -83,6 +83,7 @@ public class ShopTests
 
         var reward = Shown<RewardCollectedPopup>();
         Assert.Contains("500", Texts(reward));
+        Assert.Contains("Ly", Texts(reward)); // hero 103001, as the content tables hold her
         Assert.Equal(gems + 500, Me.gem);
         Assert.Equal(1, TestHost.Server.Purchases[(Me.id, "beginer_pack")]);
         Assert.True(Until(() => Cells(shop).All(c => c.ShopItemId != "beginer_pack")));
