@@ -136,7 +136,7 @@ public class EventsLeaderboardTests
         int gems = Me.gem;
         Tap(Field<Button>(popup, "buttonClaim"));
         Shown<RewardCollectedPopup>();
-        Assert.Equal(gems + 100, Me.gem);
+        Assert.Equal((gems + 100, 10), (Me.gem, Me.GuildTrophy)); // the second rank's gems and trophies
         Assert.Contains("wb-personal:" + jack, Me.Claimed);
     }
 
@@ -166,7 +166,7 @@ public class EventsLeaderboardTests
         int gems = Me.gem;
         Tap(Field<Button>(popup, "buttonClaim"));
         Shown<RewardCollectedPopup>();
-        Assert.Equal(gems + 50, Me.gem);
+        Assert.Equal((gems + 50, 5), (Me.gem, Me.GuildTrophy)); // the second rank's gems and trophies
         Assert.Contains("event:" + PlayRoutes.MonsterEventId, Me.Claimed);
     }
 
@@ -198,11 +198,11 @@ public class EventsLeaderboardTests
 
     // ---- the way there ----
 
-    // Another player of that name.
+    // Another player, renamed so in his game (the profile panel sets the nickname).
     private static GameServer.Player Other(string name)
     {
         var p = Server.NewPlayer(null, null);
-        p.name = p.extra_data.nickname = name;
+        p.extra_data.nickname = name;
         return p;
     }
 
@@ -215,7 +215,7 @@ public class EventsLeaderboardTests
     }
 
     // The header bar's back button.
-    private static void Back() => Tap(Field<HeaderBarComponent>(Shown<HeaderBarPanel>(), "headerBarComponent").BtnBack);
+    internal static void Back() => Tap(Field<HeaderBarComponent>(Shown<HeaderBarPanel>(), "headerBarComponent").BtnBack);
 
     // Another player who has joined the monster-defeat event and felled that many slimes.
     private static void Hunter(string name, int kills)

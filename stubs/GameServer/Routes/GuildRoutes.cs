@@ -13,6 +13,8 @@ namespace GameServer
         // Join requests the master answered: (guild, player) -> accepted, and when; players kicked per guild.
         public readonly Dictionary<(string guild, int user), (bool accepted, long at)> JoinAnswers = new Dictionary<(string, int), (bool, long)>();
         public readonly HashSet<(string guild, int user)> Kicked = new HashSet<(string, int)>();
+        // When the guild season starts and ends; a test may end it sooner.
+        public long SeasonStart = TodayStart - 7 * 86400, SeasonEnd = TodayStart + 21 * 86400;
     }
 
     // The guilds are Mirai's (one backend, Mirai.GuildTechServer): a guild's name and master, its members (the players
@@ -191,7 +193,7 @@ namespace GameServer
                         {
                             ["id"] = x.id, ["quest_id"] = x.id, ["description_vi"] = x.text, ["description_eng"] = x.text, ["item_id"] = Items.Gem.ToString(), ["item_value"] = 30, ["item_rarity"] = 0,
                             ["equipment_id"] = "", ["equipment_value"] = 0, ["equipment_rarity"] = 0, ["quantity"] = x.quantity, ["trophies"] = 5, ["event_quantity"] = x.quantity,
-                            ["ingame_event"] = x.id, ["data_event"] = "guild", ["type"] = "Energy",
+                            ["ingame_event"] = x.id, ["data_event"] = "guild", ["type"] = "Guild",
                         },
                     };
                 }));
@@ -278,7 +280,7 @@ namespace GameServer
             // ---- guild seasons: guilds ranked by trophies, players by the trophies they brought ----
             r.Get("/v1/guild-season", q => new JArray(new JObject
             {
-                ["id"] = 1, ["time_start"] = DateTime.UtcNow.Date.AddDays(-7), ["time_end"] = DateTime.UtcNow.Date.AddDays(21), ["description"] = "Bring trophies to your guild.",
+                ["id"] = 1, ["time_start"] = DateTimeOffset.FromUnixTimeSeconds(s.SeasonStart).UtcDateTime, ["time_end"] = DateTimeOffset.FromUnixTimeSeconds(s.SeasonEnd).UtcDateTime, ["description"] = "Bring trophies to your guild.",
                 ["name"] = "Season 1", ["reward_fiat"] = 100, ["leaderboard_id"] = SeasonBoard,
             }));
             r.Get("/v1/guild-season/{seasonId}/leaderboard", q =>
@@ -395,6 +397,7 @@ namespace GameServer
                 var mine = WbPersonal(s, boss).FirstOrDefault(x => (int)x["user_id"] == q.Player.id) ?? throw ApiError.Bad("You have not fought this boss");
                 if (!q.Player.Claimed.Add("wb-personal:" + boss)) throw ApiError.Bad("This reward is already claimed");
                 s.Give(q.Player, Items.Gem, (int)mine["rank"] == 1 ? 300 : 100);
+                s.Give(q.Player, Items.GuildTrophy, (int)mine["reward"]["trophies"]);
                 return true;
             });
             r.Post("/v1/world-boss/reward/guild/claim", q =>
