@@ -202,6 +202,7 @@ namespace GameServer
         public Player NewPlayer(string deviceId, string miraiToken)
         {
             var p = new Player { id = NewId(), guest_id = deviceId, MiraiToken = miraiToken, gold = 2000, gem = 200, energy = 100 };
+            p.name = $"User {p.id}";
             p.last_update_energy = (int)Now;
             p.upgrade_material = new PlayerMaterials { hero = 5, weapon = 5, equipment = 5 };
             p.boxes.Add(new PlayerBox { id = 701001, amount = 1 });
@@ -319,7 +320,7 @@ namespace GameServer
 
         public JObject UserCard(Player p) => new JObject
         {
-            ["id"] = p.id, ["name"] = p.name, ["mirai_id"] = p.mirai_id,
+            ["id"] = p.id, ["name"] = p.DisplayName, ["mirai_id"] = p.mirai_id,
             ["extra_data"] = new JObject
             {
                 ["nickname"] = p.extra_data.nickname, ["avatar_code"] = p.extra_data.avatar_code, ["leaderboard_intro"] = p.extra_data.leaderboard_intro,
@@ -347,13 +348,13 @@ namespace GameServer
             return new JObject { ["offset"] = offset, ["limit"] = limit, ["total"] = list.Count, ["data"] = new JArray(list.Skip(offset).Take(limit).Select(map)) };
         }
 
-        // A leaderboard row's user part: {id, name, extra_data{nickname, avatar_code, leaderboard_intro}}.
+        // A leaderboard row's user part: {id, name (the name the player goes by), extra_data{nickname, avatar_code, leaderboard_intro}}.
         public JObject RankUser(int userId)
         {
             var p = Players.TryGetValue(userId, out var found) ? found : null;
             return new JObject
             {
-                ["id"] = userId, ["name"] = p?.name,
+                ["id"] = userId, ["name"] = p?.DisplayName,
                 ["extra_data"] = new JObject { ["nickname"] = p?.extra_data.nickname, ["avatar_code"] = p?.extra_data.avatar_code, ["leaderboard_intro"] = p?.extra_data.leaderboard_intro },
             };
         }

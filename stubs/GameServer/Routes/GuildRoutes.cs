@@ -517,7 +517,7 @@ namespace GameServer
         private static JObject ActivityRow(ServerState s, int rank, int trophy, GuildRecord g, Player p) => new JObject
         {
             ["id"] = p?.id ?? 0, ["rank"] = rank, ["trophy"] = trophy, ["guild"] = new JObject { ["name"] = g.name, ["id"] = g.id },
-            ["user"] = p == null ? null : new JObject { ["id"] = p.id, ["name"] = p.name, ["mirai_id"] = p.mirai_id, ["extra_data"] = JObject.FromObject(p.extra_data) },
+            ["user"] = p == null ? null : new JObject { ["id"] = p.id, ["name"] = p.DisplayName, ["mirai_id"] = p.mirai_id, ["extra_data"] = JObject.FromObject(p.extra_data) },
         };
 
         private static (int id, string name, int hp, int order) WorldBoss(ServerState s, int id)
