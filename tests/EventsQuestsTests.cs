@@ -275,7 +275,7 @@ public class EventsQuestsTests
     public void EventShopItemsAreBought()
     {
         var menu = ToMainMenu();
-        Me.extra_data.envelope = 10; // the player's envelopes, as the server holds them
+        Me.extra_data.envelope = 25; // the player's envelopes, as the server holds them
         var panel = Field<PanelMysticalShop>(menu, "panelMysticalShop");
         Assert.True(Until(() => Text(panel, "txtTime") != "")); // its countdown shows once the shop's data came
         Tap(panel.transform.Find("button").GetComponent<UnityEngine.UI.Button>());
@@ -297,15 +297,24 @@ public class EventsQuestsTests
         Tap(lunarPanel.transform.Find("button").GetComponent<UnityEngine.UI.Button>());
         Tap(Shown<LunarEventTriggerPopup>().transform.Find("btnClose").GetComponent<UnityEngine.UI.Button>());
         var lunar = Shown<LunarEventShopPopup>();
-        Assert.Equal("10", Text(lunar, "txtToken"));
+        Assert.Equal("25", Text(lunar, "txtToken"));
         Assert.True(Until(() => lunar.GetComponentsInChildren<ItemUISpecialShopEvent>().Length == 10));
         Tap(Field<Lean.Gui.LeanButton>(lunar.GetComponentsInChildren<ItemUISpecialShopEvent>()[0], "btnBuy"));
         Tap(Field<UnityEngine.UI.Button>(Shown<RewardCollectedPopup>(), "btnClose"));
-        Assert.Equal(5, Me.extra_data.envelope);
-        Assert.True(Until(() => Text(lunar, "txtToken") == "5"));
+        Assert.Equal(20, Me.extra_data.envelope);
+        Assert.True(Until(() => Text(lunar, "txtToken") == "20"));
         // Its pager's next page holds the last two of the twelve items.
         Tap(Field<Lean.Gui.LeanButton>(Field<PageUIComponent>(lunar, "pageComponent"), "btnNext"));
         Assert.True(Until(() => lunar.GetComponentsInChildren<ItemUISpecialShopEvent>().Select(i => Text(i, "txtPrice")).SequenceEqual(new[] { "55", "60" })));
+        // Its back goes to page 1 again, whose index is the one lit, and l3 is bought there.
+        var pager = Field<PageUIComponent>(lunar, "pageComponent");
+        Tap(Field<Lean.Gui.LeanButton>(pager, "btnBack"));
+        var firstPage = Enumerable.Range(1, 10).Select(i => (5 * i).ToString());
+        Assert.True(Until(() => lunar.GetComponentsInChildren<ItemUISpecialShopEvent>().Select(i => Text(i, "txtPrice")).SequenceEqual(firstPage)));
+        Assert.Equal(new[] { true, false }, pager.GetComponentsInChildren<ItemUIPageIndex>().Select(p => p.myToggle.On));
+        Tap(Field<Lean.Gui.LeanButton>(lunar.GetComponentsInChildren<ItemUISpecialShopEvent>()[2], "btnBuy"));
+        Tap(Field<UnityEngine.UI.Button>(Shown<RewardCollectedPopup>(), "btnClose"));
+        Assert.Equal(5, Me.extra_data.envelope);
 
         // Its guide closes the shop and brings back the event's intro, whose close goes back to the shop.
         Tap(lunar.transform.Find("btnGuide").GetComponent<UnityEngine.UI.Button>());

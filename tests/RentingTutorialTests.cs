@@ -393,7 +393,12 @@ public class RentingTutorialTests
         Assert.True(Hint(E_TutMask.Rect_top_left, "Adventure"));
         Tap(menu.btnAdventure);
         Assert.False(Hint(E_TutMask.Rect_top_left, "Adventure"));
-        Shown<AdventureWindow>();
+        // There it points at the first mode, then at the tower's Challenge, and is saved as complete.
+        var adventure = Shown<AdventureWindow>();
+        Assert.True(Until(() => Hint(E_TutMask.Rect_top_right, "Select adventure mode")), "no mode step");
+        Tap(adventure.GetFirstButtonMode());
+        Assert.True(Until(() => Hint(E_TutMask.Rect_top_left, "Click to play adventure mode")), "no challenge step");
+        Assert.Equal(new[] { 1, 2, 3, 4, 5 }, LocalSaveManager.GetInstance().LoadData<UserTutorialSavedData>("user_tutorial_key").tutIds);
     }
 
     // Before the jungle is cleared Adventure stays locked, and its guide does not point at it.

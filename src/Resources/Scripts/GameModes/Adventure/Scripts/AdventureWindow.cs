@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Cysharp.Threading.Tasks;
 using LevelEditor.Core;
 using TMPro;
 using UnityEngine;
@@ -40,7 +41,7 @@ public class AdventureWindow : BaseMainMenuWindow<AdventureWindowProperties>
         return buttonModes.Count > 0 ? buttonModes[0] : buttonModePrefab;
     }
 
-    protected override void OnSetProperties(AdventureWindowProperties props)
+    protected override async void OnSetProperties(AdventureWindowProperties props)
     {
         buttonModePrefab.gameObject.SetActive(false);
         foreach (var button in buttonModes)
@@ -60,6 +61,10 @@ public class AdventureWindow : BaseMainMenuWindow<AdventureWindowProperties>
             button.onClick.AddListener(() => OnModeClicked(config));
             buttonModes.Add(button);
         }
+
+        await UniTask.DelayFrame(2);
+        if (!TutorialSystem.Instance.IsCompleteTut(E_Tutorial.Tutorial5))
+            TutorialSystem.Instance.ActiveTut(E_Tutorial.Tutorial5, 2);
     }
 
     private async void OnModeClicked(IAdventureConfig config)

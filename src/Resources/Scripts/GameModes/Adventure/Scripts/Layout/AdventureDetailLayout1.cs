@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Cysharp.Threading.Tasks;
 using CombatSystem.Content;
 using CombatSystem.GamePlay;
 using Helper;
@@ -42,7 +43,7 @@ public class AdventureDetailLayout1 : BaseMainMenuWindow<AdventureDetailWindowPr
         floorDetail.onSweepClicked.RemoveListener(OnSweepClicked);
     }
 
-    protected override void OnSetProperties(AdventureDetailWindowProperties props)
+    protected override async void OnSetProperties(AdventureDetailWindowProperties props)
     {
         if (AdventureConfig == null || ContentManager.Instance == null) return;
         var unlockedLevel = Mathf.Max(1, GameViewModel.GetDungeonProgress(AdventureConfig.DungeonID)?.UnlockedLevel ?? 1);
@@ -52,6 +53,10 @@ public class AdventureDetailLayout1 : BaseMainMenuWindow<AdventureDetailWindowPr
         selectedFloor = Mathf.Clamp(unlockedLevel, 1, Mathf.Max(1, floors.Count));
         if (gameObject.activeInHierarchy) SelectFloor(selectedFloor);
         ShowRunResult();
+
+        await UniTask.DelayFrame(2);
+        if (!TutorialSystem.Instance.IsCompleteTut(E_Tutorial.Tutorial5))
+            TutorialSystem.Instance.ActiveTut(E_Tutorial.Tutorial5, 3);
     }
 
     // The floor detail finds its button labels among its shown children: it is filled once the window shows.
