@@ -304,10 +304,10 @@ public class EventsQuestsTests
         Assert.Equal(20, Me.extra_data.envelope);
         Assert.True(Until(() => Text(lunar, "txtToken") == "20"));
         // Its pager's next page holds the last two of the twelve items.
-        Tap(Field<Lean.Gui.LeanButton>(Field<PageUIComponent>(lunar, "pageComponent"), "btnNext"));
+        var pager = Field<PageUIComponent>(lunar, "pageComponent");
+        Tap(Field<Lean.Gui.LeanButton>(pager, "btnNext"));
         Assert.True(Until(() => lunar.GetComponentsInChildren<ItemUISpecialShopEvent>().Select(i => Text(i, "txtPrice")).SequenceEqual(new[] { "55", "60" })));
         // Its back goes to page 1 again, whose index is the one lit, and l3 is bought there.
-        var pager = Field<PageUIComponent>(lunar, "pageComponent");
         Tap(Field<Lean.Gui.LeanButton>(pager, "btnBack"));
         var firstPage = Enumerable.Range(1, 10).Select(i => (5 * i).ToString());
         Assert.True(Until(() => lunar.GetComponentsInChildren<ItemUISpecialShopEvent>().Select(i => Text(i, "txtPrice")).SequenceEqual(firstPage)));
