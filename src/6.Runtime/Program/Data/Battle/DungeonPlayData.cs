@@ -69,7 +69,7 @@ public class DungeonPlayHistoryModel: IDungeonProgress
 
     public int RetryCount
     {
-        get => retryCount.Value;
+        get => retryCount.GetValueOrDefault();
         set => retryCount = value;
     }
 }
