@@ -188,7 +188,14 @@ public static class UIPetopiaExtionsion
                 }
                 default:
                 {
-                    RestfulDataWrapper<object> serverResponse = JsonConvert.DeserializeObject<RestfulDataWrapper<object>>(exception.Content);
+                    RestfulDataWrapper<object> serverResponse = null;
+                    try
+                    {
+                        serverResponse = JsonConvert.DeserializeObject<RestfulDataWrapper<object>>(exception.Content);
+                    }
+                    catch (JsonException)
+                    {
+                    }
 
                     if (serverResponse != null)
                     {
@@ -266,7 +273,7 @@ public static class UIPetopiaExtionsion
             var response = JObject.Parse(message);
             var errorCode1 = response["errorCode"];
             var errorCode2 = response["codeError"];
-            int errorCode = string.IsNullOrEmpty(errorCode1.ToString()) ? (int)errorCode2 : (int)errorCode1;
+            int errorCode = errorCode1 == null || string.IsNullOrEmpty(errorCode1.ToString()) ? (int)errorCode2 : (int)errorCode1;
             message = $"[{errorCode}] {AuthenErrorCode.GetAuthenErrorMessage(errorCode)}";
         }
         catch (Exception ex)
