@@ -115,7 +115,7 @@ public class GuildDonateWindow : AWindowController<GuildDonateWindowProperties>
         else
             amount = 0;
 
-        currentDonateAmount = amount;
+        currentDonateAmount = maxDonateAmount == 0? 0 : Mathf.Clamp(amount, minDonateAmount, maxDonateAmount);
         OnSetDonateAmount(currentDonateAmount);
     }
 
