@@ -72,7 +72,7 @@ namespace CombatSystem.Data
                     {
                         if (int.TryParse(value, out int outputValue))
                         {
-                            type.GetProperty(prop.Name).SetValue(parsed, Enum.ToObject(prop.PropertyType, Convert.ToUInt32(outputValue)));
+                            type.GetProperty(prop.Name).SetValue(parsed, Enum.ToObject(prop.PropertyType, outputValue));
                         }
                         else if (Enum.TryParse(prop.PropertyType, value, out object res))
                         {
@@ -93,7 +93,7 @@ namespace CombatSystem.Data
 
                 }
             }
-            return parseObjects;
+            return parseObjects.Where(o => o != null);
         }
 
         protected string GetValueByFieldName(string fieldName, string[] allFieldNames, string[] values)
@@ -139,7 +139,7 @@ namespace CombatSystem.Data
             }
             else
             {
-                return value.Split(',', ';').Select(float.Parse).ToArray();
+                return value.Split(',', ';').Select(v => float.Parse(v, System.Globalization.CultureInfo.GetCultureInfo("en-US"))).ToArray();
             }
         }
     }
