@@ -153,10 +153,10 @@ public class GuildBossWindow : BaseMainMenuWindow<GuildBossWindowProperties>, IG
       {
          id = data.id,
          bossId = data.extra_data.boss_id,
-         ingameBossCharId= bossData.in_game_guild_boss_i_d,
+         ingameBossCharId= bossData?.in_game_guild_boss_i_d ?? default,
          bossName = dungeonConfig?.Name ?? "",
          inGameGuildBossCampaignId = data.dungeon_id,
-         bossBannerImageUrl = bossData.boss_banner,
+         bossBannerImageUrl = bossData?.boss_banner ?? default,
          bossCurrentHp = data.hp,
          bossMaxHp = data.extra_data.max_hp,
          startDate = data.date,
@@ -165,7 +165,7 @@ public class GuildBossWindow : BaseMainMenuWindow<GuildBossWindowProperties>, IG
          ticketRequired = 1,
          currentTicket = Properties.currentTicket,
          playCount = guild_boss_play_count.data.Find(playData => playData.guild_boss_id == data.id)?.count ?? 0,
-         limitPlayPerDay = bossData.limit_per_day,
+         limitPlayPerDay = bossData?.limit_per_day ?? default,
       };
       return itemModel;
    }
@@ -339,13 +339,13 @@ public class GuildBossWindow : BaseMainMenuWindow<GuildBossWindowProperties>, IG
             userName = string.IsNullOrEmpty(userRecord.user.name) ? $"User {userRecord.user.id}" : userRecord.user.name,
             userAvatarUrl = userRecord.user.extra_data.avatar_code,
             bossDamageCaused = userRecord.total_damage,
-            rankingReward = rewardConfig.rewards.Select(reward => new RankingRewardItemModel
+            rankingReward = rewardConfig?.rewards.Select(reward => new RankingRewardItemModel
             {
                itemId = reward.id,
                itemCount = reward.value,
                rarity = reward.rarity
-            }).ToList(),
-            trophies =  rewardConfig.trophies,
+            }).ToList() ?? new List<RankingRewardItemModel>(),
+            trophies =  rewardConfig?.trophies ?? default,
          };
       }).ToList();
 
