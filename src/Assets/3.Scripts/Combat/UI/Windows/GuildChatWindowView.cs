@@ -58,6 +58,8 @@ public class ChatScrollViewItem : MonoBehaviour
 
     private DateTime sendTime;
 
+    private GuildMessageModel currentModel;
+
     private float currentCountTime;
     private float refreshTime = 1;
     
@@ -83,6 +85,7 @@ public class ChatScrollViewItem : MonoBehaviour
 
     public async void SetData(GuildMessageModel model)
     {
+        currentModel = model;
         currentCountTime = 0;
         sendTime = model.sendTime;
         textSendTime.text = GetSendTimeText(model.sendTime);
@@ -91,6 +94,10 @@ public class ChatScrollViewItem : MonoBehaviour
         textContent.text = model.content;
         SwitchLayout(model.isMine, model.guildRole);
         var originalChatUserData = await model.userDataTask;
+        if (currentModel != model)
+        {
+            return;
+        }
         textUserName.text = SdkGuildHelper.GetUserName(originalChatUserData);
         
         SetChatItemAvatar(SdkGuildHelper.GetUserAvatarUrl(originalChatUserData.extra_data.avatar_code));
@@ -99,7 +106,12 @@ public class ChatScrollViewItem : MonoBehaviour
 
     private async void SetChatItemAvatar(string avatarCode)
     {
+        var requestModel = currentModel;
         var avatarImage = await CombatSystem.GamePlay.GraphicLoader.Instance.LoadSpriteAsync(avatarCode); 
+        if (requestModel != currentModel)
+        {
+            return;
+        }
         foreach (var imageUserAvatar in imageUserAvatars)
         {
             imageUserAvatar.sprite = avatarImage;
