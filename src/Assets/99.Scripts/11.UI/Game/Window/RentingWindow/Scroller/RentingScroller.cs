@@ -92,6 +92,7 @@ namespace Game.UI
             {
                 e.ShowError();
                 Overlay.SetWarning(false);
+                Overlay.SetLoading(false);
             }
         }
     }
