@@ -129,11 +129,17 @@ public class ListHeroViewModel : ViewModel
     private async UniTask InitCacheHeroes()
     {
         _isFetchingCacheHero = true;
-        var heroData = await APIGame.GetUserListHeroes(0, 10);
-        var heroesData = heroData.data;
-        totalHero = heroData.total;
-        AddHeroes(heroesData);
-        _isFetchingCacheHero = false;
+        try
+        {
+            var heroData = await APIGame.GetUserListHeroes(0, 10);
+            var heroesData = heroData.data;
+            totalHero = heroData.total;
+            AddHeroes(heroesData);
+        }
+        finally
+        {
+            _isFetchingCacheHero = false;
+        }
     }
 
     public void AddHeroes(List<HeroDataModel> heroesData)
