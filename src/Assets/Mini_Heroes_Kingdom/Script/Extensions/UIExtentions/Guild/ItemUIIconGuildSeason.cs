@@ -10,7 +10,7 @@ public class ItemUIIconGuildSeason : MonoBehaviour
 
     private void OnEnable()
     {
-        if (APIManager.Data.VmListGuildSeason.Value?.Count <= 0)
+        if (APIManager.Data.VmListGuildSeason.Value == null || APIManager.Data.VmListGuildSeason.Value.Count <= 0)
         {
             return;
         }
