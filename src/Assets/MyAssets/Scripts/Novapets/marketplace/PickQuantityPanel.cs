@@ -26,7 +26,7 @@ public class PickQuantityPanel : BasePanel
         btnSub.OnClick.AddListener(SubClick);
         btnSelect.OnClick.AddListener(OnClickUse);
         ipfQuantity.onValueChanged.RemoveAllListeners();
-        ipfQuantity.onValueChanged.AddListener(x => { CurAmount = int.Parse(x); });
+        ipfQuantity.onValueChanged.AddListener(x => { CurAmount = int.TryParse(x, out var v) ? Mathf.Clamp(v, 1, Max) : CurAmount; });
     }
 
     public void Setup(uint maxValue, Action<int> pickResultCallback)
