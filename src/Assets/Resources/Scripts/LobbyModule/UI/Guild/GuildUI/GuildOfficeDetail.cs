@@ -303,7 +303,7 @@ public class GuildOfficeDetail : MonoBehaviour
             guildId = data.guildId,
             guildSeatPrice = data.defaultGuildPrice,
             guildName = data.guildName,
-            guildDescription = data.metadata.description,
+            guildDescription = data.metadata?.description,
             guildMasterEarning = data.guildMasterEarnings * 100,
             guildFractionOwnerEarnings = data.guildFractionOwnersEarnings * 100,
             avatarCode = SdkGuildHelper.GetGuildIconPath(data.metadata?.avatar ?? "")
@@ -319,7 +319,7 @@ public class GuildOfficeDetail : MonoBehaviour
             guildId = data.guildId,
             guildSeatPrice = data.defaultGuildPrice,
             guildName = data.guildName,
-            guildDescription = data.metadata.description,
+            guildDescription = data.metadata?.description,
             guildMasterEarning = data.guildMasterEarnings * 100,
             guildFractionOwnerEarnings = data.guildFractionOwnersEarnings * 100,
             onSubmitUpdateGuildOnChain = OnSubmitUpdateOnChainGuildInfo,
@@ -466,7 +466,7 @@ public class GuildOfficeDetail : MonoBehaviour
             guildAvatar = data.metadata?.avatar ?? "",
             guildCurrentExp = data.gameServerGuildInfo.trophy,
             guildMaxExp = data.gameServerGuildInfo.next_level?.trophies,
-            guildRank = data.metadata.rank,
+            guildRank = data.metadata != null ? data.metadata.rank : default,
             guildMaster = data.guildMaster,
             guildMemberCurrent = guildMember
                 .Where(member => !member.is_banned && member.role != "GUILD_MASTER").Count(),
