@@ -63,7 +63,7 @@ namespace CombatSystem.Scripts
         {
             hitTargets.Clear();
             base.StartCast();
-            dashAccelerateOvertime = GetDashAcceleration() / dashDuration;
+            dashAccelerateOvertime = (maxSpeedScale - 1) / dashDuration;
             estimateDashDistance = CalculateDashDistance();
             Owner.AnimationController.PlayBoolAnimation("skill_3_activated");
         }
