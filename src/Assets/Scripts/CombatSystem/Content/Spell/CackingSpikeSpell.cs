@@ -56,7 +56,7 @@ namespace CombatSystem.Scripts
             if (projectileData == null) return;
             TimeSpan delayTimeSpan = TimeSpan.FromSeconds(GetLaunchProjectileDelayEmission());
             float angle = 0;
-            while (angle <= 360)
+            while (angle < 360)
             {
                 var spellProjectile = await CreateProjectileAsync(projectileData, angle);
                 if (spellProjectile != null)
