@@ -13,6 +13,7 @@ namespace CombatSystem.GamePlay
     public class Buff : IBuff, IUpdate
     {
         private IVfxHandler vfxHandler;
+        private readonly List<IVfxHandler> vfxHandlers = new List<IVfxHandler>();
         private ISpell ownSpell;
 
         public IBuffData BuffData { get; private set; }
@@ -115,6 +116,7 @@ namespace CombatSystem.GamePlay
                             {
                                 vfxHandler = await PlayVfx(BuffData.VfxTriggered, TargetUnit.Position, TargetUnit.Rotation, item.Key, TargetUnit, BuffData.BuffTime > 0 ? -1 : null);
                                 Debug.Log($"Create Vfx: {vfxHandler.GameID}");
+                                vfxHandlers.Add(vfxHandler);
                             }
                         }
                     }
@@ -148,7 +150,10 @@ namespace CombatSystem.GamePlay
                         foreach (var item in listKeys)
                         {
                             if (BuffData.VfxTriggered > 0)
+                            {
                                 vfxHandler = await PlayVfx(BuffData.VfxTriggered, TargetUnit.Position, TargetUnit.Rotation, item, TargetUnit, BuffData.BuffTime > 0 ? -1 : null);
+                                vfxHandlers.Add(vfxHandler);
+                            }
                         }
                     }
         }
@@ -310,6 +315,7 @@ namespace CombatSystem.GamePlay
             StopVfx();
             IsActive = false;
             GroupCooldownBuff?.Restart();
+            CurrentCooldownTime = 0;
 
             ResetData();
         }
@@ -328,7 +334,11 @@ namespace CombatSystem.GamePlay
 
         private void StopVfx()
         {
-            GameSpawnManager.Instance.RemoveObject(vfxHandler, true);
+            foreach (var handler in vfxHandlers)
+            {
+                GameSpawnManager.Instance.RemoveObject(handler, true);
+            }
+            vfxHandlers.Clear();
         }
 
         public int GetBuffID()
@@ -372,7 +382,7 @@ namespace CombatSystem.GamePlay
             if (StackCount < 1)
                 return false;
 
-            StackCount--;
+            SetEffectsStack(StackCount - 1);
             GroupStackBuff?.DecreaseGroupStack(1);
             return true;
         }
