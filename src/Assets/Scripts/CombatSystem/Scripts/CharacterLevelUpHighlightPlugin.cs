@@ -36,6 +36,7 @@ namespace CombatSystem.Scripts
             this.targetObject = target;
 
             this.mainMaterials = target.GraphicPartManager.Parts.Values
+                    .Where(part => part.Graphic != null)
                     .Select(part => part.Graphic.material);
 
             if (this.mainMaterials.Count() == 0)
@@ -58,7 +59,7 @@ namespace CombatSystem.Scripts
 
         public void OnVfxRelease(IVfxHandler vfxHandler)
         {
-            if (this.mainMaterials.Count() == 0)
+            if (this.mainMaterials == null || this.mainMaterials.Count() == 0)
             {
                 return;
             }
