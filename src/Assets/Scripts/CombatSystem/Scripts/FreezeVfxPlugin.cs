@@ -8,7 +8,7 @@ namespace CombatSystem.Scripts
 {
     public class FreezeVfxPlugin : IVfxHandlerPlugin
     {
-        private IEnumerable<Material> mainMaterials;
+        private IEnumerable<Material> mainMaterials = Enumerable.Empty<Material>();
 
         public void LoadData(IVfxData data)
         {
