@@ -26,8 +26,8 @@ public class MailBrowserScrollView: OSA<BaseParamsWithPrefab, MailItemViewsHolde
             var holder = GetItemViewsHolder(VisibleItemsCount - 1);
             if (holder != null)
             {
-                var model = Datasource.GetDataAt(index - 1);
-                holder.UpdateViews(model, index);
+                var model = Datasource.GetDataAt(holder.ItemIndex);
+                holder.UpdateViews(model, holder.ItemIndex);
             }
         }
         else
