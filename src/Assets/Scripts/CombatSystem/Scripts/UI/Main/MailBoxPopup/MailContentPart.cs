@@ -81,7 +81,7 @@ public class MailContentPart : MonoBehaviour
 
         if (hasItem)
         {
-            ShowMailItems(items);
+            ShowMailItems(items ?? new List<MailItemData>());
         }
 
         DoAnimateTitle();
