@@ -64,7 +64,7 @@ public class MailDrawerItem : MonoBehaviour
 
     private void SetMailItem(List<MailItemData> items, int trophy)
     {
-        if (items.Count > 0)
+        if (items != null && items.Count > 0)
         {
             var mailItemData = items[0];
             var itemId = GameItemIDHelper.ConvertFromString(mailItemData.item_id);
