@@ -28,7 +28,10 @@ public class AddressableInitializer : MonoBehaviour
         downloadDependencies.Completed += (operation) =>
         {
             isDone = true;
-            progressReport?.Invoke(1f); // Đảm bảo progress đạt 100%
+            if (operation.Status == AsyncOperationStatus.Succeeded)
+                progressReport?.Invoke(1f); // Đảm bảo progress đạt 100%
+            else
+                Debug.LogError($"Download dependencies failed: {operation.OperationException}");
         };
 
         while (!isDone)
@@ -97,7 +100,7 @@ public class AddressableInitializer : MonoBehaviour
     {
         if (catalogs == null || catalogs.Count == 0) return;
 
-        var downloadUpdateCatalogs = Addressables.UpdateCatalogs(true, catalogs, true);
+        var downloadUpdateCatalogs = Addressables.UpdateCatalogs(true, catalogs, false);
         ReportDownloadProgress(downloadUpdateCatalogs, progressReport);
         await downloadUpdateCatalogs;
         Addressables.Release(downloadUpdateCatalogs);
