@@ -176,8 +176,13 @@ public class GuildSellBuyFractionWindow : AWindowController<GuildSellBuyFraction
         try
         {
             textFractionPrice.text = "Loading...";
-            currentFractionAmount = Mathf.Abs(rootValue);
-            var priceData = await SdkGuildHelper.GetGuildSharePrice(Properties.guildId, currentFractionAmount, Properties.isBuyAction);
+            var requestedAmount = Mathf.Abs(rootValue);
+            currentFractionAmount = requestedAmount;
+            var priceData = await SdkGuildHelper.GetGuildSharePrice(Properties.guildId, requestedAmount, Properties.isBuyAction);
+            if (requestedAmount != currentFractionAmount)
+            {
+                return;
+            }
             price = priceData.price;
             priceIndex = priceData.index;
             SetTextFractionPrice(priceData.price);
@@ -248,7 +253,7 @@ public class GuildSellBuyFractionWindow : AWindowController<GuildSellBuyFraction
         }
 
         // Kiem tra xem có phai so không
-        if (!int.TryParse(slotPrice, out int number) || number == 0)
+        if (!int.TryParse(slotPrice, out int number) || number <= 0)
         {
             return false;
         }
