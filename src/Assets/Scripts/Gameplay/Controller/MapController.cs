@@ -221,7 +221,7 @@ namespace CombatSystem.GamePlay
             var propID = GetPropID(objProp.GroupID);
             if (propID == -1 || propID == 0)
             {
-                throw new InvalidOperationException("Prop id is not accepted");
+                return null;
             }
 
             try
