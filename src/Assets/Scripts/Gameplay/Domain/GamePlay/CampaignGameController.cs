@@ -737,6 +737,7 @@ namespace CombatSystem.GamePlay
             }
             else
             {
+                ChangeStateToUnpause();
                 LoseGame();
             }
         }
