@@ -113,6 +113,7 @@ namespace CombatSystem.GamePlay
             {
                 Object.Destroy(obj.gameObject);
             }
+            pool.Clear();
             objSpawneds.Clear();
         }
 
@@ -162,7 +163,7 @@ namespace CombatSystem.GamePlay
             int total = Data.TotalCoin;
             updateData.data.Add(item.ID, new InventoryUpdateData((uint)total, InventoryUpdateData.UpdateType.Add));
 
-            APIEventManager.Dispatcher.PostEvent(EventID.UserInventoryItemUpdate);
+            APIEventManager.Dispatcher.PostEvent(EventID.UserInventoryItemUpdate, updateData);
 
             AddTotal(total);
 
