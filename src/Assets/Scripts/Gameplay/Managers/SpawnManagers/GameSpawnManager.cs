@@ -44,7 +44,10 @@ public class GameSpawnManager : AObjectManager
         if (Instance == null)
             Instance = this;
         else
+        {
             Destroy(gameObject);
+            return;
+        }
         collectionGameUnits.Clear();
         collectionInGameObjects.Clear();
 
@@ -54,6 +57,8 @@ public class GameSpawnManager : AObjectManager
 
     private void OnDestroy()
     {
+        if (Instance != this)
+            return;
         Instance = null;
         RemoveListeners();
     }
@@ -91,7 +96,8 @@ public class GameSpawnManager : AObjectManager
 
     public override IGameObject LoadGameObject(string objectNamePath)
     {
-        return Resources.Load(objectNamePath) as IGameObject;
+        var loaded = Resources.Load<GameObject>(objectNamePath);
+        return loaded != null ? loaded.GetComponent<IGameObject>() : null;
     }
 
     public override void ClearAll(List<IGameObject> exceptions = null)
