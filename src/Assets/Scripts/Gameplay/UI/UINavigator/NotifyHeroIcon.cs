@@ -60,7 +60,7 @@ public class NotifyHeroIcon : MonoBehaviour
             var saveData = characterData.SavedData;
             if (!saveData.IsUnlock)
             {
-                return false;
+                continue;
             }
             var rarity = rarityService.GetRarity(saveData.RarityID);
             if (!IsMaxLevelUpgrade(characterData))
@@ -84,7 +84,7 @@ public class NotifyHeroIcon : MonoBehaviour
         foreach (var equipment in cachedEquipType)
         {
             var saveData = equipInventory.dicEquipDataById[equipment.equipment.id];
-            return IsEnoughMaterial(saveData);
+            if (IsEnoughMaterial(saveData)) return true;
         }
         return false;
     }
