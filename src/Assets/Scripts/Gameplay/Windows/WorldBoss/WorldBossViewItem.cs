@@ -87,7 +87,7 @@ public class WorldBossViewItem : MonoBehaviour
     private void SetEndTimeText(float endTime)
     {
         var time = TimeSpan.FromSeconds(endTime);
-        if (time.Days <= 1)
+        if (time.Days < 1)
         {
             textEndTime.text = time.ToString("hh':'mm':'ss");
             return;
