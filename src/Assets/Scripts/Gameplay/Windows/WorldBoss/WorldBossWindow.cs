@@ -134,7 +134,7 @@ public class WorldBossWindow : BaseMainMenuWindow<WorldBossWindowProperties>, IW
     private void SetEndTimeText(float endTime)
     {
         var time = TimeSpan.FromSeconds(endTime);
-        if (time.Days <= 1)
+        if (time.Days < 1)
         {
             textTimeEnd.text = time.ToString("hh':'mm':'ss");
             return;
@@ -251,6 +251,8 @@ public class WorldBossWindow : BaseMainMenuWindow<WorldBossWindowProperties>, IW
             worldBossDatas = worldBossDatas,
         };
         
+        Properties.seasonData = props.seasonData;
+        Properties.worldBossDatas = props.worldBossDatas;
         OnSetProperties(props);
     }
 
