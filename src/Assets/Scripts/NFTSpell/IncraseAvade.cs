@@ -15,7 +15,7 @@ public class IncraseAvade : BaseNFTPassive
     private bool isCompleteBuff;
     public IncraseAvade(INFTPassiveSpellData data, IAttackableUnit owner) : base(data, owner) 
     {
-        isCompleteBuff = false;
+        isCompleteBuff = true;
     }
 
     public override void OnTrigger()
@@ -25,6 +25,11 @@ public class IncraseAvade : BaseNFTPassive
             stat = Owner.Stats.GetBaseStatByID(statModifierID);
         }
         cTime = 0;
+        if (!isCompleteBuff)
+        {
+            return;
+        }
+        isCompleteBuff = false;
         var value = Data.sRarityValue * 0.01f;
         StatModifier statModifier = new StatModifier(statModifierID, 0, 0, value, 0, 0);
         stat.ApplyStatModifier(statModifier);
