@@ -140,7 +140,7 @@ public class WorldBossGuildLeaderboardPart : MonoBehaviour, IWorldBossGuildLeade
 		}
 		else
         {
-			ShowMyGuildPosition(!scrollView.CheckItemVisible(currentIndex % leaderboard.ranks.Count) && currentGuildRank < 0);
+			ShowMyGuildPosition(!scrollView.CheckItemVisible(currentIndex % leaderboard.ranks.Count) && currentGuildRank != 0);
 		}
 		return new WorldBossGuildLeadboardDataModel
 		{
