@@ -90,6 +90,7 @@ public class ActivityGuildSeasonPanel :
             else
                 newButtonPage = buttonPageHolder.GetChild(i).gameObject;
 
+            newButtonPage.SetActive(true);
             LeanToggle lean = newButtonPage.GetComponent<LeanToggle>();
             lean.OnOn.RemoveAllListeners();
             lean.OnOn.AddListener(() =>
@@ -106,6 +107,9 @@ public class ActivityGuildSeasonPanel :
             lean.GetComponentInChildren<TMP_Text>().text = page.ToString();
             offsetPage++;
         }
+
+        for (int i = totalPage; i < buttonPageHolder.childCount; i++)
+            buttonPageHolder.GetChild(i).gameObject.SetActive(false);
     }
 
 
