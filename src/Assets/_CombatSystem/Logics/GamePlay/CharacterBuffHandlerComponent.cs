@@ -53,7 +53,6 @@ namespace CombatSystem.GamePlay
                 // create group
                 groupStackBuffCheck = new GroupStackBuff(data.StackGroupId, data.StackGroupLevelMax);
                 GroupStackBuffs.Add(groupStackBuffCheck);
-                return;
             }
 
             // check max stack group
@@ -69,7 +68,6 @@ namespace CombatSystem.GamePlay
                 // create group
                 groupCooldownBuffCheck = new GroupCooldownBuff(data.GroupCooldownId, data.GroupCooldownTime);
                 GroupCooldownBuffs.Add(groupCooldownBuffCheck);
-                return;
             }
 
             if (!HasBuff(data.ID))
