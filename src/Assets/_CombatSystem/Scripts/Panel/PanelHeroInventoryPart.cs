@@ -174,7 +174,7 @@ public class PanelHeroInventory: APanel
         List<HeroEquipmentItem> itemsWithData = equipItems.FindAll(x => x.Data != null);
         HeroEquipmentItem tut = itemsWithData.Find(x => x.Data.EquipmentType != EquipmentType.Weapon);
         if (tut == null)
-            return itemsWithData[itemsWithData.Count - 1].BtnChoose;
+            return itemsWithData.Count > 0 ? itemsWithData[itemsWithData.Count - 1].BtnChoose : null;
         return tut.BtnChoose;
     }
 
