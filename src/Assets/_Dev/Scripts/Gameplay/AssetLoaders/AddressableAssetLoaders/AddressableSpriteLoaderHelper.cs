@@ -27,7 +27,7 @@ namespace CombatSystem.GamePlay
 
             if (spriteReference.Asset != null)
             {
-                loadedSprite = spriteReference.Asset as Sprite;
+                loadedSprite = await Addressables.LoadAssetAsync<Sprite>(spriteReference);
                 cached.Add(path, loadedSprite);
                 return loadedSprite;
             }
