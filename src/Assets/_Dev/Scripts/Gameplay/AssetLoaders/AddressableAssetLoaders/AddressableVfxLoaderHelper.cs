@@ -25,6 +25,12 @@ namespace CombatSystem.GamePlay
                 return null;
             }
 
+            if (beingLoadReferences.Contains(vfxReference))
+            {
+                loadedVfx = vfxReference.OperationHandle.WaitForCompletion() as GameObject;
+                return loadedVfx;
+            }
+
             if (vfxReference.Asset != null)
             {
                 loadedVfx = vfxReference.Asset as GameObject;
