@@ -33,12 +33,8 @@ namespace CombatSystem.GamePlay
 
         public override void UnloadObject()
         {
-            foreach (var value in cached)
-            {
-                Resources.UnloadAsset(value.Value);
-            }
-
             cached.Clear();
+            Resources.UnloadUnusedAssets();
         }
 
         public override async Task<GameObject> LoadModelAsync(string path)
