@@ -35,12 +35,8 @@ namespace CombatSystem.GamePlay
 
         public override void UnloadObject()
         {
-            foreach (var value in cached)
-            {
-                Resources.UnloadAsset(value.Value);
-            }
-
             cached.Clear();
+            Resources.UnloadUnusedAssets();
         }
 
         public override async Task<BaseSpellIndicator> LoadSpellControlledIndicatorAsync(string path)
