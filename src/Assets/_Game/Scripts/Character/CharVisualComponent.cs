@@ -18,6 +18,8 @@ public class CharVisualComponent : MonoBehaviour
     [SerializeField] private Transform characterHolder;
     [SerializeField] private Camera renderCamera;
     private readonly List<GameObject> currentWeaponObjects = new List<GameObject>();
+    private readonly Dictionary<EquipmentType, List<GameObject>> currentOtherObjects =
+        new Dictionary<EquipmentType, List<GameObject>>();
     private GameObject currentCharacter;
 
     private void OnDisable()
@@ -144,7 +146,13 @@ public class CharVisualComponent : MonoBehaviour
             return currentWeaponObjects;
         }
 
-        return null;
+        if (!currentOtherObjects.TryGetValue(equipmentType, out List<GameObject> list))
+        {
+            list = new List<GameObject>();
+            currentOtherObjects[equipmentType] = list;
+        }
+
+        return list;
     }
 
     public async void ShowMonster(int charId, int renderSlotIndex = 0)
@@ -253,6 +261,12 @@ public class CharVisualComponent : MonoBehaviour
 
     private void HideCharacter()
     {
+        ClearCurrentGraphic(currentWeaponObjects);
+        foreach (var list in currentOtherObjects.Values)
+        {
+            ClearCurrentGraphic(list);
+        }
+
         if (currentCharacter != null)
         {
             LeanPool.Despawn(currentCharacter, 0);
