@@ -16,14 +16,20 @@ namespace CombatSystem.Scripts
 
         public BlockShield(IAttackableUnit owner, ISpellData data, IEquipment equipment = null) : base(owner, data, equipment)
         {
-            NumberOfShields = data.ProjectilePerLaunch;
-            Shields = new ISpellProjectile[NumberOfShields];
+            if (Shields == null)
+            {
+                NumberOfShields = data.ProjectilePerLaunch;
+                Shields = new ISpellProjectile[NumberOfShields];
+            }
         }
 
         protected override void LoadAdditionalData(ISpellData data)
         {
             base.LoadAdditionalData(data);
             NumberOfShields = Convert.ToInt32(GameHelper.GetDataValueByName("shield_num", data.AdditionalDatas));
+            var shields = Shields;
+            Array.Resize(ref shields, NumberOfShields);
+            Shields = shields;
 
         }
 
@@ -69,8 +75,12 @@ namespace CombatSystem.Scripts
             {
                 if (Shields[i] == null)
                 {
-                    Shields[i] = await CreateShield(i, projectileData, AnglePerShield, SpellData.CastRange);
-                    return;
+                    var shield = await CreateShield(i, projectileData, AnglePerShield, SpellData.CastRange);
+                    if (shield != null)
+                    {
+                        shield.ManualPoolRelease = true;
+                        Shields[i] = shield;
+                    }
                 }
             }
         }
