@@ -7,6 +7,7 @@ namespace CombatSystem.Scripts
     public class BodyShield : PassiveSpell
     {
         private IVfxHandler shieldVfxHandler;
+        private bool shieldActive;
 
         public BodyShield(IAttackableUnit owner, ISpellData data, IEquipment equipment = null) : base(owner, data, equipment)
         {
@@ -44,15 +45,28 @@ namespace CombatSystem.Scripts
 
         private async void ActivateShield()
         {
+            if (shieldActive)
+                return;
+            shieldActive = true;
             Owner.Status.HasBodyShield.AddModifier(true);
-            shieldVfxHandler = await VfxManager.Instance.VisualizeAVfx(SpellData.CastingVfxIDs[0], Owner.Position, Quaternion.identity, Owner, null, null, -1);
+            var handler = await VfxManager.Instance.VisualizeAVfx(SpellData.CastingVfxIDs[0], Owner.Position, Quaternion.identity, Owner, null, null, -1);
+            if (!shieldActive)
+            {
+                handler?.StopVisualize();
+                return;
+            }
+            shieldVfxHandler = handler;
             Debug.Log("Activate shield");
         }
 
         private void DisableShield()
         {
+            if (!shieldActive)
+                return;
+            shieldActive = false;
             Owner.Status.HasBodyShield.RemoveModifier(true);
-            shieldVfxHandler.StopVisualize();
+            shieldVfxHandler?.StopVisualize();
+            shieldVfxHandler = null;
             Debug.Log("Disable shield");
         }
     }
