@@ -65,7 +65,10 @@ namespace CombatSystem.Scripts
             {
                 HitBuffIds.Remove(id);
             }
+            if (overrideBurnEffectBuffId.HasValue)
+                HitBuffIds.Remove(overrideBurnEffectBuffId.Value);
             HitBuffIds.Add(burnEffectBuffId);
+            overrideBurnEffectBuffId = burnEffectBuffId;
             upgradeLevel = Convert.ToInt32(values[3]);
             if (SpellData.AoeVfxIDs != null && SpellData.AoeVfxIDs.Length > 0)
                 AoeVfxIds[0] = SpellData.AoeVfxIDs[upgradeLevel - 1];
