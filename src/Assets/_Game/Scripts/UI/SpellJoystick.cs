@@ -371,12 +371,12 @@ public class SpellJoyStick : ModifiedJoystick
 
     public void LockSpellByDebuff(bool isLock)
     {
-        previosStatus = Spell.Status;
+        if (isLock && Spell.Status != SpellStatus.LockedByDebuff)
+            previosStatus = Spell.Status;
         goLockByDebuff.SetActive(isLock);
         if (isLock)
         {
             Spell.SetStatus(SpellStatus.LockedByDebuff);
-            previosStatus = SpellStatus.LockedByDebuff;
         }
         else
         {
