@@ -54,7 +54,7 @@ namespace CombatSystem.GamePlay
 
         public override void VisualizeSpell(byte spellSlot, Vector2 direction)
         {
-            currentSpellIndicator = cached[spellSlot];
+            cached.TryGetValue(spellSlot, out currentSpellIndicator);
             if (Actor == null)
             {
                 currentSpellIndicator = null;
