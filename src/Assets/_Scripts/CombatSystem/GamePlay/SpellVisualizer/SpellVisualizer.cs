@@ -119,7 +119,7 @@ namespace CombatSystem.GamePlay
                     break;
                 case CastingType.Self | CastingType.Target:
                     break;
-                case CastingType.Self | CastingType.Location | CastingType.SelfDirection | CastingType.AOE:
+                case CastingType.Self | CastingType.Location | CastingType.AOE:
                     ActiveAoeIndicator(currentVisualizeSpell);
                     break;
                 case CastingType.SelfDirection | CastingType.AOE:
