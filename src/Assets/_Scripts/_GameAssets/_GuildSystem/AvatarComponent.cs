@@ -11,6 +11,8 @@ public class AvatarComponent : MonoBehaviour
 	[SerializeField] private GameObject loadingObject;
 
 	[SerializeField] private Sprite[] levelFrames;
+
+	private int iconRequestId;
 	
 	public void ShowFrameLevel(int level)
 	{
@@ -37,6 +39,7 @@ public class AvatarComponent : MonoBehaviour
 
 	public async void ApplyImageIcon(string iconPath)
 	{
+		int requestId = ++iconRequestId;
 		try
 		{
 			if (loadingObject != null)
@@ -44,6 +47,10 @@ public class AvatarComponent : MonoBehaviour
 				loadingObject.gameObject.SetActive(true);
 			}
 			var spriteResult = await GraphicLoader.Instance.LoadSpriteAsync(iconPath);
+			if (requestId != iconRequestId)
+			{
+				return;
+			}
 			imageIcon.sprite = spriteResult;
 			if (loadingObject != null)
 			{
