@@ -32,6 +32,7 @@ namespace CombatSystem.Scripts
 
         public override void OnAdd()
         {
+            APIEventManager.Dispatcher.RegisterListener(EventID.GameStateChanged, OnGameStateChanged);
             if (TargetUnit?.Status?.IgnoreStun?.GetValue() == true)
             {
                 return;
@@ -74,6 +75,7 @@ namespace CombatSystem.Scripts
         public override void OnEnd()
         {
             base.OnEnd();
+            APIEventManager.Dispatcher.RemoveListener(EventID.GameStateChanged, OnGameStateChanged);
             Debug.Log("ON END STUNNNN");
             if (TargetUnit.IsDead)
             {
