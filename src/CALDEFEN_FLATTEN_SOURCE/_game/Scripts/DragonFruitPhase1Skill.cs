@@ -78,7 +78,7 @@ namespace CombatSystem.Scripts
 
             pos.y = 0.1f;
             pos.x = 0;
-            pos.z = width * 0.5f;
+            pos.z = MapController.Instance.CurrentLevelData.Height * 0.5f;
 
             return pos;
         }
@@ -87,7 +87,7 @@ namespace CombatSystem.Scripts
         {
             var pos = Vector3.zero;
             var width = MapController.Instance.CurrentLevelData.Width;
-            var height = MapController.Instance.CurrentLevelData.Width;
+            var height = MapController.Instance.CurrentLevelData.Height;
 
             pos.y = 0.1f;
             pos.x = width + 10;
