@@ -42,7 +42,6 @@ namespace CombatSystem.GamePlay
             }
             var loading = sfxReference.LoadAssetAsync<AudioClip>();
             loadedAudioClip = loading.WaitForCompletion();
-            Addressables.Release(loading);
             cachedClips.Add(data.SfxID, loadedAudioClip);
 
             return loadedAudioClip;
