@@ -45,6 +45,7 @@ namespace CombatSystem.GamePlay
                 UnityEngine.Object.Destroy(graphic.GameObject);
             }
 
+            Graphics.Clear();
             unit.HolderUnit.RemoveStatModifier(GetBonusStat());
         }
 
