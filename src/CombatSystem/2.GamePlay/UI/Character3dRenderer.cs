@@ -29,6 +29,7 @@ public class Character3dRenderer : MonoBehaviour
 
     private ContentManager content => ContentManager.Instance;
     private GameObject currentCharacter;
+    private int characterLoadVersion;
 
     private List<GameObject> currentWeaponObjects = new List<GameObject>();
 
@@ -95,7 +96,7 @@ public class Character3dRenderer : MonoBehaviour
                 continue;
             }
 
-            LoadEquip(VmHero.HeroData.equipped.Find(x => x.equipment_type == EquipmentType.Weapon).equipment);
+            if (item.equipment_type == EquipmentType.Weapon) LoadEquip(item.equipment);
         }
     }
 
@@ -103,6 +104,7 @@ public class Character3dRenderer : MonoBehaviour
     {
         try
         {
+            int loadVersion = ++characterLoadVersion;
             if (currentCharacter)
             {
                 Destroy(currentCharacter);
@@ -110,6 +112,7 @@ public class Character3dRenderer : MonoBehaviour
 
             GameObject modelPrefab =
                 await GraphicLoader.Instance.LoadCharacterModelAsync(Helper.CharacterDataHelper.GetCharacterDataModelName(characterData));
+            if (loadVersion != characterLoadVersion) return;
 
             currentCharacter = Instantiate(modelPrefab, characterHolder);
 
