@@ -90,6 +90,11 @@ public class Character3dVisualComponent : MonoBehaviour
 
         var currentGraphics = GetGraphicObjects(equipmentData.EquipmentType);
 
+        if (currentGraphics == null)
+        {
+            return;
+        }
+
         ClearCurrentGraphic(currentGraphics);
 
         try
@@ -196,6 +201,8 @@ public class Character3dVisualComponent : MonoBehaviour
 
     public void HideCharacter()
     {
+        ClearCurrentGraphic(currentWeaponObjects);
+
         if (!ReferenceEquals(currentCharacter, null))
         {
             LeanPool.Despawn(currentCharacter);
