@@ -42,7 +42,7 @@ namespace CombatSystem.Core
             }
             return canDropLevel &
                 canDrop &
-                CurDropAmount <= TotalDropAmount;
+                CurDropAmount < TotalDropAmount;
         }
 
         public void Claim()
