@@ -19,6 +19,7 @@ namespace CombatSystem.Core
         public int TotalAmountCanDrop;
         private List<ItemDropPercent> ItemDropPercents { get; set; }
         private ItemDropPercent CurItemDrop;
+        private Dictionary<ItemDropPercent, int> droppedPerItem = new Dictionary<ItemDropPercent, int>();
         private ContentManager content { get => ContentManager.Instance; }
         private ICampaignGameplayController gameController => GameController.Instance as CampaignGameController;
 
@@ -45,14 +46,26 @@ namespace CombatSystem.Core
                 return;
             }
 
+            int itemDropped;
+            droppedPerItem.TryGetValue(CurItemDrop, out itemDropped);
+            if (itemDropped >= CurItemDrop.LimitAmount)
+            {
+                return;
+            }
+
             int amount = UnityEngine.Random.Range(Data.Min, Data.Max + 1);
             if (amount + CurDropAmount > TotalAmountCanDrop)
             {
                 amount = TotalAmountCanDrop - CurDropAmount;
             }
+            if (amount + itemDropped > CurItemDrop.LimitAmount)
+            {
+                amount = CurItemDrop.LimitAmount - itemDropped;
+            }
             
             OnDrop?.Invoke(amount, GetDropDataAmount(amount));
             CurDropAmount += amount;
+            droppedPerItem[CurItemDrop] = itemDropped + amount;
         }
 
         public void InitTotalMob(int totalMob)
