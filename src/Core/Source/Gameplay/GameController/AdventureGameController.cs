@@ -34,6 +34,7 @@ namespace CombatSystem.GamePlay
         private IAdventureConfig adventureConfig;
         private bool isSelectedStarterBuff = false;
         private int starterBuffCount = 0;
+        private Action<IDungeonBuffConfig> lastBuffSelectCallback;
         private const int EXIT_OUT_OF_RESOURCE_REASON_CODE = 1;
         private const int EXIT_OUT_OF_RETRY_TURN_REASON_CODE = 2;
         private const int EXIT_RESET_FLOOR_REASON_CODE = 3;
@@ -123,6 +124,7 @@ namespace CombatSystem.GamePlay
         public override void OpenBuffSelectionWindow(IDungeonBuffConfig[] buffs, IDungeonBuffConfig[] collectedBuffs, int currentLevel, float currentLevelProgress,
             float currentMaxLevelProgress, Action<IDungeonBuffConfig> selectBuffCallback)
         {
+            lastBuffSelectCallback = selectBuffCallback;
             var rerollPaymentConfig = ContentManager.Instance.GetBuffRerollPaymentConfig(AdventureSession.AdventureConfig.BuffRerollPaymentConfigID);
             BuffSelectingWindowPayingConfig modifiedRerollPaymentConfig = null;
             if (rerollPaymentConfig != null)
@@ -166,7 +168,7 @@ namespace CombatSystem.GamePlay
             IEnumerable<IDungeonBuffConfig> randomBuffs = DungeonSession.GetCurrentAvailableBuffs(collectedBuffIds, 3, GameControllerStates.LocalPlayer.CharData.AttackType);
 
             float currentMaxLevelProcess = DungeonSession.GetExperienceNeedForPowerUp(DungeonSession.DungeonConfig, DungeonPlayerSession.PowerReceived);
-            OpenBuffSelectionWindow(randomBuffs.ToArray(), buffsCollected, DungeonPlayerSession.CurrentLevel, DungeonPlayerSession.CharacterExpEarned, currentMaxLevelProcess, OnSlotStarterPowerUpSelected);
+            OpenBuffSelectionWindow(randomBuffs.ToArray(), buffsCollected, DungeonPlayerSession.CurrentLevel, DungeonPlayerSession.CharacterExpEarned, currentMaxLevelProcess, lastBuffSelectCallback ?? OnSlotStarterPowerUpSelected);
         }
 
         public override void OpenInGameWindow(IAttackableUnit localCharacter, bool clearInfo, TypeModeGame modeGame)
@@ -276,7 +278,14 @@ namespace CombatSystem.GamePlay
             {
                 if (MonsterDefeatViewModel.DictMonsterDefeated?.Count > 0)
                 {
-                    await GameViewModel.PostEndGame(GameViewModel.SelectedDungeonGameData.id, DungeonPlayerSession.CurrentDungeonFloor - 1, modeGame);
+                    try
+                    {
+                        await GameViewModel.PostEndGame(GameViewModel.SelectedDungeonGameData.id, DungeonPlayerSession.CurrentDungeonFloor - 1, modeGame);
+                    }
+                    catch (Exception ex)
+                    {
+                        Debug.LogException(ex);
+                    }
                 }
                 GameScript?.OnGameFailed();
                 ShowGameOver();
@@ -417,7 +426,7 @@ namespace CombatSystem.GamePlay
                     var newSelectedFloor = AdventureSessionState.SelectedFloor + 1;
                     AdventureSessionState.SetSelectedFloor(newSelectedFloor);
                     DungeonPlayerSession.SetCurrentDungeonFloor(newSelectedFloor);
-                    AdventureSessionState.SetIsPlayAgain(true);
+                    AdventureSessionState.SetIsPlayAgain(newSelectedFloor <= (dungeonProgress != null ? dungeonProgress.UnlockedLevel : 1));
                     GotoFloor(AdventureSessionState.SelectedFloor);
                 }, () =>
                 {
