@@ -122,17 +122,25 @@ public class GuildOffice : MonoBehaviour
             return;
         }
 
-        await RefreshPageData();
-        currentGuildData = await Datasource.GetMyGuildDetailData();
-        string guildId = SdkGuildHelper.GetMyGuildId();
-        List<GuildMemberViewData> guildMember = await Datasource.GetGuildMembers(guildId, true);
-        List<SellSlotData> sellSlotDatas = await SdkGuildHelper.GetGuildSellSlots(guildId);
-        List<string> slotUserIds = sellSlotDatas.Select(slot => slot.user).ToList();
-        List<SearchedUserData> searchedUserDatas = await SdkGuildHelper.SearchUserDatas(slotUserIds, false);
-        sellingSlotUserIds = searchedUserDatas.Select(usr => usr.id).ToList();
-        if (ConvertTabIndex(currentSelectedTab) == OfficeTabName.Member)
+        try
         {
-            guildOfficeMemberHolder.Show(guildMember, sellingSlotUserIds);
+            await RefreshPageData();
+            currentGuildData = await Datasource.GetMyGuildDetailData();
+            string guildId = SdkGuildHelper.GetMyGuildId();
+            List<GuildMemberViewData> guildMember = await Datasource.GetGuildMembers(guildId, true);
+            List<SellSlotData> sellSlotDatas = await SdkGuildHelper.GetGuildSellSlots(guildId);
+            List<string> slotUserIds = sellSlotDatas.Select(slot => slot.user).ToList();
+            List<SearchedUserData> searchedUserDatas = await SdkGuildHelper.SearchUserDatas(slotUserIds, false);
+            sellingSlotUserIds = searchedUserDatas.Select(usr => usr.id).ToList();
+            if (ConvertTabIndex(currentSelectedTab) == OfficeTabName.Member)
+            {
+                guildOfficeMemberHolder.Show(guildMember, sellingSlotUserIds);
+            }
+        }
+        catch (Exception ex)
+        {
+            Logger.LogException(ex, null);
+            guildOfficeDetail.ShowLoadingObject(false);
         }
     }
 
