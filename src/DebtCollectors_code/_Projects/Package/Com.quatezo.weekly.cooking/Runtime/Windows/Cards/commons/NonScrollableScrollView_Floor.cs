@@ -106,7 +106,7 @@ public class AdventureLayout1FloorDetail : MonoBehaviour, IEnhancedScrollerDeleg
 		ApplyResourceIcon(itemData.IconPath);
 		if (challengeInfo.isLevelUnlocked)
 		{
-			SetButtonText(buttonChallenge, challengeInfo.remainSweepCount, 1);
+			buttonChallenge.GetComponentInChildren<TMP_Text>().text = challengeButtonSecondTimeText;
 		}
 		else
 		{
@@ -203,6 +203,10 @@ public class AdventureLayout1FloorDetail : MonoBehaviour, IEnhancedScrollerDeleg
 		{
 			this.HideApiLoadingScreen();
 			this.ShowException(ex);
+			return;
+		}
+		if (this == null || !isActiveAndEnabled)
+		{
 			return;
 		}
 		var remainSweepCount = CalculateRemainSweepCount(adventureRetryCount, currentRetryTime, availableFreeRetryCount);
