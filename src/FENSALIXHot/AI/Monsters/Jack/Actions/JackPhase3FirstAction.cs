@@ -13,6 +13,7 @@ namespace CombatSystem.GamePlay.AI
         private bool     isCast;
         private Vector3  centerPos;
         private IStat    moveSpeedStat;
+        private bool     isSetUp;
         public override void OnAwake()
         {
             base.OnAwake();
@@ -20,6 +21,7 @@ namespace CombatSystem.GamePlay.AI
         }
         public override void OnStart()
         {
+            isSetUp = false;
             if (!BotCharacter.ControllingUnit.CanMove())
                 return;
             if (isCast)
@@ -36,6 +38,7 @@ namespace CombatSystem.GamePlay.AI
             moveSpeedStat = BotCharacter.ControllingUnit.Stats.GetBaseStat(Core.BaseStatDefinitions
                 .move_spd);
             SetUnControl(true);
+            isSetUp = true;
             var  spell = BotCharacter.GetSpellByID(idSpell.Value) as JackBossSkill2; 
             if (spell != null && spell.Projectile != null)
             {
@@ -63,6 +66,8 @@ namespace CombatSystem.GamePlay.AI
                 return TaskStatus.Failure;
             if (isCast)
                 return TaskStatus.Success;
+            if (!isSetUp)
+                return TaskStatus.Failure;
             Vector3 direct = centerPos - BotCharacter.ControllingUnit.Position;
             float   angle  = GameHelper.Angle(direct);
 
