@@ -84,7 +84,7 @@ public class GuildUserProfile : MonoBehaviour
             case 2:
                 return ProfileTabName.RentNft;
             case 3  :
-                return ProfileTabName.UserHistory;
+                return ProfileTabName.LeaseNft;
             default:
                 throw new NotImplementedException($"not handled case: {tabIndex}");
         }
