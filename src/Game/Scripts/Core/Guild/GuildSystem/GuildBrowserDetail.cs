@@ -93,8 +93,10 @@ public class GuildBrowserDetail : MonoBehaviour {
 
             data = await dataTask;
             content.gameObject.SetActive(data != null);
-            if (data == null)
+            if (data == null) {
+                loadingObject.SetActive(false);
                 return;
+            }
 
             detailBasicInfo.SetData(GetBasicInfoData(data), data.socialViewData);
             textBuySharePrice.text        = SdkGuildHelper.FormatSeatPrice(data.guildSharePrice);
