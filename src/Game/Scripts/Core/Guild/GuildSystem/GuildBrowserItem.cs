@@ -27,6 +27,7 @@ public class GuildBrowserItem : MonoBehaviour {
     public Action<int> onSelect;
 
     private int index;
+    private int applyVersion;
 
     private void Awake() {
         buttonSelect.onClick.AddListener(OnClicked);
@@ -39,6 +40,7 @@ public class GuildBrowserItem : MonoBehaviour {
     public async void ApplyData(int index, GuildDataModel guildModelTask) {
         
         this.index = index;
+        var version = ++applyVersion;
 
         if (guildModelTask.isEmptyModel || guildModelTask.model.IsFaulted) {
             loadingObject.gameObject.SetActive(false);
@@ -50,7 +52,23 @@ public class GuildBrowserItem : MonoBehaviour {
         loadingObject.gameObject.SetActive(true);
         buttonSelect.interactable = true;
         canvasGroup.alpha         = 1;
+        try {
+            await guildModelTask.model;
+        }
+        catch (Exception e) {
+            Debug.LogException(e);
+            if (version == applyVersion) {
+                loadingObject.gameObject.SetActive(false);
+                buttonSelect.interactable = false;
+                canvasGroup.alpha = 0;
+            }
+            return;
+        }
         var guildModel = await guildModelTask.model;
+
+        if (version != applyVersion) {
+            return;
+        }
 
         if (guildModel == null) {
             Debug.Log("guild model is null");
