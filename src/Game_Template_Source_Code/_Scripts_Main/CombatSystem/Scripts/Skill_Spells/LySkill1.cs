@@ -35,7 +35,7 @@ namespace CombatSystem.Scripts
             {
                 ApplyVfxForProjectile(CurProjectTile, ProjectileVfxIds.ToArray());
             }
-            var throwBackProjectile = (ThrowBackProjectile)CurProjectTile.ProjectileScript;
+            var throwBackProjectile = (ThrowBackProjectile)CurProjectTile?.ProjectileScript;
             if (throwBackProjectile != null) { 
                 Owner.BodyPartManager.GetBodyPart(ExternalBodyParts.WeaponHolder_R.ToString()).SetActive(false);
                 var values = Owner.Spells.Values;
