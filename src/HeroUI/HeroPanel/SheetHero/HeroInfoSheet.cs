@@ -68,6 +68,7 @@ public class HeroInfoSheet : BasePanel
     public void SetupShowGallery(CombatSystem.Core.ICharacterData charData)
     {
         _charData = charData;
+        _heroData = null;
         InitSetHandle();        
         UpdateUI(charData.SavedData.RarityID,  charData.SavedData.Level);
         LoadGalleryStat(charData.SavedData.RarityID);
@@ -204,7 +205,7 @@ public class HeroInfoSheet : BasePanel
     }
     private void UpdateColorTitleBar(CombatSystem.Core.IRarity rarityData,bool isNftBar)
     {
-        if (isNftBar)
+        if (isNftBar && _heroData?.nft_data != null)
         {
             imgIconNftRarity.transform.parent.gameObject.SetActive(true);
             var data = DBM.Config.nftHeroSOData.GetRarityNft(_heroData.nft_data.test_nft_rarity);
