@@ -480,9 +480,13 @@ public class MainMenuSceneController : MonoBehaviour
     {
         var viewModel = APIManager.Data.WorldBossViewModel;
 
-        if (viewModel.PersonalRewards.Count == 0)
+        if (!isShowGuildReward && viewModel.PersonalRewards.Count == 0)
         {
-            return;
+            if (viewModel.GuildRewards.Count == 0)
+            {
+                return;
+            }
+            isShowGuildReward = true;
         }
         
         int currentBossId;
