@@ -75,6 +75,7 @@ public class BoxOpenPanel : AWindowController<BoxOpenProperties>
     private List<RewardCell> rewards = new List<RewardCell>();
     private bool canClose;
     private int count;
+    private bool loadingRewards;
 
     protected override void AddListeners()
     {
@@ -158,6 +159,7 @@ public class BoxOpenPanel : AWindowController<BoxOpenProperties>
 	    title.gameObject.SetActive(true);
 	    title.DOScale(1, 0.3f).SetEase(Ease.OutBack);
 	    await UniTask.Delay(400);
+	    await UniTask.WaitUntil(() => !loadingRewards);
 	    int id = 0;
 	    float maxColumn = count / gridLayout.constraintCount;
 	    scrollRect.verticalNormalizedPosition = 1;
@@ -188,6 +190,7 @@ public class BoxOpenPanel : AWindowController<BoxOpenProperties>
 	    title.gameObject.SetActive(false);
 	    tapToClose.gameObject.SetActive(false);
 	    canClose = false;
+	    loadingRewards = true;
 	    foreach (var item in rewards)
 	    {
 		    Destroy(item.gameObject);
@@ -243,5 +246,6 @@ public class BoxOpenPanel : AWindowController<BoxOpenProperties>
 			    rewards.Add(cell);
 		    }
 	    }
+	    loadingRewards = false;
     }
 }
