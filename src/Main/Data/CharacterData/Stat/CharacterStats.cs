@@ -123,7 +123,7 @@ namespace CombatSystem.Content {
         }
 
         public void SetLevel(int level) {
-            while (Level <= level) {
+            while (Level < level) {
                 LevelUp();
             }
         }
