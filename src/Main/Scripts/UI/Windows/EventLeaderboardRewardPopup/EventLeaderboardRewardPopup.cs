@@ -85,6 +85,13 @@ public class EventLeaderboardRewardPopup : AWindowController<EventLeaderboardRew
         SetTextCurrentTargetName(null);
         ShowTrophiesRewards(false);
         ShowCurrentRewardedItem(null);
+        ActivePagination(false);
+        SetPagination(1, 1);
+        ActiveCharacterRenderer(false);
+        ActiveGuildAvatarRenderer(false);
+        ActiveGuildDes(false);
+        ReplaceTitleIconObject(null, out _);
+        ReplaceContentObject(null, out _);
         if (Controller == null) return;
         Controller.Delegate = this;
         try
