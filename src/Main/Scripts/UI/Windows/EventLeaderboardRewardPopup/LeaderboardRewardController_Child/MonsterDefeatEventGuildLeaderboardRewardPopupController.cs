@@ -179,6 +179,11 @@ public class MonsterDefeatEventGuildLeaderboardRewardPopupController : IEventLea
                 APIEventManager.Dispatcher.PostEvent(EventID.OpenWindow, new OpenWindowEventData(UINameType.RewardCollectedPopup
                     , properties));
             }
+            else
+            {
+                this.HideApiLoadingScreen();
+                Delegate.OnClaimRewardDone();
+            }
         }
         catch (Exception e)
         {
