@@ -89,6 +89,7 @@ public class MonsterDefeatWindow : BaseMainMenuWindow<MonsterDefeatWindowPropert
             _listData = VmListMonsterDefeat.Value;
             if (_listData?.Count <= 0)
             {
+                this.HideApiLoadingScreen();
                 return;
             }
 
