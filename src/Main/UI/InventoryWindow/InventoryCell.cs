@@ -30,12 +30,13 @@ public class InventoryCell : FancyGridViewCell<InventoryItemData, InventoryConte
     public override void UpdateContent(InventoryItemData itemData)
     {
         Data = itemData;
+        bool clickFirst = false;
         if (!isExtractMode)
         {
             if (Context.SelectedData == null)
             {
                 if (Index == 0)
-                    ClickAsync();
+                    clickFirst = true;
             }
             else
             {
@@ -68,6 +69,8 @@ public class InventoryCell : FancyGridViewCell<InventoryItemData, InventoryConte
                 imgNotify.gameObject.SetActive(itemData.GameItemSaveData.isNew);
             }
         }
+        if (clickFirst)
+            ClickAsync();
     }
 
     public void ActiveChoose(bool isActive)
