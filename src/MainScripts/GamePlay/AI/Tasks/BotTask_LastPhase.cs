@@ -32,6 +32,7 @@ namespace CombatSystem.GamePlay.AI
         {
             base.OnStart();
             countCastSpell = 0;
+            countSpell3 = 0;
             spell3_1 = BotCharacter.GetSpellByID(87);
             spell3_2 = BotCharacter.GetSpellByID(97);
             spell3_3 = BotCharacter.GetSpellByID(98);
@@ -67,7 +68,7 @@ namespace CombatSystem.GamePlay.AI
                 {
                     var randomSpell = spell3s[countSpell3 % spell3s.Length];
                     CastSpell3(randomSpell);
-                    if (countSpell3 >= 3)
+                    if (isCastingSpell && countSpell3 >= 3)
                     {
                         countCastSpell++;
                     }
@@ -92,6 +93,10 @@ namespace CombatSystem.GamePlay.AI
         private bool IsInRange()
         {
             var mainCharacter = BotCharacter.FindLocalCharacter();
+            if (mainCharacter == null)
+            {
+                return false;
+            }
             var distVector3 = mainCharacter.Position - BotCharacter.ControllingUnit.Position;
             var dist = distVector3.sqrMagnitude;
             if (dist > Mathf.Pow(distance.Value, 2))
