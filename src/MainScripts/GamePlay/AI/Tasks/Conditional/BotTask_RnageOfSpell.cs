@@ -20,11 +20,19 @@ namespace CombatSystem.GamePlay.AI
         {
             spell = useSlot ? BotCharacter.GetSpellBySlot(slot) : BotCharacter.GetSpellByID(spellId);
             mainCharacter = BotCharacter.FindLocalCharacter();
-            direct = mainCharacter.Position - BotCharacter.ControllingUnit.Position;
+            if (mainCharacter != null)
+            {
+                direct = mainCharacter.Position - BotCharacter.ControllingUnit.Position;
+            }
         }
 
         public override TaskStatus OnUpdate()
         {
+            if (mainCharacter == null)
+            {
+                return TaskStatus.Failure;
+            }
+
             if (Mathf.Pow(spell.GetCastRange() * rangeModified, 2) > direct.sqrMagnitude)
             {
                 return TaskStatus.Success;
