@@ -48,6 +48,7 @@ public class InGameWindow : AWindowController<InGameWindowProperties>
     bool isInit;
 
     private int currentLevel = 1;
+    private int expEarnedVersion;
     private int currentCoinCollected = 0;
     private Tween tweenVfxDelay;
 
@@ -432,6 +433,7 @@ public class InGameWindow : AWindowController<InGameWindowProperties>
         expBarHolder.SetActive(true);
 
         var data = (ExpEarnedEventData)e;
+        var version = ++expEarnedVersion;
 
         textCurrentLevel.text = string.Format(levelTextFormat, currentLevel);
         while (data.currentLevel > currentLevel)
@@ -442,6 +444,7 @@ public class InGameWindow : AWindowController<InGameWindowProperties>
                     Mathf.FloorToInt(expBarSlider.value * data.lastLevelMaxExp[currentLevel]),
                     Mathf.FloorToInt(data.lastLevelMaxExp[currentLevel]));
             });
+            if (version != expEarnedVersion) return;
             currentLevel++;
 
             textCurrentLevel.text = string.Format(levelTextFormat, currentLevel);
