@@ -109,7 +109,7 @@ public class ItemUICheckInLunar : MonoBehaviour
 
     private async void LoadItem(RewardCell itemReward, RewardLunarCheckInModel data)
     {
-        if (data.isSpecialDay)
+        if (data.isHeroReward)
         {
             itemReward.InitBigHero(data.ItemID);
         }
@@ -166,6 +166,9 @@ public class ItemUICheckInLunar : MonoBehaviour
             _currentTime--;
             await UniTask.Delay(1000);
         }
+        if (!isActiveAndEnabled) return;
+        isReachClaimTime = true;
+        objBarTime.SetActive(false);
     }
 
 
