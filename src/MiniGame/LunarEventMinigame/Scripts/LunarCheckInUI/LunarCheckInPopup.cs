@@ -42,7 +42,10 @@ public class LunarCheckInPopup : AWindowController
                 };
             });
         });
-        LoadTimeEnd(VmLunarCheckIn.Value[0].DateTimeEnd);
+        if (VmLunarCheckIn.Value != null && VmLunarCheckIn.Value.Count > 0)
+        {
+            LoadTimeEnd(VmLunarCheckIn.Value[0].DateTimeEnd);
+        }
     }
 
     public override void UI_Close()
