@@ -315,6 +315,14 @@ public class EventsQuestsTests
         Tap(Field<Lean.Gui.LeanButton>(lunar.GetComponentsInChildren<ItemUISpecialShopEvent>()[2], "btnBuy"));
         Tap(Field<UnityEngine.UI.Button>(Shown<RewardCollectedPopup>(), "btnClose"));
         Assert.Equal(5, Me.extra_data.envelope);
+        // A tap on index 2 opens page 2, and next counts on from there, back to page 1.
+        var second = pager.GetComponentsInChildren<ItemUIPageIndex>(true)[1];
+        Assert.True(Until(() => second.gameObject.activeInHierarchy));
+        Tap(second.GetComponent<Lean.Gui.LeanButton>());
+        Assert.True(Until(() => lunar.GetComponentsInChildren<ItemUISpecialShopEvent>().Length == 2), "page 2 did not open");
+        Tap(Field<Lean.Gui.LeanButton>(pager, "btnNext"));
+        Assert.True(Until(() => lunar.GetComponentsInChildren<ItemUISpecialShopEvent>().Length == 10), "next did not go on to page 1");
+        Assert.Equal(new[] { true, false }, pager.GetComponentsInChildren<ItemUIPageIndex>().Select(p => p.myToggle.On));
 
         // Its guide closes the shop and brings back the event's intro, whose close goes back to the shop.
         Tap(lunar.transform.Find("btnGuide").GetComponent<UnityEngine.UI.Button>());

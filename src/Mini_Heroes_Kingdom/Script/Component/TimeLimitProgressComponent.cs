@@ -46,11 +46,13 @@ using UnityEngine.UI;
                         view.Init(data);
                         view.OnChangePage = (pageIndex) =>
                         {
+                            _currentPage = data;
                             OnChangePage?.Invoke(pageIndex);
                         };
                         _listItemPage.Add(view);
                     });
-                _listItemPage[0].myToggle.TurnOn();
+                if (_listItemPage.Count > 0)
+                    _listItemPage[0].myToggle.TurnOn();
             }
         }
 
