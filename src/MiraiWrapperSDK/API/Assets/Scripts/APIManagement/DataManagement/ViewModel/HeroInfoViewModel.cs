@@ -33,6 +33,15 @@ public class HeroInfoViewModel : ViewModel
         set
         {
             _heroData = value;
+            _charData = null;
+            _charStatData = null;
+            _rarity = null;
+            _rarityUp = null;
+            _levelUp = null;
+            _equips = null;
+            _passiveSpellData = null;
+            _baseStats = null;
+            _finalStats = null;
         }
     }
 
@@ -95,7 +104,7 @@ public class HeroInfoViewModel : ViewModel
 
     public string GetLevelString(string maxLevelColorHex = "#B5ACA1")
     {
-        return $"Level {heroData.level}/<color={maxLevelColorHex}>{RarityData.Data.MaxLevelUnlock}</color>";
+        return $"Level {HeroData.level}/<color={maxLevelColorHex}>{RarityData.Data.MaxLevelUnlock}</color>";
     }
 
     public void ActiveStarHandle(GameObject starContainer)
