@@ -79,7 +79,7 @@ namespace CombatSystem.Scripts
 
                 if (Projectile.Data.FaceToFlyDirection)
                 {
-                    Projectile.GameObject.transform.LookAt(targetLastPosition);
+                    Projectile.GameObject.transform.LookAt(Projectile.GameObject.transform.position + Projectile.StartDirection);
                 }
             }
         }
