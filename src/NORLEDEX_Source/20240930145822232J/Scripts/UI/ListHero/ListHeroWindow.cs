@@ -77,7 +77,7 @@ public class ListHeroWindow : BaseMainMenuWindow<ListHeroWindowProperties>
         var listCached = VmListHero.DictCachedHero.ToList();
         foreach (var item in allHero)
         {   
-            if (!listCached.Exists(x => x.Value.HeroData.ingame_id == item.CharID || x.Value.CharacterData.IsNft))
+            if (!listCached.Exists(x => x.Value.HeroData.ingame_id == item.CharID))
             {
                 _listHeroLocked.Add(item);
             }
