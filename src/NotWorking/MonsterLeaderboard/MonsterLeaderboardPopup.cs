@@ -189,6 +189,10 @@ public class MonsterLeaderboardPopup : ScrollRowBaseWindow<MonsterDefeatRankingM
                 APIEventManager.Dispatcher.PostEvent(EventID.OpenWindow, new OpenWindowEventData(UINameType.RewardCollectedPopup
                     , properties));
             }
+            else
+            {
+                this.HideApiLoadingScreen();
+            }
         }
         catch (Exception e)
         {
