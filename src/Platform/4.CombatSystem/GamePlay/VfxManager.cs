@@ -30,7 +30,10 @@ namespace CombatSystem.GamePlay
 
         private void OnDestroy()
         {
-            Instance = null;
+            if (Instance == this)
+            {
+                Instance = null;
+            }
         }
 
         private void Start()
