@@ -172,6 +172,7 @@ public abstract class BasePanel : MonoBehaviour
 
     public virtual void TurnOff(bool skipActiveBackPanel)
     {
+        PanelM.ActivePanelPool.Remove(this);
         if (PanelM.DisablePool.Exists(x => x.Key == this.Key))
         {
             return;
@@ -179,6 +180,10 @@ public abstract class BasePanel : MonoBehaviour
         else
         {
             PanelM.DisablePool.Add(this);
+        }
+        if (hideBackPanel && !skipActiveBackPanel)
+        {
+            SetActiveBackPanel(true);
         }
         if (isUseCustomAnim && AnimOut != null)
         {
