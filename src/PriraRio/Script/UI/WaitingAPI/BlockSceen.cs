@@ -52,6 +52,7 @@ public class BlockSceen : BasePanel, IBackClickHandler
             return;
         }
         
+        indexOn = 0;
         PanelM.GetPanel<BlockSceen>()?.TurnOff();
     }
 
