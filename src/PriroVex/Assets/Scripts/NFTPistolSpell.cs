@@ -42,6 +42,7 @@ namespace CombatSystem.Scripts
                 LockAllSpell();
                 DOVirtual.DelayedCall(projectileData.LifeTime,()=>
                 {
+                    isUseMaxStackProjectile = false;
                     UnlockAllSpell();
                     Owner.ActiveMovement(true);
                     Owner.Status.LockRotation.RemoveModifier(true);
