@@ -42,7 +42,7 @@ namespace CombatSystem.Scripts
             var angle = GameHelper.PsudoRandom() * 360;
 
             var randomDir         = Quaternion.Euler(0f, angle, 0f) * new Vector3(0f, 0f, 1);
-            var targetPos = Owner.Position+ randomDir *UnityEngine.Random.Range(minJumpRange,SpellData.CastRange)* SpellData.CastRange;
+            var targetPos = Owner.Position+ randomDir *UnityEngine.Random.Range(minJumpRange,SpellData.CastRange);
 
             ICastInfo info = new CastInfo()
             {
