@@ -94,6 +94,7 @@ namespace CombatSystem.GamePlay
 
             beingLoadReferences.Add(modelReference);
             loadedModel = await modelReference.LoadAssetAsync<GameObject>();
+            beingLoadReferences.Remove(modelReference);
             cached.Add(path, loadedModel);
             return loadedModel;
         }
