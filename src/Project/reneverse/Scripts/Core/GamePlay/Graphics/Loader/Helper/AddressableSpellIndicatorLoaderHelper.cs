@@ -52,7 +52,7 @@ namespace CombatSystem.GamePlay
         {
             foreach (var pair in cached)
             {
-                Addressables.Release(pair.Value);
+                Addressables.Release(pair.Value.gameObject);
             }
 
             cached.Clear();
