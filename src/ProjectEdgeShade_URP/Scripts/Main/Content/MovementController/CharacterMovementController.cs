@@ -17,13 +17,13 @@ namespace CombatSystem.GamePlay
         }
         public override void MoveDirection(Vector3 direction)
         {
-            if (agent && agent.enabled) return;
+            if (IsAgentNavigating()) return;
             characterController.Move(direction);
         }
 
         public override void MoveDirection(Vector3 direction, float speed)
         {
-            if (agent && agent.enabled) return;
+            if (IsAgentNavigating()) return;
             characterController.Move(direction * speed);
             if (Unit.Position.y > 0)
             {
@@ -46,14 +46,23 @@ namespace CombatSystem.GamePlay
         }
         public override void DoDashingJob(IDashParameter parameter)
         {
-            if (agent && agent.enabled) return;
+            if (IsAgentNavigating()) return;
             base.DoDashingJob(parameter);
             
         }
 
         public override void MoveToPosition(Vector3 position)
         {
-            MoveToPosition(position);
+            if (!agent) return;
+            MoveToPosition(position, agent.speed);
+        }
+
+        private bool IsAgentNavigating()
+        {
+            if (!agent || !agent.enabled) return false;
+            if (!agent.isStopped && (agent.pathPending || agent.remainingDistance > agent.stoppingDistance)) return true;
+            agent.enabled = false;
+            return false;
         }
 
         public override void MoveToPosition(Vector3 position, float speed)
