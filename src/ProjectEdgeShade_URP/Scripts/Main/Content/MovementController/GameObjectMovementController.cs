@@ -153,8 +153,6 @@ namespace CombatSystem.GamePlay{
         public virtual void StopDashing()
         {
             if (MovementParameters == null) return;
-            if(MovementParameters?.Vulnerable??false)
-                Unit?.Status?.IgnoreDamage?.RemoveModifier();
             WhenStopDashing();
             MovementParameters = null;
         }
