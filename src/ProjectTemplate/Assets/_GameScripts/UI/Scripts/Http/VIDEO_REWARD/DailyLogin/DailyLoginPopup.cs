@@ -46,7 +46,8 @@ public class DailyLoginPopup : AWindowController<DailyLoginPopupProperties>
             nextTimeRemain = Mathf.Max(nextTimeRemain - Time.deltaTime, 0);
             if (nextTimeRemain == 0)
             {
-                RefreshView();
+                nextTimeRemain = -1;
+                AutoRefreshView();
             }
         }
     }
@@ -140,12 +141,14 @@ public class DailyLoginPopup : AWindowController<DailyLoginPopupProperties>
         {
             itemInfo.id = data.item_ids[0];
             itemInfo.count = data.item_values[0];
+            itemInfo.itemType = DailyRewardItemInfo.ItemType.item;
         }
         else if (data.equipment_ids.Count > 0)
         {
             itemInfo.id = data.equipment_ids[0];
             itemInfo.count = data.equipment_values[0];
             itemInfo.rarity = data.equipment_rarities[0];
+            itemInfo.itemType = DailyRewardItemInfo.ItemType.equipment;
         }
         
         return itemInfo;
