@@ -11,7 +11,7 @@ using UnityEngine.UI;
 
 public class EnergyPurchaseItem : AShopItem
 {
-    [SerializeField] private string energyAmountFormat = $"x{0}";
+    [SerializeField] private string energyAmountFormat = "x{0}";
     [SerializeField] private string freeContent = "FREE";
     [SerializeField] private TMP_Text textEnergyAmount;
     [SerializeField] private TMP_Text textItemAmount;
