@@ -110,7 +110,6 @@ public class ShopChestItem : AShopItem
             await APIManager.Data.VmMyInfo.FetchMyInfo();
             this.HideApiLoadingScreen();
             complete?.Invoke();
-            complete?.Invoke();
             var parse = itemData.Id.Split('_');
             var rarityData = RarityService.GetRarityData(parse[0]);
             APIEventManager.Dispatcher.PostEvent(EventID.OpenWindow, new OpenWindowEventData(UINameType.BoxOpenPanel,
