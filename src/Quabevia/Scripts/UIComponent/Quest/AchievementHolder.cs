@@ -69,10 +69,10 @@ public class AchievementHolder : MonoBehaviour
             var aModel = a.DataModel;
             var bModel = b.DataModel;
 
-            var val = bModel.can_claim.CompareTo(aModel.can_claim);
+            var val = (bModel?.can_claim ?? false).CompareTo(aModel?.can_claim ?? false);
             if (val == 0)
             {
-                val = aModel.claimed.CompareTo(bModel.claimed);
+                val = (aModel?.claimed ?? false).CompareTo(bModel?.claimed ?? false);
                 if (val == 0)
                 {
                     return a.AchivementData.IdOrder.CompareTo(b.AchivementData.IdOrder);
