@@ -207,7 +207,8 @@ public class QuestWindow : AWindowController<QuestWindowProperties>, ITimerListe
                 new KeyValuePair<int, int>(Convert.ToInt32(reward.id), reward.rarity ?? 1));
             var characters = GetHeroRewardFrom(claimedData.data.rewards).Select(reward =>
                 Convert.ToInt32(reward.id));
-            new RewardCollectedPopupProperties(items, equipments, characters);
+            APIEventManager.Dispatcher.PostEvent(EventID.OpenWindow,
+                new OpenWindowEventData(UINameType.RewardCollectedPopup, new RewardCollectedPopupProperties(items, equipments, characters)));
             this.HideApiLoadingScreen();
             await APIManager.Data.VmMyInfo.FetchMyInfo();
         }
