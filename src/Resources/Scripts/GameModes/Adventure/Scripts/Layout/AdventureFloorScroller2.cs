@@ -55,7 +55,11 @@ public class AdventureFloorScroller2: FancyScrollRect<AdventureFloorItemData2, A
         if (item != CurItemSelect) {
             if (CurItemSelect != null)
             {
-                CurItemSelect.Owner.SetSelect(false);
+                CurItemSelect.IsSelect = false;
+                if (CurItemSelect.Owner.ItemData == CurItemSelect)
+                {
+                    CurItemSelect.Owner.SetSelect(false);
+                }
             }
             item.Owner.SetSelect(true);
             OnChange?.Invoke(item);
@@ -76,7 +80,7 @@ public class AdventureFloorScroller2: FancyScrollRect<AdventureFloorItemData2, A
         {
             return;
         }
-        id = Mathf.Clamp(id, 0, items.Count);
+        id = Mathf.Clamp(id, 1, items.Count);
         var index = items.Count - id;
         JumpTo(index, 0.5f);
         CurItemSelect = items[index];
