@@ -38,14 +38,14 @@ namespace CombatSystem.Scripts
 
         public override void OnAdd()
         {
-            if (TargetUnit.NormalAttackSpell?.SpellScripts.Contains(ricochetScript) == true)
+            if (TargetUnit.NormalAttackSpell?.SpellScripts.Contains(ricochetScript) != false)
                 return;
             TargetUnit.NormalAttackSpell.AddScript(ricochetScript); 
         }
 
         public override void OnEnd()
         {
-            if (TargetUnit.NormalAttackSpell?.SpellScripts.Contains(ricochetScript) == false)
+            if (TargetUnit.NormalAttackSpell?.SpellScripts.Contains(ricochetScript) != true)
                 return;
             TargetUnit.NormalAttackSpell.RemoveScript(ricochetScript);
         }
