@@ -46,7 +46,7 @@ namespace CombatSystem.GamePlay
             dungoenProgress = GameViewModel.GetDungeonProgress(adventureSession.AdventureConfig.DungeonID);
 
             var isFirstReward = false;
-            var unlockedLevel = dungoenProgress != null ? dungoenProgress.UnlockedLevel + 1 : 2;
+            var unlockedLevel = dungoenProgress != null ? dungoenProgress.UnlockedLevel + 1 : 1;
 
             if (adventureSessionState.SelectedFloor >= unlockedLevel)
             {
