@@ -2220,17 +2220,17 @@ namespace CombatSystem.GamePlay
         {
             foreach (var buffId in buffIds)
             {
-                if (applyEffectType.HasFlag(ApplyEffectType.OnCast) && (spell.CastBuffIds.Contains(buffId) || spell.SpellData.CastBuffIds.Contains(buffId)))
+                if (applyEffectType.HasFlag(ApplyEffectType.OnCast) && (spell.CastBuffIds.Contains(buffId) || (spell.SpellData.CastBuffIds?.Contains(buffId) ?? false)))
                 {
                     yield return buffId;
                 }
 
-                if (applyEffectType.HasFlag(ApplyEffectType.OnChannel) && (spell.ChannelBuffIds.Contains(buffId) || spell.SpellData.ChannelBuffIds.Contains(buffId)))
+                if (applyEffectType.HasFlag(ApplyEffectType.OnChannel) && (spell.ChannelBuffIds.Contains(buffId) || (spell.SpellData.ChannelBuffIds?.Contains(buffId) ?? false)))
                 {
                     yield return buffId;
                 }
                 
-                if (((applyEffectType & (ApplyEffectType.OnProjectileReached | ApplyEffectType.OnProjectileHit)) != 0 || (applyEffectType == ApplyEffectType.OnAOE && spell.Owner.CharData.AttackType == AttackType.Melee)) && (spell.HitBuffIds.Contains(buffId) || spell.SpellData.HitBuffIds.Contains(buffId)))
+                if (((applyEffectType & (ApplyEffectType.OnProjectileReached | ApplyEffectType.OnProjectileHit)) != 0 || (applyEffectType.HasFlag(ApplyEffectType.OnAOE) && spell.Owner.CharData.AttackType == AttackType.Melee)) && (spell.HitBuffIds.Contains(buffId) || (spell.SpellData.HitBuffIds?.Contains(buffId) ?? false)))
                 {
                     yield return buffId;
                 }
