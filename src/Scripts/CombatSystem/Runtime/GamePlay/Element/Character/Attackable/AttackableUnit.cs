@@ -174,7 +174,7 @@ namespace CombatSystem.GamePlay
             if (force)
             {
                 MoveController.MovementParameters = null;
-                MoveController.RotationParameters = MoveController.RotationParameters.CancelOnForceRotate ? null : MoveController.RotationParameters;
+                MoveController.RotationParameters = MoveController.RotationParameters is { CancelOnForceRotate: true } ? null : MoveController.RotationParameters;
             }
 
             if (MoveController.MovementParameters is { FaceToDirection: true })
@@ -338,7 +338,7 @@ namespace CombatSystem.GamePlay
             if (spell == null)
                 return false;
 
-            int addPos = Spells.Count;
+            int addPos = GetFreeSpellSlot();
             spell.SetOwner(this);
             Spells.Add((byte)addPos, spell);
             spell.Active();
@@ -389,6 +389,7 @@ namespace CombatSystem.GamePlay
             if (spell == null)
                 return false;
 
+            byte addedSlot = 0;
             if (HasSpell(spell.SpellData.SpellID))
             {
                 if (!allowReplace)
@@ -402,6 +403,7 @@ namespace CombatSystem.GamePlay
                 {
                     if (pair.Value.SpellData.SpellID == spell.SpellData.SpellID)
                     {
+                        addedSlot = pair.Key;
                         Spells[pair.Key] = spell;
                         break;
                     }
@@ -411,7 +413,8 @@ namespace CombatSystem.GamePlay
             {
                 spell.SetOwner(this);
                 spell.Active();
-                Spells.Add((byte)Spells.Count, spell);
+                addedSlot = GetFreeSpellSlot();
+                Spells.Add(addedSlot, spell);
             }
 
 
@@ -419,7 +422,7 @@ namespace CombatSystem.GamePlay
             if (spell.SpellData.SpellID == CharData.NormalAttackSpellID || spell.UseNormalAttackDamageLogic)
             {
                 var currentSpellIn0   = Spells[0];
-                Spells[(byte)(Spells.Count-1)] = currentSpellIn0;
+                Spells[addedSlot] = currentSpellIn0;
                 Spells[0]          = spell;
                 NormalAttackSpell  = spell;
                 NormalAttackSpell.UseNormalAttackDamageLogic = true;
@@ -484,6 +487,14 @@ namespace CombatSystem.GamePlay
             return SpellCreator.CreateSpell(this, spellData, null);
         }
 
+        private byte GetFreeSpellSlot()
+        {
+            byte slot = 0;
+            while (Spells.ContainsKey(slot))
+                slot++;
+            return slot;
+        }
+
         public float ResistPhysicDamage(float physicDamage)
         {
             var damageResist = Mathf.Abs(Stats.GetBaseStat(BaseStatDefinitions.def).Total);
@@ -541,7 +552,8 @@ namespace CombatSystem.GamePlay
             
             PlayAnimation(AnimationStates.hit.ToString(), 1f);
 
-            await VisualEffectFeedback?.PlayHitEffectAsync(this);
+            if (VisualEffectFeedback != null)
+                await VisualEffectFeedback.PlayHitEffectAsync(this);
 
             AnimationController.ResetTriggerAnimation(AnimationStates.hit.ToString());
         }
@@ -679,7 +691,8 @@ namespace CombatSystem.GamePlay
             AnimationController?.ResetTriggerAnimation(AnimationStates.hit.ToString());
             PlayAnimation(AnimationStates.die.ToString(), 1f);
 
-            await VisualEffectFeedback?.PlayDeathEffectAsync(dieParameter);
+            if (VisualEffectFeedback != null)
+                await VisualEffectFeedback.PlayDeathEffectAsync(dieParameter);
 
             if (CharacterDataHelper.HasDieVfx(CharData))
             {
