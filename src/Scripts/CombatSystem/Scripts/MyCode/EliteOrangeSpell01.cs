@@ -66,10 +66,11 @@ namespace CombatSystem.Scripts
             var delayTimeSpan = TimeSpan.FromSeconds(GetLaunchProjectileDelayEmission());
 
             IsProjectileMiss = true;
+            var bound = timeBound;
             for (var i = 0; i < projectilePerLaunch; i++)
             {
                 var projectile = await CreateExtraProjectile(extraProjectileData);
-                AoeVfxIds = new List<int>() { extraVfxIds[timeBound] };
+                AoeVfxIds = new List<int>() { extraVfxIds[bound] };
                 ApplyVfxForProjectile(projectile, ProjectileVfxIds.ToArray());
                 if (delayTimeSpan.TotalMilliseconds > 0)
                     await UniTask.Delay(delayTimeSpan);
