@@ -78,7 +78,7 @@ namespace CombatSystem.Scripts
         public override void  Interrupt()
         {
             var buffAdd = ContentManager.Instance.GetSpellBuffAddData(vulnerableBuffAddId);
-            Owner.EndBuff(buffAdd.BuffID);
+            if (buffAdd != null) Owner.EndBuff(buffAdd.BuffID);
             base.Interrupt();
             Debug.Log($"interupt fox skill {State}");
            
