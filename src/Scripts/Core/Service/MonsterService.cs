@@ -37,7 +37,7 @@ namespace CombatSystem.Core
         
         public int GetMonsterIdByNpcTypes(ILevelSpawningAreaConfig spawnConfig, int themeIds)
         {
-            if (contentManager == null) return -1;
+            if (contentManager == null || monsterDataByThemes == null) return -1;
             var monstersHaveTheMatchTheme = new List<IMonsterData>();
             int allThemesID = -1;
 
