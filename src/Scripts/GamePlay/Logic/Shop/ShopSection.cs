@@ -132,15 +132,16 @@ public class ShopSection : AShopSection
         }
 
         var dataList = data.ToList();
+        var itemIndex = 0;
 
         for (var i = 0; i < dataList.Count; i++)
         {
             if (getItemPrefab(dataList[i]) == null) continue;
             if (dataList[i].Pack.Equals("razer")) continue;
             AShopItem item;
-            if (i < shopItems.Count)
+            if (itemIndex < shopItems.Count)
             {
-                item = shopItems[i];
+                item = shopItems[itemIndex];
                 item.gameObject.SetActive(true);
             }
             else
@@ -151,9 +152,10 @@ public class ShopSection : AShopSection
 
             item.SetData(dataList[i], getLocalItemPrice, isItemPurchased);
             item.onSelect = onItemSelect;
+            itemIndex++;
         }
 
-        for (var i = dataList.Count; i < shopItems.Count; i++)
+        for (var i = itemIndex; i < shopItems.Count; i++)
         {
             shopItems[i].gameObject.SetActive(false);
             shopItems[i].onSelect = null;
