@@ -31,9 +31,15 @@ namespace CombatSystem.GamePlay
                 return null;
             }
 
-            var loadingOperationHandle = levelPrefabReference.LoadAssetAsync<GameObject>();
-            loadedLevelGameObjectPrefab = loadingOperationHandle.WaitForCompletion();
-            Addressables.Release(loadingOperationHandle);
+            if (levelPrefabReference.OperationHandle.IsValid())
+            {
+                loadedLevelGameObjectPrefab = levelPrefabReference.OperationHandle.WaitForCompletion() as GameObject;
+            }
+            else
+            {
+                var loadingOperationHandle = levelPrefabReference.LoadAssetAsync<GameObject>();
+                loadedLevelGameObjectPrefab = loadingOperationHandle.WaitForCompletion();
+            }
             if (loadedLevelGameObjectPrefab)
             {
                 return loadedLevelGameObjectPrefab.TryGetComponent(out LevelSceneData sceneData) ? sceneData : null;
