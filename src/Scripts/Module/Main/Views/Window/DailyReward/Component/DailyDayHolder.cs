@@ -132,6 +132,7 @@ public class DailyDayHolder : MonoBehaviour
             info.id = data.equipment_ids[0];
             info.count = data.equipment_values[0];
             info.rarity = data.equipment_rarities[0];
+            info.itemType = DailyRewardItemInfo.ItemType.equipment;
         }
 
         return info;
