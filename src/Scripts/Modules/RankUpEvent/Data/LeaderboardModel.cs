@@ -66,6 +66,10 @@ public class Rank
     {
         get
         {
+            if (user == null || user.extra_data == null)
+            {
+                return null;
+            }
             return user.extra_data.avatar_code;
         }
     }
