@@ -66,7 +66,8 @@ public class ShopSpecialItem : AShopItem
             currentUpdateTick = 0f;
 
             var leftOver = endDateTime - DateTimeOffset.Now;
-            textClock.text = string.Format(textClockFormat, leftOver.Hours, leftOver.Minutes);
+            if (leftOver < TimeSpan.Zero) leftOver = TimeSpan.Zero;
+            textClock.text = string.Format(textClockFormat, (int)leftOver.TotalHours, leftOver.Minutes);
         }
     }
 
