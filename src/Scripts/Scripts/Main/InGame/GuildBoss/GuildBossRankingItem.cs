@@ -99,6 +99,11 @@ public class GuildBossRankingItem : MonoBehaviour
             var itemRarityIconPath = GetRarityIconPath(rankingRewards[i].itemId, rankingRewards[i].rarity);
             rankingRewardItems[i].SetData(itemRarityIconPath, itemIconPath, rankingRewards[i].itemCount);
         }
+
+        for (int i = rankingRewards.Count; i < rankingRewardItems.Length; i++)
+        {
+            rankingRewardItems[i].gameObject.SetActive(false);
+        }
     }
 
     private void SetRanking(int userRank)
