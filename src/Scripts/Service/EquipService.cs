@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Helper;
 using UnityEngine;
 
@@ -132,7 +133,7 @@ namespace CombatSystem.Core
                 return null;
             }
 
-            return equipsLevelUp[equipId][level - 1];
+            return equipsLevelUp[equipId].ElementAtOrDefault(level - 1);
         }
 
         public IEquipLevelUp GetELevelUp(int equipId, int level)
@@ -256,8 +257,8 @@ namespace CombatSystem.Core
 
         public Dictionary<IGameItem, int> DetachItems(EquipmentDataModel equipSavedData)
         {
-            var items = LevelDetachItems(equipSavedData.ingame_id, equipSavedData.level);
-            foreach (var item in RarityDetachItems(equipSavedData.ingame_id, equipSavedData.rarity))
+            var items = LevelDetachItems(equipSavedData.ingame_id, equipSavedData.level) ?? new Dictionary<IGameItem, int>();
+            foreach (var item in RarityDetachItems(equipSavedData.ingame_id, equipSavedData.rarity) ?? new Dictionary<IGameItem, int>())
             {
                 if (items.ContainsKey(item.Key))
                 {
