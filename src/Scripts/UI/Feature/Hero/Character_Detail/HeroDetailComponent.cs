@@ -165,7 +165,6 @@ public class HeroDetailComponent : MonoBehaviour, IRecyclableScrollRectDataSourc
                 {
                     stat.ApplyStatModifier(statModifiers[i]);
                     statModifiers.RemoveAt(i);
-                    break;
                 }
             }
         }
