@@ -43,12 +43,20 @@ public class SpinOnlineGiftWindow : AWindowController<SpinOnlineGiftWindowProper
 
     private OnlineGiftData onlineGiftData;
     private bool isRefreshing;
+    private bool spinRefreshRequested;
 
     private IRarityService RarityService => ServiceManager.Instance.GetService<IRarityService>();
 
     protected override async void OnPropertiesSet()
     {
-        await ApplySpinStatus(Properties.onlineGiftData);
+        try
+        {
+            await ApplySpinStatus(Properties.onlineGiftData);
+        }
+        catch (Exception ex)
+        {
+            this.ShowException(ex);
+        }
     }
 
     private void Update()
@@ -72,8 +80,9 @@ public class SpinOnlineGiftWindow : AWindowController<SpinOnlineGiftWindowProper
             tomorrowRefreshTime = Mathf.Max(0, tomorrowRefreshTime - Time.deltaTime);
             ShowTextTomorrowTimeText(tomorrowRefreshTime);
         }
-        else
+        else if (!spinRefreshRequested)
         {
+            spinRefreshRequested = true;
             try
             {
                 await RefreshView(true);
@@ -92,8 +101,9 @@ public class SpinOnlineGiftWindow : AWindowController<SpinOnlineGiftWindowProper
             nextSpinRefreshTime = Mathf.Max(0, nextSpinRefreshTime - Time.deltaTime);
             ShowTextRemainSpinText(nextSpinRefreshTime);
         }
-        else
+        else if (!spinRefreshRequested)
         {
+            spinRefreshRequested = true;
             try
             {
                 await RefreshView(true);
@@ -128,7 +138,15 @@ public class SpinOnlineGiftWindow : AWindowController<SpinOnlineGiftWindowProper
         onlineGiftData = data;
         this.ShowApiLoadingScreen(true);
         var wheel = pickerWheel;
-        wheel.wheelPieces = (await ConvertItems(data.data)).ToArray();
+        try
+        {
+            wheel.wheelPieces = (await ConvertItems(data.data)).ToArray();
+        }
+        catch
+        {
+            this.HideApiLoadingScreen();
+            throw;
+        }
 
         pickerWheel.Initialize();
         SetHighlightPosition(data.data.Count - 1);
@@ -164,6 +182,7 @@ public class SpinOnlineGiftWindow : AWindowController<SpinOnlineGiftWindowProper
             else
             {
                 nextSpinRefreshTime = data.next_roll;
+                if (nextSpinRefreshTime > 0) spinRefreshRequested = false;
                 ShowTextRemainSpinText(nextSpinRefreshTime);
             }
         }
@@ -171,6 +190,7 @@ public class SpinOnlineGiftWindow : AWindowController<SpinOnlineGiftWindowProper
         {
             var tomorrow = GetTomorrowDate();
             tomorrowRefreshTime = (float)(tomorrow - DateTime.Now).TotalSeconds;
+            if (tomorrowRefreshTime > 0) spinRefreshRequested = false;
             ShowTextTomorrowTimeText(tomorrowRefreshTime);
         }
         this.HideApiLoadingScreen();
@@ -328,8 +348,15 @@ public class SpinOnlineGiftWindow : AWindowController<SpinOnlineGiftWindowProper
     private async void OnSpinEnd(OnlineGiftRollResultData rollResult)
     {
         await UniTask.Delay((int)(delayShowReward * 1000));
-        await APIManager.Data.VmMyInfo.FetchMyInfo();
-        await RefreshView();
+        try
+        {
+            await APIManager.Data.VmMyInfo.FetchMyInfo();
+            await RefreshView();
+        }
+        catch (Exception ex)
+        {
+            this.ShowException(ex);
+        }
 
         // Show collected item
         IEnumerable<KeyValuePair<int, int>> items = GetItemRewardFrom(rollResult.rewards).Select(reward => new KeyValuePair<int, int>(Convert.ToInt32(reward.id), reward.amount));
