@@ -19,6 +19,7 @@ public class BuffSelectingWindow : AWindowController<BuffSelectingWindowProperti
     [SerializeField] private string levelFormat = "Lv.{0}";
 
     private readonly List<BuffSelector> cards = new List<BuffSelector>();
+    private readonly Dictionary<BuffSelector, IDungeonBuffConfig> cardBuffs = new Dictionary<BuffSelector, IDungeonBuffConfig>();
 
     protected override void AddListeners()
     {
@@ -59,6 +60,7 @@ public class BuffSelectingWindow : AWindowController<BuffSelectingWindowProperti
             var card = cards[i];
             var buff = buffs[i];
             card.ApplyData(null, null, buff.Name, buff.Description, buff.Level);
+            cardBuffs[card] = buff;
             LoadIcons(card, buff);
             var button = card.GetComponent<Button>() ?? card.gameObject.AddComponent<Button>();
             button.onClick.RemoveAllListeners();
@@ -72,7 +74,7 @@ public class BuffSelectingWindow : AWindowController<BuffSelectingWindowProperti
     {
         var icon = await GraphicLoader.Instance.LoadSpriteAsync(buff.IconPath);
         var background = await GraphicLoader.Instance.LoadSpriteAsync(buff.BuffTypeBackgroundPath);
-        if (card != null && (icon != null || background != null)) card.ApplyData(icon, background, buff.Name, buff.Description, buff.Level);
+        if (card != null && cardBuffs.TryGetValue(card, out var current) && current == buff && (icon != null || background != null)) card.ApplyData(icon, background, buff.Name, buff.Description, buff.Level);
     }
 
     private void OnBuffSelected(IDungeonBuffConfig buff)
