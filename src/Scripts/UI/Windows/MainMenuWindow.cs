@@ -580,7 +580,7 @@ public class MainMenuWindow : BaseMainMenuWindow<MainMenuWindowProperties> {
 
     void ActiveMonsterDefeatButton() {
         var vm = APIManager.Data.VmMonsterDefeat.VmListMonsterDefeat;
-        buttonMonsterDefeat.gameObject.SetActive(vm?.Value?.Count > 0);
+        buttonMonsterDefeat.gameObject.SetActive(vm?.Value?.Count > 0 && _feaConfig?.monsterDefeatStatus != false);
     }
     void ActiveEventRacingButton() {
         var eventVM = APIManager.Data.EventViewModel;
@@ -705,8 +705,8 @@ public class MainMenuWindow : BaseMainMenuWindow<MainMenuWindowProperties> {
     }
 
     private void ActiveMysticalShop() {
-        panelMysticalShop.gameObject.SetActive(_feaConfig.mysticalShop);
-        if (_feaConfig.mysticalShop) {
+        panelMysticalShop.gameObject.SetActive(_feaConfig?.mysticalShop == true);
+        if (_feaConfig?.mysticalShop == true) {
             panelMysticalShop.Open();
         }
         else {
@@ -715,8 +715,8 @@ public class MainMenuWindow : BaseMainMenuWindow<MainMenuWindowProperties> {
     }
 
     private void ActiveLunarEventShop() {
-        panelLunarEventShop.gameObject.SetActive(_feaConfig.lunarEventShop);
-        if (_feaConfig.lunarEventShop) {
+        panelLunarEventShop.gameObject.SetActive(_feaConfig?.lunarEventShop == true);
+        if (_feaConfig?.lunarEventShop == true) {
             panelLunarEventShop.Open();
         }
         else {
@@ -724,8 +724,8 @@ public class MainMenuWindow : BaseMainMenuWindow<MainMenuWindowProperties> {
         }
     }
     public void ActiveLunarCheckIn() {
-        panelLunarCheckIn.gameObject.SetActive(_feaConfig.lunarDailyCheckIn);
-        if (_feaConfig.lunarDailyCheckIn) {
+        panelLunarCheckIn.gameObject.SetActive(_feaConfig?.lunarDailyCheckIn == true);
+        if (_feaConfig?.lunarDailyCheckIn == true) {
             panelLunarCheckIn.Open();
         }
         else {
