@@ -413,9 +413,18 @@ public class GuildBrowser : MonoBehaviour, IGuildBrowserDatasource, IGuildBrowse
 
     public async Task RefreshData(CancellationToken cancellationToken = default)
     {
-        if (isRefresh)
+        if (isRefresh && !cancellationToken.CanBeCanceled)
         {
             return;
+        }
+
+        while (isRefresh)
+        {
+            await UniTask.Yield();
+            if (cancellationToken.IsCancellationRequested)
+            {
+                return;
+            }
         }
 
         try {
@@ -660,7 +669,7 @@ public class GuildBrowser : MonoBehaviour, IGuildBrowserDatasource, IGuildBrowse
     
     private async void OnCurrentGuildSelect(int index)
     {
-        var currentSelectViewModelData = await GetDataAt(currentSelectGuildIndex).model;
+        var currentSelectViewModelData = await (GetDataAt(currentSelectGuildIndex).model ?? Task.FromResult<GuildViewDataModel>(null));
 
         var data = await currentGuildDataModel.model;
         var getGuildBrowserDetailTask = GetGuildDetailData(data);
@@ -668,7 +677,7 @@ public class GuildBrowser : MonoBehaviour, IGuildBrowserDatasource, IGuildBrowse
         guildBrowserDetail.SetData(getGuildBrowserDetailTask, isInGuild, hasSeatOnSale);
         currentGuildItem.ActiveHighlight(true);
 
-        if (currentSelectViewModelData.guildId == data.guildId)
+        if (currentSelectViewModelData?.guildId == data.guildId)
         {
             return;
         }
@@ -687,7 +696,7 @@ public class GuildBrowser : MonoBehaviour, IGuildBrowserDatasource, IGuildBrowse
 
     private async Task<GuildBrowserDetailData> GetGuildDetailData(int index)
     {
-        var guildData = await GetDataAt(index).model;
+        var guildData = await (GetDataAt(index).model ?? Task.FromResult<GuildViewDataModel>(null));
         return await GetGuildDetailData(guildData);
     }
 
