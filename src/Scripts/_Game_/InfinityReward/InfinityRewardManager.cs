@@ -15,7 +15,7 @@ public class InfinityRewardManager : MonoBehaviour
 
     void OnDestroy()
     {
-        APIEventManager.Dispatcher.RegisterListener(EventID.GameLevelCleared, OnLevelCleared);
+        APIEventManager.Dispatcher.RemoveListener(EventID.GameLevelCleared, OnLevelCleared);
     }
 
     private void OnLevelCleared(object obj)
