@@ -19,7 +19,7 @@ namespace CombatSystem.GamePlay
         public override LevelEditor.Core.IMapBuiltData BuiltMapData { get; protected set; }
         public override CombatSystem.Core.IGameMapController GameMapController { get => mapController; protected set { } }
         private async void Start() {
-            if (GameMapController != null)
+            if (GameMapController == null)
             {  
                 await UniTask.WaitUntil(() => MapController.Instance, PlayerLoopTiming.Update);
                 mapController = MapController.Instance;
