@@ -102,6 +102,10 @@ public class MysticalShopPopup : AWindowController
 				this.HideApiLoadingScreen();
 				APIEventManager.Dispatcher.PostEvent(EventID.OpenWindow, new OpenWindowEventData(UINameType.RewardCollectedPopup, properties));
 			}
+			else
+			{
+				this.HideApiLoadingScreen();
+			}
 		}
 		catch (Exception ex)
 		{
