@@ -31,7 +31,7 @@ namespace CombatSystem.GamePlay
 
                 CancelCurrentSpell();
 
-                await this.VisualEffectFeedback?.PlayDeathEffectAsync(dieParameter);
+                if (this.VisualEffectFeedback != null) await this.VisualEffectFeedback.PlayDeathEffectAsync(dieParameter);
 
                 await UniTask.Delay(200);
 
