@@ -154,7 +154,7 @@ namespace CombatSystem.GamePlay
         
         public void SetLevel(int level)
         {
-            while (Level <= level)
+            while (Level < level)
             {
                 LevelUp();
             }
