@@ -12,8 +12,11 @@ public class ItemUIRowReferral : MonoBehaviour
     [SerializeField] private TMP_Text txtUserID;
     [SerializeField] private TMP_Text txtProfit;
 
+    private string currentMiraiId;
+
     public void LoadData(ReferralChildrenData data)
     {
+        currentMiraiId = data.miraiId;
         LoadUserInfo(data.miraiId).Forget();
         double totalRewardAmount = 0;
         
@@ -31,12 +34,16 @@ public class ItemUIRowReferral : MonoBehaviour
         try
         {
             var userData = await APIGame.GetUserInfoBasedMiraiId(miraiId);
+            if (currentMiraiId != miraiId) return;
             
-            imgAvatar.sprite = await GraphicLoader.Instance.LoadSpriteAsync(SdkGuildHelper.GetUserAvatarUrl(userData.extra_data.avatar_code));
+            var sprite = await GraphicLoader.Instance.LoadSpriteAsync(SdkGuildHelper.GetUserAvatarUrl(userData.extra_data.avatar_code));
+            if (currentMiraiId != miraiId) return;
+            imgAvatar.sprite = sprite;
             txtUserID.text = SdkGuildHelper.GetUserName(userData);
         }
         catch (System.Exception)
         {
+            if (currentMiraiId != miraiId) return;
             txtUserID.text = $"{miraiId}";
         }
     }
