@@ -130,6 +130,7 @@ public class GuildWindow : BaseMainMenuWindow<GuildWindowProperties>, IGuildData
         }
         catch (Exception e)
         {
+            this.HideApiLoadingScreen();
             Logger.LogError("Guild window refresh error | " + e.Message);
             Logger.LogException(e);
         }
