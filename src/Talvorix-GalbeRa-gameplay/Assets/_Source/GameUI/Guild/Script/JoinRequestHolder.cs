@@ -104,6 +104,8 @@ public class JoinRequestHolder : MonoBehaviour, IGuildOfficeJoinRequestBrowserDa
         }
 
         isExecuteLoadingData = true;
+        try
+        {
         if (sign == 1f)
         {
             await ReloadRequestData();
@@ -119,6 +121,15 @@ public class JoinRequestHolder : MonoBehaviour, IGuildOfficeJoinRequestBrowserDa
                     guildJoinRequestData.users.Count());
             }
 
+            isExecuteLoadingData = false;
+        }
+        }
+        catch (Exception e)
+        {
+            this.ShowException(e);
+        }
+        finally
+        {
             isExecuteLoadingData = false;
         }
     }
