@@ -19,7 +19,7 @@ public class GuildHistory : MonoBehaviour, IGuildHistoryBrowserDatasource
 
     public IGuildDatasource Datasource { get; set; }
     
-    private Dictionary<int, Task<GuildActivityModelTask>> cachesHistory = new Dictionary<int, Task<GuildActivityModelTask>>();
+    private Dictionary<int, GuildActivityModel> cachesHistory = new Dictionary<int, GuildActivityModel>();
     
     private List<Mirai.GuildHistory> historyData = new List<Mirai.GuildHistory>();
     private int currentPage = 1;
@@ -149,23 +149,24 @@ public class GuildHistory : MonoBehaviour, IGuildHistoryBrowserDatasource
     // IGuildHistoryBrowserDatasource
     public GuildActivityModel GetDataAt(int index)
     {
-        Task<GuildActivityModelTask> data;
+        GuildActivityModel model;
 
         if (cachesHistory.ContainsKey(index))
         {
-            data = cachesHistory[index];
+            model = cachesHistory[index];
         }
         else
         {
-            data = FetchDataAt(index);
-            cachesHistory.Add(index, data);
+            Task<GuildActivityModelTask> data = FetchDataAt(index);
+            model = new GuildActivityModel()
+            {
+                modelTask = data
+            };
+            cachesHistory.Add(index, model);
             PreloadData(data);
         }
         
-        return new GuildActivityModel()
-        {
-            modelTask = data
-        };
+        return model;
     }
 
     private async void PreloadData(Task<GuildActivityModelTask> data)
@@ -208,7 +209,7 @@ public class GuildHistory : MonoBehaviour, IGuildHistoryBrowserDatasource
             return new TransactionHistoryModel(
                 metaData == null ? history.type : metaData.action, 
                 history.guild, 
-                history.user._id,
+                history.user?._id,
                 history.amount, 
                 history.price, 
                 metaData);
@@ -340,7 +341,6 @@ public class GuildHistory : MonoBehaviour, IGuildHistoryBrowserDatasource
         if (isRefreshRecords || isLoadMoreRecords)
             return;
 
-        cachesHistory.Clear();
         isRefreshRecords = true;
         
         try
@@ -348,6 +348,7 @@ public class GuildHistory : MonoBehaviour, IGuildHistoryBrowserDatasource
             currentPage = 1;
             
             historyData = await SdkGuildHelper.GetMyGuildHistory(currentPage);
+            cachesHistory.Clear();
             await RefreshData();
             isRefreshRecords = false;
         }
