@@ -48,7 +48,7 @@ namespace CombatSystem.Scripts
 
             base.OnUpdate(deltaTime);
 
-            if (State == SpellState.Ready && currentStack <= MaxStack)
+            if (State == SpellState.Ready && currentStack < MaxStack)
             {
                 StackBuff();
             }
