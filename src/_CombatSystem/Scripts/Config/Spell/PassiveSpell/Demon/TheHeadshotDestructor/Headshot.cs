@@ -65,7 +65,7 @@ namespace CombatSystem.Scripts
 
         private void DisableHeadshot()
         {
-            Owner.Status.HasHeadshot.RemoveModifier(false);
+            Owner.Status.HasHeadshot.RemoveModifier(true);
         }
     }
 }
