@@ -64,7 +64,7 @@ namespace CombatSystem.Scripts
             CalculatedCastCancelPoint = GetAnimationCastCancelPoint();
             CurrentCastTime = Mathf.Min(CalculatedCastCancelPoint, CurrentCastTime + deltaTime);
             currentFireInterval = Mathf.Min(fireInterval, currentFireInterval + deltaTime);
-            if (currentFireInterval == fireInterval && currentIntervalTurn <= SpellData.ProjectilePerLaunch)
+            if (currentFireInterval == fireInterval && currentIntervalTurn < SpellData.ProjectilePerLaunch)
             {
                 currentIntervalTurn++;
                 currentFireInterval = 0;
