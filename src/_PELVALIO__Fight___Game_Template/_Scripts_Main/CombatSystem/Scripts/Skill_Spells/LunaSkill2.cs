@@ -41,7 +41,7 @@ namespace CombatSystem.Scripts
             {
                 clockBomb = await CreateClockBomb(projectile.Position);
             }
-            else if (projectile == clockBomb)
+            else if (projectile.Data == clockBombFollowTargetData || projectile.Data == clockBombGoToPositionData)
             {
                 ApplyAoe(projectile.Position, projectile.FaceDirection, (targets) =>
                 {
