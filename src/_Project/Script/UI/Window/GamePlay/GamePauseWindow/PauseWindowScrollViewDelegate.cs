@@ -47,7 +47,7 @@ public class PauseWindowSkillAvailableScrollViewDelegate : IEnhancedScrollerDele
         for (int i = 0; i < buffs.Length; i++)
         {
             if (buffs[i] == null)
-                return;
+                continue;
 
             if (parentBuffID == buffs[i].BuffID)
             {
