@@ -39,6 +39,7 @@ public class AdventureRunTests
         Assert.True(Fight(() => Visible<AdventureGameResultWindow>()), "the floor was not cleared");
         var result = Object.FindObjectOfType<AdventureGameResultWindow>();
         Assert.Equal("Victory", Text(result, "textGameResult"));
+        Assert.True(Field<UnityEngine.UI.Button>(result, "buttonRetry").gameObject.activeSelf, "no retry while plays remain");
         Assert.True(Until(() => Server.DungeonProgress.TryGetValue((Me.id, Tower), out var p) && p.rewardClaimed == 1), "the first clear was not claimed");
         Assert.Equal((1, 1), Server.DungeonProgress[(Me.id, Tower)]);
         Assert.Equal(gems + 20, Me.gem);

@@ -62,7 +62,7 @@ public class AdventureGameResultWindow : GameResultWindow
     {
         this.windowProperties = (AdventureGameResultWindowProperties)this.Properties;
         this.buttonNext.gameObject.SetActive(this.windowProperties.showNextButton);
-        this.buttonRetry.gameObject.SetActive(false);
+        this.buttonRetry.gameObject.SetActive(this.windowProperties.isShowRetryButton);
         if (windowProperties.retryIsPlayAgain)
         {
             this.textRetryButton.text = this.playAgainText;
