@@ -21,7 +21,7 @@ namespace LevelEditor.Content.Scriptable
                 {
                     if (int.TryParse(rs[1], out r))
                     {
-                        return compareRank == r;
+                        return compareRank >= r;
                     }
                 }
             }
