@@ -277,8 +277,7 @@ namespace CombatSystem.GamePlay
         public override async void ForceExit()
         {
             var damageGain = GameRecordController.CharacterDamageDeal;
-            await SubmitGameResultAsync((int)damageGain, null);
-            Exit();
+            await SubmitGameResultAsync((int)damageGain, () => Exit());
         }
     }
 }
