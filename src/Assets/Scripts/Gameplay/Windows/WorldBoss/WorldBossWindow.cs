@@ -169,11 +169,11 @@ public class WorldBossWindow : BaseMainMenuWindow<WorldBossWindowProperties>, IW
         return new WorldBossItemModel
         {
             id = data.id,
-            order = bossData.order,
+            order = bossData?.order ?? default,
             bossId = data.extra_data.boss_id,
-            ingameBossCharId = bossData.in_game_world_boss_id,
-            bossBannerImageUrl = bossData.boss_banner,
-            bossName = bossData.boss_name,
+            ingameBossCharId = bossData?.in_game_world_boss_id ?? default,
+            bossBannerImageUrl = bossData?.boss_banner ?? default,
+            bossName = bossData?.boss_name ?? default,
             inGameWorldBossCampaign = data.dungeon_id,
             bossCurrentHp = data.hp,
             bossMaxHp = data.extra_data.max_hp,
