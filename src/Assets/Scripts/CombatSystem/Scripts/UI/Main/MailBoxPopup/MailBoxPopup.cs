@@ -303,7 +303,7 @@ public class MailBoxPopup : AWindowController<MailBoxPopupProperties>, IMailBrow
         List<int> characterReward = new List<int>();
         foreach (var mailDataModel in mailDataModles)
         {
-            foreach (var item in mailDataModel.extra_data.items)
+            foreach (var item in mailDataModel.extra_data.items ?? new List<MailItemData>())
             {
                 int itemId = GameItemIDHelper.ConvertFromString(item.item_id);
                 if (GameItemIDHelper.IsGameItemId(itemId))
