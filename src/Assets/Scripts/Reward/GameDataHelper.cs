@@ -99,7 +99,7 @@ namespace Helper
                 var count = (uint)item.Value;
                 data.data.Add(item.Key.ID, new InventoryUpdateData(count, InventoryUpdateData.UpdateType.Add));
             }
-            APIEventManager.Dispatcher.PostEvent(EventID.UserInventoryItemUpdate, null);
+            APIEventManager.Dispatcher.PostEvent(EventID.UserInventoryItemUpdate, data);
         }
 
     }
