@@ -68,6 +68,7 @@ public class LeaderboardGuildSeasonPanel : ScrollRowBasePanel<GuildScoreData, It
             else
                 newButtonPage = buttonPageHolder.GetChild(i).gameObject;
 
+            newButtonPage.SetActive(true);
             var lean = newButtonPage.GetComponent<Lean.Gui.LeanToggle>();
             lean.OnOn.RemoveAllListeners();
             lean.OnOn.AddListener(() =>
@@ -84,6 +85,9 @@ public class LeaderboardGuildSeasonPanel : ScrollRowBasePanel<GuildScoreData, It
             lean.GetComponentInChildren<TMP_Text>().text = page.ToString();
             offsetPage++;
         }
+
+        for (int i = totalPage; i < buttonPageHolder.childCount; i++)
+            buttonPageHolder.GetChild(i).gameObject.SetActive(false);
     }
 
     protected override void InitData()
