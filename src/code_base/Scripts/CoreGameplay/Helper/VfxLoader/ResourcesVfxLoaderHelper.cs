@@ -36,12 +36,8 @@ namespace CombatSystem.GamePlay
 
         public override void UnloadObject()
         {
-            foreach (var pair in cached)
-            {
-                Resources.UnloadAsset(pair.Value);
-            }
-
             cached.Clear();
+            Resources.UnloadUnusedAssets();
         }
 
         public async override Task<GameObject> LoadVfxAsync(string path)
