@@ -34,7 +34,7 @@ namespace CombatSystem.GamePlay
 
         if (textureReference.Asset != null)
         {
-            loadedTexture = textureReference.Asset as Texture;
+            loadedTexture = await Addressables.LoadAssetAsync<Texture>(textureReference);
             cached.Add(path, loadedTexture);
             return loadedTexture;
         }
