@@ -33,7 +33,7 @@ namespace CombatSystem.GamePlay
 
             if (vfxReference.Asset != null)
             {
-                loadedVfx = vfxReference.Asset as GameObject;
+                loadedVfx = Addressables.LoadAssetAsync<GameObject>(vfxReference).WaitForCompletion();
                 cached.Add(path, loadedVfx);
                 return loadedVfx;
             }
@@ -71,7 +71,7 @@ namespace CombatSystem.GamePlay
 
             if (vfxReference.Asset != null)
             {
-                loadedVfx = vfxReference.Asset as GameObject;
+                loadedVfx = await Addressables.LoadAssetAsync<GameObject>(vfxReference);
                 cached.Add(path, loadedVfx);
                 return loadedVfx;
             }
