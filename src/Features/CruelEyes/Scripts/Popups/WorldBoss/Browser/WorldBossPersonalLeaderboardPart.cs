@@ -133,7 +133,7 @@ public class WorldBossPersonalLeaderboardPart : MonoBehaviour, IWorldBossPersona
         }
         else
         {
-            ShowMyPosition(!scrollView.CheckItemVisible(itemIndex % leaderboard.ranks.Count) && currentUserRank < 0);
+            ShowMyPosition(!scrollView.CheckItemVisible(itemIndex % leaderboard.ranks.Count) && currentUserRank != 0);
         }
 
         return new WorldBossPersonalLeadboardDataModel()
