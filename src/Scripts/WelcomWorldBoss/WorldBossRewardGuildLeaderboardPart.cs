@@ -72,7 +72,7 @@ public class WorldBossRewardGuildLeaderboardPart : WorldBossGuildLeaderboardPart
         }
         else
         {
-            ShowMyGuildPosition(!scrollView.CheckItemVisible(visualCurrentGuildRankIndex % dataShouldShow.Count) && currentGuildRank < 0);
+            ShowMyGuildPosition(!scrollView.CheckItemVisible(visualCurrentGuildRankIndex % dataShouldShow.Count) && currentGuildRank != 0);
         }
 
         return new WorldBossGuildLeadboardDataModel
