@@ -60,7 +60,7 @@ public class WorldBossRewardPersonalLeaderboardPart : WorldBossPersonalLeaderboa
         }
         else
         {
-            ShowMyPosition(!scrollView.CheckItemVisible(visualCurrentUserRankIndex % dataShouldShow.Count) && currentUserRank < 0);
+            ShowMyPosition(!scrollView.CheckItemVisible(visualCurrentUserRankIndex % dataShouldShow.Count) && currentUserRank != 0);
         }
 
         return new WorldBossPersonalLeadboardDataModel
