@@ -48,7 +48,10 @@ namespace CombatSystem.Scripts
             {
                 HitBuffIds.Remove(id);
             }
+            if (overrideSlowBuffId.HasValue)
+                HitBuffIds.Remove(overrideSlowBuffId.Value);
             HitBuffIds.Add(slowEffectBuffId);
+            overrideSlowBuffId = slowEffectBuffId;
             flatCooldownReduced = (float)values[1];
             flatBonusDamage = (float)values[2];
             upgradeLevel = Convert.ToInt32(values[3]);
