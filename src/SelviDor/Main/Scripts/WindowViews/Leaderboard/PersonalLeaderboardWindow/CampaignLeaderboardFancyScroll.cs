@@ -38,8 +38,8 @@ public class LeaderboardCampaignBrowserScrollView : OSA<BaseParamsWithPrefab, Ca
             var lastItem = this.GetItemViewsHolder(VisibleItemsCount - 1);
             if (lastItem != null)
             {
-                var data = Datasource.GetDataAt(index - 1);
-                lastItem.UpdateViews(data, index);
+                var data = Datasource.GetDataAt(lastItem.ItemIndex);
+                lastItem.UpdateViews(data, lastItem.ItemIndex);
             }
         } else {
             this.ResetItems(Datasource.GetDataCount(), freezeContentEnd, keepVelocityOnCountChange);
