@@ -36,8 +36,7 @@ namespace CombatSystem.GamePlay
 
         public override async void ForceExit()
         {
-            await SubmitGameResultAsync((int)GameRecordController.CharacterDamageDeal);
-            Exit();
+            await SubmitGameResultAsync((int)GameRecordController.CharacterDamageDeal, () => Exit());
         }
 
         async protected override Task SubmitGameResultAsync(int damage, System.Action success = null)
