@@ -39,15 +39,16 @@ public class SpecialPackSection : AShopSection
     private void ApplyShopItems(IEnumerable<IShopItemData> data, Func<IShopItemData, string> getLocalItemPrice, Predicate<IShopItemData> isItemPurchased, Func<IShopItemData, AShopItem> getItemPrefab)
     {
         var itemData = data.ToList();
+        int itemIndex = 0;
         for (int i = 0; i < itemData.Count; i++)
         {
             var prefab = getItemPrefab(itemData[i]);
             if (prefab == null) continue;
             AShopItem shopItem;
 
-            if (i < shopItems.Count)
+            if (itemIndex < shopItems.Count)
             {
-                shopItem = shopItems[i];
+                shopItem = shopItems[itemIndex];
                 shopItem.gameObject.SetActive(true);
             }
             else
@@ -57,9 +58,10 @@ public class SpecialPackSection : AShopSection
             }
             shopItem.SetData(itemData[i], getLocalItemPrice, isItemPurchased);
             shopItem.onSelect = this.onItemSelect;
+            itemIndex++;
         }
 
-        for (int i = itemData.Count; i < shopItems.Count; i++)
+        for (int i = itemIndex; i < shopItems.Count; i++)
         {
             shopItems[i].gameObject.SetActive(false);
             shopItems[i].onSelect = null;
