@@ -53,19 +53,29 @@ public class ShopGoldItem : AShopItem
         imgPriceType.SetNativeSize();
     }
 
+    private static void ClearHolder(Transform holder)
+    {
+        for (int i = holder.childCount - 1; i >= 0; i--)
+            Destroy(holder.GetChild(i).gameObject);
+    }
+
     private async void LoadVfxBack(string vfxPath)
     {
+        ClearHolder(vfxBackHolder);
         if (string.IsNullOrEmpty(vfxPath)) return;
         var gameObject = await GraphicLoader.Instance.LoadVfxAsync(vfxPath);
         if (gameObject == null) return;
+        ClearHolder(vfxBackHolder);
         Instantiate(gameObject, vfxBackHolder);
     }
 
     private async void LoadVfxFront(string vfxPath)
     {
+        ClearHolder(vfxFrontHolder);
         if (string.IsNullOrEmpty(vfxPath)) return;
         var gameObject = await GraphicLoader.Instance.LoadVfxAsync(vfxPath);
         if (gameObject == null) return;
+        ClearHolder(vfxFrontHolder);
         Instantiate(gameObject, vfxFrontHolder);
     }
 
