@@ -78,19 +78,29 @@ public class EnergyPurchaseItem : AShopItem
         }
     }
     
+    private static void ClearHolder(Transform holder)
+    {
+        for (int i = holder.childCount - 1; i >= 0; i--)
+            Destroy(holder.GetChild(i).gameObject);
+    }
+
     private async void LoadVfxBack(string vfxPath)
     {
+        ClearHolder(vfxBackHolder);
         if (string.IsNullOrEmpty(vfxPath)) return;
         var vfx = await GraphicLoader.Instance.LoadVfxAsync(vfxPath);
         if (vfx == null) return;
+        ClearHolder(vfxBackHolder);
         Instantiate(vfx, vfxBackHolder);
     }
 
     private async void LoadVfxFront(string vfxPath)
     {
+        ClearHolder(vfxFrontHolder);
         if (string.IsNullOrEmpty(vfxPath)) return;
         var vfx = await GraphicLoader.Instance.LoadVfxAsync(vfxPath);
         if (vfx == null) return;
+        ClearHolder(vfxFrontHolder);
         Instantiate(vfx, vfxFrontHolder);
     }
     
