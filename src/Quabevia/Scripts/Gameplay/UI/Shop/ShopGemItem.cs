@@ -46,8 +46,15 @@ public class ShopGemItem : AShopItem
         onSelect?.Invoke(this, ShopItemData);
     }
 
+    private static void ClearHolder(Transform holder)
+    {
+        for (int i = holder.childCount - 1; i >= 0; i--)
+            Destroy(holder.GetChild(i).gameObject);
+    }
+
     private async void LoadVfxBack(string vfxPath)
     {
+        ClearHolder(vfxBackHolder);
         if (string.IsNullOrEmpty(vfxPath))
         {
             return;
@@ -57,10 +64,12 @@ public class ShopGemItem : AShopItem
         {
             return;
         }
+        ClearHolder(vfxBackHolder);
         Instantiate(prefab, vfxBackHolder);
     }
     private async void LoadVfxFront(string vfxPath)
     {
+        ClearHolder(vfxFrontHolder);
         if (string.IsNullOrEmpty(vfxPath))
         {
             return;
@@ -70,6 +79,7 @@ public class ShopGemItem : AShopItem
         {
             return;
         }
+        ClearHolder(vfxFrontHolder);
         Instantiate(prefab, vfxFrontHolder);
     }
 
