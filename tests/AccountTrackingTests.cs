@@ -14,7 +14,7 @@ using UnityEngine.UI;
 using Xunit;
 using static TestHost;
 
-// L2, U3, TR1-TR3, X1: the profile panel (rename, avatar, Mirai ID link, gift code, delete, logout, a 401 answer), the
+// The profile panel (rename, avatar, Mirai ID link, gift code, delete, logout, a 401 answer), the
 // settings window, Firebase and the environment choice, Airbridge and deep links, the game's own tracking queue, the cheat
 // panels, and the main menu's remote-config features, from the start against the server stand-in.
 public class AccountTrackingTests
@@ -27,7 +27,7 @@ public class AccountTrackingTests
         APIEventManager.Dispatcher.RegisterListener(EventID.OpenWindow, o => opened.Add((OpenWindowEventData)o));
     }
 
-    // ---- L2: the profile panel that the main menu's user-info button opens ----
+    // ---- The profile panel that the main menu's user-info button opens ----
 
     [Fact]
     public void RenameIsSavedOnTheServerAndAnEmptyNameIsRefused()
@@ -155,7 +155,7 @@ public class AccountTrackingTests
         AssertBackAtInitResourceLoggedOut();
     }
 
-    // ---- TR1: Firebase at BeforeSplash, and the remote config's environment list read at InitResource ----
+    // ---- Firebase at BeforeSplash, and the remote config's environment list read at InitResource ----
 
     [Fact]
     public void FirebaseStartsAndRemoteConfigChoosesTheEnvironment()
@@ -181,7 +181,7 @@ public class AccountTrackingTests
         }
     }
 
-    // ---- TR2: Airbridge at InitResource: its id, once-only first events, and deep links ----
+    // ---- Airbridge at InitResource: its id, once-only first events, and deep links ----
 
     [Fact]
     public void AirbridgeTracksFirstOpenOnceAndHandsOnPetopiaDeepLinks()
@@ -211,7 +211,7 @@ public class AccountTrackingTests
         DeepLinkInstance.OnAirBridgeDeepLinkCallback = null;
     }
 
-    // ---- TR3: the tracking queue: events cached on the device, sent in batches of numOfEventsPerRequest ----
+    // ---- The tracking queue: events cached on the device, sent in batches of numOfEventsPerRequest ----
 
     [Fact]
     public void TrackedClicksAreBatchedAndReachTheServer()
@@ -235,7 +235,7 @@ public class AccountTrackingTests
         Assert.True(Until(() => Directory.GetFiles(Path.Combine(Application.persistentDataPath, "Tracking")).Length == 0));
     }
 
-    // ---- X1: the main menu's debug menu (the server cheat, the next game's hero and map) and the gameplay cheats ----
+    // ---- The main menu's debug menu (the server cheat, the next game's hero and map) and the gameplay cheats ----
 
     [Fact]
     public void CheatPanelGrantsTheChosenItemOnTheServer()
@@ -296,7 +296,7 @@ public class AccountTrackingTests
         Assert.True(hero.OneShotKill);
     }
 
-    // ---- U3: the settings window of the header bar: volumes, language, legal links ----
+    // ---- The settings window of the header bar: volumes, language, legal links ----
 
     [Fact]
     public void SettingsSaveAChangedVolumeAndTheLanguageChosenInTheList()
@@ -349,7 +349,7 @@ public class AccountTrackingTests
         Assert.True(Until(() => !settings.IsVisible));
     }
 
-    // ---- the main menu's features that the remote config switches on (issue 20), reached without an error ----
+    // ---- The main menu's features that the remote config switches on (issue 20), reached without an error ----
 
     [Fact]
     public void MainMenuShowsTheFeaturesTheRemoteConfigSwitchesOnToAMiraiPlayer()
@@ -366,7 +366,7 @@ public class AccountTrackingTests
         Assert.Empty(errors.Where(e => !e.StartsWith("Airbridge ID: ") && !e.StartsWith("ID AIR: ")));
     }
 
-    // ---- helpers ----
+    // ---- Helpers ----
 
     // The player taps the main menu's user-info button: the profile panel opens.
     private static PanelUserProfiler OpenProfile(MainMenuWindow menu)

@@ -7,7 +7,7 @@ using static CombatTests;
 using static TestHost;
 using Object = UnityEngine.Object;
 
-// C2, C3: adventure runs from the main menu's Adventure button to their result: a tower floor (layout 1) and a timed
+// Adventure runs from the main menu's Adventure button to their result: a tower floor (layout 1) and a timed
 // challenge (layout 2), played as the player does, through the server stand-in.
 public class AdventureRunTests
 {
@@ -19,7 +19,7 @@ public class AdventureRunTests
         Start.Scenes.Install();
     }
 
-    // ---- C2: a tower floor: challenge, starter buff, waves, victory; the server keeps the floor and pays its first clear ----
+    // ---- A tower floor: challenge, starter buff, waves, victory; the server keeps the floor and pays its first clear ----
 
     [Fact]
     public void TowerFloorIsClearedAfterAStarterBuffAndPaysItsFirstClearReward()
@@ -46,7 +46,7 @@ public class AdventureRunTests
         Assert.Equal(gold + 10, Me.gold);
     }
 
-    // ---- C3: a timed trial: skills locked, cleared within the limit; the server ranks the time it took (and counts the
+    // ---- A timed trial: skills locked, cleared within the limit; the server ranks the time it took (and counts the
     // slimes it fells for the monster-defeat event he has joined) ----
 
     [Fact]
@@ -72,7 +72,7 @@ public class AdventureRunTests
         Assert.True(Server.MonsterKills[GameServer.PlayRoutes.MonsterEventId][Me.id] > 1, "the trial's kills did not reach the event");
     }
 
-    // ---- the way there ----
+    // ---- The way there ----
 
     // A returning player who has cleared the jungle (dungeon 1's ten floors), which unlocks the adventures; he may have
     // joined the monster-defeat event.

@@ -10,7 +10,7 @@ using static CombatTests;
 using static TestHost;
 using Object = UnityEngine.Object;
 
-// E2, E4 in play: a survival run and a world boss fight, each started from its launcher in the main menu and played to
+// A survival run and a world boss fight, each started from its launcher in the main menu and played to
 // its result, which reaches the server stand-in (the guild boss fight is GuildTests').
 public class BossSurvivalRunTests
 {
@@ -23,7 +23,7 @@ public class BossSurvivalRunTests
             (f.GetValue(null) as System.Collections.IDictionary)?.Clear();
     }
 
-    // ---- E2: the survival run from the main menu's survival popup; its time goes to the event, whose leaderboard page ranks it ----
+    // ---- The survival run from the main menu's survival popup; its time goes to the event, whose leaderboard page ranks it ----
 
     [Fact]
     public void SurvivalRunEndsWhenTheHeroFallsAndIsRankedByFloorsSurvived()
@@ -61,7 +61,7 @@ public class BossSurvivalRunTests
         EventsLeaderboardTests.Lists(Shown<SurvivalEventLeaderboardPanel>(), "Ann", Me.DisplayName, "Bob");
     }
 
-    // ---- E4 in play: a world boss fight from its window; the boss falls, and the damage reaches the boss's ranking ----
+    // ---- A world boss fight from its window; the boss falls, and the damage reaches the boss's ranking ----
 
     [Fact]
     public void WorldBossFallsToTheHeroAndItsDamageIsRanked()
@@ -91,7 +91,7 @@ public class BossSurvivalRunTests
         Assert.Equal(new[] { (strong.id, jack.hp - 300), (Me.id, damage) }, Server.WorldBossDamage[jack.id].Select(d => (d.Key, d.Value.damage)));
     }
 
-    // ---- playing ----
+    // ---- Playing ----
 
     // Taps a card of each of the three starter-buff offers; answers the buffs' names.
     internal static List<string> PickStarterBuffs(CampaignGameController game)

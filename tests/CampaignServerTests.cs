@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using static TestHost;
 
-// C1: a chapter's first-clear reward in the campaign's chapter window: it waits for the chapter's last floor, then a tap
+// A chapter's first-clear reward in the campaign's chapter window: it waits for the chapter's last floor, then a tap
 // on it is paid once by the server; the cleared forest unlocks the next chapter.
 public class CampaignServerTests
 {

@@ -10,13 +10,13 @@ using static CombatTests;
 using static TestHost;
 using Object = UnityEngine.Object;
 
-// C7, K2, K5, A1, C9, C2: what a run meets from the start: the Forest Dealer and its wheel, the skill library the content
+// What a run meets from the start: the Forest Dealer and its wheel, the skill library the content
 // names (heroes', monsters', bosses', weapons' and passive skills), their effects and sounds, a paid revive, the sweep count.
 public class CombatContentTests
 {
     public CombatContentTests() => Begin();
 
-    // ---- C7: a floor that brings no level-up brings the Forest Dealer; its wheel gives the coins it lands on ----
+    // ---- A floor that brings no level-up brings the Forest Dealer; its wheel gives the coins it lands on ----
 
     [Fact]
     public void ForestDealerStandsOnAFloorWithoutLevelUpAndItsWheelGivesCoins()
@@ -48,7 +48,7 @@ public class CombatContentTests
         Assert.Contains(game.LootSystem.GetTotalCoinClaim() - coins, pieces.Select(p => p.Amount));
     }
 
-    // ---- C9: a revive paid with diamonds: the hero comes back and the server spends the diamonds ----
+    // ---- A revive paid with diamonds: the hero comes back and the server spends the diamonds ----
 
     [Fact]
     public void ReviveWithDiamondsBringsTheHeroBackAndSpendsThemOnTheServer()
@@ -65,7 +65,7 @@ public class CombatContentTests
         Assert.Equal(gems - 10, Me.gem);
     }
 
-    // ---- C2: a sweep of the tower floor uses the turns it sweeps: the floor detail counts them down ----
+    // ---- A sweep of the tower floor uses the turns it sweeps: the floor detail counts them down ----
 
     [Fact]
     public void SweepUsesItsTurnsAndTheFloorDetailCountsThemDown()
@@ -80,7 +80,7 @@ public class CombatContentTests
         Assert.Equal("0", turns());
     }
 
-    // ---- K2: a hero casts his own skills: Jack's pumpkin head circles him, bites a monster and rains fire ----
+    // ---- A hero casts his own skills: Jack's pumpkin head circles him, bites a monster and rains fire ----
 
     [Fact]
     public void JackSendsHisPumpkinHeadAroundHimAndAtHisEnemies()
@@ -108,7 +108,7 @@ public class CombatContentTests
         Assert.False(Hero.BodyPartManager.GetBodyPart("Head").activeSelf);
     }
 
-    // ---- K2: Jack's fire rain hurts the monsters its drops land on ----
+    // ---- Jack's fire rain hurts the monsters its drops land on ----
 
     [Fact]
     public void JacksFireRainHurtsTheMonstersItLandsOn()
@@ -122,7 +122,7 @@ public class CombatContentTests
         Assert.Contains(hp.Keys, m => m.Stats.CurrentHealthPoint < hp[m]);
     }
 
-    // ---- K2: every other hero plays his own skills: his skill buttons hold them, a touch casts each, his passive stands ----
+    // ---- Every other hero plays his own skills: his skill buttons hold them, a touch casts each, his passive stands ----
 
     [Theory]
     [InlineData(101003, "BlockShield", new[] { "BuckSkill2", "BuckSkill3" })]
@@ -146,7 +146,7 @@ public class CombatContentTests
         }
     }
 
-    // ---- K2: a weapon's skill comes with the weapon: Ryan with the NFT uzi fires its three-bullet burst ----
+    // ---- A weapon's skill comes with the weapon: Ryan with the NFT uzi fires its three-bullet burst ----
 
     [Fact]
     public void RyanWithTheUziFiresItsBurst()
@@ -166,7 +166,7 @@ public class CombatContentTests
         Assert.True(Until(() => { bullets.UnionWith(Projectiles(burst).Select(p => p.GameID)); return bullets.Count == 3; }), "no burst of three");
     }
 
-    // ---- K2: monsters cast their own skills: Ice Cave's first floor, where the pumpkin hops, the potato's roots lash, the
+    // ---- Monsters cast their own skills: Ice Cave's first floor, where the pumpkin hops, the potato's roots lash, the
     // pine nut hides and bursts, and the big slime splits in two when it falls ----
 
     [Fact]
@@ -202,7 +202,7 @@ public class CombatContentTests
         Assert.True(Until(() => Monsters().Count(m => m.Name == "Green Slime") == 2), "the big slime did not split");
     }
 
-    // ---- K2: a boss casts its own skills: the Mad Pine Tree on the tower's last floor swipes and sows pine nuts ----
+    // ---- A boss casts its own skills: the Mad Pine Tree on the tower's last floor swipes and sows pine nuts ----
 
     [Fact]
     public void MadPineTreeSwipesAndSowsPineNuts()
@@ -223,7 +223,7 @@ public class CombatContentTests
         Assert.True(Until(() => Monsters().Count(m => m.Name == "Pine Nut") == 2), "the tree sowed no pine nuts");
     }
 
-    // ---- K2: the data names every skill class where the game uses it, and each name is played by its class ----
+    // ---- The data names every skill class where the game uses it, and each name is played by its class ----
 
     [Fact]
     public void EverySkillClassIsNamedByASkillThatARunMeets()
@@ -256,7 +256,7 @@ public class CombatContentTests
         Assert.Equal(content.MonsterDatas.Keys.OrderBy(id => id), onFloors.Distinct().OrderBy(id => id));
     }
 
-    // ---- A1: the main menu plays its theme, and its buttons click ----
+    // ---- The main menu plays its theme, and its buttons click ----
 
     [Fact]
     public void MainMenuPlaysItsThemeAndItsButtonsClick()
@@ -269,7 +269,7 @@ public class CombatContentTests
         Assert.True(Until(() => sounds.Contains("click")), "the button did not click");
     }
 
-    // ---- K5, A1: a run shows the effects and plays the sounds its data names: the monsters' appearance, the shots and
+    // ---- A run shows the effects and plays the sounds its data names: the monsters' appearance, the shots and
     // their hits, the deaths and the collected coin ----
 
     [Fact]
@@ -282,7 +282,7 @@ public class CombatContentTests
         Assert.Superset(new HashSet<string> { "shot", "death" }, sounds);
     }
 
-    // ---- the way there ----
+    // ---- The way there ----
 
     // The player owns only the given hero, who plays the first chapter.
     private static void PlayWith(int hero)

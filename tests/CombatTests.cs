@@ -14,7 +14,7 @@ using Xunit;
 using static TestHost;
 using Object = UnityEngine.Object;
 
-// C1, C5-C9, K1-K6, A1 and a race run: runs played through the real controllers on the stand-in engine: the start's
+// Campaign runs and a race run, played through the real controllers on the stand-in engine: the start's
 // scene table loads the gameplay scene from the main menu, and the test plays as the player does (the in-game window's
 // joysticks dragged, its spell buttons tapped or held, buff and button taps).
 public class CombatTests
@@ -27,7 +27,7 @@ public class CombatTests
         Start.Scenes.Install();
     }
 
-    // ---- C1, C5-C9, A1: a run from the chapter's Play button to its result ----
+    // ---- A run from the chapter's Play button to its result ----
 
     [Fact]
     public void CampaignRunClearsItsWavesLevelsUpAndEndsInDefeatWhenTheHeroFalls()
@@ -80,7 +80,7 @@ public class CombatTests
         Assert.Equal(gold + 10, Me.gold);
     }
 
-    // ---- K4: the damage rules: crit on normal attacks, defense, the shield first, the minimum of 1 ----
+    // ---- The damage rules: crit on normal attacks, defense, the shield first, the minimum of 1 ----
 
     [Fact]
     public void DamageTakesCritAndDefenseIntoAccountAndHitsTheShieldFirst()
@@ -107,7 +107,7 @@ public class CombatTests
         Assert.Equal(heroHp - 20, Hero.Stats.CurrentHealthPoint, 3);
     }
 
-    // ---- K1, K3: the skill's cooldown and the buff it leaves, which wears off; the weapon's ammo and reload ----
+    // ---- The skill's cooldown and the buff it leaves, which wears off; the weapon's ammo and reload ----
 
     [Fact]
     public void GrenadeSlowsForTwoSecondsAndCoolsDown()
@@ -154,7 +154,7 @@ public class CombatTests
         Assert.Equal(6, pistol.CurrentAmmo);
     }
 
-    // ---- C6: the movement joystick moves the hero while it is held and stops him when let go; the spell buttons show their icons ----
+    // ---- The movement joystick moves the hero while it is held and stops him when let go; the spell buttons show their icons ----
 
     [Fact]
     public void JoystickMovesTheHeroWhileHeldAndTheSpellButtonsShowTheirIcons()
@@ -187,7 +187,7 @@ public class CombatTests
         Assert.False(arrow.gameObject.activeSelf);
     }
 
-    // ---- K2: a spell played by the class its data names: Jack, given a shotgun, fires its pellets in a cone ----
+    // ---- A spell played by the class its data names: Jack, given a shotgun, fires its pellets in a cone ----
 
     [Fact]
     public void JacksShotgunBlastFiresItsPelletsInACone()
@@ -213,7 +213,7 @@ public class CombatTests
         Assert.Equal(new[] { 10.0, 20.0 }, angles);
     }
 
-    // ---- K5: a visual effect is pooled at its place with its model and goes back to the pool when its lifetime ends ----
+    // ---- A visual effect is pooled at its place with its model and goes back to the pool when its lifetime ends ----
 
     [Fact]
     public void VisualEffectShowsItsModelAtItsPlaceForItsLifetime()
@@ -230,7 +230,7 @@ public class CombatTests
         Assert.InRange(Time.time - shownAt, 0.9f, 1.2f);
     }
 
-    // ---- K6: the monsters' behavior trees chase the hero and attack him ----
+    // ---- The monsters' behavior trees chase the hero and attack him ----
 
     [Fact]
     public void MonstersChaseTheHeroAndHitHim()
@@ -246,7 +246,7 @@ public class CombatTests
         Assert.True(Until(() => Hero.Stats.CurrentHealthPoint < hp), "the hero was not hit");
     }
 
-    // ---- E1 in play: a race run ends when the hero falls; its floor and time go to the event ----
+    // ---- A race run ends when the hero falls; its floor and time go to the event ----
 
     [Fact]
     public void RaceRunEndsWhenTheHeroFallsAndSendsItsScoreToTheEvent()
@@ -265,7 +265,7 @@ public class CombatTests
         Assert.Equal("101001", score.hero);
     }
 
-    // ---- playing ----
+    // ---- Playing ----
 
     // The buff cards the buff selection offers, and their names.
     internal static List<BuffSelector> BuffCards() =>
@@ -285,7 +285,7 @@ public class CombatTests
 
     private static bool Slowed(IAttackableUnit unit) => unit.CharacterBuff.Buffs.Any(b => b.BuffData.ID == 4 && !b.IsEnded);
 
-    // ---- the controls: the in-game window's joysticks, touched as the EventSystem hands them a finger's press, drag and release ----
+    // ---- The controls: the in-game window's joysticks, touched as the EventSystem hands them a finger's press, drag and release ----
 
     internal static InGameWindow Hud => Object.FindObjectsOfType<InGameWindow>().FirstOrDefault(w => w.IsVisible);
 
@@ -384,7 +384,7 @@ public class CombatTests
         });
     }
 
-    // ---- the way there ----
+    // ---- The way there ----
 
     // The Campaign button, then Play on the first chapter: the run stands ready for the first input.
     internal static CampaignGameController PlayFirstChapter(MainMenuWindow menu)

@@ -15,13 +15,13 @@ using UnityEngine.UI;
 using Xunit;
 using static TestHost;
 
-// D1-D3, D5, D6, LC1: the content tables InitResource loads (CSV and JSON), the graphic loader, the server client and its
+// The content tables InitResource loads (CSV and JSON), the graphic loader, the server client and its
 // view models, the local saves across a restart, the game-rule services, and the dungeon / floor / map configuration.
 public class DataTests
 {
     public DataTests() => TestHost.Begin();
 
-    // ---- D1: InitResource opens the login window only once the content tables are in; they answer by id ----
+    // ---- InitResource opens the login window only once the content tables are in; they answer by id ----
 
     [Fact]
     public void InitResourceOpensTheLoginOnceTheContentTablesAreLoaded()
@@ -47,7 +47,7 @@ public class DataTests
         Assert.Equal(new[] { "Common", "Rare" }, content.Storage.RarityData.Values.OrderBy(r => r.ID).Select(r => r.Name));
     }
 
-    // ---- D2: InitResource's graphic loader loads once, hands the same asset back, and lets go when a scene loads ----
+    // ---- InitResource's graphic loader loads once, hands the same asset back, and lets go when a scene loads ----
 
     [Fact]
     public void GraphicsAreLoadedOnceAndReleasedWhenTheNextSceneStartsLoading()
@@ -68,7 +68,7 @@ public class DataTests
         Assert.NotSame(icon, Wait(loader.LoadSpriteAsync("Icons/Items/401002")));
     }
 
-    // ---- D5: the saved login and the tutorial progress survive a restart of the app ----
+    // ---- The saved login and the tutorial progress survive a restart of the app ----
 
     [Fact]
     public void SavedLoginAndTutorialProgressSurviveARestart()
@@ -86,7 +86,7 @@ public class DataTests
         Assert.False(TutorialSystem.Instance.IsCompleteTut(E_Tutorial.Tutorial5));
     }
 
-    // ---- D6: the services price level-ups and rarity-ups and drop loot from the tables ----
+    // ---- The services price level-ups and rarity-ups and drop loot from the tables ----
 
     [Fact]
     public void ServicesPriceUpgradesAndDropLootFromTheTables()
@@ -118,7 +118,7 @@ public class DataTests
         Assert.Equal(new[] { 231001 }, chest.EquipElements.Select(e => e.Id));
     }
 
-    // ---- LC1: a campaign floor leads through its map to the spawning areas, monsters, theme and rewards ----
+    // ---- A campaign floor leads through its map to the spawning areas, monsters, theme and rewards ----
 
     [Fact]
     public void CampaignFloorLeadsToItsMapSpawnAreasMonstersAndRewards()
@@ -152,9 +152,9 @@ public class DataTests
         Assert.NotNull(content.GetDungeonReviveConfig(dungeon.DungeonReviveConfigID));
     }
 
-    // ---- rules the jobs rest on ----
+    // ---- Rules the jobs rest on ----
 
-    // D1: the CSV reader the tables go through.
+    // The CSV reader the tables go through.
     [Fact]
     public void CsvReaderSkipsBlankLinesLeavesEmptyCellsUnsetAndRejectsABadNumber()
     {
@@ -176,7 +176,7 @@ public class DataTests
         Assert.Throws<Exception>(() => reader.ReadCSV<LevelSpawningAreaConfig>(" "));
     }
 
-    // D1, D6: an id the tables do not hold.
+    // An id the tables do not hold.
     [Fact]
     public void MissingIdsAreAnsweredWithNothingOrRefused()
     {
@@ -199,7 +199,7 @@ public class DataTests
 
     private interface IUnknownService : IService { }
 
-    // D6: monsters picked by NPC type among those of the floor's theme and of every theme.
+    // Monsters picked by NPC type among those of the floor's theme and of every theme.
     [Fact]
     public void MonsterServicePicksByNpcTypeWithinTheTheme()
     {
@@ -213,7 +213,7 @@ public class DataTests
         Assert.Equal(-1, monsters.GetMonsterIdByNpcTypes(new LevelSpawningAreaConfig { NpcTypes = new[] { 5 } }, 1));
     }
 
-    // D3, L1: a login while the server cannot be reached shows the player to check the connection; once it is back, the
+    // A login while the server cannot be reached shows the player to check the connection; once it is back, the
     // same button logs in.
     [Fact]
     public void ALoginWithoutConnectionAsksToCheckItAndWorksOnceItIsBack()
@@ -235,7 +235,7 @@ public class DataTests
         Assert.True(Until(() => Shows(window, "tapToPlayPanel")), "tap to play did not show");
     }
 
-    // D5: a new device.
+    // A new device.
     [Fact]
     public void ANewDeviceStartsFromDefaultSaves()
     {
@@ -253,7 +253,7 @@ public class DataTests
         Assert.True(LoginSavedDataHerlper.GetSpecialInfo());
     }
 
-    // ---- helpers ----
+    // ---- Helpers ----
 
     // Unity loads the first scene; BeforeSplash goes on to InitResource, whose objects load the content and the saves.
     private static void Boot()

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// D4: the event bus (APIEventManager) and the timers (TimerService / NormalTimeListener) driven by the loop.
+// The event bus (APIEventManager) and the timers (TimerService / NormalTimeListener) driven by the loop.
 public class EventBusAndTimerTests
 {
     public EventBusAndTimerTests() => TestHost.Begin(); // a fresh bus: no listeners of earlier tests

@@ -9,13 +9,13 @@ using static TestHost;
 using Button = UnityEngine.UI.Button;
 using Object = UnityEngine.Object;
 
-// E1, E3, E5, E6: the events' and leaderboards' screens from the main menu, played by tapping; other players on a
+// The events' and leaderboards' screens from the main menu, played by tapping; other players on a
 // leaderboard are the server stand-in's state.
 public class EventsLeaderboardTests
 {
     public EventsLeaderboardTests() => Begin();
 
-    // ---- E1: a race from the race popup; its leaderboard page ranks the players; once the event ends, its reward is claimed once ----
+    // ---- A race from the race popup; its leaderboard page ranks the players; once the event ends, its reward is claimed once ----
 
     [Fact]
     public void RaceIsRankedAndItsRewardIsClaimedOnceTheEventEnds()
@@ -55,7 +55,7 @@ public class EventsLeaderboardTests
         Assert.Null(GameController.Instance);
     }
 
-    // ---- E3: a monster-defeat event of adventure runs is joined on its card; the slimes a tower run fells count; its leaderboard ranks the hunters ----
+    // ---- A monster-defeat event of adventure runs is joined on its card; the slimes a tower run fells count; its leaderboard ranks the hunters ----
 
     [Fact]
     public void MonsterDefeatIsJoinedItsKillsCountedAndItsLeaderboardShown()
@@ -113,7 +113,7 @@ public class EventsLeaderboardTests
         Assert.Equal("Claimed", claim.transform.GetChild(1).GetComponent<TMPro.TMP_Text>().text);
     }
 
-    // ---- E5: once the world boss season has ended, the world boss button shows the player's ranking reward; he claims it ----
+    // ---- Once the world boss season has ended, the world boss button shows the player's ranking reward; he claims it ----
 
     [Fact]
     public void EndedWorldBossSeasonShowsTheRankingRewardAndItIsClaimed()
@@ -140,7 +140,7 @@ public class EventsLeaderboardTests
         Assert.Contains("wb-personal:" + jack, Me.Claimed);
     }
 
-    // ---- E5: once a monster-defeat event has ended, the main menu shows its ranking reward; the player claims it ----
+    // ---- Once a monster-defeat event has ended, the main menu shows its ranking reward; the player claims it ----
 
     [Fact]
     public void EndedMonsterDefeatShowsItsRankingRewardInTheMainMenu()
@@ -170,7 +170,7 @@ public class EventsLeaderboardTests
         Assert.Contains("event:" + PlayRoutes.MonsterEventId, Me.Claimed);
     }
 
-    // ---- E6: the personal leaderboard ranks the players; a row shows that player ----
+    // ---- The personal leaderboard ranks the players; a row shows that player ----
 
     [Fact]
     public void PersonalLeaderboardRanksThePlayersAndShowsTheOneTapped()
@@ -196,7 +196,7 @@ public class EventsLeaderboardTests
         Assert.Equal("Cup1", Field<UnityEngine.UI.Image>(Field<RankComponent>(panel, "rankComponent"), "imageRank").sprite.name, ignoreCase: true);
     }
 
-    // ---- the way there ----
+    // ---- The way there ----
 
     // Another player, renamed so in his game (the profile panel sets the nickname).
     private static GameServer.Player Other(string name)

@@ -6,13 +6,13 @@ using UnityEngine;
 using Xunit;
 using static TestHost;
 
-// Q1, Q2, Q4, Q5, M1-M3: quests, rewards, mail, referral and mini games, played against the server stand-in from the
+// Quests, rewards, mail, referral and mini games, played against the server stand-in from the
 // start's main menu by tapping.
 public class EventsQuestsTests
 {
     public EventsQuestsTests() => TestHost.Begin();
 
-    // ---- Q1: from the main menu's quest button, a done daily quest is claimed once; an unfinished one can only go to its feature ----
+    // ---- From the main menu's quest button, a done daily quest is claimed once; an unfinished one can only go to its feature ----
 
     [Fact]
     public void DoneDailyQuestIsClaimedAndAnUnfinishedOneGoesToItsFeature()
@@ -39,7 +39,7 @@ public class EventsQuestsTests
         Refused(() => Run(APIManager.Data.QuestViewModel.ClaimDailyQuest("daily-play")));
     }
 
-    // ---- Q1: the achievement tab claims a reached achievement once ----
+    // ---- The achievement tab claims a reached achievement once ----
 
     [Fact]
     public void ReachedAchievementIsClaimedOnce()
@@ -65,7 +65,7 @@ public class EventsQuestsTests
 
     private static string QuestButtonText(QuestRecordItem quest) => Text(Field<UltimateButton>(quest, "button"), "text");
 
-    // ---- Q2: a new player's daily-login button opens the beginner week; today's reward is claimed, tomorrow's is not ----
+    // ---- A new player's daily-login button opens the beginner week; today's reward is claimed, tomorrow's is not ----
 
     [Fact]
     public void DailyLoginRewardIsClaimedOnceADay()
@@ -88,7 +88,7 @@ public class EventsQuestsTests
         Refused(() => Wait(APIManager.Data.DailyRewardViewModel.ClaimDailyRewardData(2)));
     }
 
-    // ---- Q2: after the beginner week the seven days come round again as daily rewards (no daily-login button then) ----
+    // ---- After the beginner week the seven days come round again as daily rewards (no daily-login button then) ----
 
     [Fact]
     public void AfterTheBeginnerWeekTheDaysComeAsDailyRewards()
@@ -101,7 +101,7 @@ public class EventsQuestsTests
         Assert.Equal(1, data.daily_rewards.Single(d => d.can_claim).day);
     }
 
-    // ---- Q4: the header bar's mail button opens the mailbox; a mail is read, its gift claimed once, then deleted ----
+    // ---- The header bar's mail button opens the mailbox; a mail is read, its gift claimed once, then deleted ----
 
     [Fact]
     public void MailIsReadClaimedAndDeleted()
@@ -124,7 +124,7 @@ public class EventsQuestsTests
         Assert.True(Until(() => !TestHost.Server.Mails.ContainsKey(mail.id)));
     }
 
-    // ---- Q5: with a Mirai ID and wallet, the referral window's Referral tab shows the invite milestones, a reached one claimed once
+    // ---- With a Mirai ID and wallet, the referral window's Referral tab shows the invite milestones, a reached one claimed once
     // by a tap; the Invite tab takes an inviter's code (a bad code and one's own refused) and lists the player's own quests ----
 
     [Fact]
@@ -205,7 +205,7 @@ public class EventsQuestsTests
         Tap(Field<Lean.Gui.LeanButton>(panel, "btnEnter"));
     }
 
-    // ---- M1: two spins of the online gift wheel land on the server's gifts; the countdown shows the minutes left, an ad skips it ----
+    // ---- Two spins of the online gift wheel land on the server's gifts; the countdown shows the minutes left, an ad skips it ----
 
     [Fact]
     public void TwoSpinsGiveTheServersGifts()
@@ -240,7 +240,7 @@ public class EventsQuestsTests
         return Shown<RewardCollectedPopup>();
     }
 
-    // ---- M2: the main menu's Lunar check-in opens its day cells; today's day is claimed, the next counts down ----
+    // ---- The main menu's Lunar check-in opens its day cells; today's day is claimed, the next counts down ----
 
     [Fact]
     public void LunarCheckInDayIsClaimed()
@@ -269,7 +269,7 @@ public class EventsQuestsTests
         Refused(() => Run(APIGame.CheckInLunarEvent(GameServer.PlayRoutes.LunarEventId, 2)));
     }
 
-    // ---- M3: an item is bought in the Mystical shop (gems, up to its limit) and in the Lunar shop (envelopes) ----
+    // ---- An item is bought in the Mystical shop (gems, up to its limit) and in the Lunar shop (envelopes) ----
 
     [Fact]
     public void EventShopItemsAreBought()
@@ -281,7 +281,7 @@ public class EventsQuestsTests
         Tap(panel.transform.Find("button").GetComponent<UnityEngine.UI.Button>());
         var mystical = Shown<MysticalShopPopup>();
         var item = Shown<ItemUISpecialShopEvent>(i => Text(i, "txtLimit").EndsWith("1/1"));
-        // U4: the item's icon shows what the server says of it.
+        // The item's icon shows what the server says of it.
         Tap(Field<RewardCell>(item, "itemReward").GetComponent<UnityEngine.UI.Button>());
         var detail = Shown<ItemDetailPopup>();
         Assert.Equal(("Hero Upgrade", "Hero Upgrade used across Petopia."), (Text(detail, "txtName"), Text(detail, "txtDes")));

@@ -10,7 +10,7 @@ using static CombatTests;
 using static TestHost;
 using Object = UnityEngine.Object;
 
-// G1-G10 from the start: a player signs in with his Mirai ID, taps the main menu's Guild button and works the guild's
+// From the start, a player signs in with his Mirai ID, taps the main menu's Guild button and works the guild's
 // screens by tapping; the game server and the Mirai stand-ins hold one backend. Other players' doings come in as the
 // stand-ins' state, made through the same game calls their own game would make.
 public class GuildTests
@@ -28,7 +28,7 @@ public class GuildTests
             (f.GetValue(null) as System.Collections.IDictionary)?.Clear();
     }
 
-    // G1, G2: a guild is made in the hub (a nameless one refused) and shows as the player's guild, with its earnings and
+    // A guild is made in the hub (a nameless one refused) and shows as the player's guild, with its earnings and
     // the history line of its making.
     [Fact]
     public void CreatedGuildShowsInTheHubAndItsHistory()
@@ -54,7 +54,7 @@ public class GuildTests
         Assert.True(Until(() => Texts(history).Any(t => t.Contains("Dragon Riders</color> has been created by"))), Dump());
     }
 
-    // G2: another player finds the guild by its name in the hub and asks to join it; the game server sees the request
+    // Another player finds the guild by its name in the hub and asks to join it; the game server sees the request
     // he sent through Mirai, and the hub shows it waiting for the master.
     [Fact]
     public void PlayerFindsGuildByNameAndRequestsToJoin()
@@ -78,7 +78,7 @@ public class GuildTests
         Assert.Equal(Me.id, requests.Single().id);
     }
 
-    // G3: the master finds the request another player sent through Mirai in the office and approves it: the game server
+    // The master finds the request another player sent through Mirai in the office and approves it: the game server
     // and Mirai hold the answer, the guild's history tells it, and the requester may now buy a seat.
     [Fact]
     public void MasterApprovesJoinRequestInTheOffice()
@@ -102,7 +102,7 @@ public class GuildTests
         Assert.True(Until(() => Texts(Field<GuildHistory>(hub, "guildHistory")).Any(t => t.Contains("join request has been"))), Dump());
     }
 
-    // G3: the master opens a member's profile in the office and kicks him: he loses his Mirai seat and leaves the guild
+    // The master opens a member's profile in the office and kicks him: he loses his Mirai seat and leaves the guild
     // on the game server, which keeps him out.
     [Fact]
     public void MasterKicksMemberFromTheOffice()
@@ -125,7 +125,7 @@ public class GuildTests
         Assert.True(Until(() => Cells<GuildMemberItem>(members).Count == 1), Dump());
     }
 
-    // E6: a member's profile opens from his card in the office.
+    // A member's profile opens from his card in the office.
     [Fact]
     public void MemberProfileOpensFromTheOffice()
     {
@@ -141,7 +141,7 @@ public class GuildTests
         Assert.Contains(name, Texts(Shown<OtherUserProfilePopup>()));
     }
 
-    // G4: the master donates gems from the office: the game server takes the gems and raises the guild's trophies, and
+    // The master donates gems from the office: the game server takes the gems and raises the guild's trophies, and
     // the donation shows in the guild's history on Mirai.
     [Fact]
     public void DonationRaisesTheGuildsTrophiesAndShowsInItsHistory()
@@ -162,7 +162,7 @@ public class GuildTests
         Assert.True(Until(() => Texts(Field<GuildHistory>(hub, "guildHistory")).Any(t => t.Contains("has donated  <color=#0082FF>50 Diamonds"))), Dump());
     }
 
-    // G5: the master renames the guild from the settings window and, with the trophies of level 2, levels it up: the
+    // The master renames the guild from the settings window and, with the trophies of level 2, levels it up: the
     // game server answers with the new name, and Mirai's guild shows the new level in the office.
     [Fact]
     public void MasterRenamesAndLevelsUpTheGuild()
@@ -185,7 +185,7 @@ public class GuildTests
         Assert.Equal(2, Server.Guilds[guild].level);
     }
 
-    // G6: once the master has approved his request, a player buys a seat and two fractions from the hub, then sells one
+    // Once the master has approved his request, a player buys a seat and two fractions from the hub, then sells one
     // back from his profile's shares; his seat stays listed there with the guild.
     [Fact]
     public void PlayerBuysSeatAndFractionsAndSellsOne()
@@ -223,7 +223,7 @@ public class GuildTests
         Assert.True(Until(() => seat.gameObject.activeInHierarchy && Text(seat, "textGuildName") == "Dragon Riders" && Text(held, "textGuildShareQuantity") == "1"), Dump());
     }
 
-    // G6: a member puts his seat on sale from his profile: the seat waits on Mirai at his price, and he has left the
+    // A member puts his seat on sale from his profile: the seat waits on Mirai at his price, and he has left the
     // guild on the game server.
     [Fact]
     public void MemberListsHisSeatForSaleFromTheProfile()
@@ -245,7 +245,7 @@ public class GuildTests
         Assert.True(Until(() => Me.GuildId == null), Dump());
     }
 
-    // G7: the master opens the guild chat from the office and sends a message: it is listed after a member's earlier one.
+    // The master opens the guild chat from the office and sends a message: it is listed after a member's earlier one.
     [Fact]
     public void ChatListsTheMembersMessages()
     {
@@ -261,7 +261,7 @@ public class GuildTests
         Assert.True(Until(() => Texts(chat).Where(t => t == "Hi all" || t == "Hello guild").SequenceEqual(new[] { "Hi all", "Hello guild" })), Dump());
     }
 
-    // G8: after donating today, the master claims the guild's donation quest from the office's quest window: the game
+    // After donating today, the master claims the guild's donation quest from the office's quest window: the game
     // server pays its gems and the guild its trophies.
     [Fact]
     public void DonorClaimsTheGuildQuest()
@@ -276,7 +276,7 @@ public class GuildTests
         Assert.Equal(1 + 5, Server.Guilds[guild].trophy);
     }
 
-    // G8: before donating today, the donate quest's Go To leads to the guild (not to a shop).
+    // Before donating today, the donate quest's Go To leads to the guild (not to a shop).
     [Fact]
     public void DonateQuestLeadsToTheGuild()
     {
@@ -287,7 +287,7 @@ public class GuildTests
         Assert.True(Visible<GuildWindow>() && !Visible<EnergyPurchaseWindow>(), Dump());
     }
 
-    // E5: once the world boss and guild seasons have ended, a guild master claims his own world boss reward, then his
+    // Once the world boss and guild seasons have ended, a guild master claims his own world boss reward, then his
     // guild's from the guilds' ranking (the game server gives him the gems, and the trophies to him and to his guild,
     // once); then the season window's overview ends the guild season: its popup ranks the guilds by those trophies.
     [Fact]
@@ -328,7 +328,7 @@ public class GuildTests
         Assert.False(Field<GameObject>(popup, "trophiesReward").activeSelf); // no longer the world boss popup's
     }
 
-    // G10: the season window's leaderboard ranks the guilds by the trophies the game server holds, not by their members.
+    // The season window's leaderboard ranks the guilds by the trophies the game server holds, not by their members.
     [Fact]
     public void SeasonLeaderboardRanksGuildsByTrophies()
     {
@@ -349,7 +349,7 @@ public class GuildTests
         Assert.Equal(new[] { ("Dragon Riders", "10"), ("Sea Wolves", "0") }, Cells<ItemUIRowGuildSeason>(board).Select(r => (Text(r, "txtGuildName"), Text(r, "txtTrophies"))));
     }
 
-    // G9: the master fights the guild boss from the office's boss window until the boss fells his hero; the damage he
+    // The master fights the guild boss from the office's boss window until the boss fells his hero; the damage he
     // dealt shows in the result and lowers the boss's hp, and ranks him in the guild's boss ranking.
     [Fact]
     public void GuildBossFightEndsWhenTheHeroFallsAndRanksItsDamage()
@@ -379,7 +379,7 @@ public class GuildTests
         Assert.Equal((Me.id, damage), (ranking.user.id, ranking.total_damage));
     }
 
-    // G3: a kicked member who buys a seat again is kept out by the game server: his hub offers no office.
+    // A kicked member who buys a seat again is kept out by the game server: his hub offers no office.
     [Fact]
     public void KickedMemberIsKeptOut()
     {
@@ -396,7 +396,7 @@ public class GuildTests
         Refused(() => Wait(APIManager.Data.GuildViewModel.GetGuildQuestData(guild)));
     }
 
-    // G9: a member who has used his three fights of the day finds the boss locked (the server refuses a fourth), and the
+    // A member who has used his three fights of the day finds the boss locked (the server refuses a fourth), and the
     // boss's ranking, opened from its cell, lists the damage he dealt.
     [Fact]
     public void GuildBossIsLockedWhenTheDaysTicketsAreUsed()
@@ -426,7 +426,7 @@ public class GuildTests
         Assert.Equal("Boss Damage 1200", Text(row, "textBossDamage"));
     }
 
-    // ---- the way in ----
+    // ---- The way in ----
 
     // The player signs in with his Mirai ID and taps the main menu's Guild button.
     private static GuildWindow Hub(string miraiId)

@@ -7,14 +7,14 @@ using UnityEngine.UI;
 using Xunit;
 using static TestHost;
 
-// H1-H6, I1, I3: heroes, equipment and inventory, from the start's main menu by the player's taps. A new player owns
+// Heroes, equipment and inventory, from the start's main menu by the player's taps. A new player owns
 // Ryan (101001, wearing the pistol) and Jack (101002), armor 231001 and 231002, boots 241001, 2000 gold, 200 gems,
 // 5 of each upgrade material and one Normal Chest; the tests change that on the server before the player signs in.
 public class HeroesInventoryTests
 {
     public HeroesInventoryTests() => TestHost.Begin();
 
-    // ---- the way in ----
+    // ---- The way in ----
 
     // The guest of this device, with the heroes and equipment features unlocked and whatever the test sets, reaches the main menu.
     private static MainMenuWindow MainMenu(Action<GameServer.Player> setup = null)
@@ -54,7 +54,7 @@ public class HeroesInventoryTests
 
     private static string Toast() => Text(Shown<Toast>(), "txtContentPrefab");
 
-    // ---- H1, H2: the roster lists the server's heroes; choosing another hero shows its details and makes it active ----
+    // ---- The roster lists the server's heroes; choosing another hero shows its details and makes it active ----
 
     [Fact]
     public void RosterListsTheServersHeroesAndAnotherHeroIsChosen()
@@ -105,7 +105,7 @@ public class HeroesInventoryTests
         Assert.Equal(new[] { "780", "43", "15", "5.0%", "5.0%", "4.5" }, all.Take(6).Select(r => Text(r, "textStatValue"))); // evade, crit, speed too
     }
 
-    // ---- H1: the hero chosen in the roster plays the next run, with his own skills ----
+    // ---- The hero chosen in the roster plays the next run, with his own skills ----
 
     [Fact]
     public void ChosenHeroPlaysTheNextRun()
@@ -125,7 +125,7 @@ public class HeroesInventoryTests
             Field<SpellJoyStick[]>(CombatTests.Hud, "activeSpellJoysticks").Select(b => b.Spell.GetType().Name));
     }
 
-    // ---- H3: a level-up and a rarity-up spend what the upgrade data says; one is refused for want of materials ----
+    // ---- A level-up and a rarity-up spend what the upgrade data says; one is refused for want of materials ----
 
     [Fact]
     public void LevelUpAndRarityUpSpendWhatTheUpgradeDataSays()
@@ -157,7 +157,7 @@ public class HeroesInventoryTests
         Assert.Equal("Insufficient Item", Toast());
         Assert.Equal((1, 600, 5), (Hero(Me, 101002).rarity, Me.gold, Me.upgrade_material.hero));
     }
-    // ---- H4: a locked hero is bought with the gems its unlock asks, revealed and listed ----
+    // ---- A locked hero is bought with the gems its unlock asks, revealed and listed ----
 
     [Fact]
     public void LockedHeroIsBoughtRevealedAndListed()
@@ -193,7 +193,7 @@ public class HeroesInventoryTests
         TapAndWait(Shown<EquipInfoInHeroPanel>(), "btnUnEquip");
         Assert.Equal(new[] { 201001 }, Worn(101001));
     }
-    // ---- H5: two pieces are put on, the weapon is swapped and a piece is taken off ----
+    // ---- Two pieces are put on, the weapon is swapped and a piece is taken off ----
 
     private static HeroEquipmentItem Piece(HeroInventorySheet sheet, int ingameId, int rarity = 1)
     {
@@ -242,7 +242,7 @@ public class HeroesInventoryTests
         Assert.Equal(new[] { 201001, 241001 }, Worn(101001));
         Assert.Equal(new[] { 241001 }, Worn(101002));
     }
-    // ---- I1: the inventory lists, filters and sorts, shows a piece and extracts one ----
+    // ---- The inventory lists, filters and sorts, shows a piece and extracts one ----
 
     private static InventoryWindow Inventory(Action<GameServer.Player> setup = null)
     {
@@ -302,7 +302,7 @@ public class HeroesInventoryTests
         Assert.DoesNotContain(Server.EquipsOf(Me), e => e.ingame_id == 231002);
         Assert.Equal(5 + 4, Me.upgrade_material.equipment);
     }
-    // ---- H6: a piece is levelled up for what its data costs, then fused with two copies into the next rarity ----
+    // ---- A piece is levelled up for what its data costs, then fused with two copies into the next rarity ----
 
     [Fact]
     public void PieceIsLevelledUpAndFused()
@@ -338,7 +338,7 @@ public class HeroesInventoryTests
         Assert.DoesNotContain(Server.EquipsOf(Me), e => copies.Any(c => c.id == e.id));
     }
 
-    // ---- I3: a chest opens from its panel into what its pack holds ----
+    // ---- A chest opens from its panel into what its pack holds ----
 
     [Fact]
     public void ChestOpensIntoWhatItsPackHolds()

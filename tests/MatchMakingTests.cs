@@ -7,7 +7,7 @@ using Xunit;
 using static TestHost;
 using Button = UnityEngine.UI.Button;
 
-// C4: PvP matchmaking from the main menu's PvP button. This player queues through the game's matchmaking panel; a second
+// PvP matchmaking from the main menu's PvP button. This player queues through the game's matchmaking panel; a second
 // player (another device, logged in as its own guest) queues through the same socket controller its game uses.
 public class MatchMakingTests
 {

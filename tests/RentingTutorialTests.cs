@@ -15,7 +15,7 @@ using Xunit;
 using static TestHost;
 using Button = UnityEngine.UI.Button;
 
-// R1-R3, T1-T3: hero renting and the tutorial, reached as the start reaches them (TestHost.ToMainMenu: BeforeSplash,
+// Hero renting and the tutorial, reached as the start reaches them (TestHost.ToMainMenu: BeforeSplash,
 // the start's own player tapping guest login, accept and tap to play; the tutorial plays unless switched off). A new
 // player owns Ryan (101001, the starter hero) and Jack (101002). Another player's heroes are leased by the server's
 // state, as that player's device left it.
@@ -40,7 +40,7 @@ public class RentingTutorialTests
         }
     }
 
-    // ---- the renting window ----
+    // ---- The renting window ----
 
     // The MainMenu scene's renting view: a Doozy view, hidden at start, that Doozy's flow shows on the renting signal.
     // The main menu's renting button opens it on the market tab.
@@ -89,7 +89,7 @@ public class RentingTutorialTests
         Loaded(window, 0);
     }
 
-    // ---- R1: the market lists other players' heroes for rent; filters narrow it down, to nothing too ----
+    // ---- The market lists other players' heroes for rent; filters narrow it down, to nothing too ----
 
     [Fact]
     public void MarketListsOtherPlayersHeroesAndFiltersThem()
@@ -115,7 +115,7 @@ public class RentingTutorialTests
         Assert.False(Overlay(market, "ObjectWarning").activeSelf);
     }
 
-    // ---- R2: a hero on the market is rented; the player's own hero is leased, rented by another player and recalled ----
+    // ---- A hero on the market is rented; the player's own hero is leased, rented by another player and recalled ----
 
     [Fact]
     public void MarketHeroIsRentedAndTheOwnHeroLeasedThenRecalled()
@@ -189,7 +189,7 @@ public class RentingTutorialTests
         Assert.Empty(RentingRoutes.Contracts);
     }
 
-    // ---- T1: the campaign guide runs step by step to its saved end, and is not shown again ----
+    // ---- The campaign guide runs step by step to its saved end, and is not shown again ----
 
     // The tutorial progress this device saved (a returning player's input).
     private static void Saved(params E_Tutorial[] done)
@@ -243,7 +243,7 @@ public class RentingTutorialTests
         Assert.IsNotType<Tutorial3>(TutorialSystem.Instance.CurTutActive);
     }
 
-    // ---- T2: a new player's first run plays the intro, then the first battle, whose skip opens the main menu ----
+    // ---- A new player's first run plays the intro, then the first battle, whose skip opens the main menu ----
 
     [Fact]
     public void FirstRunPlaysTheIntroAndTheFirstBattleWhoseSkipOpensTheMainMenu()
@@ -269,7 +269,7 @@ public class RentingTutorialTests
         Assert.IsNotType<Tutorial2>(tut.CurTutActive);
     }
 
-    // ---- T2: played as its steps ask, the skip never tapped: each hint moves on when the player does what it says, the
+    // ---- Played as its steps ask, the skip never tapped: each hint moves on when the player does what it says, the
     // gate lets the hero through once the floor is cleared, the next floor is won, the reward shows and the main menu opens ----
 
     // The hint of the step that shows now: its mask, with that text.
@@ -350,7 +350,7 @@ public class RentingTutorialTests
         Assert.Equal(new[] { 1, 2 }, LocalSaveManager.GetInstance().LoadData<UserTutorialSavedData>("user_tutorial_key").tutIds);
     }
 
-    // ---- T3: the hero guide runs by the player's taps to its saved end; then the adventure guide leads to Adventure ----
+    // ---- The hero guide runs by the player's taps to its saved end; then the adventure guide leads to Adventure ----
 
     [Fact]
     public void HeroGuideRunsToItsSavedEndAndTheAdventureGuideOpensAdventure()

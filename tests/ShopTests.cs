@@ -9,13 +9,13 @@ using UnityEngine.UI;
 using Xunit;
 using static TestHost;
 
-// P1-P4, Q3: the shop window, buying with game currency, an ad or the store, the special offers and one-off packs, energy
+// The shop window, buying with game currency, an ad or the store, the special offers and one-off packs, energy
 // and the ad buff, reached from the start's main menu by tapping, against the server, store and ad stand-ins.
 public class ShopTests
 {
     public ShopTests() => TestHost.Begin();
 
-    // ---- P1 + P2: the main menu's shop button opens the shop's tabs and sections; a gold pile bought with gems ----
+    // ---- The main menu's shop button opens the shop's tabs and sections; a gold pile bought with gems ----
 
     [Fact]
     public void ShopShowsSectionsAndBuysGoldWithGems()
@@ -38,7 +38,7 @@ public class ShopTests
         Assert.Equal(gold + 1000, Me.gold);
     }
 
-    // ---- P2: the server refuses a purchase the player cannot pay; nothing is spent or given ----
+    // ---- The server refuses a purchase the player cannot pay; nothing is spent or given ----
 
     [Fact]
     public void PurchaseWithoutEnoughGemsIsRefused()
@@ -55,7 +55,7 @@ public class ShopTests
         Assert.DoesNotContain(Object.FindObjectsOfType<RewardCollectedPopup>(), p => p.IsVisible);
     }
 
-    // ---- P2: a store purchase stays unpaid; the pack stays on sale ----
+    // ---- A store purchase stays unpaid; the pack stays on sale ----
 
     [Fact]
     public void StorePurchaseStaysUnpaid()
@@ -71,7 +71,7 @@ public class ShopTests
         Assert.Contains(Cells(shop), c => c.ShopItemId == "beginer_pack");
     }
 
-    // ---- P2 + P3: a paid store purchase is verified by the server, gives the pack, and the one-off pack leaves the shop ----
+    // ---- A paid store purchase is verified by the server, gives the pack, and the one-off pack leaves the shop ----
 
     [Fact]
     public void PaidStorePurchaseIsVerifiedAndThePackLeavesTheShop()
@@ -91,7 +91,7 @@ public class ShopTests
         Assert.Equal(103001, ((RewardHeroWindowProperties)Shown<RewardHeroWindow>().GetProperties()).IdHeroUnlock);
     }
 
-    // ---- P2: the header bar's gem button opens the shop; an ad pack needs a loaded ad, then the ad is watched and the pack given ----
+    // ---- The header bar's gem button opens the shop; an ad pack needs a loaded ad, then the ad is watched and the pack given ----
 
     [Fact]
     public void AdPackNeedsALoadedAd()
@@ -110,7 +110,7 @@ public class ShopTests
         Assert.Equal(gold + 200, Me.gold);
     }
 
-    // ---- P2: a pack bought in the Mirai web shop is shown as its token's link names it ----
+    // ---- A pack bought in the Mirai web shop is shown as its token's link names it ----
 
     [Fact]
     public void MiraiWebShopPackIsShownAsItsLinkNamesIt()
@@ -124,7 +124,7 @@ public class ShopTests
         Assert.Equal(gold, Me.gold);
     }
 
-    // ---- P3: the special offer's daily pack is bought with gems; it is then sold out until the next day ----
+    // ---- The special offer's daily pack is bought with gems; it is then sold out until the next day ----
 
     [Fact]
     public void SpecialOfferDailyPackIsBoughtOnceADay()
@@ -148,7 +148,7 @@ public class ShopTests
         Assert.True(Until(() => System.Text.RegularExpressions.Regex.IsMatch(Text(pack, "txtRefreshAt"), @"^(2[0-3]|[01]\d):[0-5]\d:[0-5]\d$")));
     }
 
-    // ---- P3: after a paid store purchase (the weekly gem pack) the first-purchase reward is claimed, once ----
+    // ---- After a paid store purchase (the weekly gem pack) the first-purchase reward is claimed, once ----
 
     [Fact]
     public void FirstPurchaseRewardIsClaimedAfterAStorePurchase()
@@ -170,7 +170,7 @@ public class ShopTests
         Refused(() => Run(APIGame.PurchaseNonIap(FirstPruchasePanel.firstPurchaseId, default)));
     }
 
-    // ---- P3: the one-off gold pack is bought from its panel; the panel closes and its main-menu button hides ----
+    // ---- The one-off gold pack is bought from its panel; the panel closes and its main-menu button hides ----
 
     [Fact]
     public void OneOffGoldPackIsBoughtOnce()
@@ -190,7 +190,7 @@ public class ShopTests
         Assert.False(Field<Button>(menu, "buttonGoldPack").gameObject.activeSelf);
     }
 
-    // ---- P4: the header bar's energy button opens the energy packs; one is bought with gems ----
+    // ---- The header bar's energy button opens the energy packs; one is bought with gems ----
 
     [Fact]
     public void EnergyIsBoughtWithGems()
@@ -212,7 +212,7 @@ public class ShopTests
         Assert.Equal(energy + 50, Me.energy);
     }
 
-    // ---- Q3: the daily quest "Watch an ad" goes to the ad-buff popup; watching needs a loaded ad, which is then used up ----
+    // ---- The daily quest "Watch an ad" goes to the ad-buff popup; watching needs a loaded ad, which is then used up ----
 
     [Fact]
     public void AdBuffIsWatchedOnlyWithALoadedAd()
@@ -239,7 +239,7 @@ public class ShopTests
         Assert.False(GoogleAdService.Instance.CanShowAd(AdType.Rewarded, null));
     }
 
-    // ---- helpers ----
+    // ---- Helpers ----
 
     private static ShopWindow OpenShop(MainMenuWindow menu)
     {

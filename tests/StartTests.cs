@@ -12,7 +12,7 @@ using UnityEngine.UI;
 using Xunit;
 using static TestHost;
 
-// S1-S4 and L1: the start's scene table drives the game from BeforeSplash through loading, login and the main menu
+// The start's scene table drives the game from BeforeSplash through loading, login and the main menu
 // into a gameplay scene, as the start runs it.
 public class StartTests
 {
@@ -22,7 +22,7 @@ public class StartTests
         Start.Scenes.Install();
     }
 
-    // ---- S1: the splash sets up the app and loads InitResource behind the scene loading screen ----
+    // ---- The splash sets up the app and loads InitResource behind the scene loading screen ----
 
     [Fact]
     public void SplashSetsUpTheAppAndLoadsInitResourceBehindTheLoadingScreen()
@@ -41,7 +41,7 @@ public class StartTests
         Assert.NotNull(OverlayUI.Instance);
     }
 
-    // ---- S2: InitResource loads content and SDKs, hides the loading screens and opens the login window ----
+    // ---- InitResource loads content and SDKs, hides the loading screens and opens the login window ----
 
     [Fact]
     public void InitResourceLoadsContentAndOpensTheLoginWindow()
@@ -60,7 +60,7 @@ public class StartTests
         Assert.False(Field<TapToPlayPanel>(window, "tapToPlayPanel").gameObject.activeSelf);
     }
 
-    // ---- L1: a guest signs in by device id, the player data is fetched, tap to play shows ----
+    // ---- A guest signs in by device id, the player data is fetched, tap to play shows ----
 
     [Fact]
     public void GuestSignsInByDeviceIdAndReachesTapToPlay()
@@ -85,7 +85,7 @@ public class StartTests
         Assert.NotEmpty(APIManager.Data.GameViewModel.allDungeons);
     }
 
-    // ---- L1: a social sign-in on the login window's Mirai panel registers the game account for that Mirai user ----
+    // ---- A social sign-in on the login window's Mirai panel registers the game account for that Mirai user ----
 
     [Fact]
     public void SocialSignInRegistersTheGameAccountAndReachesTapToPlay()
@@ -100,7 +100,7 @@ public class StartTests
         Assert.False(LoginSavedDataHerlper.GetSavedData().isLoginGuest);
     }
 
-    // ---- S3: tap to play (tutorials done) opens the main menu: its start window and header bar ----
+    // ---- Tap to play (tutorials done) opens the main menu: its start window and header bar ----
 
     [Fact]
     public void TapToPlayOpensTheMainMenuWithItsStartWindowAndHeaderBar()
@@ -114,7 +114,7 @@ public class StartTests
         Assert.NotNull(ContentManager.Instance);
     }
 
-    // ---- S4: Play loads the gameplay scene, whose controller starts the run once its singletons stand; the HUD's pause
+    // ---- Play loads the gameplay scene, whose controller starts the run once its singletons stand; the HUD's pause
     // button freezes the run under the pause window, and Continue lets it go on ----
 
     [Fact]
@@ -141,7 +141,7 @@ public class StartTests
         Assert.True(Until(() => slime.Position != where), "the slime stands still");
     }
 
-    // ---- S4: Exit in the pause window ends the run: the game goes to the server, and the main menu opens ----
+    // ---- Exit in the pause window ends the run: the game goes to the server, and the main menu opens ----
 
     [Fact]
     public void ExitInThePauseWindowEndsTheRunAndReturnsToTheMainMenu()
@@ -156,7 +156,7 @@ public class StartTests
         Assert.Equal(1, Time.timeScale);
     }
 
-    // ---- the way there ----
+    // ---- The way there ----
 
     private static LoginWindow ToLoginWindow()
     {

@@ -11,14 +11,14 @@ using UnityEngine.UI;
 using Xunit;
 using static TestHost;
 
-// U1, U2, Q4 and the lists: the main menu hub, the UI framework (windows, popups, dialogs, toasts, loading screens),
+// The main menu hub, the UI framework (windows, popups, dialogs, toasts, loading screens),
 // widgets, and lists whose cells the list libraries build from the game's data. Each test reaches the main
 // menu as the start does (TestHost.ToMainMenu) and taps the controls of the screens the scene table built.
 public class UiListTests
 {
     public UiListTests() => TestHost.Begin();
 
-    // ---- U1 + D3: the header bar shows the player's currencies from the server and follows them; the red dots show what waits ----
+    // ---- The header bar shows the player's currencies from the server and follows them; the red dots show what waits ----
 
     [Fact]
     public void MainMenuHeaderShowsTheCurrenciesAndTheRedDots()
@@ -67,7 +67,7 @@ public class UiListTests
         Assert.False(windowName.gameObject.activeInHierarchy);
     }
 
-    // ---- OSA list + Q4 + U2: the mailbox lists the mails, claims them into the reward popup, and empties ----
+    // ---- OSA list: the mailbox lists the mails, claims them into the reward popup, and empties ----
 
     [Fact]
     public void MailboxListsTheMailsClaimsThemIntoTheRewardPopupAndEmpties()
@@ -106,7 +106,7 @@ public class UiListTests
         Assert.True(Until(() => !mailbox.IsVisible && !Field<GameObject>(header, "mailNotification").activeSelf));
     }
 
-    // ---- U2: the server's refusal reaches the player as a notice, which closes on its button ----
+    // ---- The server's refusal reaches the player as a notice, which closes on its button ----
 
     [Fact]
     public void AServerRefusalShowsItsNoticeWhichClosesOnItsButton()
@@ -142,7 +142,7 @@ public class UiListTests
         Dialog("An error has occurred!\nHero not found\nPlease try again.");
     }
 
-    // ---- U2: a locked feature's button shows a toast that goes; a fetch shows the loading screen until it is done ----
+    // ---- A locked feature's button shows a toast that goes; a fetch shows the loading screen until it is done ----
 
     [Fact]
     public void ALockedFeatureShowsAToastAndAFetchShowsTheLoadingScreenUntilItIsDone()
