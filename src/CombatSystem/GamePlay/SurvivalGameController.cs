@@ -169,7 +169,7 @@ namespace CombatSystem.GamePlay
         protected virtual void OnRerollBuff()
         {
             Debug.Log("Reroll buff");
-            rerollSession.AddLevgarvaZallHistory(DungeonPlayerSession.CurrentLevel);
+            rerollSession.AddLevelRerollHistory(DungeonPlayerSession.CurrentLevel);
             rerollSession.ResetWatchAdReroll(DungeonPlayerSession.CurrentLevel);
 
             IDungeonBuffConfig[] chosenBuffs = DungeonPlayerSession.CollectedBuffs.ToArray();

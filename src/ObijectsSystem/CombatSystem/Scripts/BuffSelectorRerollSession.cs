@@ -45,7 +45,7 @@ namespace CombatSystem.GamePlay
             return rerollHistory[level].Value;
         }
 
-        public int AddLevgarvaZallHistory(int level)
+        public int AddLevelRerollHistory(int level)
         {
             if (!rerollHistory.ContainsKey(level))
             {

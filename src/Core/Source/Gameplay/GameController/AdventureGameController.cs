@@ -159,7 +159,7 @@ namespace CombatSystem.GamePlay
 
         private void OnRerollBuff()
         {
-            rerollSession.AddLevgarvaZallHistory(DungeonPlayerSession.CurrentLevel);
+            rerollSession.AddLevelRerollHistory(DungeonPlayerSession.CurrentLevel);
             rerollSession.ResetWatchAdReroll(DungeonPlayerSession.CurrentLevel);
 
             var buffsCollected = DungeonPlayerSession.CollectedBuffs.ToArray();

@@ -210,7 +210,7 @@ namespace CombatSystem.GamePlay
         protected virtual void OnRerollBuff()
         {
             UnityEngine.Debug.Log("Reroll buff");
-            rerollSession.AddLevgarvaZallHistory(DungeonPlayerSession.CurrentLevel);
+            rerollSession.AddLevelRerollHistory(DungeonPlayerSession.CurrentLevel);
             rerollSession.ResetWatchAdReroll(DungeonPlayerSession.CurrentLevel);
             
             var collectedBuffs = DungeonPlayerSession.CollectedBuffs.ToArray(); // Lấy toàn bộ buff đã chọn trước đó
