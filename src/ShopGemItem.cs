@@ -46,12 +46,6 @@ public class ShopGemItem : AShopItem
         onSelect?.Invoke(this, ShopItemData);
     }
 
-    private static void ClearHolder(Transform holder)
-    {
-        for (int i = holder.childCount - 1; i >= 0; i--)
-            Destroy(holder.GetChild(i).gameObject);
-    }
-
     private async void LoadVfxBack(string vfxPath)
     {
         ClearHolder(vfxBackHolder);

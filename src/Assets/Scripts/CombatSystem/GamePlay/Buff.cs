@@ -12,7 +12,6 @@ namespace CombatSystem.GamePlay
     [System.Serializable]
     public class Buff : IBuff, IUpdate
     {
-        private IVfxHandler vfxHandler;
         private readonly List<IVfxHandler> vfxHandlers = new List<IVfxHandler>();
         private ISpell ownSpell;
 
@@ -114,7 +113,7 @@ namespace CombatSystem.GamePlay
                         {
                             if (BuffData.VfxTriggered > 0)
                             {
-                                vfxHandler = await PlayVfx(BuffData.VfxTriggered, TargetUnit.Position, TargetUnit.Rotation, item.Key, TargetUnit, BuffData.BuffTime > 0 ? -1 : null);
+                                var vfxHandler = await PlayVfx(BuffData.VfxTriggered, TargetUnit.Position, TargetUnit.Rotation, item.Key, TargetUnit, BuffData.BuffTime > 0 ? -1 : null);
                                 Debug.Log($"Create Vfx: {vfxHandler.GameID}");
                                 vfxHandlers.Add(vfxHandler);
                             }
@@ -151,7 +150,7 @@ namespace CombatSystem.GamePlay
                         {
                             if (BuffData.VfxTriggered > 0)
                             {
-                                vfxHandler = await PlayVfx(BuffData.VfxTriggered, TargetUnit.Position, TargetUnit.Rotation, item, TargetUnit, BuffData.BuffTime > 0 ? -1 : null);
+                                var vfxHandler = await PlayVfx(BuffData.VfxTriggered, TargetUnit.Position, TargetUnit.Rotation, item, TargetUnit, BuffData.BuffTime > 0 ? -1 : null);
                                 vfxHandlers.Add(vfxHandler);
                             }
                         }

@@ -12,7 +12,7 @@ namespace CombatSystem.Scripts
     {
         private IGraphicObject targetObject;
 
-        private IEnumerable<Material> mainMaterials;
+        private IEnumerable<Material> mainMaterials = Enumerable.Empty<Material>();
 
         private Color colorHighlight = new Color32(255,176, 0, 255);
 
@@ -59,7 +59,7 @@ namespace CombatSystem.Scripts
 
         public void OnVfxRelease(IVfxHandler vfxHandler)
         {
-            if (this.mainMaterials == null || this.mainMaterials.Count() == 0)
+            if (this.mainMaterials.Count() == 0)
             {
                 return;
             }

@@ -19,4 +19,10 @@ public abstract class AShopItem : MonoBehaviour
     {
         return (transform as RectTransform).sizeDelta;
     }
+
+    protected static void ClearHolder(Transform holder)
+    {
+        for (int i = holder.childCount - 1; i >= 0; i--)
+            Destroy(holder.GetChild(i).gameObject);
+    }
 }
