@@ -63,6 +63,7 @@ public class CombatContentTests
         Tap(Field<Button>(revive, "buttonUseItem"));
         Assert.True(Until(() => Hero != null && Hero != fallen && Visible<InGameWindow>()), "the hero did not come back");
         Assert.Equal(gems - 10, Me.gem);
+        Assert.Equal((uint)(gems - 10), UserInventoryManager.Instance.UserInventory.DicItemByItem[ScriptableUserInventory.gemId].count); // spent here too
     }
 
     // ---- A sweep of the tower floor uses the turns it sweeps: the floor detail counts them down ----

@@ -25,7 +25,7 @@ namespace CombatSystem.Scripts
 
         public override BuffEffectType GetType()
         {
-            return BuffEffectType.Stun;
+            return BuffEffectType.UpgradeSpell;
         }
 
         public override void OnAdd()

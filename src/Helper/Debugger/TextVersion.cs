@@ -17,14 +17,9 @@ public class TextVersion : MonoBehaviour
 
     private GUIStyle style;
     private Rect textRect;
-    
-    private bool showed;
+
     private void OnGUI()
     {
-        if(this.showed)
-            return;
-        
-        this.showed = true;
         GUI.Label(textRect,"v. "+Application.version,style);
     }
 }

@@ -161,7 +161,7 @@ public class MonsterLeaderboardPopup : ScrollRowBaseWindow<MonsterDefeatRankingM
             if (rank != null)
             {
                 ClaimReward();
-                var rewardData = _myRanking.rewardData;
+                var rewardData = _myRanking?.rewardData ?? MyProperties.data.rewards[rank.rank - 1];
                 //show UI
                 List<KeyValuePair<int, int>> listReward = new List<KeyValuePair<int, int>>();
                 for (int i = 0; i < rewardData.ItemRewards.Count; i++)

@@ -177,6 +177,7 @@ public class UnlockHeroWindow : BaseMainMenuWindow<UnlockHeroWindowProperties>
         }
 
         _charData = _charNotUnlocks[index];
+        charVisual.ShowCharacter(_charData.CharID).Forget();
         Init();
     }
 
@@ -205,6 +206,7 @@ public class UnlockHeroWindow : BaseMainMenuWindow<UnlockHeroWindowProperties>
         }
 
         _charData = _charNotUnlocks[index];
+        charVisual.ShowCharacter(_charData.CharID).Forget();
         Init();
     }
 

@@ -25,6 +25,18 @@ namespace CombatSystem.Scripts
         {
             APIEventManager.Dispatcher.RemoveListener(EventID.CharacterDie, OnCharacterDie);
         }
+
+        public override void OnAdd()
+        {
+            base.OnAdd();
+            APIEventManager.Dispatcher.RegisterListener(EventID.CharacterDie, OnCharacterDie);
+        }
+
+        public override void OnEnd()
+        {
+            base.OnEnd();
+            APIEventManager.Dispatcher.RemoveListener(EventID.CharacterDie, OnCharacterDie);
+        }
         
         public override BuffEffectType GetType()
         {

@@ -477,7 +477,7 @@ namespace CombatSystem.GamePlay
             for (int i = 0; i < buffs.Count; i++)
             {
                 IBuff buff = buffs[i];
-                if (buff.IsActive)
+                if (buff.IsAdded)
                     if (buff.BuffData.TriggerType == BuffEventType.BuffAdded)
                     {
                         if (buff.BuffData.TriggerCookies.Contains(this.BuffData.ID))
@@ -510,7 +510,7 @@ namespace CombatSystem.GamePlay
             for (int i = 0; i < buffs.Count; i++)
             {
                 IBuff buff = buffs[i];
-                if (buff.IsActive && buff.BuffData.TriggerType == BuffEventType.BuffAddWithStack)
+                if (buff.IsAdded && buff.BuffData.TriggerType == BuffEventType.BuffAddWithStack)
                     if (buff.BuffData.TriggerCookies[0] == this.BuffData.ID && this.StackCount == buff.BuffData.TriggerCookies[1])
                     {
                         buff.Trigger(BuffEventType.BuffAddWithStack);
@@ -537,7 +537,7 @@ namespace CombatSystem.GamePlay
             for (int i = 0; i < buffs.Count; i++)
             {
                 IBuff buff = buffs[i];
-                if (buff.IsActive)
+                if (buff.IsAdded)
                     if (buff.BuffData.TriggerType == BuffEventType.BuffTypeLost)
                     {
                         if (buff.BuffData.TriggerCookies.Contains(this.BuffData.BuffType))
@@ -570,7 +570,7 @@ namespace CombatSystem.GamePlay
             for (int i = 0; i < buffs.Count; i++)
             {
                 IBuff buff = buffs[i];
-                if (buff.IsActive)
+                if (buff.IsAdded)
                     if (buff.BuffData.TriggerType == BuffEventType.BuffLost)
                     {
                         if (buff.BuffData.TriggerCookies.Contains(this.BuffData.ID))

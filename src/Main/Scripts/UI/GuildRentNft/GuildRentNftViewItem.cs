@@ -49,6 +49,19 @@ public class GuildRentNftViewItem : MonoBehaviour
         }
 
         SetStars(data.stars);
+        if (!string.IsNullOrEmpty(data.heroIconPath))
+        {
+            SetHeroIcon(data.heroIconPath);
+        }
+    }
+
+    private async void SetHeroIcon(string path)
+    {
+        var sprite = await CombatSystem.GamePlay.GraphicLoader.Instance.LoadSpriteAsync(path);
+        if (sprite != null)
+        {
+            imageHeroIcon.sprite = sprite;
+        }
     }
 
     private void SetStars(int stars)

@@ -95,11 +95,11 @@ namespace CombatSystem.GamePlay
         {
             if (value)
             {
-                audioSource.Stop();
+                audioSource.Play();
             }
             else
             {
-                audioSource.Play();
+                audioSource.Stop();
             }
         }
 

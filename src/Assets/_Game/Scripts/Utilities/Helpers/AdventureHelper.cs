@@ -34,6 +34,8 @@ namespace Helper
 
             if (userInventoryManager?.IsInventoryHasItems(requestResources) ?? false)
             {
+                foreach (var resource in requestResources)
+                    userInventoryManager.UserInventory.RemoveItem(resource.Key, resource.Value);
                 APIEventManager.Dispatcher.PostEvent(EventID.UserInventoryItemUpdate, null);
                 return true;
             }

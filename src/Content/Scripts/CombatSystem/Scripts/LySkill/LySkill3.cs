@@ -34,6 +34,18 @@ namespace CombatSystem.Scripts
             APIEventManager.Dispatcher.RemoveListener(EventID.CharacterDie, OnCharacterDie);
         }
 
+        public override void Active()
+        {
+            base.Active();
+            APIEventManager.Dispatcher.RegisterListener(EventID.CharacterDie, OnCharacterDie);
+        }
+
+        public override void Disable()
+        {
+            base.Disable();
+            APIEventManager.Dispatcher.RemoveListener(EventID.CharacterDie, OnCharacterDie);
+        }
+
         protected override void LoadAdditionalData(ISpellData data)
         {
             base.LoadAdditionalData(data);

@@ -35,6 +35,18 @@ namespace CombatSystem.Scripts
             APIEventManager.Dispatcher.RemoveListener(EventID.GameLevelCleared, OnLevelCleared);
         }
 
+        public override void Active()
+        {
+            base.Active();
+            APIEventManager.Dispatcher.RegisterListener(EventID.GameLevelCleared, OnLevelCleared);
+        }
+
+        public override void Disable()
+        {
+            base.Disable();
+            APIEventManager.Dispatcher.RemoveListener(EventID.GameLevelCleared, OnLevelCleared);
+        }
+
         private void OnLevelCleared(object e)
         {
             Debug.Log("Water lemon level clear");

@@ -74,6 +74,7 @@ public class PanelHeroInfo : APanel
         if (!isGalleryInfo)
         {
             _charData = CharacterDataHelper.GetChooseCharacterData();
+            _equips = EquipmentDataHelper.GetEquipmentDatas();
         }
         // _charData may be null when its not in hero detail panel
 
@@ -250,7 +251,7 @@ public class PanelHeroInfo : APanel
         for (int i = 0; i < heroStatItems.Count; i++)
         {
             var item = heroStatItems[i];
-            GetStatByID(item.IdStat);
+            item.SetData(i, _charData, GetStatByID(item.IdStat));
         }
     }
     private IStat GetStatByID(int id)

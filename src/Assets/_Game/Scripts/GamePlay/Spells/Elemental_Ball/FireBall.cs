@@ -86,6 +86,7 @@ namespace CombatSystem.Scripts
                 {
                     Execute(nearestTarget, Vector3.zero);
                 }
+                currentTick = tickRate;
             }
 
             currentTick -= Time.deltaTime;

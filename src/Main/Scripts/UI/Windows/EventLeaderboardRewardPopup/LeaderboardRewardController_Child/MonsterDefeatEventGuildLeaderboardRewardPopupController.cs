@@ -151,6 +151,7 @@ public class MonsterDefeatEventGuildLeaderboardRewardPopupController : IEventLea
             var rank = await APIGame.PostClaimEventReward(properties.data.EventID);
             if (rank != null)
             {
+                _rewardData ??= this.properties.data.rewards[rank.rank - 1];
                 //show UI
                 List<KeyValuePair<int, int>> listReward = new List<KeyValuePair<int, int>>();
                 for (int i = 0; i < _rewardData.ItemRewards.Count; i++)

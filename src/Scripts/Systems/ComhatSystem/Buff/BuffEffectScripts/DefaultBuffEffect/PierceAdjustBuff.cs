@@ -24,8 +24,8 @@ namespace CombatSystem.Scripts
         public override void OnAdd()
         {
             base.OnAdd();
-            previousPierce = TargetUnit.Stats.overrideBounce;
-            previousPierceLimit = TargetUnit.Stats.overrideBounceLimit;
+            previousPierce = TargetUnit.Stats.overridePierce;
+            previousPierceLimit = TargetUnit.Stats.overridePierceLimit;
 
         }
 
@@ -33,22 +33,22 @@ namespace CombatSystem.Scripts
         public override void OnTrigger()
         {
             base.OnTrigger();
-            var overrideBounceValue = (int)BuffEffectData.Cookie1;
+            var overridePierceValue = (int)BuffEffectData.Cookie1;
 
-            var overrideBounce = (overrideBounceValue > 0) ? true : false;
+            var overridePierce = (overridePierceValue > 0) ? true : false;
 
-            var overrideBounceLimit = (int)BuffEffectData.Cookie2;
+            var overridePierceLimit = (int)BuffEffectData.Cookie2;
 
-            TargetUnit.Stats.overrideBounce = overrideBounce;
-            TargetUnit.Stats.overrideBounceLimit = overrideBounceLimit;
+            TargetUnit.Stats.overridePierce = overridePierce;
+            TargetUnit.Stats.overridePierceLimit = overridePierceLimit;
         }
 
         public override void OnEnd()
         {
             base.OnEnd();
 
-            TargetUnit.Stats.overrideBounce = previousPierce;
-            TargetUnit.Stats.overrideBounceLimit = previousPierceLimit;
+            TargetUnit.Stats.overridePierce = previousPierce;
+            TargetUnit.Stats.overridePierceLimit = previousPierceLimit;
         }
     }
 }

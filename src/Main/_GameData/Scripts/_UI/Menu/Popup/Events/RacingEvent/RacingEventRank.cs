@@ -101,13 +101,13 @@ public class RacingEventRank : MonoBehaviour
         {
             hienThiThuong = rank.extra_data.finished;
         }
+        foreach (var reward in rewardCells)
+        {
+            Destroy(reward.gameObject);
+        }
+        rewardCells.Clear();
         if (hienThiThuong)
         {
-            foreach (var reward in rewardCells)
-            {
-                Destroy(reward.gameObject);
-            }
-            rewardCells.Clear();
             if (rankingReward != null && rank.rank == rankingReward.Rank)
             {
                 int index = 0;
