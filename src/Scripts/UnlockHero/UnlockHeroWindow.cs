@@ -53,12 +53,12 @@ public class UnlockHeroWindow : BaseMainMenuWindow<UnlockHeroWindowProperties>
             }
         }
         _charData = props.CharacterData;
-        charVisual.ShowCharacter(_charData.CharID).Forget();
         Init();
     }
 
     void Init()
     {
+        charVisual.ShowCharacter(_charData.CharID).Forget();
         foreach (var toggle in listToggleTab)
         {
             toggle.TurnOff();
@@ -177,7 +177,6 @@ public class UnlockHeroWindow : BaseMainMenuWindow<UnlockHeroWindowProperties>
         }
 
         _charData = _charNotUnlocks[index];
-        charVisual.ShowCharacter(_charData.CharID).Forget();
         Init();
     }
 
@@ -206,7 +205,6 @@ public class UnlockHeroWindow : BaseMainMenuWindow<UnlockHeroWindowProperties>
         }
 
         _charData = _charNotUnlocks[index];
-        charVisual.ShowCharacter(_charData.CharID).Forget();
         Init();
     }
 
